@@ -1,0 +1,29 @@
+using MileLio.Common.BL;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace MileLio.Commons.UI.RMA
+{
+    /// <summary>
+    /// Interaction logic for RmaBotonEstado.xaml
+    /// </summary>
+    public partial class RmaBotonEstado : UserControl
+    {
+        private long estadoId;
+        private CommonFacade facade;
+
+        /// <summary>
+        /// Only estadoId is kept; the count, name and image URL are received but not used.
+        /// </summary>
+        public RmaBotonEstado(int estadoCantidad, string estadoNombre, long estadoId, string urlImagen)
+        {
+            this.estadoId = estadoId;
+            this.facade = new CommonFacade();
+            InitializeComponent();
+        }
+
+        private void Button_Click(object sender, RoutedEventArgs e)
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using DevExpress.Xpf.Core;
+using MileLio.Entities.General;
+using System.Device.Location;
+using System.Windows;
+using System.Windows.Interop;
+
+namespace MileLio.Commons.UI.Util
+{
+    internal class WaitCursorHelper2
+    {
+    }
+}
