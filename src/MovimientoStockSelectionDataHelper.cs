@@ -5,21 +5,11 @@ using System.Windows.Forms;
 using DevExpress.Xpf.Core;
 using System.Windows.Controls;
 using System.Windows;
-using DevExpress.Xpf.Utils;
-using DevExpress.XtraReports;
-using DevExpress.XtraGrid.Columns;
-using DevExpress.XtraGrid;
 using MileLio.Entities;
 using MileLio.BusinessLogic;
 using MileLio.Commons.Helpers;
-using DevExpress.Utils.Menu;
-using DevExpress.XtraCharts;
-using DevExpress.XtraGrid.Views.Grid;
-using DevExpress.XtraExport;
 using MileLio.Commons.Properties;
 
-using DataSet2 = DevExpress.XtraPivotGrid.Data.DataSet;
-using DataRow2 = DevExpress.XtraPivotGrid.Data.DataRow;
 
 namespace MileLio.Commons.UI
 {

@@ -9,7 +9,6 @@ using MileLio.Commons.UI.Util;
 using MileLio.Commons.Utils;
 using DevExpress.Data;
 using DevExpress.Xpf.Bars;
-using DevExpress.Xpf.Editors.Helpers;
 using DevExpress.Xpf.Grid;
 using MileLio.Entities;
 using MileLio.Utils;

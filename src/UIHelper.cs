@@ -1,5 +1,4 @@
 using DevExpress.Xpf.Bars;
-using DevExpress.Xpf.Charts;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Docking;
 using DevExpress.Xpf.Editors;

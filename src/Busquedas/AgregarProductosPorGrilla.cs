@@ -6,15 +6,12 @@ using MileLio.Commons.UI.Util;
 using DevExpress.Xpf.Grid;
 using MileLio.Commons.Utils;
 using MileLio.Commons.UI.BaseWindows;
-using DevExpress.Xpf.Grid.TreeList;
-using DevExpress.Data.Linq.Helpers;
 using System.Linq.Expressions;
 using MileLio.Commons.UI.Controls;
 using MileLio.Common.BL.Utils;
 using MileLio.Entities;
 using DevExpress.Xpf.Bars;
 using MileLio.Common.BL.Model;
-using DevExpress.Xpf.Docking;
 
 
 namespace MileLio.Commons.UI.Busquedas

@@ -1,6 +1,5 @@
 #region Usings
 
-using DevExpress.Xpf.Charts;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Grid;
 using MileLio.Commons.Exceptions;

@@ -1,13 +1,12 @@
-using DevExpress.Xpf.Core.DataSources;
 using DevExpress.Xpf.Grid;
 using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.UI.Controls;
 using MileLio.Commons.UI.Formularios;
 using MileLio.Commons.UI.Interfaces;
 using MileLio.Commons.UI.Util;
+using MileLio.Commons.Interfaces;
 using MileLio.Commons.Utils;
 using MileLio.Entities;
-using MaterialDesignThemes.Wpf;
 using System;
 using System.Collections.Generic;
 using System.Linq;

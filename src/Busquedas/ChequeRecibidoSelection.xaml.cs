@@ -1,4 +1,3 @@
-using DevExpress.Xpf.Core.DataSources;
 using DevExpress.Xpf.Grid;
 using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.UI.Controls;

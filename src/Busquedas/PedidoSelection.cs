@@ -12,7 +12,6 @@ using DevExpress.Xpf.Core;
 using System.Windows.Controls;
 using MileLio.Commons.UI.Controls;
 using System.Windows.Media.Animation;
-using DevExpress.Xpf.Charts;
 using System.Linq.Expressions;
 using MileLio.Commons.UI.Interfaces;
 using DevExpress.Xpf.Editors.Settings;

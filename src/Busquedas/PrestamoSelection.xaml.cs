@@ -1,5 +1,4 @@
 using DevExpress.Xpf.Grid;
-using DevExpress.XtraReports.UI;
 using MileLio.Commons.Exceptions;
 using MileLio.Commons.Interfaces;
 using MileLio.Commons.Properties;

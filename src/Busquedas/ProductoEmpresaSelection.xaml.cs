@@ -13,7 +13,6 @@ using MileLio.Commons.UI.Interfaces;
 using MileLio.Commons.UI.Misc;
 using MileLio.Commons.Utils;
 using MileLio.Entities;
-using static MileLio.Entities.EntitySelectionDataExtenstion;
 
 namespace MileLio.Commons.UI.Busquedas
 {

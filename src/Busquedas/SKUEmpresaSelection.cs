@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Controls;
 using MileLio.Commons.Utils;
 using DevExpress.Xpf.Grid;
-using MileLio.Entities.Helpers;
 using MileLio.Commons.UI.Interfaces;
 using MileLio.Commons.UI.Busquedas;
 using MileLio.Commons.UI.BaseWindows;
@@ -19,7 +18,6 @@ using System.Windows.Input;
 using Dashboard;
 using MileLio.Commons.UI.dashboard;
 using MileLio.Common.BL.Model;
-using DevExpress.Xpf.PivotGrid;
 
 namespace MileLio.Commons.UI.Busquedas
 {

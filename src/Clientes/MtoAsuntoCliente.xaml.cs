@@ -6,8 +6,6 @@ using System.Windows;
 using MileLio.Commons.UI.Interfaces;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using DevExpress.Xpf.Navigation;
-using DevExpress.Xpf.Ribbon;
 using MileLio.Commons.Exceptions;
 using MileLio.Commons.UI.BaseWindows;
 

@@ -1,5 +1,4 @@
 using DevExpress.Xpf.Editors;
-using DevExpress.Xpf.Editors.Validation;
 using DevExpress.Xpf.LayoutControl;
 using MileLio.Commons.Exceptions;
 using MileLio.Commons.UI.Properties;

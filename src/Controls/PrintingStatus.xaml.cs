@@ -9,7 +9,6 @@ using DevExpress.XtraReports.UI;
 using MileLio.Commons.Utils;
 using MileLio.Entities.Extensions;
 using Environment = System.Environment;
-using DevExpress.XtraReports.Wizard;
 
 
 namespace MileLio.Commons.UI.Controls

@@ -10,7 +10,6 @@ namespace MileLio.Commons.UI.Ediciones
     using System.Windows.Media.Imaging;
     using System.Windows.Input;
     using System.Linq.Expressions;
-    using MaterialDesignThemes.Wpf;
     using MileLio.Common.Utils.MailUtils;
     using MileLio.Commons.Exceptions;
     using MileLio.Commons.Misc;
@@ -23,7 +22,6 @@ namespace MileLio.Commons.UI.Ediciones
     using DevExpress.Xpf.Core;
     using MileLio.Common.BL;
     using MileLio.Common.BL.Utils;
-    using DevExpress.XtraPrinting;
     using Entities;
     using Labels = Properties.Labels;
 

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using DevExpress.Xpf.Bars;
-using DevExpress.Xpf.Docking;
 using DevExpress.Xpf.Grid;
 using MileLio.Common.BL;
 using MileLio.Common.BL.Model;

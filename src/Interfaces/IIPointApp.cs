@@ -5,6 +5,7 @@ using MileLio.Common.BL;
 using MileLio.Common.BL.Model;
 using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.UI.Misc;
+using MileLio.Commons.Interfaces;
 using MileLio.Commons.Utils;
 using MileLio.Entities;
 using MileLio.Commons.UI.Util;

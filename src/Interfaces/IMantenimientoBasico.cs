@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using DevExpress.Xpf.Bars;
-using DevExpress.Xpf.Docking;
 using DevExpress.Xpf.Grid;
 using MileLio.Common.BL.Utils;
 using MileLio.Commons.Interfaces;

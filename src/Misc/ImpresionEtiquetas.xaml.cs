@@ -23,7 +23,6 @@ using UsingPopups = global::MileLio.Commons.UI.Controls;
 
 using MileLio.Commons.UI.Controls;
 using DevExpress.Xpf.Editors;
-using DevExpress.Xpf.Printing;
 using MileLio.Commons.UI.Busquedas;
 using DevExpress.Xpf.Editors.Settings;
 using System.Collections.ObjectModel;

@@ -5,7 +5,6 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Collections.Generic;
-using DevExpress.Xpf.Printing;
 
 using MileLio.Common.BL.Model;
 using MileLio.Commons.Utils;

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using MileLio.Entities;
 using MileLio.Commons.UI.Report.Reports;
 using MileLio.Commons.UI.CobroPuntos.Reports;
-using DevExpress.XtraReports.UI;
 using MileLio.Commons.UI.CONTROLVALORES.Reports;
 
 namespace MileLio.Commons.UI.OMS

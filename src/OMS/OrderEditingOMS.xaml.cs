@@ -1,7 +1,5 @@
-using DevExpress.Map;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Map;
-using DevExpress.Xpf.WindowsUI.Navigation;
 using MileLio.Common.BL.Model;
 using MileLio.Common.BL.Utils;
 using MileLio.Commons.UI.BaseWindows;

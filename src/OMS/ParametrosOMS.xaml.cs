@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using DevExpress.Xpf.CodeView;
 using DevExpress.Xpf.Grid;
 using MileLio.Commons.Exceptions;
 using MileLio.Commons.Interfaces;

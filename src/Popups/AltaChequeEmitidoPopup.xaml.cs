@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DevExpress.Xpf.Charts;
 using MileLio.Common.BL;
 using MileLio.Common.BL.Utils;
 using MileLio.Commons.Exceptions.Validation;

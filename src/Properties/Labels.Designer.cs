@@ -5,6 +5,25 @@ namespace MileLio.Commons.UI.Properties
     /// </summary>
     public partial class Labels {
         
+        private static global::System.Resources.ResourceManager resourceMan;
+        
+        /// <summary>
+        ///   Null keeps the lookups on the current UI culture.
+        /// </summary>
+        private static global::System.Globalization.CultureInfo resourceCulture = null;
+        
+        /// <summary>
+        ///   Reads the strings of Properties/Labels.resx, embedded as MileLio.Commons.UI.Properties.Labels.
+        /// </summary>
+        internal static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (resourceMan == null) {
+                    resourceMan = new global::System.Resources.ResourceManager("MileLio.Commons.UI.Properties.Labels", typeof(Labels).Assembly);
+                }
+                return resourceMan;
+            }
+        }
+        
         public static string ClienteMayorista_PersonaContacto {
             get {
                 return ResourceManager.GetString("ClienteMayorista_PersonaContacto", resourceCulture);
@@ -1022,6 +1041,594 @@ namespace MileLio.Commons.UI.Properties
         public static string ControlFormularios_TipFaltantes {
             get {
                 return ResourceManager.GetString("ControlFormularios_TipFaltantes", resourceCulture);
+            }
+        }
+        
+        public static string AperturaDePacks_SKUNotPack {
+            get {
+                return ResourceManager.GetString("AperturaDePacks_SKUNotPack", resourceCulture);
+            }
+        }
+        
+        public static string AperturaDePacks_StockInsuficiente {
+            get {
+                return ResourceManager.GetString("AperturaDePacks_StockInsuficiente", resourceCulture);
+            }
+        }
+        
+        public static string ArchivosDeDatos {
+            get {
+                return ResourceManager.GetString("ArchivosDeDatos", resourceCulture);
+            }
+        }
+        
+        public static string ArqueoSelection_EntregaCajaTitulo {
+            get {
+                return ResourceManager.GetString("ArqueoSelection_EntregaCajaTitulo", resourceCulture);
+            }
+        }
+        
+        public static string ArqueoSelection_GenAsiento_ImporteMaximo {
+            get {
+                return ResourceManager.GetString("ArqueoSelection_GenAsiento_ImporteMaximo", resourceCulture);
+            }
+        }
+        
+        public static string ArqueoSelection_GenAsientos_ArchivoLog {
+            get {
+                return ResourceManager.GetString("ArqueoSelection_GenAsientos_ArchivoLog", resourceCulture);
+            }
+        }
+        
+        public static string ArqueoSelection_GenAsientos_ArchivoLog_Tip {
+            get {
+                return ResourceManager.GetString("ArqueoSelection_GenAsientos_ArchivoLog_Tip", resourceCulture);
+            }
+        }
+        
+        public static string ArqueoSelection_GenAsientos_DirectorioSalida {
+            get {
+                return ResourceManager.GetString("ArqueoSelection_GenAsientos_DirectorioSalida", resourceCulture);
+            }
+        }
+        
+        public static string ArqueoSelection_GenAsientos_DirectorioSalida_Tip {
+            get {
+                return ResourceManager.GetString("ArqueoSelection_GenAsientos_DirectorioSalida_Tip", resourceCulture);
+            }
+        }
+        
+        public static string ArqueoSelection_GenAsientos_FieldSeparator {
+            get {
+                return ResourceManager.GetString("ArqueoSelection_GenAsientos_FieldSeparator", resourceCulture);
+            }
+        }
+        
+        public static string ArqueoSelection_GenAsientos_IncluirFilaRotulos {
+            get {
+                return ResourceManager.GetString("ArqueoSelection_GenAsientos_IncluirFilaRotulos", resourceCulture);
+            }
+        }
+        
+        public static string ArqueoSelection_GenAsientos_PasarAContabilidad {
+            get {
+                return ResourceManager.GetString("ArqueoSelection_GenAsientos_PasarAContabilidad", resourceCulture);
+            }
+        }
+        
+        public static string ArqueoSelection_GenAsientos_PasarAContabilidad_Tip {
+            get {
+                return ResourceManager.GetString("ArqueoSelection_GenAsientos_PasarAContabilidad_Tip", resourceCulture);
+            }
+        }
+        
+        public static string ArqueoSelection_GenAsientos_PopupFields_Title {
+            get {
+                return ResourceManager.GetString("ArqueoSelection_GenAsientos_PopupFields_Title", resourceCulture);
+            }
+        }
+        
+        public static string ArqueoSelection_ModificarValoresMedioPago {
+            get {
+                return ResourceManager.GetString("ArqueoSelection_ModificarValoresMedioPago", resourceCulture);
+            }
+        }
+        
+        public static string ArqueoSelection_Tittle {
+            get {
+                return ResourceManager.GetString("ArqueoSelection_Tittle", resourceCulture);
+            }
+        }
+        
+        public static string ArticulosDuplicados {
+            get {
+                return ResourceManager.GetString("ArticulosDuplicados", resourceCulture);
+            }
+        }
+        
+        public static string AutorizacionSeleccion_SinPermisosParaAuditar {
+            get {
+                return ResourceManager.GetString("AutorizacionSeleccion_SinPermisosParaAuditar", resourceCulture);
+            }
+        }
+        
+        public static string AutorizacionWindow_Accion {
+            get {
+                return ResourceManager.GetString("AutorizacionWindow_Accion", resourceCulture);
+            }
+        }
+        
+        public static string AutorizacionWindow_Denegado {
+            get {
+                return ResourceManager.GetString("AutorizacionWindow_Denegado", resourceCulture);
+            }
+        }
+        
+        public static string Boolean_False {
+            get {
+                return ResourceManager.GetString("Boolean_False", resourceCulture);
+            }
+        }
+        
+        public static string Boolean_True {
+            get {
+                return ResourceManager.GetString("Boolean_True", resourceCulture);
+            }
+        }
+        
+        public static string ChequeRecibidoSelection_Title {
+            get {
+                return ResourceManager.GetString("ChequeRecibidoSelection_Title", resourceCulture);
+            }
+        }
+        
+        public static string ChequesEmitidosSelection_AutorizacionReimpresion {
+            get {
+                return ResourceManager.GetString("ChequesEmitidosSelection_AutorizacionReimpresion", resourceCulture);
+            }
+        }
+        
+        public static string ChequesEmitidosSelection_ChequeNoImpreso {
+            get {
+                return ResourceManager.GetString("ChequesEmitidosSelection_ChequeNoImpreso", resourceCulture);
+            }
+        }
+        
+        public static string ChequesEmitidosSelection_ReimpresionDenegada {
+            get {
+                return ResourceManager.GetString("ChequesEmitidosSelection_ReimpresionDenegada", resourceCulture);
+            }
+        }
+        
+        public static string ChequesEmitidosSelection_Title {
+            get {
+                return ResourceManager.GetString("ChequesEmitidosSelection_Title", resourceCulture);
+            }
+        }
+        
+        public static string ChkRecibirPromociones {
+            get {
+                return ResourceManager.GetString("ChkRecibirPromociones", resourceCulture);
+            }
+        }
+        
+        public static string Cliente_ConfirmarMismoRegistroImpositivo {
+            get {
+                return ResourceManager.GetString("Cliente_ConfirmarMismoRegistroImpositivo", resourceCulture);
+            }
+        }
+        
+        public static string Cliente_LlamarCada {
+            get {
+                return ResourceManager.GetString("Cliente_LlamarCada", resourceCulture);
+            }
+        }
+        
+        public static string ClienteFinalRetail_CuponYaEnviado {
+            get {
+                return ResourceManager.GetString("ClienteFinalRetail_CuponYaEnviado", resourceCulture);
+            }
+        }
+        
+        public static string ClienteRetail {
+            get {
+                return ResourceManager.GetString("ClienteRetail", resourceCulture);
+            }
+        }
+        
+        public static string Email {
+            get {
+                return ResourceManager.GetString("Email", resourceCulture);
+            }
+        }
+        
+        public static string EmpresaCliente {
+            get {
+                return ResourceManager.GetString("EmpresaCliente", resourceCulture);
+            }
+        }
+        
+        public static string FacturaSelection_ModificarNumRegImpositivo {
+            get {
+                return ResourceManager.GetString("FacturaSelection_ModificarNumRegImpositivo", resourceCulture);
+            }
+        }
+        
+        public static string FacturaSelection_Observaciones {
+            get {
+                return ResourceManager.GetString("FacturaSelection_Observaciones", resourceCulture);
+            }
+        }
+        
+        public static string FacturaSelection_RazonSocial {
+            get {
+                return ResourceManager.GetString("FacturaSelection_RazonSocial", resourceCulture);
+            }
+        }
+        
+        public static string FacturaSelection_RUTFactura {
+            get {
+                return ResourceManager.GetString("FacturaSelection_RUTFactura", resourceCulture);
+            }
+        }
+        
+        public static string FechaDesde {
+            get {
+                return ResourceManager.GetString("FechaDesde", resourceCulture);
+            }
+        }
+        
+        public static string FechaHasta {
+            get {
+                return ResourceManager.GetString("FechaHasta", resourceCulture);
+            }
+        }
+        
+        public static string FidelizacionCliente_Autorizacion {
+            get {
+                return ResourceManager.GetString("FidelizacionCliente_Autorizacion", resourceCulture);
+            }
+        }
+        
+        public static string FidelizacionCliente_AutorizacionDenied {
+            get {
+                return ResourceManager.GetString("FidelizacionCliente_AutorizacionDenied", resourceCulture);
+            }
+        }
+        
+        public static string FidelizacionClientes_EditPuntos {
+            get {
+                return ResourceManager.GetString("FidelizacionClientes_EditPuntos", resourceCulture);
+            }
+        }
+        
+        public static string FidelizacionClientes_NumeroDuplicado {
+            get {
+                return ResourceManager.GetString("FidelizacionClientes_NumeroDuplicado", resourceCulture);
+            }
+        }
+        
+        public static string Fidelizaciones {
+            get {
+                return ResourceManager.GetString("Fidelizaciones", resourceCulture);
+            }
+        }
+        
+        public static string Grid_ColumnMenu_HideTotalSummaryPanel {
+            get {
+                return ResourceManager.GetString("Grid_ColumnMenu_HideTotalSummaryPanel", resourceCulture);
+            }
+        }
+        
+        public static string Grid_ColumnMenu_ShowTotalSummaryPanel {
+            get {
+                return ResourceManager.GetString("Grid_ColumnMenu_ShowTotalSummaryPanel", resourceCulture);
+            }
+        }
+        
+        public static string GridControl_AddUnbountColumn_ColumnDataTypeLabel {
+            get {
+                return ResourceManager.GetString("GridControl_AddUnbountColumn_ColumnDataTypeLabel", resourceCulture);
+            }
+        }
+        
+        public static string GridControl_AddUnbountColumn_ColumnHeader {
+            get {
+                return ResourceManager.GetString("GridControl_AddUnbountColumn_ColumnHeader", resourceCulture);
+            }
+        }
+        
+        public static string GridControl_AddUnbountColumn_ColumnHeaderLabel {
+            get {
+                return ResourceManager.GetString("GridControl_AddUnbountColumn_ColumnHeaderLabel", resourceCulture);
+            }
+        }
+        
+        public static string GridControl_AddUnbountColumn_Title {
+            get {
+                return ResourceManager.GetString("GridControl_AddUnbountColumn_Title", resourceCulture);
+            }
+        }
+        
+        public static string GridControl_ExportCSV_IncludeHeaders {
+            get {
+                return ResourceManager.GetString("GridControl_ExportCSV_IncludeHeaders", resourceCulture);
+            }
+        }
+        
+        public static string GridControl_ExportCSV_NumberDecimalSeparator_Label {
+            get {
+                return ResourceManager.GetString("GridControl_ExportCSV_NumberDecimalSeparator_Label", resourceCulture);
+            }
+        }
+        
+        public static string GridControl_ExportCSV_QuoteStrings {
+            get {
+                return ResourceManager.GetString("GridControl_ExportCSV_QuoteStrings", resourceCulture);
+            }
+        }
+        
+        public static string GridControl_ExportCSV_Separator_Label {
+            get {
+                return ResourceManager.GetString("GridControl_ExportCSV_Separator_Label", resourceCulture);
+            }
+        }
+        
+        public static string GridControl_ExportCSV_Separator_Title {
+            get {
+                return ResourceManager.GetString("GridControl_ExportCSV_Separator_Title", resourceCulture);
+            }
+        }
+        
+        public static string GridControl_ExportGridToExcel_CSVButtonLabel {
+            get {
+                return ResourceManager.GetString("GridControl_ExportGridToExcel_CSVButtonLabel", resourceCulture);
+            }
+        }
+        
+        public static string GridControl_ExportGridToExcel_Excel07ButtonLabel {
+            get {
+                return ResourceManager.GetString("GridControl_ExportGridToExcel_Excel07ButtonLabel", resourceCulture);
+            }
+        }
+        
+        public static string GridControl_ExportGridToExcel_TipoFormatoLabel {
+            get {
+                return ResourceManager.GetString("GridControl_ExportGridToExcel_TipoFormatoLabel", resourceCulture);
+            }
+        }
+        
+        public static string GridControl_Preview_Apaisado {
+            get {
+                return ResourceManager.GetString("GridControl_Preview_Apaisado", resourceCulture);
+            }
+        }
+        
+        public static string GridControl_Preview_Retrato {
+            get {
+                return ResourceManager.GetString("GridControl_Preview_Retrato", resourceCulture);
+            }
+        }
+        
+        public static string GridControl_PrintGridPreview_Title {
+            get {
+                return ResourceManager.GetString("GridControl_PrintGridPreview_Title", resourceCulture);
+            }
+        }
+        
+        public static string ImportData_ImportFormat_Label {
+            get {
+                return ResourceManager.GetString("ImportData_ImportFormat_Label", resourceCulture);
+            }
+        }
+        
+        public static string ImportData_ImportFormat_Title {
+            get {
+                return ResourceManager.GetString("ImportData_ImportFormat_Title", resourceCulture);
+            }
+        }
+        
+        public static string ImportFile_DataImportFormatNotSelected {
+            get {
+                return ResourceManager.GetString("ImportFile_DataImportFormatNotSelected", resourceCulture);
+            }
+        }
+        
+        public static string ImportFile_NoFormatsDefinedOfType {
+            get {
+                return ResourceManager.GetString("ImportFile_NoFormatsDefinedOfType", resourceCulture);
+            }
+        }
+        
+        public static string ImportRemitos_ImportedSuccessfully {
+            get {
+                return ResourceManager.GetString("ImportRemitos_ImportedSuccessfully", resourceCulture);
+            }
+        }
+        
+        public static string ImportRemitos_NoDataToImport {
+            get {
+                return ResourceManager.GetString("ImportRemitos_NoDataToImport", resourceCulture);
+            }
+        }
+        
+        public static string ImportRemitos_TipoDocumentoNotSelected {
+            get {
+                return ResourceManager.GetString("ImportRemitos_TipoDocumentoNotSelected", resourceCulture);
+            }
+        }
+        
+        public static string ImportSKU_SelectArt {
+            get {
+                return ResourceManager.GetString("ImportSKU_SelectArt", resourceCulture);
+            }
+        }
+        
+        public static string ImpresionEtiquetas_ErrorCantidad {
+            get {
+                return ResourceManager.GetString("ImpresionEtiquetas_ErrorCantidad", resourceCulture);
+            }
+        }
+        
+        public static string ImpresionEtiquetas_ErrorIncluirEtiquetas {
+            get {
+                return ResourceManager.GetString("ImpresionEtiquetas_ErrorIncluirEtiquetas", resourceCulture);
+            }
+        }
+        
+        public static string ImpresionEtiquetas_SeleccionarListaPrecios {
+            get {
+                return ResourceManager.GetString("ImpresionEtiquetas_SeleccionarListaPrecios", resourceCulture);
+            }
+        }
+        
+        public static string NumeroDocIdentidad {
+            get {
+                return ResourceManager.GetString("NumeroDocIdentidad", resourceCulture);
+            }
+        }
+        
+        public static string NumeroRegistroImpositivo {
+            get {
+                return ResourceManager.GetString("NumeroRegistroImpositivo", resourceCulture);
+            }
+        }
+        
+        public static string RemitosLayoutSelection_Title {
+            get {
+                return ResourceManager.GetString("RemitosLayoutSelection_Title", resourceCulture);
+            }
+        }
+        
+        public static string ReporteLayoutSelection_Title {
+            get {
+                return ResourceManager.GetString("ReporteLayoutSelection_Title", resourceCulture);
+            }
+        }
+        
+        public static string ReportHelper_CantCopias {
+            get {
+                return ResourceManager.GetString("ReportHelper_CantCopias", resourceCulture);
+            }
+        }
+        
+        public static string ReportHelper_EtiquetasFila {
+            get {
+                return ResourceManager.GetString("ReportHelper_EtiquetasFila", resourceCulture);
+            }
+        }
+        
+        public static string ReportHelper_Impresora {
+            get {
+                return ResourceManager.GetString("ReportHelper_Impresora", resourceCulture);
+            }
+        }
+        
+        public static string ReportHelper_MostrarPreview {
+            get {
+                return ResourceManager.GetString("ReportHelper_MostrarPreview", resourceCulture);
+            }
+        }
+        
+        public static string ReportHelper_Reporte {
+            get {
+                return ResourceManager.GetString("ReportHelper_Reporte", resourceCulture);
+            }
+        }
+        
+        public static string SaldoCaja_SaldoAnterior {
+            get {
+                return ResourceManager.GetString("SaldoCaja_SaldoAnterior", resourceCulture);
+            }
+        }
+        
+        public static string ServirPedidosPorProducto_Validate_CantidadMayorAOriginal {
+            get {
+                return ResourceManager.GetString("ServirPedidosPorProducto_Validate_CantidadMayorAOriginal", resourceCulture);
+            }
+        }
+        
+        public static string SKUEmpresaUbicacion_SinStock {
+            get {
+                return ResourceManager.GetString("SKUEmpresaUbicacion_SinStock", resourceCulture);
+            }
+        }
+        
+        public static string StockActualMenosReservado {
+            get {
+                return ResourceManager.GetString("StockActualMenosReservado", resourceCulture);
+            }
+        }
+        
+        public static string SucursalCreacion {
+            get {
+                return ResourceManager.GetString("SucursalCreacion", resourceCulture);
+            }
+        }
+        
+        public static string TarjetaFidelizacion {
+            get {
+                return ResourceManager.GetString("TarjetaFidelizacion", resourceCulture);
+            }
+        }
+        
+        public static string Telefono {
+            get {
+                return ResourceManager.GetString("Telefono", resourceCulture);
+            }
+        }
+        
+        public static string TipoDocIdentidad {
+            get {
+                return ResourceManager.GetString("TipoDocIdentidad", resourceCulture);
+            }
+        }
+        
+        public static string TipoFiltroPedido_Enviados {
+            get {
+                return ResourceManager.GetString("TipoFiltroPedido_Enviados", resourceCulture);
+            }
+        }
+        
+        public static string TipoFiltroPedido_Recibidos {
+            get {
+                return ResourceManager.GetString("TipoFiltroPedido_Recibidos", resourceCulture);
+            }
+        }
+        
+        public static string TipoSexo {
+            get {
+                return ResourceManager.GetString("TipoSexo", resourceCulture);
+            }
+        }
+        
+        public static string Validation_EmptyField {
+            get {
+                return ResourceManager.GetString("Validation_EmptyField", resourceCulture);
+            }
+        }
+        
+        public static string VendedorSelection_Vendedor {
+            get {
+                return ResourceManager.GetString("VendedorSelection_Vendedor", resourceCulture);
+            }
+        }
+        
+        public static string ViewDocument {
+            get {
+                return ResourceManager.GetString("ViewDocument", resourceCulture);
+            }
+        }
+        
+        public static string VistaTablas {
+            get {
+                return ResourceManager.GetString("VistaTablas", resourceCulture);
+            }
+        }
+        
+        public static string VistaTarjetas {
+            get {
+                return ResourceManager.GetString("VistaTarjetas", resourceCulture);
             }
         }
     }

@@ -1,10 +1,8 @@
 using MileLio.Commons.Exceptions;
 using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.UI.Interfaces;
-using MileLio.Commons.UI.ItemsControl;
 using MileLio.Commons.Utils;
 using MileLio.Entities;
-using MaterialDesignThemes.Wpf;
 using System;
 using System.Collections.Generic;
 using System.Linq;

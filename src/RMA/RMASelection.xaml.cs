@@ -1,5 +1,4 @@
 using DevExpress.Xpf.Grid;
-using DevExpress.XtraReports;
 using DevExpress.XtraReports.UI;
 using MileLio.Commons;
 using MileLio.Commons.UI;

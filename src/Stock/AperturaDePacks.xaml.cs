@@ -1,4 +1,3 @@
-using DevExpress.XtraReports.UI;
 using MileLio.Common.BL.Model;
 using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.UI.Busquedas;

@@ -12,7 +12,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using DevExpress.Data;
-using DevExpress.Printing;
 using DevExpress.Utils;
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Editors;

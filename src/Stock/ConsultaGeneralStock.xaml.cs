@@ -9,8 +9,6 @@ using MileLio.Commons.Properties;
 using MileLio.Commons.Utils;
 using MileLio.Common.BL.Utils;
 using MileLio.Reports.ListadosOperativos;
-using DevExpress.XtraReports.Parameters;
-using DevExpress.XtraReports.UI;
 using System.Windows;
 using MileLio.Common.BL.Model;
 using MileLio.Common.BL.Exceptions;

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using DevExpress.Xpf.Data;
 using System.Collections.ObjectModel;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Grid;

@@ -1,5 +1,3 @@
-using DevExpress.Xpf.Printing;
-using DevExpress.XtraReports;
 using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.UI.Interfaces;
 using MileLio.Commons.Utils;

@@ -1,6 +1,5 @@
 using MileLio.Commons.Utils;
 using MileLio.Entities;
-using MileLio.Entities.Enums;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,7 +1,3 @@
-using DevExpress.Xpf.Printing;
-using DevExpress.XtraPrinting;
-using DevExpress.XtraPrinting.BarCode;
-using DevExpress.XtraReports.UI;
 using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.UI.Interfaces;
 using MileLio.Commons.Utils;

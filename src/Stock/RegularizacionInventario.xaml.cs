@@ -1,5 +1,3 @@
-using DevExpress.Xpf.Printing;
-using DevExpress.XtraPrinting;
 using MileLio.Commons.Properties;
 using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.UI.ClassHelpers;

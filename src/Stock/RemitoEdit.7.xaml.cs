@@ -117,6 +117,18 @@ namespace MileLio.Commons.UI.Stock
             // bFinalizarControl_ItemClick uses this reference to uncheck the toggle.
             toggleB = sender as ToggleButton;
         }
+
+        private void SelArticulo_Initialized(object sender, EventArgs e)
+        {
+            // SearchArticuloByCode and ControlsToFocus use this reference to the article selector.
+            _artSelection = sender as EntitySelectionEdit;
+        }
+
+        private void TxtCantArticulo_Initialized(object sender, EventArgs e)
+        {
+            // OnAddArticulo uses this reference to focus the quantity again.
+            _cant = sender as DevExpress.Xpf.Editors.TextEdit;
+        }
         
         private void SetColumnsVisibility()
         {

@@ -22,12 +22,9 @@ using System.Collections.ObjectModel;
 using MileLio.Commons.UI.Misc;
 using DevExpress.Xpf.LayoutControl;
 using MileLio.Commons.Utils;
-using DevExpress.Utils;
 
 namespace MileLio.Commons.UI.Stock
 {
-    using static Entities.STEntityExtensions; // Helpers para los eventos OnPropertyChanged
-
     /// <summary>
     /// Interaction logic for RemitoEditCustom.xaml
     /// </summary>

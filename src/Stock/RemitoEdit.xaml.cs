@@ -9,7 +9,6 @@ using MileLio.Commons.UI.Properties;
 using MileLio.Commons.UI.Stock.Articulo;
 using MileLio.Commons.Utils;
 using MileLio.Entities;
-using MaterialDesignThemes.Wpf;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -373,6 +372,9 @@ namespace MileLio.Commons.UI.Stock
             _QueryHelper.ReCreateContext();
             base.RetriveActual();
         }
+
+        protected override Button DeleteButton { get { return BtnDelete; } }
+        protected override List<FrameworkElement> ControlsToFocus { get { return new List<FrameworkElement>() { _artSelection }; } }
 
         protected override bool DoSave(bool closing, WaitCursorHelper wait)
         {

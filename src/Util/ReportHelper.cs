@@ -1,4 +1,3 @@
-using DevExpress.XtraPrinting;
 using DevExpress.XtraReports.UI;
 using MileLio.Common.BL;
 using MileLio.Common.BL.Model;

@@ -1,5 +1,4 @@
 using DevExpress.Xpf.Core;
-using MileLio.Entities.General;
 using System.Device.Location;
 using System.Windows;
 using System.Windows.Interop;

@@ -1,8 +1,5 @@
-using DevExpress.Utils.Filtering;
 using DevExpress.Xpf.Editors;
-using DevExpress.Xpf.Editors.Internal;
 using DevExpress.Xpf.Grid;
-using DevExpress.Xpf.Grid.Native;
 using MileLio.Commons.Exceptions;
 using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.UI.Controls;
@@ -21,7 +18,6 @@ using MileLio.Entities.Filters;
 using MileLio.Entities.PresentationModelDefinitions.RMA;
 using MileLio.Entities.PresentationModelDefinitions.rProd;
 using MileLio.Entities.SelectionData;
-using DevExpress.DataProcessing;
 using DevExpress.Xpf.Bars;
 using MileLio.Reports.ListadosOperativos.Adapters;
 using System;

@@ -8,7 +8,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Controls;
 using System.Threading.Tasks;
-using DevExpress.Xpf.CodeView;
 using DevExpress.Xpf.Grid;
 using MileLio.Common.BL;
 using MileLio.Common.BL.Utils;

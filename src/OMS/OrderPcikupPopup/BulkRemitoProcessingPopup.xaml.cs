@@ -1,4 +1,3 @@
-using DevExpress.Xpf.Core.Native;
 using DevExpress.Xpf.Grid;
 using MileLio.Commons.UI.Util;
 using MileLio.Commons.Utils;

@@ -21,8 +21,6 @@ using System.Windows.Input;
 using DevExpress.Xpf.Grid;
 using System.Windows;
 using DevExpress.Xpf.Bars;
-using DevExpress.Xpf.Printing;
-using DevExpress.XtraPrintingLinks;
 using MileLio.BL;
 using MileLio.Commons.BL.Reporting;
 using MileLio.Commons.Common.Cache.Model;

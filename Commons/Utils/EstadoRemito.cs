@@ -1,0 +1,31 @@
+namespace MileLio.Commons.Utils
+{
+    public enum EstadoRemito
+    {
+        NODEFINIDO,
+        BORRADOR,
+        PENDIENTE,
+        PREPARADO,
+        VALIDANDO,
+        CONFIRMADO,
+        ENVIADO,
+        DIFERENCIAS,
+        RESUELTO,
+        AEnviar,
+        Surtido,
+        SURTIDO,
+        Resuelto,
+        ConDiferenciasResueltas,
+        Desgenerado,
+        DESPACHADO,
+        PRERREMITO,
+        PreRemito,
+        Confirmada,
+        Enviada,
+        Resuelta,
+        RecepcionCompleta,
+        RecepcionConDiferencias,
+        TRANSFERIDO,
+        TRANSFERIDO_CON_DIFERENCIAS
+    }
+}

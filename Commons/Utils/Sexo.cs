@@ -1,0 +1,9 @@
+namespace MileLio.Commons.Utils
+{
+    public enum Sexo
+    {
+        SinDefinir,
+        Masculino,
+        Femenino
+    }
+}

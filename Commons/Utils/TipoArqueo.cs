@@ -1,0 +1,8 @@
+namespace MileLio.Commons.Utils
+{
+    public enum TipoArqueo
+    {
+        Apertura,
+        Cierre
+    }
+}

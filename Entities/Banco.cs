@@ -1,0 +1,7 @@
+namespace MileLio.Entities
+{
+    public class Banco : STEntity
+    {
+        public string Nombre { get; set; }
+    }
+}

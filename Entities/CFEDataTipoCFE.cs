@@ -1,0 +1,15 @@
+namespace MileLio.Entities
+{
+    public enum CFEDataTipoCFE
+    {
+        eTicketNotaCredito,
+        eTicketNotaDebito,
+        eFacturaNotaCredito,
+        eFacturaNotaDebito,
+        eRemitoNotaCredito,
+        eRemitoNotaDebito,
+        eOrdenDeCompraNotaCredito,
+        eOrdenDeCompraNotaDebito,
+        eFacturaDeCompraDevolucion
+    }
+}

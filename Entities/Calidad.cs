@@ -1,0 +1,7 @@
+namespace MileLio.Entities
+{
+    public class Calidad : STEntity
+    {
+        public string Nombre { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace MileLio.Entities
+{
+    public class CodigoBarra : STEntity
+    {
+        public string CodigoBarras { get; set; }
+
+        public override string ToString()
+        {
+            return CodigoBarras;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace MileLio.Entities
+{
+    public class CuentaCliente : STEntity
+    {
+        public long IDSistemaExterno { get; set; }
+        public string IdentificadorExterno { get; set; }
+        public string NombreExterno { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace MileLio.Entities
+{
+    public class DataImportFormat : STEntity
+    {
+        public string Nombre { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace MileLio.Entities
+{
+    public enum DataImportType
+    {
+        Remito,
+        REMITOS,
+        ChequesEmitidos,
+        SKUEmpresaTransitoria
+    }
+}

@@ -1,0 +1,7 @@
+namespace MileLio.Entities
+{
+    public class DatosEmpresaContacto : STEntity
+    {
+
+    }
+}

@@ -1,0 +1,27 @@
+namespace MileLio.Entities
+{
+    public class EFacturaDetalleSelectionData : EntitySelectionData
+    {
+        public string DETNomItem { get; set; }
+        public double? DETCantidad { get; set; }
+        public int? DETIndFact { get; set; }
+        public decimal DETPrecioUnitario { get; set; }
+        public decimal PrecioUnitarioSinIVA { get; set; }
+        public decimal PrecioUnitarioConIVA { get; set; }
+        public decimal TotalLinea { get; set; }
+        public decimal? TasaIVAEFactura { get; set; }
+        public decimal? TasaIVAMilelio { get; set; }
+        public long? IDSKUEmpresa { get; set; }
+        public SKUEmpresa SKUEmpresaMilelio { get; set; }
+        public long? IDSucursalCentroCostos { get; set; }
+
+        public bool TasasAreEqual => TasaIVAEFactura == TasaIVAMilelio;
+
+        public bool IsTasaIvaEfacturaEqualToTasaIvaMilelio => TasasAreEqual;
+
+        public EFacturaDetalleSelectionData Clone()
+        {
+            return (EFacturaDetalleSelectionData)MemberwiseClone();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace MileLio.Entities
+{
+    public class EmpleadoSelectionData : EntitySelectionData<Cliente>
+    {
+        public bool EsVendedorMayorista { get; set; }
+    }
+}

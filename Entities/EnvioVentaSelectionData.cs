@@ -1,0 +1,7 @@
+namespace MileLio.Entities
+{
+    public class EnvioVentaSelectionData : EntitySelectionData
+    {
+        public string Etiquetas { get; set; }
+    }
+}

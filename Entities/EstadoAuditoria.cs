@@ -1,0 +1,10 @@
+namespace MileLio.Entities
+{
+    public enum EstadoAuditoria
+    {
+        Solicitado,
+        SolicitadoPendienteConDiferencias,
+        Auditado_EnEspera,
+        Revisado
+    }
+}

@@ -1,0 +1,8 @@
+namespace MileLio.Entities
+{
+    public enum EstadoVale
+    {
+        Cancelado,
+        Utilizado
+    }
+}

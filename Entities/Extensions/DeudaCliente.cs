@@ -1,0 +1,7 @@
+namespace MileLio.Entities.Extensions
+{
+    public class DeudaCliente
+    {
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace MileLio.Entities
+{
+    public class FacturaLinea : STEntity
+    {
+        public long IDFacura { get; set; }
+    }
+}

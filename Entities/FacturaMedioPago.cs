@@ -1,0 +1,6 @@
+namespace MileLio.Entities
+{
+    public class FacturaMedioPago : STEntity
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace MileLio.Entities
+{
+    public class FallaMercaderia : STEntity
+    {
+        public string Falla { get; set; }
+        public TipoFalla TipoFalla { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace MileLio.Entities
+{
+    public class FallaMercaderiaSelectionData : EntitySelectionData<FallaMercaderia>
+    {
+        public string Falla { get; set; }
+        public string Tipo { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+namespace MileLio.Entities
+{
+    /// <summary>
+    /// An entity whose change tracking the screens switch on and off.
+    /// </summary>
+    public interface IObjectWithChangeTracker
+    {
+        ObjectChangeTracker ChangeTracker { get; }
+
+        void StartTracking();
+
+        void StopTracking();
+
+        void MarkAsUnchanged();
+    }
+}

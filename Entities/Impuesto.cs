@@ -1,0 +1,7 @@
+namespace MileLio.Entities
+{
+    public class Impuesto : STEntity
+    {
+        public double Tasa { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace MileLio.Entities
+{
+    public enum ModoPrestamo
+    {
+        Prestamo,
+        Facturar,
+        Devolver
+    }
+}

@@ -1,0 +1,9 @@
+namespace MileLio.Entities.OMS
+{
+    public enum OrderType
+    {
+        DELIVERY,
+        PICKUP,
+        Pickup = PICKUP
+    }
+}

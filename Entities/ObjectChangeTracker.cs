@@ -1,0 +1,7 @@
+namespace MileLio.Entities
+{
+    public class ObjectChangeTracker
+    {
+        public bool ChangeTrackingEnabled { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace MileLio.Entities
+{
+    public enum OrdenWebEstado
+    {
+        EnProgreso,
+        DevueltaPorOps,
+        Despachada,
+        Cancelada
+    }
+}

@@ -1,0 +1,7 @@
+namespace MileLio.Entities
+{
+    public enum OrdenWebTipoPickup
+    {
+
+    }
+}

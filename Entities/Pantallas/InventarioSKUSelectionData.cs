@@ -1,0 +1,8 @@
+namespace MileLio.Entities.Pantallas
+{
+    public class InventarioSKUSelectionData : EntitySelectionData
+    {
+        public decimal CantidadTeorica { get; set; }
+        public decimal CantidadContada { get; set; }
+    }
+}

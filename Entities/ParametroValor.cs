@@ -1,0 +1,7 @@
+namespace MileLio.Entities
+{
+    public class ParametroValor : STEntity
+    {
+        public string Codigo { get; set; }
+    }
+}

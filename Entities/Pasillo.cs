@@ -1,0 +1,7 @@
+namespace MileLio.Entities
+{
+    public class Pasillo : STEntity
+    {
+        public bool Activo { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace MileLio.Entities.PresentationModelDefinitions.RMA
+{
+    public class ResponseRMA
+    {
+
+    }
+}

@@ -1,0 +1,8 @@
+namespace MileLio.Entities.PresentationModelDefinitions.RMA
+{
+    public class RmaSkuRepuesto
+    {
+        public long IdSkuEmpresa { get; set; }
+        public decimal PrecioTotal { get; set; }
+    }
+}

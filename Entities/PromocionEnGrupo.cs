@@ -1,0 +1,7 @@
+namespace MileLio.Entities
+{
+    public class PromocionEnGrupo : STEntity
+    {
+        public int Orden { get; set; }
+    }
+}

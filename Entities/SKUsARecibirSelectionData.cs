@@ -1,0 +1,8 @@
+namespace MileLio.Entities
+{
+    public class SKUsARecibirSelectionData : EntitySelectionData
+    {
+        public string Sucursal { get; set; }
+        public SKUEmpresaSelectionData SKUEmpresa { get; set; }
+    }
+}

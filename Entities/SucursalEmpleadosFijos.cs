@@ -1,0 +1,8 @@
+namespace MileLio.Entities
+{
+    public class SucursalEmpleadosFijos : STEntity
+    {
+        public long IDSucursal { get; set; }
+        public TipoEmpleado TipoEmpleado { get; set; }
+    }
+}

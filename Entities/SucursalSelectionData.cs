@@ -1,0 +1,7 @@
+namespace MileLio.Entities
+{
+    public class SucursalSelectionData : EntitySelectionData<Sucursal>
+    {
+        public string Nombre { get; set; }
+    }
+}

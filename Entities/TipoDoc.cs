@@ -1,0 +1,17 @@
+namespace MileLio.Entities
+{
+    public enum TipoDoc
+    {
+        FACTURA,
+        FACTURA_COMPRA,
+        PEDIDO,
+        RECIBO,
+        RECIBO_COMPRA,
+        REMITO,
+        Entrada,
+        Fiscal,
+        NoFiscal,
+        Remito = REMITO,
+        Factura = FACTURA
+    }
+}

@@ -1,0 +1,7 @@
+namespace MileLio.Entities
+{
+    public class TipoDocumentoUsuario : STEntity
+    {
+        public TipoDocumento TipoDocumento { get; set; }
+    }
+}

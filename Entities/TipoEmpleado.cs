@@ -1,0 +1,7 @@
+namespace MileLio.Entities
+{
+    public class TipoEmpleado : STEntity
+    {
+        public string Nombre { get; set; }
+    }
+}

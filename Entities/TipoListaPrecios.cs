@@ -1,0 +1,9 @@
+namespace MileLio.Entities
+{
+    public enum TipoListaPrecios
+    {
+        PRECIO_PUBLICO,
+        PRECIO_MINORISTA,
+        PRECIO_COSTO
+    }
+}

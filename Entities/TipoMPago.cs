@@ -1,0 +1,9 @@
+namespace MileLio.Entities
+{
+    public enum TipoMPago
+    {
+        None,
+        EnEspecie,
+        Ley
+    }
+}

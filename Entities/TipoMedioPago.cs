@@ -1,0 +1,8 @@
+namespace MileLio.Entities
+{
+    public class TipoMedioPago : STEntity
+    {
+        public string Nombre { get; set; }
+        public string TipoMPago { get; set; }
+    }
+}

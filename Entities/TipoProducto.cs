@@ -1,0 +1,7 @@
+namespace MileLio.Entities
+{
+    public class TipoProducto : STEntity
+    {
+        public string Nombre { get; set; }
+    }
+}

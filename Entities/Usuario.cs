@@ -1,0 +1,8 @@
+namespace MileLio.Entities
+{
+    public class Usuario : STEntity
+    {
+        public Empleado Empleado { get; set; }
+        public string NombreUsuario { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace MileLio.Entities
+{
+    public class VendedorSelectionData : EntitySelectionData<Usuario>
+    {
+        public string NombreUsuario { get; set; }
+        public string Nombre { get; set; }
+        public string Apellido { get; set; }
+        public string TipoEmpleado { get; set; }
+        public long NumeroEmpleado { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace MileLio.Commons.UI.BaseWindows
+{
+    /// <summary>
+    /// A window that hosts a single screen, so closing the screen closes the window.
+    /// </summary>
+    public interface ICasoUsoWindow
+    {
+        CasoUso CasoUso { get; }
+
+        void CloseCasoUsoOnError();
+    }
+}
