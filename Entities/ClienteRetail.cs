@@ -1,6 +1,6 @@
-using MileLio.Commons.Utils;
 using System;
 using System.Linq;
+using MileLio.Commons.Utils;
 
 namespace MileLio.Entities
 {
@@ -13,11 +13,6 @@ namespace MileLio.Entities
         public override string FullNombre => NombreApellido;
 
         public TrackableCollection<Direccion> Direcciones { get; set; } = new TrackableCollection<Direccion>();
-
-        public override Direccion GetDireccion()
-        {
-            return Direcciones?.FirstOrDefault();
-        }
         public string DocumentoIdentidad { get; set; }
         public long IDTipoDocIdentidad { get; set; }
         public TipoDocumentoIdentidad TipoDocIdentidad { get; set; }
@@ -41,5 +36,10 @@ namespace MileLio.Entities
         public long? UsrModificacion { get; set; }
         public TrackableCollection<CuentaCliente> CuentasSistExterno { get; set; } = new TrackableCollection<CuentaCliente>();
         public TrackableCollection<FidelizacionCliente> Fidelizaciones { get; set; } = new TrackableCollection<FidelizacionCliente>();
+
+        public override Direccion GetDireccion()
+        {
+            return Direcciones?.FirstOrDefault();
+        }
     }
 }

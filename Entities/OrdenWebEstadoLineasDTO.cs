@@ -1,7 +1,5 @@
 using MileLio.Commons.Utils;
 
-using MileLio.Commons.Utils;
-
 namespace MileLio.Entities
 {
     public class OrdenWebEstadoLineasDTO

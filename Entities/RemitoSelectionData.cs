@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using MileLio.Commons.Utils;
 
 namespace MileLio.Entities
 {
@@ -8,6 +10,16 @@ namespace MileLio.Entities
         public long IDMoneda { get; set; }
         public decimal TotalFinalIVAIncl { get; set; }
         public List<RemitoLineaSelectionData> Lineas { get; set; }
+        public EstadoRemito EstadoRemito { get; set; }
+        public string TipoDocumento { get; set; }
+        public string NumeroDocumento { get; set; }
+        public DateTime? FechaDocumento { get; set; }
+        public string Descripcion { get; set; }
+        public string SucursalOrigen { get; set; }
+        public string DepositoOrigen { get; set; }
+        public string SucursalDestino { get; set; }
+        public string DepositoDestino { get; set; }
+        public string Cliente { get; set; }
 
         public List<RemitoLineaSelectionData> LineasList => Lineas ?? new List<RemitoLineaSelectionData>();
 

@@ -1,8 +1,12 @@
+using MileLio.Commons.Interfaces;
+
 namespace MileLio.Entities
 {
-    public class ReporteLayout : STEntity
+    public class ReporteLayout : STEntity, IReporteLayout
     {
         public long IDReporteLayout { get => ID; set => ID = value; }
+
+        public string Nombre { get; set; }
 
         public byte[] Layout { get; set; }
 

@@ -4,5 +4,6 @@ namespace MileLio.Entities
     {
         public string Sucursal { get; set; }
         public SKUEmpresaSelectionData SKUEmpresa { get; set; }
+        public double Cantidad { get; set; }
     }
 }

@@ -1,5 +1,5 @@
-using MileLio.Commons.Utils;
 using System;
+using MileLio.Commons.Utils;
 
 namespace MileLio.Entities
 {

@@ -1,5 +1,5 @@
-using MileLio.Commons.Interfaces;
 using System;
+using MileLio.Commons.Interfaces;
 
 namespace MileLio.Entities
 {

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows;
 using MileLio.Entities;
 using MileLio.BusinessLogic;
-using MileLio.Commons.Helpers;
 using MileLio.Commons.Properties;
 
 

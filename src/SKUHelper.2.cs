@@ -1,7 +1,6 @@
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Grid;
 using MileLio.BL;
-using MileLio.Commons.Logger;
 using MileLio.Commons.Properties;
 using MileLio.Commons.UI.ValidationRules;
 using MileLio.Commons.Utils;

@@ -5,8 +5,6 @@ using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.LayoutControl;
 using MileLio.BL;
-using MileLio.Commons.CommonClasses;
-using MileLio.Commons.IoC;
 using MileLio.Commons.Properties;
 using MileLio.Commons.UI.ValidationRules;
 using MileLio.Commons.Utils;

@@ -4,5 +4,6 @@ namespace MileLio.Entities.Pantallas
     {
         public decimal CantidadTeorica { get; set; }
         public decimal CantidadContada { get; set; }
+        public long IDSKUEmpresa { get; set; }
     }
 }

@@ -14,6 +14,7 @@ using DevExpress.Xpf.Docking;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Grid;
 using MileLio.Common.BL;
+using MileLio.Common.BL.Utils;
 using MileLio.Commons.Interfaces;
 using MileLio.Commons.UI.Controls;
 using MileLio.Commons.UI.Interfaces;
@@ -581,12 +582,13 @@ namespace MileLio.Commons.UI.BaseWindows
         }
 
         /// <summary>
-        /// Raises PropertyChanged on this screen with the name of the property that the expression
-        /// reads from obj; obj may be the screen itself or one of its controls.
+        /// Raises PropertyChanged on this screen with the name of each property that the
+        /// expressions read from obj; obj may be the screen itself or one of its controls.
         /// </summary>
-        public void RaisePropertyChanged<T>(T obj, Expression<Func<T, object>> property)
+        public void RaisePropertyChanged<T>(T obj, params Expression<Func<T, object>>[] properties)
         {
-            RaisePropertyChanged(GetPropertyName(property));
+            foreach (Expression<Func<T, object>> property in properties)
+                RaisePropertyChanged(GetPropertyName(property));
         }
 
         internal static string GetPropertyName(LambdaExpression property)

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using DevExpress.Xpf.Grid;
-using MileLio.Commons.Constantes;
 using MileLio.Commons.Exceptions;
 using MileLio.Commons.Interfaces;
 using MileLio.Commons.UI.Interfaces;

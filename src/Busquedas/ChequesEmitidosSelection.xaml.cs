@@ -17,7 +17,6 @@ using MileLio.Commons.UI.Popups;
 using MileLio.Commons.UI.Properties;
 using MileLio.Commons.UI.Util;
 using MileLio.Commons.Utils;
-using MileLio.Commons.Utils.Attributes;
 using MileLio.Entities;
 using Microsoft.Win32;
 using FuncionesSeguridadCodes = MileLio.Commons.Properties.FuncionesSeguridadCodes;

@@ -6,7 +6,6 @@ using System.Windows.Documents;
 using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.UI.Interfaces;
 using MileLio.Commons.Utils;
-using MileLio.Commons.Linq;
 using MileLio.Entities;
 using MileLio.Commons.Interfaces;
 

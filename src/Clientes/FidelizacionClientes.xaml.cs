@@ -19,7 +19,6 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using Commons = MileLio.Commons.Properties;
 using MileLio.Commons.UI.Interfaces;
-using MileLio.Entities.Filtros;
 using MileLio.Commons.UI.Reports;
 using MileLio.Commons.UI.Util;
 

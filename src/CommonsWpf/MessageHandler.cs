@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
 using MileLio.Commons.Interfaces;
@@ -10,9 +11,11 @@ namespace MileLio.Commons.Utils
     /// </summary>
     public static class MessageHandler
     {
-        public static void ShowErrorMessage(Window owner, string message, WaitCursorHelper wait = null)
+        /// <param name="detalle">Technical detail shown below the message, when given.</param>
+        public static void ShowErrorMessage(Window owner, string message, WaitCursorHelper wait = null, string detalle = null)
         {
-            Mostrar(owner, "Error", message, wait, "Aceptar");
+            string texto = string.IsNullOrEmpty(detalle) ? message : message + Environment.NewLine + Environment.NewLine + detalle;
+            Mostrar(owner, "Error", texto, wait, "Aceptar");
         }
 
         public static void ShowInformationMessage(Window owner, string message, WaitCursorHelper wait = null)

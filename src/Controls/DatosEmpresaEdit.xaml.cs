@@ -7,16 +7,10 @@ using System.Windows;
 using System.Windows.Controls;
 using MileLio.Entities;
 using MileLio.Commons.UI.BaseWindows;
-using MileLio.Entities.Extensions;
 using MileLio.Commons.Utils;
 using MileLio.Common.BL;
-using MileLio.Commons.DTO.Fiscal;
 using MileLio.Common.BL.Modulos.Fiscalizacion;
 using System.Linq.Expressions;
-using MileLio.Commons.Utils.ClientConfiguration;
-using MileLio.Commons.Configuration;
-using MileLio.Entities.DTO;
-using MileLio.Commons.DTO.FeMipeComex;
 
 namespace MileLio.Commons.UI.Controls
 {

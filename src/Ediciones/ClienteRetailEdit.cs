@@ -12,7 +12,6 @@ namespace MileLio.Commons.UI.Ediciones
     using System.Linq.Expressions;
     using MileLio.Common.Utils.MailUtils;
     using MileLio.Commons.Exceptions;
-    using MileLio.Commons.Misc;
     using MileLio.Commons.Properties;
     using MileLio.Commons.UI.BaseWindows;
     using MileLio.Commons.UI.Controls;

@@ -13,7 +13,6 @@ using MileLio.Commons.UI.Interfaces;
 using MileLio.Entities.Archivos;
 using MileLio.Commons.Utils;
 using Microsoft.Win32;
-using MileLio.Entities;
 using MileLio.Common.BL;
 using MileLio.Commons.Interfaces;
 

@@ -1,6 +1,5 @@
 using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.UI.Interfaces;
-using MileLio.Entities;
 using MileLio.Commons.UI.Controls;
 using MileLio.Commons.Exceptions;
 using System.Windows;

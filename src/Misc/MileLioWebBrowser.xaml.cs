@@ -1,6 +1,5 @@
 using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.UI.Interfaces;
-using MileLio.Entities;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,6 +1,4 @@
 using MileLio.Commons.Utils;
-using MileLio.Entities;
-using MileLio.Entities.Interfaces;
 
 
 namespace MileLio.Commons.UI.Misc

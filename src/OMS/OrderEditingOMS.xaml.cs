@@ -9,7 +9,6 @@ using MileLio.Commons.UI.OMS.Tools;
 using MileLio.Commons.UI.Styles;
 using MileLio.Commons.Utils;
 using MileLio.Entities;
-using MileLio.Entities.Documentos;
 using MileLio.Entities.OMS;
 using System;
 using System.Collections.Generic;

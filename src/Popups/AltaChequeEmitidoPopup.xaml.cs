@@ -10,7 +10,6 @@ using MileLio.Commons.UI.Interfaces;
 using MileLio.Commons.UI.Util;
 using MileLio.Commons.Utils;
 using MileLio.Entities;
-using MileLio.Commons.Security;
 
 namespace MileLio.Commons.UI.Popups
 {

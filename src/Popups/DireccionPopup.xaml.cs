@@ -2,8 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 
-using MileLio.Commons.Exceptions.Validation;
-using MileLio.Commons.Security;
 using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.Utils;
 using MileLio.Entities;

@@ -4,7 +4,6 @@ namespace MileLio.Commons.UI.Popups
 {
     using MileLio.Common.BL;
     using MileLio.Common.Utils;
-    using MileLio.Commons.BL;
     using MileLio.Commons.Utils;
     using MileLio.Commons.UI.BaseWindows;
     using MileLio.Commons.UI.Controls;

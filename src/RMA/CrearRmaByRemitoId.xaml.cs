@@ -26,13 +26,7 @@ using MileLio.Commons.UI.Util;
 using MileLio.Commons.Utils;
 using MileLio.Datos.Constantes;
 using MileLio.Entities;
-using MileLio.Entities.Administracion;
-using MileLio.Entities.BalanzaArticulos;
-using MileLio.Entities.Destinos;
-using MileLio.Entities.PresentationModelDefinitions;
 using MileLio.Entities.PresentationModelDefinitions.RMA;
-using MileLio.Entities.PresentationModelDefinitions.TN.Carrier;
-using MileLio.Entities.Reports;
 using MileLio.Reports.RemitoS;
 
 namespace MileLio.Commons.UI.RMA

@@ -9,7 +9,6 @@ using MileLio.Commons.UI.Misc;
 using MileLio.Commons.UI.Properties;
 using MileLio.Commons.UI.Util;
 using MileLio.Commons.Utils;
-using MileLio.Commons.Utils.Attributes;
 using MileLio.Entities;
 using DevExpress.Xpf.Grid;
 using System;

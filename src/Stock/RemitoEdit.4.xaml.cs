@@ -1,5 +1,4 @@
 using MileLio.Commons.Utils;
-using MileLio.Commons.Busquedas;
 using MileLio.Commons.UI.Busquedas;
 using MileLio.Commons.UI.Controls;
 using MileLio.Commons.UI.Util;
@@ -10,7 +9,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MileLio.Entities;
-using MileLio.Commons.BL.Exceptions;
 using System.ComponentModel;
 using MileLio.Commons.Exceptions;
 using MileLio.Commons.UI.Interfaces;

@@ -8,7 +8,6 @@ using DevExpress.Xpf.Carousel;
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.PivotGrid;
 using DevExpress.Xpf.Grid;
-using MileLio.Commons.Reports;
 using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.Utils;
 using MileLio.Entities;

@@ -4,11 +4,8 @@ namespace MileLio.Commons.UI.OMS.Notifications
     using MileLio.Common.BL.Cfg;
     using MileLio.Common.BL.Model;
     using MileLio.Common.NotificationsHub.Client;
-    using MileLio.Commons.BL;
-    using MileLio.Commons.BL.Cache;
     using MileLio.Commons.Utils;
     using MileLio.Entities;
-    using MileLio.Entities.Common;
     using System;
 
     /// <summary>

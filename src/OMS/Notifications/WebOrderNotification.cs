@@ -1,10 +1,7 @@
 using System;
 using MileLio.Entities;
-using MileLio.Commons.BL;
-using MileLio.Commons.BL.Cache;
 using System.Windows;
 using MileLio.Common.BL;
-using MileLio.Entities.Common;
 using MileLio.Commons.Utils;
 
 namespace MileLio.Commons.UI.OMS.Notifications

@@ -1,19 +1,12 @@
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
-using MileLio.Commons.Base.Cache;
-using MileLio.Commons.BL.Cache;
-using MileLio.Commons.BL.Cache.Model;
-using MileLio.Commons.Common.Cache;
 using MileLio.Commons.UI.OMS.Notifications;
 using MileLio.Commons.UI.Util;
 using MileLio.Common.BL;
 using MileLio.Common.Utils;
-using MileLio.Commons.BL;
 using MileLio.Commons.Utils;
-using MileLio.Commons.Windows;
 using MileLio.Common.BL.Utils;
-using MileLio.Entities;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -21,9 +14,6 @@ using DevExpress.Xpf.Grid;
 using MileLio.Commons.UI.Properties;
 using MileLio.Commons.Utils;
 using Commons_UI.OMS.BrowseOrderProductPopup.Model;
-using MileLio.Commons.Windows;
-using MileLio.Entities;
-using MileLio.Entities.Common;
 
 namespace MileLio.Commons.UI.OMS.OrderPcikupPopup
 {

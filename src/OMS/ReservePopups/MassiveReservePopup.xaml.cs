@@ -2,17 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
-using MileLio.Commons.Base.Cache;
-using MileLio.Commons.BL.Cache;
-using MileLio.Commons.BL.Cache.Model;
-using MileLio.Commons.Common.Cache;
 using DevExpress.Xpf.Editors;
 using MileLio.Commons.UI.Util;
 using MileLio.Common.BL;
 using MileLio.Common.Utils;
-using MileLio.Commons.BL;
 using MileLio.Commons.Utils;
-using MileLio.Commons.Windows;
 using MileLio.Common.BL.Utils;
 using MileLio.Entities;
 using System.ComponentModel;
@@ -22,8 +16,6 @@ using DevExpress.Xpf.Grid;
 using System.Windows;
 using DevExpress.Xpf.Bars;
 using MileLio.BL;
-using MileLio.Commons.BL.Reporting;
-using MileLio.Commons.Common.Cache.Model;
 using MileLio.Commons.UI.Util.StateAwareStrategies;
 
 namespace MileLio.Commons.UI.OMS.ReservePopups

@@ -55,15 +55,6 @@ namespace DevExpress.Xpf.Core
     /// </summary>
     public class EnumItemsSourceExtension : MarkupExtension
     {
-        public EnumItemsSourceExtension()
-        {
-        }
-
-        public EnumItemsSourceExtension(Type enumType)
-        {
-            EnumType = enumType;
-        }
-
         public Type EnumType { get; set; }
 
         public override object ProvideValue(IServiceProvider serviceProvider)

@@ -3,6 +3,7 @@ using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Media;
 using DevExpress.XtraEditors.DXErrorProvider;
 
@@ -86,14 +87,11 @@ namespace DevExpress.Xpf.Editors
         public static readonly DependencyProperty NullTextProperty = DependencyProperty.Register(
             "NullText", typeof(string), typeof(BaseEdit), new PropertyMetadata(null));
 
-        public static readonly DependencyProperty DisplayFormatStringProperty = DependencyProperty.Register(
-            "DisplayFormatString", typeof(string), typeof(BaseEdit), new PropertyMetadata(null, OnDisplayFormatChanged));
-
         public static readonly DependencyProperty HasValidationErrorProperty = DependencyProperty.Register(
             "HasValidationError", typeof(bool), typeof(BaseEdit), new PropertyMetadata(false));
 
-        public static readonly DependencyProperty ValidationErrorProperty = DependencyProperty.Register(
-            "ValidationError", typeof(object), typeof(BaseEdit), new PropertyMetadata(null));
+        public static readonly DependencyProperty DisplayTextConverterProperty = DependencyProperty.Register(
+            "DisplayTextConverter", typeof(IValueConverter), typeof(BaseEdit), new PropertyMetadata(null, OnDisplayTextConverterChanged));
 
         public static readonly DependencyProperty ShowBorderProperty = DependencyProperty.Register(
             "ShowBorder", typeof(bool), typeof(BaseEdit), new PropertyMetadata(true));
@@ -128,22 +126,17 @@ namespace DevExpress.Xpf.Editors
             set { SetValue(NullTextProperty, value); }
         }
 
-        public string DisplayFormatString
-        {
-            get { return (string)GetValue(DisplayFormatStringProperty); }
-            set { SetValue(DisplayFormatStringProperty, value); }
-        }
-
         public bool HasValidationError
         {
             get { return (bool)GetValue(HasValidationErrorProperty); }
             private set { SetValue(HasValidationErrorProperty, value); }
         }
 
-        public object ValidationError
+        /// <summary>Turns the value into the text shown for it.</summary>
+        public IValueConverter DisplayTextConverter
         {
-            get { return GetValue(ValidationErrorProperty); }
-            private set { SetValue(ValidationErrorProperty, value); }
+            get { return (IValueConverter)GetValue(DisplayTextConverterProperty); }
+            set { SetValue(DisplayTextConverterProperty, value); }
         }
 
         public bool ShowBorder
@@ -158,10 +151,14 @@ namespace DevExpress.Xpf.Editors
             set { SetValue(ValidateOnTextInputProperty, value); }
         }
 
-        /// <summary>The value as shown: formatted with <see cref="DisplayFormatString"/>, or <see cref="NullText"/> when empty.</summary>
+        /// <summary>The value as shown, or <see cref="NullText"/> when empty.</summary>
         public virtual string DisplayText
         {
-            get { return FormatValue(EditValue); }
+            get
+            {
+                var value = EditValue;
+                return value == null || (value is string s && s.Length == 0) ? NullText ?? string.Empty : FormatValue(value);
+            }
         }
 
         public event EditValueChangedEventHandler EditValueChanged
@@ -188,14 +185,12 @@ namespace DevExpress.Xpf.Editors
             var args = new ValidationEventArgs(ValidateEvent, this, EditValue, CultureInfo.CurrentCulture);
             RaiseEvent(args);
             HasValidationError = !args.IsValid;
-            ValidationError = args.IsValid ? null : args.ErrorContent;
             return args.IsValid;
         }
 
         public void ClearError()
         {
             HasValidationError = false;
-            ValidationError = null;
         }
 
         /// <summary>Empties the editor.</summary>
@@ -206,11 +201,8 @@ namespace DevExpress.Xpf.Editors
 
         protected virtual string FormatValue(object value)
         {
-            if (value == null || (value is string s && s.Length == 0))
-                return NullText ?? string.Empty;
-            var format = DisplayFormatString;
-            if (!string.IsNullOrEmpty(format) && value is IFormattable formattable)
-                return format.Contains("{") ? string.Format(CultureInfo.CurrentCulture, format, value) : formattable.ToString(format, CultureInfo.CurrentCulture);
+            if (DisplayTextConverter != null)
+                value = DisplayTextConverter.Convert(value, typeof(string), null, CultureInfo.CurrentCulture);
             return Convert.ToString(value, CultureInfo.CurrentCulture);
         }
 
@@ -223,6 +215,11 @@ namespace DevExpress.Xpf.Editors
         /// <summary>Brings what the editor shows in line with <see cref="EditValue"/>.</summary>
         protected virtual void UpdateDisplay()
         {
+        }
+
+        private static void OnDisplayTextConverterChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((BaseEdit)d).UpdateDisplay();
         }
 
         private static object CoerceEditValue(DependencyObject d, object baseValue)
@@ -243,11 +240,6 @@ namespace DevExpress.Xpf.Editors
             edit.DoValidate();
             edit.RaiseEvent(new EditValueChangedEventArgs(EditValueChangedEvent, e.OldValue, e.NewValue));
         }
-
-        private static void OnDisplayFormatChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            ((BaseEdit)d).UpdateDisplay();
-        }
     }
 
     /// <summary>Marks a container whose editors' validation errors are gathered, and tells whether any has one.</summary>
@@ -255,11 +247,6 @@ namespace DevExpress.Xpf.Editors
     {
         public static readonly DependencyProperty IsValidationContainerProperty = DependencyProperty.RegisterAttached(
             "IsValidationContainer", typeof(bool), typeof(ValidationService), new PropertyMetadata(false));
-
-        public static bool GetIsValidationContainer(DependencyObject element)
-        {
-            return (bool)element.GetValue(IsValidationContainerProperty);
-        }
 
         public static void SetIsValidationContainer(DependencyObject element, bool value)
         {

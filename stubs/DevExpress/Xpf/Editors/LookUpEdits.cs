@@ -76,6 +76,9 @@ namespace DevExpress.Xpf.Editors
         public static readonly DependencyProperty IsTextEditableProperty = DependencyProperty.Register(
             "IsTextEditable", typeof(bool), typeof(LookUpEditBase), new PropertyMetadata(true));
 
+        public static readonly DependencyProperty ItemTemplateProperty = DependencyProperty.Register(
+            "ItemTemplate", typeof(DataTemplate), typeof(LookUpEditBase), new PropertyMetadata(null));
+
         public static readonly DependencyProperty StyleSettingsProperty = DependencyProperty.Register(
             "StyleSettings", typeof(BaseEditStyleSettings), typeof(LookUpEditBase), new PropertyMetadata(null));
 
@@ -129,6 +132,12 @@ namespace DevExpress.Xpf.Editors
             set { SetValue(IsTextEditableProperty, value); }
         }
 
+        public DataTemplate ItemTemplate
+        {
+            get { return (DataTemplate)GetValue(ItemTemplateProperty); }
+            set { SetValue(ItemTemplateProperty, value); }
+        }
+
         public BaseEditStyleSettings StyleSettings
         {
             get { return (BaseEditStyleSettings)GetValue(StyleSettingsProperty); }
@@ -172,6 +181,7 @@ namespace DevExpress.Xpf.Editors
         protected virtual void OnItemsSourceChanged(object oldValue, object itemsSource)
         {
             SyncFromEditValue();
+            UpdateDisplay();
         }
 
         /// <summary>Called with the text typed into the box.</summary>
@@ -187,6 +197,8 @@ namespace DevExpress.Xpf.Editors
 
         protected override string FormatEditText(object value)
         {
+            if (DisplayTextConverter != null)
+                return FormatValue(value);
             if (IsMultiSelect)
                 return string.Join(", ", SelectedItems.Select(x => GetDisplayText(x)));
             var item = SelectedItem;
@@ -309,7 +321,9 @@ namespace DevExpress.Xpf.Editors
 
         private static void OnMembersChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ((LookUpEditBase)d).SyncFromEditValue();
+            var edit = (LookUpEditBase)d;
+            edit.SyncFromEditValue();
+            edit.UpdateDisplay();
         }
 
         private static void OnSelectedItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

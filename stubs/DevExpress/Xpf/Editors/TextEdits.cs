@@ -11,8 +11,6 @@ namespace DevExpress.Xpf.Editors
     public enum MaskType
     {
         None,
-        Simple,
-        Regular,
         RegEx,
         Numeric,
         DateTime,
@@ -282,13 +280,6 @@ namespace DevExpress.Xpf.Editors
         public DateEdit()
         {
             EditValueType = typeof(DateTime);
-        }
-
-        /// <summary>The value as a date; <see cref="DateTime.MinValue"/> when empty.</summary>
-        public DateTime DateTime
-        {
-            get { return EditValue is DateTime d ? d : DateTime.MinValue; }
-            set { EditValue = value; }
         }
     }
 

@@ -284,6 +284,7 @@ namespace DevExpress.Xpf.Grid
             get { return (Parent as GridControl)?.GetColumnType(this); }
         }
 
+        /// <summary>Raised where a cell value is edited; the stand-in opens no cell editors.</summary>
         public event GridCellValidationEventHandler Validate
         {
             add { AddHandler(ValidateEvent, value); }

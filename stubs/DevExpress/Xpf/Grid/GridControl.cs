@@ -109,7 +109,7 @@ namespace DevExpress.Xpf.Grid
 
         protected abstract void OnCurrentItemChanged(object newValue);
 
-        protected abstract void OnSelectedItemChanged(object oldValue, object newValue);
+        protected abstract void OnSelectedItemChanged(object newValue);
 
         private static void OnItemsSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -123,7 +123,7 @@ namespace DevExpress.Xpf.Grid
 
         private static void OnSelectedItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ((DataControlBase)d).OnSelectedItemChanged(e.OldValue, e.NewValue);
+            ((DataControlBase)d).OnSelectedItemChanged(e.NewValue);
         }
     }
 
@@ -259,7 +259,7 @@ namespace DevExpress.Xpf.Grid
             return _VisibleHandles.IndexOf(rowHandle);
         }
 
-        public bool IsValidRowHandle(int rowHandle)
+        internal bool IsValidRowHandle(int rowHandle)
         {
             return rowHandle >= 0 && rowHandle < _Source.Count;
         }
@@ -306,7 +306,7 @@ namespace DevExpress.Xpf.Grid
             return View == null ? CurrentItem : GetRow(View.FocusedRowHandle);
         }
 
-        public object GetCellValue(int rowHandle, string fieldName)
+        private object GetCellValue(int rowHandle, string fieldName)
         {
             var column = Columns[fieldName];
             return column != null ? GetCellValue(rowHandle, column) : ItemMembers.GetValue(GetRow(rowHandle), fieldName);
@@ -318,39 +318,11 @@ namespace DevExpress.Xpf.Grid
                 return null;
             if (column.UnboundType != UnboundColumnType.Bound)
             {
-                var args = new GridColumnDataEventArgs(this, column, rowHandle, null, true);
+                var args = new GridColumnDataEventArgs(column, rowHandle, null, true);
                 OnCustomUnboundColumnData(args);
                 return args.Value;
             }
             return ItemMembers.GetValue(_Source[rowHandle], GetMemberPath(column));
-        }
-
-        /// <summary>
-        /// Checks <paramref name="value"/> with the column's Validate handlers, raises the view's CellValueChanging,
-        /// stores the value in the row (or through CustomUnboundColumnData) and raises CellValueChanged and ValidateRow.
-        /// </summary>
-        public void SetCellValue(int rowHandle, GridColumn column, object value)
-        {
-            if (!IsValidRowHandle(rowHandle) || column == null)
-                return;
-            var row = _Source[rowHandle];
-            var validation = new GridCellValidationEventArgs(ColumnBase.ValidateEvent, column, value, rowHandle, row, column);
-            column.RaiseEvent(validation);
-            if (!validation.IsValid)
-                return;
-            var oldValue = GetCellValue(rowHandle, column);
-            View?.OnCellValueChanging(rowHandle, column, row, value, oldValue);
-            if (column.UnboundType != UnboundColumnType.Bound)
-                OnCustomUnboundColumnData(new GridColumnDataEventArgs(this, column, rowHandle, value, false));
-            else
-                ItemMembers.SetValue(row, GetMemberPath(column), value);
-            View?.OnCellValueChanged(rowHandle, column, row, value, oldValue);
-        }
-
-        public string GetCellDisplayText(int rowHandle, string fieldName)
-        {
-            var column = Columns[fieldName];
-            return column != null ? GetCellDisplayText(rowHandle, column) : Convert.ToString(GetCellValue(rowHandle, fieldName), CultureInfo.CurrentCulture);
         }
 
         /// <summary>The cell's value as text, formatted with the column's DisplayFormat when it has one.</summary>
@@ -546,11 +518,11 @@ namespace DevExpress.Xpf.Grid
             View.FocusedRowHandle = handle < 0 ? InvalidRowHandle : handle;
         }
 
-        protected override void OnSelectedItemChanged(object oldValue, object newValue)
+        protected override void OnSelectedItemChanged(object newValue)
         {
             if (!_SyncingSelection)
                 CurrentItem = newValue;
-            SelectedItemChanged?.Invoke(this, new SelectedItemChangedEventArgs(oldValue, newValue));
+            SelectedItemChanged?.Invoke(this, new SelectedItemChangedEventArgs());
         }
 
         private static readonly DependencyProperty[] LayoutProperties =
@@ -603,7 +575,7 @@ namespace DevExpress.Xpf.Grid
                 bool handled = false;
                 if (column != null && column.SortMode == ColumnSortMode.Custom && CustomColumnSort != null)
                 {
-                    var args = new CustomColumnSortEventArgs(column, a, b, value1, value2);
+                    var args = new CustomColumnSortEventArgs(column, a, b);
                     CustomColumnSort(this, args);
                     handled = args.Handled;
                     result = args.Result;

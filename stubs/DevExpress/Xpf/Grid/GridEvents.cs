@@ -33,15 +33,6 @@ namespace DevExpress.Xpf.Grid
 
     public class SelectedItemChangedEventArgs : EventArgs
     {
-        public SelectedItemChangedEventArgs(object oldItem, object newItem)
-        {
-            OldItem = oldItem;
-            NewItem = newItem;
-        }
-
-        public object OldItem { get; }
-
-        public object NewItem { get; }
     }
 
     /// <summary>Asks whether the row at <see cref="ListSourceRowIndex"/> is shown; a handler that decides sets <see cref="Handled"/>.</summary>
@@ -63,13 +54,11 @@ namespace DevExpress.Xpf.Grid
     /// <summary>Compares two rows for a column sorted in custom mode; a handler that decides sets <see cref="Result"/> and <see cref="Handled"/>.</summary>
     public class CustomColumnSortEventArgs : EventArgs
     {
-        public CustomColumnSortEventArgs(GridColumn column, int listSourceRowIndex1, int listSourceRowIndex2, object value1, object value2)
+        public CustomColumnSortEventArgs(GridColumn column, int listSourceRowIndex1, int listSourceRowIndex2)
         {
             Column = column;
             ListSourceRowIndex1 = listSourceRowIndex1;
             ListSourceRowIndex2 = listSourceRowIndex2;
-            Value1 = value1;
-            Value2 = value2;
         }
 
         public GridColumn Column { get; }
@@ -78,23 +67,16 @@ namespace DevExpress.Xpf.Grid
 
         public int ListSourceRowIndex2 { get; }
 
-        public object Value1 { get; }
-
-        public object Value2 { get; }
-
         public int Result { get; set; }
 
         public bool Handled { get; set; }
     }
 
-    /// <summary>Gets (<see cref="IsGetData"/>) or stores (<see cref="IsSetData"/>) the value of an unbound column for one row.</summary>
+    /// <summary>Gets (<see cref="IsGetData"/>) or stores the value of an unbound column for one row.</summary>
     public class GridColumnDataEventArgs : EventArgs
     {
-        private readonly GridControl _Grid;
-
-        public GridColumnDataEventArgs(GridControl grid, GridColumn column, int listSourceRowIndex, object value, bool isGetData)
+        public GridColumnDataEventArgs(GridColumn column, int listSourceRowIndex, object value, bool isGetData)
         {
-            _Grid = grid;
             Column = column;
             ListSourceRowIndex = listSourceRowIndex;
             Value = value;
@@ -108,17 +90,6 @@ namespace DevExpress.Xpf.Grid
         public object Value { get; set; }
 
         public bool IsGetData { get; }
-
-        public bool IsSetData
-        {
-            get { return !IsGetData; }
-        }
-
-        /// <summary>The value of another member of the same row.</summary>
-        public object GetListSourceFieldValue(string fieldName)
-        {
-            return _Grid.GetCellValue(ListSourceRowIndex, fieldName);
-        }
     }
 
     public class CellValueEventArgs : RoutedEventArgs

@@ -52,8 +52,6 @@ namespace DevExpress.Xpf.Grid
         public static readonly RoutedEvent CellValueChangingEvent = EventManager.RegisterRoutedEvent(
             "CellValueChanging", RoutingStrategy.Direct, typeof(CellValueChangedEventHandler), typeof(DataViewBase));
 
-        private GridControl _Grid;
-
         protected DataViewBase()
         {
             RowCellMenuCustomizations = new ObservableCollection<object>();
@@ -61,15 +59,11 @@ namespace DevExpress.Xpf.Grid
             GridMenu = new GridPopupMenu();
         }
 
-        public GridControl Grid
-        {
-            get { return _Grid; }
-            internal set { _Grid = value; }
-        }
+        public GridControl Grid { get; internal set; }
 
         public DataControlBase DataControl
         {
-            get { return _Grid; }
+            get { return Grid; }
         }
 
         public RowData FocusedRowData
@@ -95,11 +89,6 @@ namespace DevExpress.Xpf.Grid
         public object FocusedRow
         {
             get { return Grid?.GetRow(FocusedRowHandle); }
-            set
-            {
-                if (Grid != null)
-                    Grid.CurrentItem = value;
-            }
         }
 
         public bool AllowEditing
@@ -149,12 +138,14 @@ namespace DevExpress.Xpf.Grid
             remove { RemoveHandler(FocusedRowHandleChangedEvent, value); }
         }
 
+        /// <summary>Raised where a cell value is edited; the stand-in opens no cell editors.</summary>
         public event CellValueChangedEventHandler CellValueChanged
         {
             add { AddHandler(CellValueChangedEvent, value); }
             remove { RemoveHandler(CellValueChangedEvent, value); }
         }
 
+        /// <summary>Raised while a cell value is edited; the stand-in opens no cell editors.</summary>
         public event CellValueChangedEventHandler CellValueChanging
         {
             add { AddHandler(CellValueChangingEvent, value); }
@@ -185,14 +176,17 @@ namespace DevExpress.Xpf.Grid
                 FocusedRowHandle = Grid.GetRowHandleByVisibleIndex(visibleIndex);
         }
 
+        /// <summary>Opens the focused cell's editor; the stand-in opens no cell editors.</summary>
         public void ShowEditor()
         {
         }
 
+        /// <summary>Commits and closes the cell editor; the stand-in opens none.</summary>
         public void CloseEditor()
         {
         }
 
+        /// <summary>Closes the cell editor without committing; the stand-in opens none.</summary>
         public void HideEditor()
         {
         }
@@ -245,18 +239,6 @@ namespace DevExpress.Xpf.Grid
             return DataControlBase.InvalidRowHandle;
         }
 
-        internal void OnCellValueChanging(int rowHandle, GridColumn column, object row, object value, object oldValue)
-        {
-            RaiseEvent(new CellValueChangedEventArgs(CellValueChangingEvent, this, rowHandle, column, row, value, oldValue));
-        }
-
-        internal void OnCellValueChanged(int rowHandle, GridColumn column, object row, object value, object oldValue)
-        {
-            RaiseEvent(new CellValueChangedEventArgs(CellValueChangedEvent, this, rowHandle, column, row, value, oldValue));
-            if (this is GridViewBase gridView)
-                gridView.RaiseEvent(new GridRowValidationEventArgs(GridViewBase.ValidateRowEvent, this, row, rowHandle, row));
-        }
-
         /// <summary>The header line (when asked for) and one line per shown row, cells joined by <paramref name="separator"/>.</summary>
         internal IEnumerable<string> GetTextLines(string separator, bool includeHeaders, bool quoteStrings)
         {
@@ -276,10 +258,15 @@ namespace DevExpress.Xpf.Grid
             }
         }
 
+        /// <summary>Drops a focus on a row that is gone and brings the grid's current item up to date.</summary>
         internal void OnDataRefreshed()
         {
-            if (Grid != null && !Grid.IsValidRowHandle(FocusedRowHandle) && FocusedRowHandle != DataControlBase.InvalidRowHandle)
+            if (Grid == null)
+                return;
+            if (!Grid.IsValidRowHandle(FocusedRowHandle) && FocusedRowHandle != DataControlBase.InvalidRowHandle)
                 FocusedRowHandle = DataControlBase.InvalidRowHandle;
+            else
+                Grid.OnFocusedRowHandleChanged(FocusedRowHandle);
         }
 
         private bool MoveBy(int step)
@@ -324,6 +311,7 @@ namespace DevExpress.Xpf.Grid
             set { SetValue(ShowTotalSummaryProperty, value); }
         }
 
+        /// <summary>Raised where an edited row is committed; the stand-in opens no cell editors.</summary>
         public event GridRowValidationEventHandler ValidateRow
         {
             add { AddHandler(ValidateRowEvent, value); }
@@ -483,6 +471,7 @@ namespace DevExpress.Xpf.Grid
             remove { RemoveHandler(CustomRowAppearanceEvent, value); }
         }
 
+        /// <summary>Raised where a drawn row is double-clicked; the stand-in draws no rows.</summary>
         public event RowDoubleClickEventHandler RowDoubleClick
         {
             add { AddHandler(RowDoubleClickEvent, value); }

@@ -37,11 +37,9 @@ namespace DevExpress.Xpf.Editors.Settings
             set { SetValue(HorizontalContentAlignmentProperty, value); }
         }
 
-        /// <summary>Copies the settings onto <paramref name="edit"/>.</summary>
+        /// <summary>Applies the settings to a cell editor made from them; the stand-in makes no cell editors.</summary>
         protected virtual void AssignToEditCore(IBaseEdit edit)
         {
-            if (edit is BaseEdit baseEdit && DisplayFormat != null)
-                baseEdit.DisplayFormatString = DisplayFormat;
         }
     }
 
@@ -92,16 +90,6 @@ namespace DevExpress.Xpf.Editors.Settings
             set { SetValue(NullValueProperty, value); }
         }
 
-        protected override void AssignToEditCore(IBaseEdit edit)
-        {
-            base.AssignToEditCore(edit);
-            if (edit is TextEdit textEdit)
-            {
-                textEdit.Mask = Mask;
-                textEdit.MaskType = MaskType;
-                textEdit.MaskUseAsDisplayFormat = MaskUseAsDisplayFormat;
-            }
-        }
     }
 
     public class DateEditSettings : TextEditSettings
@@ -137,16 +125,6 @@ namespace DevExpress.Xpf.Editors.Settings
             set { SetValue(ValueMemberProperty, value); }
         }
 
-        protected override void AssignToEditCore(IBaseEdit edit)
-        {
-            base.AssignToEditCore(edit);
-            if (edit is LookUpEditBase lookUp)
-            {
-                lookUp.DisplayMember = DisplayMember;
-                lookUp.ValueMember = ValueMember;
-                lookUp.ItemsSource = ItemsSource;
-            }
-        }
     }
 
     public class CheckEditSettings : BaseEditSettings
