@@ -2,6 +2,5 @@ namespace MileLio.Entities
 {
     public class FacturaCompra : STEntity
     {
-
     }
 }

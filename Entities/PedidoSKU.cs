@@ -7,6 +7,7 @@ namespace MileLio.Entities
         public SKUEmpresa SKUEmpresa { get; set; }
         public double Cantidad { get; set; }
         public double CantidadServida { get; set; }
+        public double CantidadPendiente => Cantidad - CantidadServida;
 
         /// <summary>
         /// The units of the SKU in the order's origin branch, filled for printing

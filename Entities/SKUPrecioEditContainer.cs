@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace MileLio.Entities
 {
@@ -34,6 +35,15 @@ namespace MileLio.Entities
             if (!_precios.TryGetValue(idListaPrecio, out precio))
                 throw new KeyNotFoundException("El SKU " + _idSKUEmpresa + " no tiene precio en la lista " + idListaPrecio);
             return precio;
+        }
+
+        /// <summary>
+        /// The SKU's data, taken from its prices; null while it has none.
+        /// </summary>
+        public SKUEmpresaSelectionData GetSKUData()
+        {
+            SKUPrecioEdit precio = _precios.Values.FirstOrDefault();
+            return precio != null ? precio.SKU : null;
         }
     }
 }

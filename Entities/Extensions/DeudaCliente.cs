@@ -2,6 +2,5 @@ namespace MileLio.Entities.Extensions
 {
     public class DeudaCliente
     {
-
     }
 }

@@ -593,7 +593,7 @@ namespace MileLio.Commons.UI.BaseWindows
 
         internal static string GetPropertyName(LambdaExpression property)
         {
-            Expression body = property.Body;
+            System.Linq.Expressions.Expression body = property.Body;
             if (body is UnaryExpression)
                 body = ((UnaryExpression)body).Operand;
             return ((MemberExpression)body).Member.Name;
@@ -642,13 +642,17 @@ namespace MileLio.Commons.UI.BaseWindows
 
         // A grid view is a saved layout of the screen's main grid, public or private to its user,
         // that the views combo of the screen applies.
-        private GridControl _mainGridCasoUsoGridView;
         private LookUpEditBase _cmbView;
         private BarItem _bPublicView;
         private BarItem _bPrivateView;
         private BarItem _bNewView;
         private BarItem _bRemoveView;
         private CasoUsoGridView _selectedCasoUsoGridView;
+
+        /// <summary>
+        /// The screen's main grid, whose layout the views save and restore.
+        /// </summary>
+        protected GridControl MainGrid { get; private set; }
 
         public ObservableCollection<CasoUsoGridView> ListaObsCasoUsoGridView { get; set; }
 
@@ -682,7 +686,7 @@ namespace MileLio.Commons.UI.BaseWindows
         /// </summary>
         public void SetManinGridForCasosUsoGridView(GridControl mainGrid)
         {
-            _mainGridCasoUsoGridView = mainGrid;
+            MainGrid = mainGrid;
         }
 
         private void LoadCasoUsoGridViews()
@@ -703,7 +707,7 @@ namespace MileLio.Commons.UI.BaseWindows
 
         private void EnableGridViewButtons()
         {
-            bool hasGrid = _mainGridCasoUsoGridView != null;
+            bool hasGrid = MainGrid != null;
             bool selected = hasGrid && SelectedCasoUsoGridView != null;
             if (_bNewView != null)
                 _bNewView.IsEnabled = hasGrid;
@@ -719,19 +723,19 @@ namespace MileLio.Commons.UI.BaseWindows
         {
             using (MemoryStream ms = new MemoryStream())
             {
-                _mainGridCasoUsoGridView.SaveLayoutToStream(ms);
+                MainGrid.SaveLayoutToStream(ms);
                 return Encoding.UTF8.GetString(ms.ToArray());
             }
         }
 
         private void RestoreMainGridLayout(string layout)
         {
-            if (_mainGridCasoUsoGridView == null || string.IsNullOrEmpty(layout))
+            if (MainGrid == null || string.IsNullOrEmpty(layout))
                 return;
 
             using (MemoryStream ms = new MemoryStream(Encoding.UTF8.GetBytes(layout)))
             {
-                _mainGridCasoUsoGridView.RestoreLayoutFromStream(ms);
+                MainGrid.RestoreLayoutFromStream(ms);
             }
         }
 
@@ -743,7 +747,7 @@ namespace MileLio.Commons.UI.BaseWindows
         {
             try
             {
-                if (_mainGridCasoUsoGridView == null)
+                if (MainGrid == null)
                     return;
 
                 using (WaitCursorHelper wait = WaitCursor())
@@ -852,7 +856,7 @@ namespace MileLio.Commons.UI.BaseWindows
             try
             {
                 CasoUsoGridView view = SelectedCasoUsoGridView;
-                if (view == null || _mainGridCasoUsoGridView == null)
+                if (view == null || MainGrid == null)
                     return;
 
                 using (WaitCursor())

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Windows;
 using MileLio.Commons.UI.Controls;
 using MileLio.Commons.Utils;
 using MileLio.Entities;
@@ -6,10 +7,11 @@ using MileLio.Entities;
 namespace MileLio.Commons.UI.BaseWindows
 {
     /// <summary>
-    /// The settings and shared lists of the session that the main window loads after login and
-    /// every screen reads. Lists start empty and flags false until the main window sets them.
+    /// Base of the program's main window. Its static members hold the settings and shared lists
+    /// of the session, which the main window loads after login and every screen reads; lists
+    /// start empty and flags false until then.
     /// </summary>
-    public static class PrincipalBase
+    public class PrincipalBase : Window
     {
         static PrincipalBase()
         {
@@ -65,5 +67,13 @@ namespace MileLio.Commons.UI.BaseWindows
         public static TipoCliente TipoClienteSeleccionDefaultParam { get; set; }
 
         public static MailConfiguration MailConfiguration { get; set; }
+
+        /// <summary>
+        /// Brings the web order notifications that the main window shows up to date; a main
+        /// window that shows them overrides this.
+        /// </summary>
+        public virtual void OMSNotificationRefresh()
+        {
+        }
     }
 }

@@ -11,7 +11,6 @@ using MileLio.Commons.Interfaces;
 using MileLio.Commons.UI.Admin;
 using MileLio.Commons.UI.Api;
 using MileLio.Commons.UI.Api.TN;
-using MileLio.Commons.UI.Application;
 using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.UI.Busquedas;
 using MileLio.Commons.UI.Controls;

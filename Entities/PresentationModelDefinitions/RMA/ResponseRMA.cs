@@ -2,6 +2,5 @@ namespace MileLio.Entities.PresentationModelDefinitions.RMA
 {
     public class ResponseRMA
     {
-
     }
 }

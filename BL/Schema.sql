@@ -1,0 +1,876 @@
+-- Schema of the MileLio database (SQLite), applied by the BL when a database is opened with no table.
+-- The rule (see BL/Mapeo.cs): a table per entity class (its name), key ID<Table> INTEGER PRIMARY KEY,
+-- a column per stored scalar property (same name), ID<Reference> for a reference, ID<Owner> in the
+-- rows of an owned list, <Owner>_<List>(ID<Owner>, ID<Child>) for a list of shared entities.
+-- Types: TEXT (strings, dates as ISO text), INTEGER (integers, bools, enums), REAL (decimals, doubles), BLOB.
+-- An entity whose table has a Borrado column is only marked Borrado when deleted.
+-- Later sections are appended below; a column added to an earlier table goes in an ALTER TABLE there.
+
+-- Core: organisation, currency, users and permissions, parameters
+
+CREATE TABLE GrupoComercial (
+    IDGrupoComercial INTEGER PRIMARY KEY,
+    Codigo TEXT,
+    Nombre TEXT
+);
+
+CREATE TABLE Moneda (
+    IDMoneda INTEGER PRIMARY KEY,
+    Codigo TEXT,
+    Nombre TEXT,
+    Simbolo TEXT
+);
+
+CREATE TABLE Empresa (
+    IDEmpresa INTEGER PRIMARY KEY,
+    Codigo TEXT,
+    Nombre TEXT,
+    RazonSocial TEXT,
+    NroRegImpositivo TEXT,
+    TipoDocumentoRegImpositivoDefault INTEGER NOT NULL DEFAULT 0,
+    IDTipoDocumentoIdentidadDefault INTEGER,
+    IDGrupoComercial INTEGER,
+    IDMonedaLocal INTEGER
+);
+
+CREATE TABLE Sucursal (
+    IDSucursal INTEGER PRIMARY KEY,
+    Codigo TEXT,
+    Nombre TEXT,
+    DescripcionAbreviada TEXT,
+    IDEmpresa INTEGER,
+    IDDepositoVentas INTEGER,
+    IDDireccion INTEGER,
+    IDImagenReportes INTEGER,
+    EsConsignacion INTEGER NOT NULL DEFAULT 0,
+    TipoSucursal INTEGER NOT NULL DEFAULT 0
+);
+CREATE INDEX IX_Sucursal_IDEmpresa ON Sucursal (IDEmpresa);
+
+CREATE TABLE Deposito (
+    IDDeposito INTEGER PRIMARY KEY,
+    Codigo TEXT,
+    Nombre TEXT,
+    IDSucursal INTEGER,
+    IDUbicacionDefault INTEGER,
+    IDDireccion INTEGER,
+    EsLogico INTEGER NOT NULL DEFAULT 0,
+    Borrado INTEGER NOT NULL DEFAULT 0
+);
+CREATE INDEX IX_Deposito_IDSucursal ON Deposito (IDSucursal);
+
+CREATE TABLE DepositoUbicacion (
+    IDDepositoUbicacion INTEGER PRIMARY KEY,
+    Codigo TEXT,
+    Nombre TEXT,
+    IDDeposito INTEGER,
+    Activa INTEGER NOT NULL DEFAULT 1
+);
+CREATE INDEX IX_DepositoUbicacion_IDDeposito ON DepositoUbicacion (IDDeposito);
+
+CREATE TABLE Usuario (
+    IDUsuario INTEGER PRIMARY KEY,
+    NombreUsuario TEXT NOT NULL UNIQUE COLLATE NOCASE,
+    Nombre TEXT,
+    Email TEXT,
+    IDEmpleado INTEGER,
+    PasswordHash TEXT
+);
+
+CREATE TABLE Rol (
+    IDRol INTEGER PRIMARY KEY,
+    Codigo TEXT,
+    Nombre TEXT
+);
+
+-- A function (FuncionesSeguridadCodes) that a role grants.
+CREATE TABLE RolFuncion (
+    IDRolFuncion INTEGER PRIMARY KEY,
+    IDRol INTEGER NOT NULL,
+    CodigoFuncion TEXT NOT NULL
+);
+CREATE INDEX IX_RolFuncion_IDRol ON RolFuncion (IDRol);
+
+-- A role of a user over a scope: TipoAmbito is Deposito, Sucursal, Empresa or GrupoComercial; NULL is everywhere.
+CREATE TABLE UsuarioRol (
+    IDUsuarioRol INTEGER PRIMARY KEY,
+    IDUsuario INTEGER NOT NULL,
+    IDRol INTEGER NOT NULL,
+    TipoAmbito TEXT,
+    IDAmbito INTEGER
+);
+CREATE INDEX IX_UsuarioRol_IDUsuario ON UsuarioRol (IDUsuario);
+
+-- The parameters (ParametrosCodes) with their default value; ParametroInst holds the values given
+-- everywhere (TipoAmbito NULL) or for a scope as in UsuarioRol.
+CREATE TABLE Parametro (
+    IDParametro INTEGER PRIMARY KEY,
+    Codigo TEXT NOT NULL UNIQUE,
+    Descripcion TEXT,
+    ValorPorDefecto TEXT
+);
+
+CREATE TABLE ParametroInst (
+    IDParametroInst INTEGER PRIMARY KEY,
+    CodigoParametro TEXT NOT NULL,
+    TipoAmbito TEXT,
+    IDAmbito INTEGER,
+    Valor TEXT
+);
+CREATE INDEX IX_ParametroInst_CodigoParametro ON ParametroInst (CodigoParametro);
+
+INSERT INTO Parametro (Codigo, Descripcion, ValorPorDefecto) VALUES
+    ('BUSQUEDA_RAPIDA_REMITOS', 'Búsqueda rápida de artículos en remitos', '0'),
+    ('CANTIDAD_DECIMALES_AL_FACTURAR', 'Decimales de las cantidades de las líneas', '2'),
+    ('CIERRE_CAJA_IMP_CIERRE_Z_ROLLO', 'El cierre Z se imprime en rollo', '0'),
+    ('CLIENTE_MAY_CODIGO_AUTO', 'Código de cliente mayorista automático', '0'),
+    ('CLIENTE_MAY_NUM_CONTABILIDAD_AUTO', 'Número de contabilidad de cliente mayorista automático', '0'),
+    ('CLIENTE_MAY_RUT_REQUERIDO', 'El RUT del cliente mayorista es obligatorio', '0'),
+    ('COMPARTIR_PROVEEDORES_EMPRESAS', 'Los proveedores se comparten entre empresas', '0'),
+    ('CUPON_CAMBIO_MAIL_REPORTE', 'Reporte del cupón de cambio enviado por mail', NULL),
+    ('DIF_MAX_ARQUEO_INGNORA_NOTIFICACION', 'Diferencia máxima de arqueo que no se notifica', '0'),
+    ('ELEGIR_REPORTE_IMPRESORA_REMITO', 'Elegir reporte e impresora al imprimir remitos', '0'),
+    ('FACTURAR_INMEDIATAMENTE_REMITO', 'Facturar el remito al confirmarlo', '0'),
+    ('NO_ADMITIR_DIF_RECEPCION_REMITO', 'No admitir diferencias al recepcionar remitos', '0'),
+    ('PEDIDO_REPOSICION_SUC_ORIGEN', 'Sucursal de origen de los pedidos de reposición', NULL),
+    ('PERMITIR_REMITIR_CON_STOCK_NEGATIVO', 'Permitir remitir con stock insuficiente', '0'),
+    ('REQUERIR_CELULAR_CLIENTES_RETAIL', 'El celular del cliente retail es obligatorio', '0'),
+    ('REQUERIR_DIRECCION_CLIENTES', 'La dirección del cliente es obligatoria', '0'),
+    ('REQUERIR_FECHA_NACIMIENTO_CLIENTES_RETAIL', 'La fecha de nacimiento del cliente retail es obligatoria', '0'),
+    ('SOLICITAR_CONFIRMACION_UNIDADES_REMITO', 'Pedir confirmación de unidades en remitos', '0'),
+    ('SOLICITAR_USUARIO_AL_EMITIR_REMITO', 'Pedir usuario al surtir o recepcionar remitos', '0'),
+    ('TARJETA_FIDELIZACION_POR_DEFECTO', 'Tarjeta de fidelización de los clientes nuevos', NULL),
+    ('TIPO_CLIENTE_RETAIL_DEFAULT', 'Categoría de los clientes retail nuevos', NULL),
+    ('USO_CIRCUITO_REMITO', 'Se usa el circuito de remitos (envío y recepción)', '0');
+
+-- The web order (OMS) and returns (RMA) parameters, one row each, that their screens update.
+CREATE TABLE Parametros_OMS (
+    Nombre_Parametro TEXT PRIMARY KEY,
+    Valor_Parametro TEXT
+);
+INSERT INTO Parametros_OMS (Nombre_Parametro, Valor_Parametro) VALUES
+    ('SUCURSAL_ABASTECIMIENTO', NULL),
+    ('SUCURSAL_RETIRO_DEFAULT', NULL),
+    ('ID_REMITO_DEFAULT', NULL),
+    ('MAIL_ADMIN_OMS', NULL),
+    ('ID_REPORTE_DEFAULT', NULL),
+    ('FACTURAR_AL_INICIAR_PROCESO_OMS', NULL);
+
+CREATE TABLE Parametros_RMA (
+    Nombre_Parametro TEXT PRIMARY KEY,
+    Valor_Parametro TEXT
+);
+INSERT INTO Parametros_RMA (Nombre_Parametro, Valor_Parametro) VALUES
+    ('SUCURSAL_SERVICIO_TECNICO_DEFAULT', NULL),
+    ('POS_SUCURSAL_FACTURACION', NULL),
+    ('ID_TIPO_DOCUMENTO_DEFAULT', NULL),
+    ('ID_REPORTE_RMA_DEFAULT', NULL),
+    ('ID_REPORTE_ETIQUETAS', NULL);
+
+-- Stock (issue 7)
+-- Products: a Producto (shared by the companies) has SKUs (sizes, colours); a company sells it as a
+-- ProductoEmpresa whose SKUEmpresa rows carry the barcodes (CodigoBarra) and the quality.
+
+CREATE TABLE UnidadGestion (
+    IDUnidadGestion INTEGER PRIMARY KEY,
+    Codigo TEXT,
+    Nombre TEXT,
+    UsaTalles INTEGER NOT NULL DEFAULT 0
+);
+
+-- The categories that make up the structure of a management unit.
+CREATE TABLE EstructuraUnidadGestion (
+    IDEstructuraUnidadGestion INTEGER PRIMARY KEY,
+    IDUnidadGestion INTEGER NOT NULL,
+    IDCategoria INTEGER NOT NULL,
+    Orden INTEGER NOT NULL DEFAULT 0
+);
+CREATE INDEX IX_EstructuraUnidadGestion_IDUnidadGestion ON EstructuraUnidadGestion (IDUnidadGestion);
+
+CREATE TABLE CategoriaProducto (
+    IDCategoriaProducto INTEGER PRIMARY KEY,
+    Codigo TEXT,
+    Nombre TEXT
+);
+
+-- A category value of a product (IDProducto) or of one of its SKUs (IDSKU).
+CREATE TABLE CategoriaProductoValor (
+    IDCategoriaProductoValor INTEGER PRIMARY KEY,
+    IDCategoria INTEGER NOT NULL,
+    Valor TEXT,
+    IDProducto INTEGER,
+    IDSKU INTEGER
+);
+CREATE INDEX IX_CategoriaProductoValor_IDProducto ON CategoriaProductoValor (IDProducto);
+CREATE INDEX IX_CategoriaProductoValor_IDSKU ON CategoriaProductoValor (IDSKU);
+
+CREATE TABLE Calidad (
+    IDCalidad INTEGER PRIMARY KEY,
+    Codigo TEXT,
+    Nombre TEXT
+);
+
+CREATE TABLE Talle (
+    IDTalle INTEGER PRIMARY KEY,
+    Codigo TEXT,
+    Nombre TEXT
+);
+
+CREATE TABLE Temporada (
+    IDTemporada INTEGER PRIMARY KEY,
+    Codigo TEXT,
+    Nombre TEXT
+);
+
+CREATE TABLE Imagen (
+    IDImagen INTEGER PRIMARY KEY,
+    Img BLOB,
+    Thumbnail BLOB,
+    ImageURL TEXT
+);
+
+CREATE TABLE Proveedor (
+    IDProveedor INTEGER PRIMARY KEY,
+    Codigo TEXT,
+    Nombre TEXT,
+    NumRegImpositivo TEXT,
+    NroContabilidad TEXT
+);
+
+CREATE TABLE Impuesto (
+    IDImpuesto INTEGER PRIMARY KEY,
+    Codigo TEXT,
+    Nombre TEXT,
+    Tasa REAL NOT NULL DEFAULT 0
+);
+
+CREATE TABLE Producto (
+    IDProducto INTEGER PRIMARY KEY,
+    CodigoInterno TEXT,
+    GTIN TEXT,
+    Nombre TEXT,
+    Descripcion TEXT,
+    TipoProducto INTEGER,
+    IDUnidadGestion INTEGER,
+    IDTemporada INTEGER,
+    tTemporalidad INTEGER NOT NULL DEFAULT 0,
+    TemporadaANivelProducto INTEGER NOT NULL DEFAULT 0,
+    IDImagenPrincipal INTEGER,
+    UsaLote INTEGER NOT NULL DEFAULT 0
+);
+CREATE INDEX IX_Producto_CodigoInterno ON Producto (CodigoInterno);
+
+CREATE TABLE ProductoEmpresa (
+    IDProductoEmpresa INTEGER PRIMARY KEY,
+    IDProducto INTEGER NOT NULL,
+    IDEmpresa INTEGER NOT NULL,
+    IDProveedor INTEGER,
+    IDImpuesto INTEGER,
+    HabilitadoVenta INTEGER NOT NULL DEFAULT 1,
+    Activo INTEGER NOT NULL DEFAULT 1,
+    ALiquidar INTEGER NOT NULL DEFAULT 0,
+    SaldoNivelProducto INTEGER NOT NULL DEFAULT 0,
+    Importado INTEGER NOT NULL DEFAULT 0,
+    TagOn INTEGER NOT NULL DEFAULT 0,
+    FechaInicioVenta TEXT
+);
+CREATE INDEX IX_ProductoEmpresa_IDProducto ON ProductoEmpresa (IDProducto);
+
+CREATE TABLE SKU (
+    IDSKU INTEGER PRIMARY KEY,
+    Nombre TEXT,
+    IDProducto INTEGER NOT NULL,
+    IDTalle INTEGER,
+    IDTemporada INTEGER,
+    ContabilizaStock INTEGER NOT NULL DEFAULT 1
+);
+CREATE INDEX IX_SKU_IDProducto ON SKU (IDProducto);
+
+-- IDCodigoInterno: the barcode (of its CodigoBarra rows) that is the SKU's internal code.
+CREATE TABLE SKUEmpresa (
+    IDSKUEmpresa INTEGER PRIMARY KEY,
+    IDSKU INTEGER NOT NULL,
+    IDProductoEmpresa INTEGER NOT NULL,
+    IDCalidad INTEGER,
+    IDCodigoInterno INTEGER,
+    EsSaldo INTEGER NOT NULL DEFAULT 0,
+    EstadoSKU INTEGER NOT NULL DEFAULT 0,
+    PacksMayorista INTEGER
+);
+CREATE INDEX IX_SKUEmpresa_IDProductoEmpresa ON SKUEmpresa (IDProductoEmpresa);
+
+CREATE TABLE CodigoBarra (
+    IDCodigoBarra INTEGER PRIMARY KEY,
+    CodigoBarras TEXT NOT NULL,
+    IDSKUEmpresa INTEGER
+);
+CREATE INDEX IX_CodigoBarra_CodigoBarras ON CodigoBarra (CodigoBarras COLLATE NOCASE);
+CREATE INDEX IX_CodigoBarra_IDSKUEmpresa ON CodigoBarra (IDSKUEmpresa);
+
+-- The components of a pack: Cantidad units of IDComponente in one unit of IDSKUEmpresa.
+CREATE TABLE SKUEmpresaComponente (
+    IDSKUEmpresaComponente INTEGER PRIMARY KEY,
+    IDSKUEmpresa INTEGER NOT NULL,
+    IDComponente INTEGER NOT NULL,
+    Cantidad REAL NOT NULL
+);
+CREATE INDEX IX_SKUEmpresaComponente_IDSKUEmpresa ON SKUEmpresaComponente (IDSKUEmpresa);
+
+-- Prices: a list (its currency; TipoListaPrecios PRECIO_COSTO holds costs) gives each SKU a price
+-- from a date on; a branch sells with the lists assigned to it, from a date on.
+CREATE TABLE ListaPrecio (
+    IDListaPrecio INTEGER PRIMARY KEY,
+    Codigo TEXT,
+    Nombre TEXT,
+    Descripcion TEXT,
+    IDMoneda INTEGER,
+    TipoListaPrecios INTEGER NOT NULL DEFAULT 0,
+    PreciosIncluyenIVA INTEGER NOT NULL DEFAULT 1,
+    Activa INTEGER NOT NULL DEFAULT 1,
+    FechaVigenciaDesde TEXT,
+    FechaVigenciaHasta TEXT
+);
+
+CREATE TABLE ListaPrecioSucursal (
+    IDListaPrecioSucursal INTEGER PRIMARY KEY,
+    IDSucursal INTEGER NOT NULL,
+    IDListaPrecio INTEGER NOT NULL,
+    FechaDesde TEXT,
+    FechaHasta TEXT,
+    Orden INTEGER NOT NULL DEFAULT 0
+);
+
+CREATE TABLE PrecioSKU (
+    IDPrecioSKU INTEGER PRIMARY KEY,
+    IDListaPrecio INTEGER NOT NULL,
+    IDSKUEmpresa INTEGER NOT NULL,
+    Precio REAL NOT NULL,
+    FechaDesde TEXT
+);
+CREATE INDEX IX_PrecioSKU_IDSKUEmpresa ON PrecioSKU (IDSKUEmpresa, IDListaPrecio);
+
+-- The interbank rate of a currency: what one unit of it is worth in the company's local currency, from Fecha on.
+CREATE TABLE CotizacionInterbancaria (
+    IDCotizacionInterbancaria INTEGER PRIMARY KEY,
+    IDMoneda INTEGER NOT NULL,
+    Fecha TEXT NOT NULL,
+    Cotizacion REAL NOT NULL
+);
+
+-- Documents, their pre-printed numbering per point of sale, printers and report layouts.
+CREATE TABLE TipoDocumento (
+    IDTipoDocumento INTEGER PRIMARY KEY,
+    Codigo TEXT,
+    Nombre TEXT,
+    Tipo INTEGER,
+    Modo TEXT,
+    InternoSistema INTEGER NOT NULL DEFAULT 0,
+    AdmiteCancelacion INTEGER NOT NULL DEFAULT 0,
+    CalculaImpuestos INTEGER NOT NULL DEFAULT 0,
+    EsContado INTEGER NOT NULL DEFAULT 0,
+    EsDevolucion INTEGER NOT NULL DEFAULT 0,
+    GeneraAsiento INTEGER NOT NULL DEFAULT 0,
+    MueveStock INTEGER NOT NULL DEFAULT 1,
+    IDTipoMovimientoCaja INTEGER,
+    PreImpresoCorrelativo INTEGER NOT NULL DEFAULT 0,
+    RequiereFactura INTEGER NOT NULL DEFAULT 0,
+    IDImagenMenu INTEGER,
+    IDTipoDocContraDoc INTEGER,
+    CantLineasFormulario INTEGER NOT NULL DEFAULT 0,
+    TipoDocumentoRemitoDestino INTEGER NOT NULL DEFAULT 0,
+    Manual INTEGER NOT NULL DEFAULT 0,
+    IDEmpresa INTEGER,
+    Activo INTEGER NOT NULL DEFAULT 1
+);
+
+CREATE TABLE TipoDocumento_RolesAutorizados (
+    IDTipoDocumento INTEGER NOT NULL,
+    IDRol INTEGER NOT NULL
+);
+
+CREATE TABLE POS (
+    IDPOS INTEGER PRIMARY KEY,
+    IDSucursal INTEGER,
+    Numero INTEGER NOT NULL DEFAULT 0,
+    Nombre TEXT
+);
+
+-- The next number of a document type at a point of sale (IDPOS NULL: the company's own series).
+CREATE TABLE NumeradorDocumento (
+    IDNumeradorDocumento INTEGER PRIMARY KEY,
+    IDTipoDocumento INTEGER NOT NULL,
+    IDPOS INTEGER,
+    Serie TEXT,
+    ProximoNumero INTEGER NOT NULL DEFAULT 1,
+    NumeroHasta INTEGER
+);
+
+CREATE TABLE ReporteLayout (
+    IDReporteLayout INTEGER PRIMARY KEY,
+    Nombre TEXT,
+    TipoReporte INTEGER,
+    Layout BLOB
+);
+
+-- The printer and layout that a point of sale uses for a document type (or a negative code for
+-- package labels, -5000, and shipping labels, -6000); NombreImpresoraSistema is the printer's
+-- address: host:port for a network printer, else a device or file path.
+CREATE TABLE MapeoImpresoraLocal (
+    IDMapeoImpresoraLocal INTEGER PRIMARY KEY,
+    IDPOS INTEGER NOT NULL,
+    IDTipoDocumento INTEGER NOT NULL,
+    IDReporteLayout INTEGER,
+    NombreImpresoraSistema TEXT,
+    ImplImprimible TEXT,
+    EsEtiquetas INTEGER NOT NULL DEFAULT 0
+);
+
+CREATE TABLE DataImportFormat (
+    IDDataImportFormat INTEGER PRIMARY KEY,
+    Nombre TEXT,
+    DataImportType INTEGER NOT NULL,
+    Separador TEXT NOT NULL DEFAULT ';',
+    TieneEncabezado INTEGER NOT NULL DEFAULT 0,
+    Campos TEXT NOT NULL
+);
+
+CREATE TABLE Autorizacion (
+    IDAutorizacion INTEGER PRIMARY KEY,
+    Entidad TEXT,
+    IDEntidad INTEGER,
+    Fecha TEXT,
+    IDUsuarioAutorizaAccion INTEGER,
+    IDUsuarioAutorizaSistema INTEGER,
+    TextoAutorizacion TEXT,
+    TextoAutorizacionUsuario TEXT,
+    IDPOS INTEGER,
+    EstadoAuditoria INTEGER NOT NULL DEFAULT 0,
+    ComentariosAuditoria TEXT,
+    IDUsuarioAuditoria INTEGER,
+    CodigoFuncion TEXT
+);
+
+-- Customers (a hierarchy told apart by Discriminador) and the sales that stock queries read.
+CREATE TABLE Cliente (
+    IDCliente INTEGER PRIMARY KEY,
+    Discriminador TEXT,
+    Codigo TEXT,
+    Nombre TEXT,
+    Apellido TEXT,
+    NombreApellido TEXT,
+    Email TEXT,
+    IDEmpresa INTEGER,
+    Borrado INTEGER NOT NULL DEFAULT 0
+);
+
+CREATE TABLE Factura (
+    IDFactura INTEGER PRIMARY KEY,
+    IDTipoDocumento INTEGER,
+    IDEmpresa INTEGER,
+    IDSucursal INTEGER,
+    IDCliente INTEGER,
+    IDMoneda INTEGER,
+    IDRemito INTEGER,
+    Fecha TEXT,
+    Anulada INTEGER NOT NULL DEFAULT 0,
+    ConPlanDeEntrega INTEGER NOT NULL DEFAULT 0
+);
+
+-- Cantidad is negative on returns; Costo is the unit cost at the time of the sale.
+CREATE TABLE FacturaLinea (
+    IDFacturaLinea INTEGER PRIMARY KEY,
+    IDFactura INTEGER NOT NULL,
+    IDSKUEmpresa INTEGER NOT NULL,
+    Cantidad REAL NOT NULL,
+    PrecioUnitario REAL NOT NULL DEFAULT 0,
+    Costo REAL
+);
+CREATE INDEX IX_FacturaLinea_IDFactura ON FacturaLinea (IDFactura);
+
+-- Orders between branches (IDSucursalOrigen serves IDSucursalDestino) or of a customer.
+CREATE TABLE Pedido (
+    IDPedido INTEGER PRIMARY KEY,
+    SerieInterna TEXT,
+    NumeroInterno INTEGER NOT NULL DEFAULT 0,
+    SerieYNroInterno TEXT,
+    Descripcion TEXT,
+    IDTipoDocumento INTEGER,
+    EstadoPedido INTEGER NOT NULL DEFAULT 0,
+    IDEmpresa INTEGER,
+    IDSucursalOrigen INTEGER,
+    IDSucursalDestino INTEGER,
+    IDDepositoDestino INTEGER,
+    IDCliente INTEGER,
+    IDMoneda INTEGER,
+    Fecha TEXT,
+    IDUsuarioPicking INTEGER
+);
+
+-- CantidadServida: the units that confirmed delivery notes took from this line.
+CREATE TABLE PedidoSKU (
+    IDPedidoSKU INTEGER PRIMARY KEY,
+    IDPedido INTEGER NOT NULL,
+    IDSKUEmpresa INTEGER NOT NULL,
+    Cantidad REAL NOT NULL,
+    CantidadServida REAL NOT NULL DEFAULT 0,
+    PrecioUnitario REAL NOT NULL DEFAULT 0,
+    PrecioUnitarioIvaInc REAL NOT NULL DEFAULT 0,
+    Total_Linea REAL NOT NULL DEFAULT 0
+);
+CREATE INDEX IX_PedidoSKU_IDPedido ON PedidoSKU (IDPedido);
+
+-- Delivery notes. EsFinalOrdenWeb: the note that closes a web order. The stock moves are in MovimientoStock.
+CREATE TABLE Remito (
+    IDRemito INTEGER PRIMARY KEY,
+    SerieInterna TEXT,
+    NumeroInterno INTEGER NOT NULL DEFAULT 0,
+    Descripcion TEXT,
+    IDTipoDocumento INTEGER,
+    EstadoRemito INTEGER NOT NULL DEFAULT 0,
+    IDEmpresa INTEGER,
+    IDSucursal INTEGER,
+    IDCliente INTEGER,
+    IDDepositoOrigen INTEGER,
+    IDDepositoDestino INTEGER,
+    IDDireccionDestino INTEGER,
+    IDOrdenWeb INTEGER,
+    EsFinalOrdenWeb INTEGER NOT NULL DEFAULT 0,
+    IDPedido INTEGER,
+    IDMoneda INTEGER,
+    FechaDocumento TEXT,
+    FechaEnviar TEXT,
+    FechaEstimadaArribo TEXT,
+    FechaImpresion TEXT,
+    FechaConfirmacion TEXT,
+    FechaEnvio TEXT,
+    FechaRecepcion TEXT,
+    Bultos INTEGER,
+    IDUsuarioConfirmacion INTEGER,
+    IDUsuarioEntrega INTEGER,
+    IDUsuarioRecepcion INTEGER,
+    IDDepositoUbicacionRecepcion INTEGER
+);
+CREATE INDEX IX_Remito_IDDepositoOrigen ON Remito (IDDepositoOrigen);
+CREATE INDEX IX_Remito_IDDepositoDestino ON Remito (IDDepositoDestino);
+
+-- AccionDiferencia: how a reception difference was resolved (ArticuloRemito.AccionesDiferenciasRemito).
+CREATE TABLE RemitoLinea (
+    IDRemitoLinea INTEGER PRIMARY KEY,
+    IDRemito INTEGER NOT NULL,
+    IDSKUEmpresa INTEGER NOT NULL,
+    PrecioUnitario REAL NOT NULL DEFAULT 0,
+    CantidadEnviar REAL NOT NULL DEFAULT 0,
+    CantidadEnviada REAL NOT NULL DEFAULT 0,
+    CantidadRecibida REAL NOT NULL DEFAULT 0,
+    TextoLote TEXT,
+    IDPedidoSKUAbastece INTEGER,
+    IDDepositoUbicacion INTEGER,
+    AccionDiferencia INTEGER
+);
+CREATE INDEX IX_RemitoLinea_IDRemito ON RemitoLinea (IDRemito);
+
+CREATE TABLE Inventario (
+    IDInventario INTEGER PRIMARY KEY,
+    IDDeposito INTEGER NOT NULL,
+    FechaInicio TEXT NOT NULL,
+    FechaRegularizacion TEXT,
+    ComentariosRegularizacion TEXT
+);
+
+-- Purchase orders (Orden) from a supplier, received in partial deliveries.
+CREATE TABLE Orden (
+    IDOrden INTEGER PRIMARY KEY,
+    IDProveedor INTEGER,
+    IDSucursalRecepcion INTEGER,
+    Fecha TEXT
+);
+
+CREATE TABLE OrdenSKU (
+    IDOrdenSKU INTEGER PRIMARY KEY,
+    IDOrden INTEGER NOT NULL,
+    IDSKUEmpresa INTEGER NOT NULL,
+    Cantidad REAL NOT NULL DEFAULT 0,
+    PrecioUnitario REAL NOT NULL DEFAULT 0
+);
+
+-- FechaRecepcion is set when the delivery is received (it moves stock once).
+CREATE TABLE OrdenEntregaParcial (
+    IDOrdenEntregaParcial INTEGER PRIMARY KEY,
+    IDOrden INTEGER NOT NULL,
+    IDProveedor INTEGER,
+    FechaEstimadaEntrega TEXT,
+    IDDepositoUbicacionIngreso INTEGER,
+    FechaRecepcion TEXT
+);
+
+CREATE TABLE OrdenEntregaParcialSKU (
+    IDOrdenEntregaParcialSKU INTEGER PRIMARY KEY,
+    IDEntregaParcial INTEGER NOT NULL,
+    IDSKUEmpresa INTEGER NOT NULL,
+    CantEstimada REAL NOT NULL DEFAULT 0,
+    CantEntregada REAL NOT NULL DEFAULT 0
+);
+CREATE INDEX IX_OrdenEntregaParcialSKU_IDEntregaParcial ON OrdenEntregaParcialSKU (IDEntregaParcial);
+
+-- Every change of stock: Cantidad units (negative when they leave) of a SKU in a warehouse and
+-- location, with the document that made it. The stock of a warehouse at a date is the sum of its
+-- moves up to that date. TipoMovimiento: see MovimientoStock.Tipo in BL.
+CREATE TABLE MovimientoStock (
+    IDMovimientoStock INTEGER PRIMARY KEY,
+    Fecha TEXT NOT NULL,
+    IDSKUEmpresa INTEGER NOT NULL,
+    IDDeposito INTEGER NOT NULL,
+    IDDepositoUbicacion INTEGER,
+    Cantidad REAL NOT NULL,
+    TipoMovimiento INTEGER NOT NULL,
+    IDRemito INTEGER,
+    IDInventario INTEGER,
+    IDOrdenEntregaParcial INTEGER,
+    IDUsuario INTEGER,
+    Comentarios TEXT
+);
+CREATE INDEX IX_MovimientoStock_Deposito ON MovimientoStock (IDDeposito, IDSKUEmpresa, Fecha);
+CREATE INDEX IX_MovimientoStock_IDRemito ON MovimientoStock (IDRemito);
+
+-- Busquedas (issue 7)
+-- Cash registers of a branch (a point of sale accumulates in one, POS.IDCajaAcumula) and their
+-- counts: an opening (tTipoArqueo 0) and its closing (1, IDAperturaCaja the opening), with the
+-- values counted per currency and means of payment. MontoDiferencia is real less theoretical in
+-- the company's local currency; tEstadoAuditoria is an EstadoAuditoria.
+ALTER TABLE POS ADD COLUMN IDCajaAcumula INTEGER;
+
+CREATE TABLE Caja (
+    IDCaja INTEGER PRIMARY KEY,
+    NombreCaja TEXT,
+    Nombre TEXT,
+    IDSucursal INTEGER NOT NULL
+);
+CREATE INDEX IX_Caja_IDSucursal ON Caja (IDSucursal);
+
+CREATE TABLE TipoMedioPago (
+    IDTipoMedioPago INTEGER PRIMARY KEY,
+    Nombre TEXT,
+    TipoMPago TEXT
+);
+
+CREATE TABLE ArqueoCaja (
+    IDArqueoCaja INTEGER PRIMARY KEY,
+    IDCaja INTEGER NOT NULL,
+    IDUsuario INTEGER,
+    IDAperturaCaja INTEGER,
+    Fecha TEXT NOT NULL,
+    tTipoArqueo INTEGER NOT NULL DEFAULT 0,
+    tEstadoAuditoria INTEGER NOT NULL DEFAULT 0,
+    MontoDiferencia REAL NOT NULL DEFAULT 0,
+    TotalVentasML REAL NOT NULL DEFAULT 0,
+    SerieInterna TEXT,
+    NumeroInterno INTEGER NOT NULL DEFAULT 0,
+    Comentarios TEXT,
+    FechaEntrega TEXT,
+    ComentariosEntrega TEXT,
+    ComentariosAuditoría TEXT,
+    IDUsuarioAuditoria INTEGER,
+    FechaAuditoria TEXT,
+    FechaPasajeContabilidad TEXT
+);
+CREATE INDEX IX_ArqueoCaja_IDCaja ON ArqueoCaja (IDCaja, Fecha);
+CREATE INDEX IX_ArqueoCaja_IDAperturaCaja ON ArqueoCaja (IDAperturaCaja);
+
+-- tTipoValorArqueo: a TipoValorArqueo (AperturaCaja: the cash the register opened with).
+CREATE TABLE ArqueoValorCaja (
+    IDArqueoValorCaja INTEGER PRIMARY KEY,
+    IDArqueoCaja INTEGER NOT NULL,
+    tTipoValorArqueo INTEGER NOT NULL DEFAULT 0,
+    IDMoneda INTEGER,
+    IDTipoMedioPago INTEGER,
+    Nombre TEXT,
+    MontoTeorico REAL NOT NULL DEFAULT 0,
+    MontoReal REAL NOT NULL DEFAULT 0
+);
+CREATE INDEX IX_ArqueoValorCaja_IDArqueoCaja ON ArqueoValorCaja (IDArqueoCaja);
+
+-- A sale belongs to the register session (the opening count) it was made in; its payments are
+-- FacturaMedioPago rows, the received cheques among them (those with NumeroCheque).
+ALTER TABLE Factura ADD COLUMN IDArqueoCaja INTEGER;
+
+CREATE TABLE Banco (
+    IDBanco INTEGER PRIMARY KEY,
+    Codigo TEXT,
+    Nombre TEXT
+);
+
+CREATE TABLE FacturaMedioPago (
+    IDFacturaMedioPago INTEGER PRIMARY KEY,
+    IDFactura INTEGER NOT NULL,
+    IDTipoMedioPago INTEGER,
+    IDMoneda INTEGER,
+    Importe REAL NOT NULL DEFAULT 0,
+    NumeroCheque TEXT,
+    IDBanco INTEGER,
+    FechaVencimiento TEXT
+);
+CREATE INDEX IX_FacturaMedioPago_IDFactura ON FacturaMedioPago (IDFactura);
+
+-- Estado is an EstadoChequeEmitido; FechaImpresion is set when the cheque is printed.
+CREATE TABLE ChequeEmitido (
+    IDChequeEmitido INTEGER PRIMARY KEY,
+    Serie TEXT,
+    Numero INTEGER NOT NULL,
+    IDBanco INTEGER NOT NULL,
+    IDMoneda INTEGER NOT NULL,
+    Importe REAL NOT NULL,
+    PagueseA TEXT,
+    IDProveedor INTEGER,
+    FechaEmision TEXT NOT NULL,
+    FechaPagoDiferido TEXT,
+    FechaImpresion TEXT,
+    Estado INTEGER NOT NULL DEFAULT 0,
+    IngresoManual INTEGER NOT NULL DEFAULT 0
+);
+
+-- Customers: wholesale ones (ClienteMayorista) are deleted by setting Borrado; ListaNegra marks
+-- the blacklisted. Employees (Empleado) are customers too, with their number and type. The
+-- addresses of a wholesale customer's company data are DatosEmpresaDireccion rows.
+ALTER TABLE Cliente ADD COLUMN Telefono1 TEXT;
+ALTER TABLE Cliente ADD COLUMN Telefono2 TEXT;
+ALTER TABLE Cliente ADD COLUMN EmpresaCliente TEXT;
+ALTER TABLE Cliente ADD COLUMN NumeroRegistroImpositivo TEXT;
+ALTER TABLE Cliente ADD COLUMN IDCategoriaCliente INTEGER;
+ALTER TABLE Cliente ADD COLUMN DatosEnvio TEXT;
+ALTER TABLE Cliente ADD COLUMN FechaCreacion TEXT;
+ALTER TABLE Cliente ADD COLUMN CondicionesFacturacion TEXT;
+ALTER TABLE Cliente ADD COLUMN ListaNegra INTEGER NOT NULL DEFAULT 0;
+ALTER TABLE Cliente ADD COLUMN IDDatosEmpresa INTEGER;
+ALTER TABLE Cliente ADD COLUMN NumeroEmpleado INTEGER NOT NULL DEFAULT 0;
+ALTER TABLE Cliente ADD COLUMN IDTipoEmpleado INTEGER;
+
+CREATE TABLE CategoriaClienteRetail (
+    IDCategoriaClienteRetail INTEGER PRIMARY KEY,
+    Nombre TEXT
+);
+
+CREATE TABLE DatosEmpresa (
+    IDDatosEmpresa INTEGER PRIMARY KEY
+);
+
+CREATE TABLE Direccion (
+    IDDireccion INTEGER PRIMARY KEY,
+    Calle TEXT,
+    Numero TEXT,
+    Apartamento TEXT,
+    Ciudad TEXT,
+    Localidad TEXT,
+    Estado TEXT,
+    Pais TEXT,
+    CodigoPostal TEXT
+);
+
+CREATE TABLE DatosEmpresaDireccion (
+    IDDatosEmpresaDireccion INTEGER PRIMARY KEY,
+    IDDatosEmpresa INTEGER NOT NULL,
+    IDDireccion INTEGER,
+    tTipo INTEGER NOT NULL DEFAULT 0
+);
+CREATE INDEX IX_DatosEmpresaDireccion_IDDatosEmpresa ON DatosEmpresaDireccion (IDDatosEmpresa);
+
+CREATE TABLE TipoEmpleado (
+    IDTipoEmpleado INTEGER PRIMARY KEY,
+    Nombre TEXT
+);
+
+-- The branches an employee (IDCliente) works at.
+CREATE TABLE SucursalEmpleadosFijos (
+    IDSucursalEmpleadosFijos INTEGER PRIMARY KEY,
+    IDCliente INTEGER NOT NULL,
+    IDSucursal INTEGER NOT NULL,
+    IDTipoEmpleado INTEGER
+);
+CREATE INDEX IX_SucursalEmpleadosFijos_IDCliente ON SucursalEmpleadosFijos (IDCliente);
+
+ALTER TABLE Usuario ADD COLUMN Activo INTEGER NOT NULL DEFAULT 1;
+-- A supplier of one company (IDEmpresa), or of all when NULL.
+ALTER TABLE Proveedor ADD COLUMN IDEmpresa INTEGER;
+ALTER TABLE Sucursal ADD COLUMN Borrado INTEGER NOT NULL DEFAULT 0;
+
+-- Orders: NroPedidoExterno is the number a customer's system gives it; Cancelado, an order
+-- cancelled as a whole.
+ALTER TABLE Pedido ADD COLUMN NroPedidoExterno TEXT;
+ALTER TABLE Pedido ADD COLUMN Cancelado INTEGER NOT NULL DEFAULT 0;
+
+-- Goods lent to a customer, one row per SKU: the units go back (CantidadDevuelta) or are
+-- invoiced (CantidadFacturada); the rest is pending. PrecioUnitario NULL: priced when printed.
+CREATE TABLE PrestamoMercaderia (
+    IDPrestamoMercaderia INTEGER PRIMARY KEY,
+    Fecha TEXT NOT NULL,
+    IDCliente INTEGER NOT NULL,
+    IDSucursal INTEGER NOT NULL,
+    IDMoneda INTEGER,
+    IDSKUEmpresa INTEGER NOT NULL,
+    Cantidad REAL NOT NULL,
+    CantidadDevuelta REAL NOT NULL DEFAULT 0,
+    CantidadFacturada REAL NOT NULL DEFAULT 0,
+    PrecioUnitario REAL,
+    Comentarios TEXT
+);
+CREATE INDEX IX_PrestamoMercaderia_IDCliente ON PrestamoMercaderia (IDCliente, Fecha);
+
+CREATE TABLE Area (
+    IDArea INTEGER PRIMARY KEY,
+    Codigo TEXT,
+    Nombre TEXT
+);
+
+CREATE TABLE TipoFalla (
+    IDTipoFalla INTEGER PRIMARY KEY,
+    Nombre TEXT
+);
+
+CREATE TABLE FallaMercaderia (
+    IDFallaMercaderia INTEGER PRIMARY KEY,
+    Falla TEXT,
+    IDTipoFalla INTEGER
+);
+
+-- TipoPromocionComision: a TipoPromocionComision.
+CREATE TABLE Promocion (
+    IDPromocion INTEGER PRIMARY KEY,
+    Nombre TEXT,
+    Descripcion TEXT,
+    Habilitada INTEGER NOT NULL DEFAULT 1,
+    IDEmpresa INTEGER,
+    TipoPromocionComision INTEGER NOT NULL DEFAULT 0
+);
+
+-- Import folders; Estado is 'Abierta' or 'Cerrada'.
+CREATE TABLE CarpetaImportacion (
+    IDCarpetaImportacion INTEGER PRIMARY KEY,
+    NumeroCarpeta TEXT,
+    DUA TEXT,
+    Descripcion TEXT,
+    FechaApertura TEXT,
+    FechaCierre TEXT,
+    Estado TEXT NOT NULL DEFAULT 'Abierta',
+    RatioNacionalizacion REAL NOT NULL DEFAULT 0,
+    FechaPasajeContabilidad TEXT,
+    Cotizacion REAL NOT NULL DEFAULT 0,
+    FechaConocimientoEmbarque TEXT,
+    LOG TEXT
+);
+
+INSERT INTO TipoDocumento (Codigo, Nombre, InternoSistema, MueveStock) VALUES ('CIERRE_Z', 'Cierre Z', 1, 0);
+
+-- A warehouse whose stock another system keeps: receiving delivery notes into it moves no stock here.
+ALTER TABLE Deposito ADD COLUMN DepositoConInterfazStock INTEGER NOT NULL DEFAULT 0;
+
+-- Web orders, as far as their delivery notes move them (Estado: OrdenWebEstado).
+CREATE TABLE OrdenWeb (
+    IDOrdenWeb INTEGER PRIMARY KEY,
+    IDBranch INTEGER,
+    Type INTEGER,
+    BillID INTEGER,
+    ArticleAmount INTEGER,
+    IDPickupBranch INTEGER,
+    Observation TEXT,
+    IDClient INTEGER,
+    Estado INTEGER NOT NULL DEFAULT 0
+);

@@ -1,0 +1,93 @@
+using System;
+using System.IO;
+using MileLio.Common.BL;
+using MileLio.Common.BL.Utils;
+using MileLio.Commons;
+using MileLio.Commons.Exceptions;
+using MileLio.Entities;
+using Xunit;
+
+namespace MileLio.Tests.BL
+{
+    /// <summary>The session, the settings-given connections, the database date and the local currency.</summary>
+    public class FacadeTests
+    {
+        [Fact]
+        public void SetSesion_carga_empresa_y_sucursal_y_la_moneda_local_es_la_de_la_empresa()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                var empresa = db.Guardar(new Empresa { Nombre = "E", Moneda = new Moneda { Codigo = "UYU" } });
+                var sucursal = db.Guardar(new Sucursal { Nombre = "S", Empresa = empresa });
+                var usuario = db.Guardar(new Usuario { NombreUsuario = "ana" });
+                Assert.Throws<ErrorDeProgramacionException>(() => db.Facade.GetMonedaLocal());
+
+                db.Facade.SetSesion(usuario, null, sucursal.ID);
+
+                Assert.Equal("S", db.Facade.Sucursal.Nombre);
+                Assert.Equal("E", db.Facade.Empresa.Nombre);
+                Assert.Equal("UYU", db.Facade.Empresa.Moneda.Codigo);
+                Assert.Equal("UYU", db.Facade.GetMonedaLocal().Codigo);
+                Assert.Throws<BusinessException>(() => db.Facade.SetSesion(usuario, null, 999));
+            }
+        }
+
+        [Fact]
+        public void GetFechaActual_es_la_fecha_de_la_base()
+        {
+            using (var db = new BaseDeDatosTemporal())
+                Assert.InRange(db.Facade.GetFechaActual(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
+        }
+
+        [Fact]
+        public void Las_conexiones_salen_de_la_configuracion()
+        {
+            using (var local = new BaseDeDatosTemporal())
+            using (var central = new BaseDeDatosTemporal())
+            {
+                var facade = new CommonFacade(local.ConnectionString, central.ConnectionString, FacadeType.PuntoDeVenta);
+                Assert.Equal(central.ConnectionString, facade.GetMainServerConnectionString());
+                Assert.Equal(local.ConnectionString, facade.GetSqlConnection().ConnectionString);
+                Assert.Equal(FacadeType.PuntoDeVenta, facade.FacadeType);
+                Assert.Equal(local.ConnectionString, local.Facade.GetMainServerConnectionString());
+
+                CommonFacade.Configurar(local.ConnectionString, central.ConnectionString, FacadeType.PuntoDeVenta);
+                Assert.True(CommonFacade.EsSucursalDB());
+                Assert.Equal(central.ConnectionString, new CommonFacade().GetMainServerConnectionString());
+                CommonFacade.Configurar(central.ConnectionString, null, FacadeType.MileLioManager);
+                Assert.False(CommonFacade.EsSucursalDB());
+                Assert.Equal(FacadeType.MileLioManager, new CommonFacade().FacadeType);
+                CommonFacade.Configurar(null, null, FacadeType.MileLioManager);
+            }
+        }
+
+        [Fact]
+        public void Un_QueryHelper_del_servidor_central_lee_de_esa_base()
+        {
+            using (var local = new BaseDeDatosTemporal())
+            using (var central = new BaseDeDatosTemporal())
+            using (var qh = new QueryHelper())
+            {
+                central.Guardar(new Moneda { Codigo = "USD" });
+
+                Assert.Null(local.Facade.GetObjectByCode<Moneda>("USD", qh));
+                qh.SetMainServerContext(central.ConnectionString, null);
+                Assert.NotNull(local.Facade.GetObjectByCode<Moneda>("USD", qh));
+            }
+        }
+
+        [Fact]
+        public void Una_base_nueva_recibe_el_esquema_una_sola_vez()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                Assert.False(File.Exists(db.Ruta));
+                Assert.Equal(22L, Convert.ToInt64(db.Facade.ExecuteSelectSQL("SELECT count(*) FROM Parametro", null).Rows[0][0]));
+                db.Guardar(new Moneda { Codigo = "UYU" });
+
+                var otra = new CommonFacade(db.ConnectionString);
+                Assert.Equal("UYU", otra.GetObjectByCode<Moneda>("UYU").Codigo);
+            }
+        }
+    }
+}
