@@ -177,7 +177,7 @@ namespace MileLio.Common.BL
                 if (string.IsNullOrWhiteSpace(directorio) || !Directory.Exists(directorio))
                     throw new BusinessException("No se encontró el directorio: " + directorio);
                 var datos = DatosCierre(ctx, fila);
-                var numero = string.IsNullOrWhiteSpace(datos.SerieNumero) ? fila.ID.ToString(CultureInfo.InvariantCulture) : datos.SerieNumero.Replace(" ", "");
+                var numero = fila.NumeroInterno == 0 ? fila.ID.ToString(CultureInfo.InvariantCulture) : datos.SerieNumero;
                 var limite = (decimal)Math.Pow(10, importeMaximo);
                 var errores = new List<string>();
                 var sep = separador.ToString();
@@ -193,12 +193,12 @@ namespace MileLio.Common.BL
                     foreach (var v in porMoneda)
                     {
                         if (Math.Abs(v.MontoReal) >= limite)
-                            errores.Add($"El importe {v.MontoReal:0.00} de {v.TipoMedioPago ?? v.Nombre} ({v.Moneda}) supera los {importeMaximo} dígitos del importe máximo por asiento.");
+                            errores.Add(string.Format(CultureInfo.InvariantCulture, "El importe {0:0.00} de {1} ({2}) supera los {3} dígitos del importe máximo por asiento.", v.MontoReal, v.TipoMedioPago ?? v.Nombre, v.Moneda, importeMaximo));
                         lineas.Add(linea(v.TipoMedioPago ?? v.Nombre, v.Moneda, v.MontoReal, 0));
                     }
                     var total = porMoneda.Sum(v => v.MontoReal);
                     if (Math.Abs(total) >= limite)
-                        errores.Add($"El total {total:0.00} ({porMoneda.Key}) supera los {importeMaximo} dígitos del importe máximo por asiento.");
+                        errores.Add(string.Format(CultureInfo.InvariantCulture, "El total {0:0.00} ({1}) supera los {2} dígitos del importe máximo por asiento.", total, porMoneda.Key, importeMaximo));
                     lineas.Add(linea("Caja " + datos.Caja, porMoneda.Key, 0, total));
                 }
                 var archivo = Path.Combine(directorio, $"Asiento_{numero}.txt");
@@ -318,7 +318,7 @@ namespace MileLio.Common.BL
                 Sucursal = cierre.NombreSucursal,
                 Caja = cierre.NombreCaja,
                 Usuario = cierre.NombreUsuario,
-                SerieNumero = (cierre.SerieInterna + " " + (cierre.NumeroInterno == 0 ? "" : cierre.NumeroInterno.ToString(CultureInfo.InvariantCulture))).Trim(),
+                SerieNumero = string.IsNullOrEmpty(cierre.SerieInterna) ? cierre.NumeroInterno.ToString(CultureInfo.InvariantCulture) : cierre.SerieInterna + "-" + cierre.NumeroInterno,
                 FechaApertura = (DateTime?)ConversorValores.Leer(apertura, typeof(DateTime?)),
                 FechaCierre = cierre.Fecha,
                 TotalVentasML = cierre.TotalVentasML,

@@ -455,7 +455,8 @@ namespace MileLio.Common.BL
 
         /// <summary>
         /// Creates the notes read from a file, in the state given and of the document type: their
-        /// warehouses and branches are found by code or name, their SKUs by barcode. Nothing is
+        /// warehouses are found by code or name (within the branch, when given; a branch alone
+        /// stands for its sales warehouse, or its only one), their SKUs by barcode. Nothing is
         /// created when any of them cannot be found.
         /// </summary>
         public void ImportRemitos(List<RemitoSelectionData> remitos, EstadoRemito estado, EntityID<TipoDocumento> tipoDocumento, QueryHelper queryHelper = null)
@@ -712,7 +713,7 @@ namespace MileLio.Common.BL
                 var s = f.Param(sucursal.Trim().ToUpperInvariant());
                 f.Y($"upper(trim(s.Codigo)) = {s} OR upper(trim(s.Nombre)) = {s}");
                 if (string.IsNullOrWhiteSpace(deposito))
-                    f.Y("d.IDDeposito = s.IDDepositoVentas");
+                    f.Y("d.IDDeposito = s.IDDepositoVentas OR s.IDDepositoVentas IS NULL AND (SELECT count(*) FROM Deposito x WHERE x.IDSucursal = s.IDSucursal AND x.Borrado = 0) = 1");
             }
             if (string.IsNullOrWhiteSpace(deposito) && string.IsNullOrWhiteSpace(sucursal))
                 return null;

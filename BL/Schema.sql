@@ -857,7 +857,9 @@ CREATE TABLE CarpetaImportacion (
     LOG TEXT
 );
 
-INSERT INTO TipoDocumento (Codigo, Nombre, InternoSistema, MueveStock) VALUES ('CIERRE_Z', 'Cierre Z', 1, 0);
+INSERT INTO TipoDocumento (Codigo, Nombre, InternoSistema, MueveStock) VALUES
+    ('CIERRE_Z', 'Cierre Z', 1, 0),
+    ('PRESTAMO', 'Préstamo de mercadería', 1, 0);
 
 -- A warehouse whose stock another system keeps: receiving delivery notes into it moves no stock here.
 ALTER TABLE Deposito ADD COLUMN DepositoConInterfazStock INTEGER NOT NULL DEFAULT 0;
@@ -874,3 +876,91 @@ CREATE TABLE OrdenWeb (
     IDClient INTEGER,
     Estado INTEGER NOT NULL DEFAULT 0
 );
+
+-- OMS (issue 8)
+-- Web orders: NroOrdenWeb is the shop's number of the order, Type an OrderType (its values are
+-- those of OrdenWebTipoPickup), BillID its invoice (NULL once a suspended invoice is deleted),
+-- IDPickupBranch the branch the customer picks it up at (Parametros_OMS SUCURSAL_RETIRO_DEFAULT
+-- when NULL). A cancelled order keeps the reason and date.
+ALTER TABLE OrdenWeb ADD COLUMN NroOrdenWeb TEXT;
+ALTER TABLE OrdenWeb ADD COLUMN Fecha TEXT;
+ALTER TABLE OrdenWeb ADD COLUMN Despachante TEXT;
+ALTER TABLE OrdenWeb ADD COLUMN MotivoCancelacion TEXT;
+ALTER TABLE OrdenWeb ADD COLUMN FechaCancelacion TEXT;
+CREATE INDEX IX_OrdenWeb_Fecha ON OrdenWeb (Fecha);
+
+-- The articles of a web order, each supplied by a branch (IDSucursalOrigen; Parametros_OMS
+-- SUCURSAL_ABASTECIMIENTO when NULL). A line from another branch travels to the pickup branch on
+-- a delivery note (IDRemito, whose pending state reserves its units at the origin); a line of the
+-- pickup branch itself is reserved there (Reservado). A legacy order has no lines: only its notes
+-- and its invoice tell its articles.
+CREATE TABLE OrdenWebLinea (
+    IDOrdenWebLinea INTEGER PRIMARY KEY,
+    IDOrdenWeb INTEGER NOT NULL,
+    IDSKUEmpresa INTEGER NOT NULL,
+    Cantidad INTEGER NOT NULL DEFAULT 1,
+    IDSucursalOrigen INTEGER,
+    IDRemito INTEGER,
+    Reservado INTEGER NOT NULL DEFAULT 0
+);
+CREATE INDEX IX_OrdenWebLinea_IDOrdenWeb ON OrdenWebLinea (IDOrdenWeb);
+
+-- The branches that supply web orders, first the lowest Prioridad (all branches when none is set).
+CREATE TABLE PrioridadSucursalOMS (
+    IDPrioridadSucursalOMS INTEGER PRIMARY KEY,
+    IDSucursal INTEGER NOT NULL UNIQUE,
+    Prioridad INTEGER NOT NULL
+);
+
+-- Where the branches are, for the map of the order editing.
+ALTER TABLE Sucursal ADD COLUMN UbicacionLatitud REAL;
+ALTER TABLE Sucursal ADD COLUMN UbicacionLongitud REAL;
+
+-- Retail customers: their identity document and mobile.
+ALTER TABLE Cliente ADD COLUMN DocumentoIdentidad TEXT;
+ALTER TABLE Cliente ADD COLUMN Celular TEXT;
+
+-- Invoices: a suspended one is not finished yet (its tax data may still be set); IDFacturaAnulada
+-- is the invoice that this document cancels (its contradocument); TextoLinea what a line says.
+ALTER TABLE Factura ADD COLUMN Suspendida INTEGER NOT NULL DEFAULT 0;
+ALTER TABLE Factura ADD COLUMN Observaciones TEXT;
+ALTER TABLE Factura ADD COLUMN IDFacturaAnulada INTEGER;
+ALTER TABLE Factura ADD COLUMN TipoRegistroImpositivo TEXT;
+ALTER TABLE Factura ADD COLUMN NumeroRegistroImpositivo TEXT;
+ALTER TABLE Factura ADD COLUMN RazonSocial TEXT;
+ALTER TABLE Factura ADD COLUMN DireccionImpositiva TEXT;
+ALTER TABLE FacturaLinea ADD COLUMN TextoLinea TEXT;
+
+-- The shipment of a sale: Etiquetas is the address of its shipping label.
+CREATE TABLE EnvioVenta (
+    IDEnvioVenta INTEGER PRIMARY KEY,
+    IDFactura INTEGER NOT NULL,
+    Etiquetas TEXT
+);
+CREATE INDEX IX_EnvioVenta_IDFactura ON EnvioVenta (IDFactura);
+
+-- The log of the e-commerce orders: one entry each time an order (IdOrden, the shop's number) was
+-- processed, with its state then (Estado: A_FACTURAR, FACTURADA or INCIDENCIA), its invoice
+-- (IdDocumento) and shipping label (Etiqueta). The order's state is that of its latest entry.
+CREATE TABLE LogOrdenECommerce (
+    IDLogOrdenECommerce INTEGER PRIMARY KEY,
+    IdOrden TEXT NOT NULL,
+    IdDocumento INTEGER,
+    LogDate TEXT NOT NULL,
+    Estado TEXT,
+    EstadoOms TEXT,
+    Interfaz TEXT,
+    IntegracionExterna TEXT,
+    DataAreaId TEXT,
+    WebOrigen TEXT,
+    Alias TEXT,
+    Etiqueta TEXT,
+    Mensaje TEXT
+);
+CREATE INDEX IX_LogOrdenECommerce_IdOrden ON LogOrdenECommerce (IdOrden, LogDate);
+
+INSERT INTO Parametro (Codigo, Descripcion, ValorPorDefecto) VALUES
+    ('TIPO_DOCUMENTO_FACTURA_WEB', 'Tipo de documento de las facturas de las órdenes web', NULL),
+    ('URL_API_COLECTORES', 'Dirección de la API de colectores que da las etiquetas de envío', NULL),
+    ('URL_TOKEN_ETIQUETAS_ML', 'Dirección que da el token para las etiquetas de MercadoLibre', NULL),
+    ('WS_CLIENT_CODE', 'Código de cliente ante los servicios de e-commerce', NULL);

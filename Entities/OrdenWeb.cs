@@ -1,3 +1,4 @@
+using System;
 using MileLio.Entities.OMS;
 
 namespace MileLio.Entities
@@ -26,5 +27,14 @@ namespace MileLio.Entities
         public Sucursal PickupBranch { get; set; }
         public string Observation { get; set; }
         public Cliente Client { get; set; }
+
+        /// <summary>The shop's number of the order.</summary>
+        public string NroOrdenWeb { get; set; }
+        public DateTime Fecha { get; set; }
+        public OrdenWebEstado Estado { get; set; }
+        public string Despachante { get; set; }
+        public string MotivoCancelacion { get; set; }
+        public DateTime? FechaCancelacion { get; set; }
+        public TrackableCollection<OrdenWebLinea> Lineas { get; set; }
     }
 }

@@ -7,6 +7,7 @@ namespace MileLio.Entities
         public long IDSKUEmpresa { get => ID; set => ID = value; }
 
         public CodigoBarra CodigoInterno { get; set; }
+        public long IDSKU { get; set; }
         public SKU SKU { get; set; }
         public ProductoEmpresa ProductoEmpresa { get; set; }
         public Calidad Calidad { get; set; }

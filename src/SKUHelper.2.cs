@@ -1,13 +1,9 @@
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Grid;
-using MileLio.BL;
 using MileLio.Commons.Properties;
 using MileLio.Commons.UI.ValidationRules;
 using MileLio.Commons.Utils;
 using MileLio.Entities;
-using MileLio.Model;
-using MileLio.Model.ListaPreciosSKU;
-using MileLio.Model.RepresentanteConsulta;
 using System;
 
 namespace MileLio.Commons.UI

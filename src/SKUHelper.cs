@@ -3,7 +3,6 @@
 using MileLio.Common.BL;
 using MileLio.Commons.Properties;
 using MileLio.Commons.UI.BaseWindows;
-using MileLio.Commons.UI.CustomControls;
 using MileLio.Commons.UI.Properties;
 using MileLio.Commons.UI.Util;
 using MileLio.Commons.Utils;
@@ -11,7 +10,6 @@ using DevExpress.Data;
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Grid;
 using MileLio.Entities;
-using MileLio.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -26,6 +26,10 @@ namespace MileLio.Commons.Properties
         public const string SOLICITAR_USUARIO_AL_EMITIR_REMITO = "SOLICITAR_USUARIO_AL_EMITIR_REMITO";
         public const string TARJETA_FIDELIZACION_POR_DEFECTO = "TARJETA_FIDELIZACION_POR_DEFECTO";
         public const string TIPO_CLIENTE_RETAIL_DEFAULT = "TIPO_CLIENTE_RETAIL_DEFAULT";
+        public const string TIPO_DOCUMENTO_FACTURA_WEB = "TIPO_DOCUMENTO_FACTURA_WEB";
+        public const string URL_API_COLECTORES = "URL_API_COLECTORES";
+        public const string URL_TOKEN_ETIQUETAS_ML = "URL_TOKEN_ETIQUETAS_ML";
         public const string USO_CIRCUITO_REMITO = "USO_CIRCUITO_REMITO";
+        public const string WS_CLIENT_CODE = "WS_CLIENT_CODE";
     }
 }

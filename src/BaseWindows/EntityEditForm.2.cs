@@ -12,6 +12,7 @@ using MileLio.Commons.UI;
 using DevExpress.Xpf.Core;
 using MileLio.Entities;
 using MileLio.Commons.Interfaces;
+using MileLio.Commons.Types;
 using System.Data;
 
 using DevExpress.Xpf.LayoutControl;

@@ -3,8 +3,6 @@ using MileLio.Common.BL.Utils;
 using MileLio.Commons.Exceptions;
 using MileLio.Commons.Interfaces;
 using MileLio.Commons.UI.Interfaces;
-using MileLio.Commons.UI.OtrosForms;
-using MileLio.Commons.UI.Utils;
 using MileLio.Commons.Utils;
 using MileLio.Entities;
 using System;

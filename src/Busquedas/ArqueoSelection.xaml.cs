@@ -2,6 +2,7 @@
 
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Grid;
+using MileLio.Common.BL;
 using MileLio.Commons.Exceptions;
 using MileLio.Commons.Interfaces;
 using MileLio.Commons.UI.BaseWindows;

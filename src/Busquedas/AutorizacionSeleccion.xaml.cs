@@ -1,7 +1,6 @@
 using DevExpress.Xpf.Grid;
 using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.UI.Controls;
-using MileLio.Commons.UI.Formularios;
 using MileLio.Commons.UI.Interfaces;
 using MileLio.Commons.UI.Util;
 using MileLio.Commons.Interfaces;

@@ -16,7 +16,6 @@ using MileLio.Commons.UI.Controls;
 using MileLio.Common.BL.Utils;
 using System.Windows.Input;
 using Dashboard;
-using MileLio.Commons.UI.dashboard;
 using MileLio.Common.BL.Model;
 
 namespace MileLio.Commons.UI.Busquedas

@@ -2,9 +2,7 @@ using DevExpress.Xpf.Grid;
 using MileLio.Commons.Exceptions;
 using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.UI.Controls;
-using MileLio.Commons.UI.Customs;
 using MileLio.Commons.UI.Misc;
-using MileLio.Commons.UI.Menus;
 using MileLio.Commons.UI.Properties;
 using MileLio.Commons.Utils;
 using MileLio.Entities;
@@ -19,7 +17,6 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using Commons = MileLio.Commons.Properties;
 using MileLio.Commons.UI.Interfaces;
-using MileLio.Commons.UI.Reports;
 using MileLio.Commons.UI.Util;
 
 namespace MileLio.Commons.UI.Clientes

@@ -3,7 +3,6 @@ using MileLio.Entities;
 
 using MileLio.Common.BL;
 using MileLio.Common.BL.ParamObjects;
-using MileLio.Commons.UI.Report;
 using MileLio.Commons.UI.Util;
 using MileLio.Commons.UI.Properties;
 using MileLio.Commons.UI.Interfaces;

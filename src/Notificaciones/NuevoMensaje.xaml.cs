@@ -1,7 +1,6 @@
 using DevExpress.Xpf.Grid;
 using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.UI.Controls;
-using MileLio.Commons.UI.Controls.Validation;
 using MileLio.Commons.UI.Interfaces;
 using MileLio.Commons.UI.Properties;
 using MileLio.Commons.Utils;

@@ -1,5 +1,5 @@
 using MileLio.Entities;
-using MileLio.Entities.FacturaSelectionData;
+using static MileLio.Entities.FacturaSelectionData;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

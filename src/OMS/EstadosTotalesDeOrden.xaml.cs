@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using MileLio.Common.BL.Model;
 using MileLio.Commons.Utils;
 using MileLio.Entities;
-using MileLio.Common.BL.Model.Util;
 using System.Linq;
 
 namespace MileLio.Commons.UI.OMS

@@ -1,5 +1,4 @@
 using DevExpress.Xpf.Grid;
-using MileLio.Common.BL.Corp;
 using MileLio.Common.BL.Model;
 using MileLio.Commons.Exceptions;
 using MileLio.Commons.Interfaces;

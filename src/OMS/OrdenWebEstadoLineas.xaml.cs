@@ -1,5 +1,4 @@
 using DevExpress.Xpf.Core;
-using MileLio.Common.BL.Dup;
 using MileLio.Commons.Exceptions;
 using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.UI.Controls;

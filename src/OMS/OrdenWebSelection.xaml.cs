@@ -5,9 +5,6 @@ using System;
 using System.Windows.Controls;
 using System.Windows.Input;
 using MileLio.Entities;
-using MileLio.Commons.UI.Report.Reports;
-using MileLio.Commons.UI.CobroPuntos.Reports;
-using MileLio.Commons.UI.CONTROLVALORES.Reports;
 
 namespace MileLio.Commons.UI.OMS
 {

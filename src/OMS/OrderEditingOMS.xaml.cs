@@ -5,8 +5,6 @@ using MileLio.Common.BL.Utils;
 using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.UI.Controls;
 using MileLio.Commons.UI.Interfaces;
-using MileLio.Commons.UI.OMS.Tools;
-using MileLio.Commons.UI.Styles;
 using MileLio.Commons.Utils;
 using MileLio.Entities;
 using MileLio.Entities.OMS;

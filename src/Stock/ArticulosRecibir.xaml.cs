@@ -1,9 +1,7 @@
 using DevExpress.Xpf.Grid;
 using MileLio.Commons.Interfaces;
 using MileLio.Commons.UI.BaseWindows;
-using MileLio.Commons.UI.FrontController;
 using MileLio.Commons.UI.Interfaces;
-using MileLio.Commons.UI.Reports;
 using MileLio.Commons.UI.Util;
 using MileLio.Commons.Utils;
 using MileLio.Data;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using MileLio.Common.BL.Model;
-using MileLio.Common.Catalog;
 using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.UI.Interfaces;
 using MileLio.Commons.UI.Util;
@@ -22,7 +21,6 @@ using System.Collections;
 using System.Windows.Data;
 using DevExpress.Xpf.Editors;
 using MileLio.Commons.UI.Popups;
-using MileLio.Common.BL.Model.ReportModels;
 
 namespace MileLio.Commons.UI.Stock
 {

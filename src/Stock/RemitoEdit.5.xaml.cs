@@ -18,7 +18,6 @@ using MileLio.Common.BL;
 using MileLio.Commons.UI.Util;
 using MileLio.Commons.Utils;
 using MileLio.Common.BL.Model;
-using MileLio.Commons.UI.Picking;
 using MileLio.Common.BL.Utils;
 using MileLio.Entities;
 using Convert = System.Convert;

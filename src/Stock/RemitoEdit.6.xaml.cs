@@ -5,7 +5,6 @@ using MileLio.Commons.Interfaces;
 using MileLio.Commons.Properties;
 using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.UI.Controls;
-using MileLio.Commons.UI.Entities;
 using MileLio.Commons.UI.Misc;
 using MileLio.Commons.UI.Properties;
 using MileLio.Commons.UI.Util;
@@ -24,12 +23,7 @@ using MileLio.Commons.UI.Interfaces;
 using MileLio.Commons;
 using MileLio.Common.BL.Model;
 using MileLio.Common.BL.ParamObjects;
-using MileLio.Commons.UI.Logistica;
-using MileLio.Commons.UI.Shortcuts;
-using MileLio.Commons.UI.Validation;
 using Res = MileLio.Commons.UI.Properties.Labels;
-using MileLio.Commons.UI.Commons.UI.Misc;
-using MileLio.FacturacionElectronica;
 using System.Windows.Input;
 
 namespace MileLio.Commons.UI.Stock

@@ -10,7 +10,6 @@ using MileLio.Commons.UI.Controls;
 using MileLio.Commons.UI.Interfaces;
 using MileLio.Commons.UI.Misc;
 using MileLio.Commons.UI.Properties;
-using MileLio.Commons.UI.Tables.Behaviours;
 using MileLio.Commons.Utils;
 using MileLio.Entities;
 using System;

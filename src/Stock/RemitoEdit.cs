@@ -3,7 +3,6 @@ using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Editors;
 using MileLio.Commons.UI.BaseWindows;
-using MileLio.Commons.UI.DevExpressExtended;
 using MileLio.Common.BL;
 using MileLio.Common.BL.Model;
 using MileLio.Commons.UI.Interfaces;

@@ -6,7 +6,6 @@ using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.UI.Interfaces;
 using MileLio.Commons.UI.Misc;
 using MileLio.Commons.UI.Properties;
-using MileLio.Commons.UI.Stock.Articulo;
 using MileLio.Commons.Utils;
 using MileLio.Entities;
 using System;

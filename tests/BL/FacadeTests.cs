@@ -1,9 +1,12 @@
 using System;
+using System.Data;
 using System.IO;
+using System.Linq;
 using MileLio.Common.BL;
 using MileLio.Common.BL.Utils;
 using MileLio.Commons;
 using MileLio.Commons.Exceptions;
+using MileLio.Commons.Properties;
 using MileLio.Entities;
 using Xunit;
 
@@ -77,12 +80,13 @@ namespace MileLio.Tests.BL
         }
 
         [Fact]
-        public void Una_base_nueva_recibe_el_esquema_una_sola_vez()
+        public void Una_base_nueva_recibe_el_esquema_con_cada_parametro_definido()
         {
             using (var db = new BaseDeDatosTemporal())
             {
                 Assert.False(File.Exists(db.Ruta));
-                Assert.Equal(22L, Convert.ToInt64(db.Facade.ExecuteSelectSQL("SELECT count(*) FROM Parametro", null).Rows[0][0]));
+                var definidos = db.Facade.ExecuteSelectSQL("SELECT Codigo FROM Parametro", null).Rows.Cast<DataRow>().Select(r => (string)r[0]).ToList();
+                Assert.All(typeof(ParametrosCodes).GetFields().Select(f => (string)f.GetValue(null)), codigo => Assert.Contains(codigo, definidos));
                 db.Guardar(new Moneda { Codigo = "UYU" });
 
                 var otra = new CommonFacade(db.ConnectionString);

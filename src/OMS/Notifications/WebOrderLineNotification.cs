@@ -1,9 +1,7 @@
 namespace MileLio.Commons.UI.OMS.Notifications
 {
     using MileLio.Common.BL;
-    using MileLio.Common.BL.Cfg;
     using MileLio.Common.BL.Model;
-    using MileLio.Common.NotificationsHub.Client;
     using MileLio.Commons.Utils;
     using MileLio.Entities;
     using System;

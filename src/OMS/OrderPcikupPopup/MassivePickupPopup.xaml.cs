@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using System.Data.Entity;
 using System.Linq;
 using MileLio.Commons.UI.OMS.Notifications;
 using MileLio.Commons.UI.Util;
 using MileLio.Common.BL;
-using MileLio.Common.Utils;
 using MileLio.Commons.Utils;
 using MileLio.Common.BL.Utils;
 using System.ComponentModel;
@@ -13,7 +11,6 @@ using System.Windows.Controls;
 using DevExpress.Xpf.Grid;
 using MileLio.Commons.UI.Properties;
 using MileLio.Commons.Utils;
-using Commons_UI.OMS.BrowseOrderProductPopup.Model;
 
 namespace MileLio.Commons.UI.OMS.OrderPcikupPopup
 {

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Data.Entity;
 using System.Linq;
 using DevExpress.Xpf.Editors;
 using MileLio.Commons.UI.Util;
 using MileLio.Common.BL;
-using MileLio.Common.Utils;
 using MileLio.Commons.Utils;
 using MileLio.Common.BL.Utils;
 using MileLio.Entities;
@@ -15,8 +13,6 @@ using System.Windows.Input;
 using DevExpress.Xpf.Grid;
 using System.Windows;
 using DevExpress.Xpf.Bars;
-using MileLio.BL;
-using MileLio.Commons.UI.Util.StateAwareStrategies;
 
 namespace MileLio.Commons.UI.OMS.ReservePopups
 {
