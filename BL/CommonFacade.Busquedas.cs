@@ -226,7 +226,8 @@ namespace MileLio.Common.BL
 
         /// <summary>
         /// Deletes a company's product with its SKUs, their barcodes, prices and pack components,
-        /// unless one of its SKUs was moved, sold, sent, ordered or lent.
+        /// unless one of its SKUs was moved, sold, sent, ordered, bought or lent, or is part of another
+        /// product's pack.
         /// </summary>
         public void DeleteProductoEmpesa(EntityID<ProductoEmpresa> productoEmpresa, QueryHelper queryHelper = null)
         {
@@ -235,14 +236,16 @@ namespace MileLio.Common.BL
                 if (ctx.Escalar("SELECT IDProductoEmpresa FROM ProductoEmpresa WHERE IDProductoEmpresa = @id", new { id = productoEmpresa.ID }) == null)
                     throw new EntityNotFoundException(typeof(ProductoEmpresa), productoEmpresa.ID);
                 const string skus = "SELECT IDSKUEmpresa FROM SKUEmpresa WHERE IDProductoEmpresa = @id";
-                foreach (var tabla in new[] { "MovimientoStock", "FacturaLinea", "RemitoLinea", "PedidoSKU", "PrestamoMercaderia" })
+                foreach (var tabla in new[] { "MovimientoStock", "FacturaLinea", "RemitoLinea", "PedidoSKU", "OrdenSKU", "OrdenEntregaParcialSKU", "PrestamoMercaderia" })
                     if (Convert.ToInt64(ctx.Escalar($"SELECT count(*) FROM {tabla} WHERE IDSKUEmpresa IN ({skus})", new { id = productoEmpresa.ID })) > 0)
                         throw new BusinessException("No se puede eliminar el producto: sus artículos tienen movimientos.");
+                if (Convert.ToInt64(ctx.Escalar($"SELECT count(*) FROM SKUEmpresaComponente WHERE IDComponente IN ({skus}) AND IDSKUEmpresa NOT IN ({skus})", new { id = productoEmpresa.ID })) > 0)
+                    throw new BusinessException("No se puede eliminar el producto: sus artículos son componentes de un pack.");
                 ctx.EnTransaccion(() =>
                 {
                     ctx.Ejecutar($"DELETE FROM CodigoBarra WHERE IDSKUEmpresa IN ({skus})", new { id = productoEmpresa.ID });
                     ctx.Ejecutar($"DELETE FROM PrecioSKU WHERE IDSKUEmpresa IN ({skus})", new { id = productoEmpresa.ID });
-                    ctx.Ejecutar($"DELETE FROM SKUEmpresaComponente WHERE IDSKUEmpresa IN ({skus}) OR IDComponente IN ({skus})", new { id = productoEmpresa.ID });
+                    ctx.Ejecutar($"DELETE FROM SKUEmpresaComponente WHERE IDSKUEmpresa IN ({skus})", new { id = productoEmpresa.ID });
                     ctx.Ejecutar("DELETE FROM SKUEmpresa WHERE IDProductoEmpresa = @id", new { id = productoEmpresa.ID });
                     ctx.Ejecutar("DELETE FROM ProductoEmpresa WHERE IDProductoEmpresa = @id", new { id = productoEmpresa.ID });
                 });
@@ -316,27 +319,9 @@ namespace MileLio.Common.BL
                 f.Y($"{campo} LIKE {f.Contiene(texto)} ESCAPE '\\'");
         }
 
-        /// <summary>
-        /// The rows of the query as objects of T: each column goes to the property of its name
-        /// (alias), converted to the property's type.
-        /// </summary>
         private static List<T> LeerFilas<T>(Contexto ctx, string sql, object parametros) where T : new()
         {
-            var filas = new List<T>();
-            using (var cmd = ctx.Comando(sql, parametros))
-            using (var r = cmd.ExecuteReader())
-            {
-                var propiedades = Enumerable.Range(0, r.FieldCount).Select(i => typeof(T).GetProperties().FirstOrDefault(p => p.CanWrite && p.Name == r.GetName(i))).ToArray();
-                while (r.Read())
-                {
-                    var fila = new T();
-                    for (int i = 0; i < propiedades.Length; i++)
-                        if (propiedades[i] != null)
-                            propiedades[i].SetValue(fila, ConversorValores.Leer(r.GetValue(i), propiedades[i].PropertyType));
-                    filas.Add(fila);
-                }
-            }
-            return filas;
+            return LectorFilas.Leer<T>(ctx, sql, parametros);
         }
 
         #endregion

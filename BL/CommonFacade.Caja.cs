@@ -254,11 +254,28 @@ namespace MileLio.Common.BL
             ImpresoraEPL.Enviar(impresora, epl.ToString());
         }
 
-        /// <summary>The internal (InternoSistema) document type of the code, such as CIERRE_Z.</summary>
+        /// <summary>The system's own document types that print (the Z closing, the loan ticket), by code.</summary>
+        private static readonly Dictionary<string, string> TiposDocumentoInternos = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "CIERRE_Z", "Cierre Z" },
+            { "PRESTAMO", "Préstamo de mercadería" },
+        };
+
+        /// <summary>
+        /// The internal (InternoSistema) document type of the code, such as CIERRE_Z; one of the
+        /// system's own is laid down the first time it is asked for, so that printers can be mapped to it.
+        /// </summary>
         public TipoDocumento GetTipoDocumentoInterno(string codigo, QueryHelper queryHelper = null)
         {
-            return GetObjects<TipoDocumento>("InternoSistema = 1 AND Codigo = @codigo COLLATE NOCASE", new { codigo }, queryHelper, false, false).FirstOrDefault()
-                ?? throw new BusinessException($"No existe el tipo de documento interno {codigo}.");
+            const string donde = "InternoSistema = 1 AND Codigo = @codigo COLLATE NOCASE";
+            var tipo = GetObjects<TipoDocumento>(donde, new { codigo }, queryHelper, false, false).FirstOrDefault();
+            if (tipo != null)
+                return tipo;
+            if (codigo == null || !TiposDocumentoInternos.TryGetValue(codigo.Trim(), out var nombre))
+                throw new BusinessException($"No existe el tipo de documento interno {codigo}.");
+            using (var ctx = AbrirContexto(queryHelper))
+                ctx.Ejecutar("INSERT INTO TipoDocumento (Codigo, Nombre, InternoSistema, MueveStock) VALUES (@codigo, @nombre, 1, 0)", new { codigo = codigo.Trim().ToUpperInvariant(), nombre });
+            return GetObjects<TipoDocumento>(donde, new { codigo }, queryHelper, false, false).First();
         }
 
         private static FiltroSql FiltroCierresPasados(DateTime fechaDesde, DateTime fechaHasta, EntityID<Sucursal> sucursal)

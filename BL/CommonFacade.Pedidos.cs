@@ -101,6 +101,49 @@ namespace MileLio.Common.BL
                    ?? throw new EntityNotFoundException(typeof(Pedido), pedido.ID);
         }
 
+        /// <summary>
+        /// Saves the order of the edit form with its lines. A new one is numbered next in the
+        /// orders' series, dated now and Pendiente; an existing one changes only while Pendiente.
+        /// An order needs an origin branch other than its destination and lines with units.
+        /// </summary>
+        public void SavePedido(Pedido pedido, QueryHelper queryHelper = null)
+        {
+            var idOrigen = pedido.SucursalOrigen?.ID ?? pedido.IDSucursalOrigen;
+            if (idOrigen == 0)
+                throw new BusinessException("El pedido debe tener sucursal de origen.");
+            if ((pedido.SucursalDestino?.ID ?? pedido.IDSucursalDestino) == idOrigen)
+                throw new BusinessException("Una sucursal no puede pedirse mercadería a sí misma.");
+            if (pedido.SKUs == null || !pedido.SKUs.Any())
+                throw new BusinessException("Un pedido debe tener artículos.");
+            if (pedido.SKUs.Any(x => x.Cantidad <= 0))
+                throw new BusinessException("La cantidad de cada artículo del pedido debe ser mayor que cero.");
+            using (var ctx = AbrirContexto(queryHelper))
+            {
+                ctx.EnTransaccion(() =>
+                {
+                    if (pedido.ID != 0)
+                    {
+                        var fila = PedidoPorID(ctx, pedido.ID);
+                        if (fila.EstadoPedido != EstadoPedido.Pendiente)
+                            throw new BusinessException($"El pedido {fila.SerieYNroInterno} está {fila.EstadoPedido} y ya no se puede modificar.");
+                    }
+                    else
+                    {
+                        pedido.SerieInterna = SeriePedidos;
+                        pedido.NumeroInterno = 1 + Convert.ToInt64(ctx.Escalar("SELECT coalesce(max(NumeroInterno), 0) FROM Pedido WHERE SerieInterna = @serie", new { serie = SeriePedidos }));
+                        pedido.SerieYNroInterno = NumeroDocumento(SeriePedidos, pedido.NumeroInterno);
+                        pedido.Fecha = DateTime.Now;
+                        pedido.EstadoPedido = EstadoPedido.Pendiente;
+                        pedido.IDEmpresa = Empresa?.ID;
+                        var tipo = ctx.Escalar("SELECT IDTipoDocumento FROM TipoDocumento WHERE Tipo = @tipo AND Activo = 1 ORDER BY IDTipoDocumento LIMIT 1", new { tipo = TipoDoc.PEDIDO });
+                        if (tipo != null)
+                            pedido.IDTipoDocumento = Convert.ToInt64(tipo);
+                    }
+                    ctx.Guardar(pedido);
+                });
+            }
+        }
+
         /// <summary>The order as it prints: GetPedidoForEdit plus the quality of each SKU.</summary>
         public Pedido LoadPedidoPropertiesForImpresion(long idPedido, QueryHelper queryHelper = null)
         {
@@ -120,7 +163,7 @@ namespace MileLio.Common.BL
         }
 
         /// <summary>
-        /// A new order (Pendiente, dated now, with the next number of the type and series) with the
+        /// A new order (Pendiente, dated now, with the next number of its series) with the
         /// header and lines of the original, none of them served yet.
         /// </summary>
         public Pedido ReplicarPedido(Pedido original, QueryHelper queryHelper = null)
@@ -131,13 +174,13 @@ namespace MileLio.Common.BL
                 var fila = PedidoPorID(ctx, original.ID);
                 ctx.EnTransaccion(() =>
                 {
-                    var numero = Convert.ToInt64(ctx.Escalar(@"SELECT coalesce(max(NumeroInterno), 0) + 1 FROM Pedido
-                        WHERE coalesce(IDTipoDocumento, 0) = coalesce(@tipo, 0) AND coalesce(SerieInterna, '') = coalesce(@serie, '')", new { tipo = fila.IDTipoDocumento, serie = fila.SerieInterna }));
+                    var numero = Convert.ToInt64(ctx.Escalar("SELECT coalesce(max(NumeroInterno), 0) + 1 FROM Pedido WHERE coalesce(SerieInterna, '') = coalesce(@serie, '')",
+                        new { serie = fila.SerieInterna }));
                     var columnas = ColumnasCopiables(ctx, "Pedido", "IDPedido");
                     var valores = columnas.Select(c =>
                         c == "EstadoPedido" ? "@estado" : c == "Fecha" ? "@fecha" : c == "NumeroInterno" ? "@numero" : c == "SerieYNroInterno" ? "@serieNumero"
-                        : c == "Cancelado" ? "0" : c == "IDUsuarioPicking" ? "NULL" : c);
-                    nuevo = Convert.ToInt64(ctx.Escalar($@"INSERT INTO Pedido ({string.Join(", ", columnas)}) SELECT {string.Join(", ", valores)} FROM Pedido WHERE IDPedido = @id;
+                        : c == "Cancelado" ? "0" : c == "IDUsuarioPicking" ? "NULL" : $"[{c}]");
+                    nuevo = Convert.ToInt64(ctx.Escalar($@"INSERT INTO Pedido ({string.Join(", ", columnas.Select(c => $"[{c}]"))}) SELECT {string.Join(", ", valores)} FROM Pedido WHERE IDPedido = @id;
                         SELECT last_insert_rowid()", new
                     {
                         estado = EstadoPedido.Pendiente,
@@ -147,8 +190,8 @@ namespace MileLio.Common.BL
                         id = original.ID,
                     }));
                     var columnasLinea = ColumnasCopiables(ctx, "PedidoSKU", "IDPedidoSKU");
-                    var valoresLinea = columnasLinea.Select(c => c == "IDPedido" ? "@nuevo" : c == "CantidadServida" ? "0" : c);
-                    ctx.Ejecutar($@"INSERT INTO PedidoSKU ({string.Join(", ", columnasLinea)}) SELECT {string.Join(", ", valoresLinea)} FROM PedidoSKU
+                    var valoresLinea = columnasLinea.Select(c => c == "IDPedido" ? "@nuevo" : c == "CantidadServida" ? "0" : $"[{c}]");
+                    ctx.Ejecutar($@"INSERT INTO PedidoSKU ({string.Join(", ", columnasLinea.Select(c => $"[{c}]"))}) SELECT {string.Join(", ", valoresLinea)} FROM PedidoSKU
                         WHERE IDPedido = @id ORDER BY IDPedidoSKU", new { nuevo, id = original.ID });
                 });
             }
@@ -296,14 +339,13 @@ namespace MileLio.Common.BL
             public long ID { get; set; }
             public string SerieInterna { get; set; }
             public string SerieYNroInterno { get; set; }
-            public long? IDTipoDocumento { get; set; }
             public EstadoPedido EstadoPedido { get; set; }
             public string UsuarioPicking { get; set; }
         }
 
         private static FilaPedido PedidoPorID(Contexto ctx, long id)
         {
-            return LeerFilas<FilaPedido>(ctx, @"SELECT p.IDPedido AS ID, p.SerieInterna, p.SerieYNroInterno, p.IDTipoDocumento, p.EstadoPedido, u.NombreUsuario AS UsuarioPicking
+            return LeerFilas<FilaPedido>(ctx, @"SELECT p.IDPedido AS ID, p.SerieInterna, p.SerieYNroInterno, p.EstadoPedido, u.NombreUsuario AS UsuarioPicking
                     FROM Pedido p LEFT JOIN Usuario u ON u.IDUsuario = p.IDUsuarioPicking WHERE p.IDPedido = @id", new { id })
                 .FirstOrDefault() ?? throw new EntityNotFoundException(typeof(Pedido), id);
         }

@@ -161,7 +161,7 @@ namespace MileLio.Common.BL
         /// <summary>
         /// The stock in each of the branches (all but the session's when none are given) of every
         /// SKU of the products, by SKU. With publicados only products enabled for sale count; with
-        /// disponiblesParaVenta only the warehouses that are not logical, less what is reserved.
+        /// disponiblesParaVenta only the warehouses that are not logical (those hold no stock for sale).
         /// </summary>
         public Dictionary<long, StockSKUSucursales> GetFotoStockOtrasSucursales(List<EntityID<Producto>> productos, List<long> idsSucursales, bool publicados = false, bool disponiblesParaVenta = false, QueryHelper queryHelper = null)
         {
@@ -193,7 +193,7 @@ namespace MileLio.Common.BL
                         total.Sumar(s.Value);
                     if (!resultado.TryGetValue(grupo.Key.Item1, out var foto))
                         resultado[grupo.Key.Item1] = foto = new StockSKUSucursales { IDSkuEmpresa = grupo.Key.Item1 };
-                    foto.SetStockSucursal(grupo.Key.Item2, disponiblesParaVenta ? total.Deposito - total.Reservado : total.Deposito, total.Transito, total.Reservado, total.Auditoria);
+                    foto.SetStockSucursal(grupo.Key.Item2, total.Deposito, total.Transito, total.Reservado, total.Auditoria);
                 }
                 var datos = DatosSKUs(ctx, CargarSKUsEmpresa(resultado.Keys.ToList(), queryHelper, false), false, false).ToDictionary(x => x.ID);
                 foreach (var foto in resultado.Values)

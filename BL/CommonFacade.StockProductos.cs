@@ -115,9 +115,11 @@ namespace MileLio.Common.BL
 
         /// <summary>
         /// The SKU one of whose barcodes is the code (blanks and letter case aside), among the
-        /// allowed calidades and unidades de gestión; null when there is none.
+        /// allowed calidades and unidades de gestión (with its category values when asked); null
+        /// when there is none.
         /// </summary>
-        public SKUEmpresa GetSKUEmpresaByCodigoBarras(string codigoBarras, List<Calidad> calidades = null, List<UnidadGestion> unidadesGestion = null, bool soloActivos = true, QueryHelper queryHelper = null)
+        public SKUEmpresa GetSKUEmpresaByCodigoBarras(string codigoBarras, List<Calidad> calidades = null, List<UnidadGestion> unidadesGestion = null, bool soloActivos = true,
+            QueryHelper queryHelper = null, bool incluirCategorias = false)
         {
             if (string.IsNullOrWhiteSpace(codigoBarras))
                 return null;
@@ -125,7 +127,7 @@ namespace MileLio.Common.BL
             {
                 var f = FiltroSKUs(!soloActivos, calidades, unidadesGestion);
                 f.Y($"se.IDSKUEmpresa IN (SELECT IDSKUEmpresa FROM CodigoBarra WHERE upper(trim(CodigoBarras)) = {f.Param(codigoBarras.Trim().ToUpperInvariant())})");
-                return CargarSKUsEmpresa(IDsDe(ctx, SqlSKUsEmpresa + f.Where, f.Parametros), queryHelper, false).FirstOrDefault();
+                return CargarSKUsEmpresa(IDsDe(ctx, SqlSKUsEmpresa + f.Where, f.Parametros), queryHelper, incluirCategorias).FirstOrDefault();
             }
         }
 
@@ -171,10 +173,10 @@ namespace MileLio.Common.BL
         }
 
         /// <summary>
-        /// The first <paramref name="cantidad"/> SKUs whose product code, name, description, SKU name
+        /// The first <paramref name="maxToGet"/> SKUs whose product code, name, description, SKU name
         /// or a barcode holds the text; those with units in the branch (when given) come first.
         /// </summary>
-        public Task<List<SKUEmpresaSelectionData>> QuickFindProductos(string texto, EntityID<Sucursal> sucursal, int cantidad, QueryHelper queryHelper = null)
+        public Task<List<SKUEmpresaSelectionData>> QuickFindProductos(string texto, EntityID<Sucursal> sucursal, int maxToGet, QueryHelper queryHelper = null)
         {
             if (string.IsNullOrWhiteSpace(texto))
                 return Task.FromResult(new List<SKUEmpresaSelectionData>());
@@ -185,7 +187,7 @@ namespace MileLio.Common.BL
                     .ToDictionary(x => x.IDSkuEmpresa, x => x.CantDeposito);
                 filas = filas.OrderByDescending(x => stock.GetValue(x.ID) > 0).ToList();
             }
-            return Task.FromResult(filas.Take(cantidad).ToList());
+            return Task.FromResult(filas.Take(maxToGet).ToList());
         }
 
         /// <summary>The structure of the management unit: the categories its products are described by, in order.</summary>

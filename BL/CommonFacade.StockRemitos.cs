@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Text;
 using MileLio.Common.BL.Model;
 using MileLio.Common.BL.Utils;
 using MileLio.Commons.Exceptions;

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -10,7 +9,6 @@ using MileLio.Common.BL.Model;
 using MileLio.Common.BL.Utils;
 using MileLio.Commons.Exceptions;
 using MileLio.Commons.Interfaces;
-using MileLio.Commons.Utils;
 using MileLio.Entities;
 
 namespace MileLio.Common.BL
@@ -23,11 +21,14 @@ namespace MileLio.Common.BL
     {
         #region Document types, customers, authorisations
 
-        /// <summary>The active document types of the kind (all when none), of the session's company or of none, by name.</summary>
+        /// <summary>
+        /// The active document types of the kind (all when none), of the session's company or of
+        /// none, by name; the system's internal ones (InternoSistema) are not offered.
+        /// </summary>
         public List<TipoDocumento> GetTiposDocumento(TipoDoc? tipo = null, QueryHelper queryHelper = null)
         {
             var f = new FiltroSql();
-            f.Y("Activo = 1");
+            f.Y("Activo = 1").Y("InternoSistema = 0");
             if (tipo.HasValue)
                 f.Y("Tipo = " + f.Param(tipo.Value));
             if (Empresa != null)
@@ -92,18 +93,18 @@ namespace MileLio.Common.BL
         }
 
         /// <summary>
-        /// The stored report layouts of the kind (or of the second kind) whose name starts with the
-        /// text, by name; without incluirLayout their layout is not read. The report classes of the
-        /// program are not stored, so soloDB does not change the result.
+        /// The stored report layouts of the kind (or of the second kind; of every kind when none is
+        /// given) whose name starts with the text, by name; without incluirLayout their layout is
+        /// not read. The report classes of the program are not stored, so soloDB does not change
+        /// the result.
         /// </summary>
-        public List<IReporteLayout> GetAllReprteLayout(string ReporteName, TipoReporte TipoReporte, bool soloDB = false, bool incluirLayout = true, TipoReporte? segundoTipoReporte = null,
+        public List<IReporteLayout> GetAllReprteLayout(string ReporteName, TipoReporte? TipoReporte, bool soloDB = false, bool incluirLayout = true, TipoReporte? segundoTipoReporte = null,
             QueryHelper queryHelper = null)
         {
             var f = new FiltroSql();
-            var tipos = new List<TipoReporte> { TipoReporte };
-            if (segundoTipoReporte.HasValue)
-                tipos.Add(segundoTipoReporte.Value);
-            f.Y($"TipoReporte IN ({f.Lista(tipos)})");
+            var tipos = new[] { TipoReporte, segundoTipoReporte }.Where(x => x.HasValue).Select(x => x.Value).ToList();
+            if (TipoReporte.HasValue)
+                f.Y($"TipoReporte IN ({f.Lista(tipos)})");
             if (!string.IsNullOrWhiteSpace(ReporteName))
                 f.Y($"upper(Nombre) LIKE {f.Param(ReporteName.Trim().ToUpperInvariant().Replace("\\", "\\\\").Replace("%", "\\%").Replace("_", "\\_") + "%")} ESCAPE '\\'");
             var layouts = GetObjects<ReporteLayout>(f.Where, f.Parametros, queryHelper, true, !incluirLayout);

@@ -68,7 +68,8 @@ namespace MileLio.Common.Utils
                 From = new MailAddress(configuracion.Remitente, configuracion.NombreRemitente ?? configuracion.Remitente),
                 Subject = asunto ?? "",
                 Body = cuerpo ?? "",
-                IsBodyHtml = esHtml
+                IsBodyHtml = esHtml,
+                BodyTransferEncoding = System.Net.Mime.TransferEncoding.QuotedPrintable
             };
             try
             {

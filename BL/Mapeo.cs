@@ -179,7 +179,7 @@ namespace MileLio.Common.BL
             var fk = props.FirstOrDefault(p => p.Name == "ID" + propiedad.Name && EsEscalar(p.PropertyType));
             if (fk == null)
             {
-                var candidatas = props.Where(p => EsEscalar(p.PropertyType) && !fkDirectas.Contains(p.Name)
+                var candidatas = props.Where(p => EsEscalar(p.PropertyType) && !fkDirectas.Contains(p.Name) && p.Name != ColumnaClave
                     && (p.Name.StartsWith("ID" + propiedad.PropertyType.Name) || p.Name.StartsWith("ID" + tablaDestino))
                     && _Esquema.TieneColumna(Tabla, p.Name)).ToList();
                 if (candidatas.Count == 1)

@@ -614,7 +614,7 @@ CREATE INDEX IX_OrdenEntregaParcialSKU_IDEntregaParcial ON OrdenEntregaParcialSK
 
 -- Every change of stock: Cantidad units (negative when they leave) of a SKU in a warehouse and
 -- location, with the document that made it. The stock of a warehouse at a date is the sum of its
--- moves up to that date. TipoMovimiento: see MovimientoStock.Tipo in BL.
+-- moves up to that date. TipoMovimiento: a TipoMovimientoStock (BL).
 CREATE TABLE MovimientoStock (
     IDMovimientoStock INTEGER PRIMARY KEY,
     Fecha TEXT NOT NULL,
@@ -857,10 +857,6 @@ CREATE TABLE CarpetaImportacion (
     LOG TEXT
 );
 
-INSERT INTO TipoDocumento (Codigo, Nombre, InternoSistema, MueveStock) VALUES
-    ('CIERRE_Z', 'Cierre Z', 1, 0),
-    ('PRESTAMO', 'Préstamo de mercadería', 1, 0);
-
 -- A warehouse whose stock another system keeps: receiving delivery notes into it moves no stock here.
 ALTER TABLE Deposito ADD COLUMN DepositoConInterfazStock INTEGER NOT NULL DEFAULT 0;
 
@@ -964,3 +960,343 @@ INSERT INTO Parametro (Codigo, Descripcion, ValorPorDefecto) VALUES
     ('URL_API_COLECTORES', 'Dirección de la API de colectores que da las etiquetas de envío', NULL),
     ('URL_TOKEN_ETIQUETAS_ML', 'Dirección que da el token para las etiquetas de MercadoLibre', NULL),
     ('WS_CLIENT_CODE', 'Código de cliente ante los servicios de e-commerce', NULL);
+
+-- The saved layouts of a screen's main grid (CasoUso: the screen's type name; IDUsuario NULL: public).
+CREATE TABLE CasoUsoGridView (
+    IDCasoUsoGridView INTEGER PRIMARY KEY,
+    Nombre TEXT,
+    CasoUso TEXT NOT NULL,
+    IDUsuario INTEGER,
+    Layout TEXT
+);
+
+-- Clientes, RMA, eFactura, Misc (issue 9)
+-- Retail customers (ClienteFinalRetail) and employees (Empleado): identity document type, tax
+-- condition, birth date, sex (Sexo), audit; wholesale customers (ClienteMayorista): accounting
+-- number, credit currency, seller (IDVendedor, an employee), web password.
+ALTER TABLE Cliente ADD COLUMN IDTipoDocIdentidad INTEGER;
+ALTER TABLE Cliente ADD COLUMN CondicionIVA INTEGER NOT NULL DEFAULT 0;
+ALTER TABLE Cliente ADD COLUMN FechaNacimiento TEXT;
+ALTER TABLE Cliente ADD COLUMN Sexo INTEGER NOT NULL DEFAULT 0;
+ALTER TABLE Cliente ADD COLUMN LlamarCadaDias INTEGER;
+ALTER TABLE Cliente ADD COLUMN FBIDPropietario TEXT;
+ALTER TABLE Cliente ADD COLUMN TWIDPropietario TEXT;
+ALTER TABLE Cliente ADD COLUMN Creacion TEXT;
+ALTER TABLE Cliente ADD COLUMN Modificacion TEXT;
+ALTER TABLE Cliente ADD COLUMN UsrCreacion INTEGER NOT NULL DEFAULT 0;
+ALTER TABLE Cliente ADD COLUMN UsrModificacion INTEGER;
+ALTER TABLE Cliente ADD COLUMN NroClienteContabilidad TEXT;
+ALTER TABLE Cliente ADD COLUMN IDCreditoMoneda INTEGER;
+ALTER TABLE Cliente ADD COLUMN CantMaxMostrarStock REAL;
+ALTER TABLE Cliente ADD COLUMN Password TEXT;
+ALTER TABLE Cliente ADD COLUMN IDVendedor INTEGER;
+ALTER TABLE Cliente ADD COLUMN EsVendedorMayorista INTEGER NOT NULL DEFAULT 0;
+
+CREATE TABLE TipoDocumentoIdentidad (
+    IDTipoDocumentoIdentidad INTEGER PRIMARY KEY,
+    Nombre TEXT,
+    Mascara TEXT
+);
+
+CREATE TABLE TerminoPago (
+    IDTerminoPago INTEGER PRIMARY KEY,
+    Nombre TEXT,
+    Dato4 TEXT
+);
+
+-- The addresses of a retail customer or employee.
+CREATE TABLE Cliente_Direcciones (
+    IDCliente INTEGER NOT NULL,
+    IDDireccion INTEGER NOT NULL
+);
+CREATE INDEX IX_Cliente_Direcciones_IDCliente ON Cliente_Direcciones (IDCliente);
+
+-- The kind of a wholesale customer's address (TipoDireccion).
+ALTER TABLE DatosEmpresaDireccion ADD COLUMN TipoDireccion INTEGER NOT NULL DEFAULT 0;
+
+-- Accounts of customers in outside systems (social networks).
+CREATE TABLE SistemaExterno (
+    IDSistemaExterno INTEGER PRIMARY KEY,
+    Nombre TEXT
+);
+
+CREATE TABLE CuentaCliente (
+    IDCuentaCliente INTEGER PRIMARY KEY,
+    IDCliente INTEGER NOT NULL,
+    IDSistemaExterno INTEGER NOT NULL,
+    IdentificadorExterno TEXT,
+    NombreExterno TEXT
+);
+CREATE INDEX IX_CuentaCliente_IDCliente ON CuentaCliente (IDCliente);
+
+-- Loyalty: a customer's card of a type with its number and points; every change of the points
+-- is a MovimientoFidelizacion (Manual when made by hand).
+CREATE TABLE TarjetaFidelizacion (
+    IDTarjetaFidelizacion INTEGER PRIMARY KEY,
+    Nombre TEXT
+);
+
+CREATE TABLE FidelizacionCliente (
+    IDFidelizacionCliente INTEGER PRIMARY KEY,
+    IDClienteRetail INTEGER NOT NULL,
+    IDTarjetaFidelizacion INTEGER NOT NULL,
+    Numero INTEGER NOT NULL,
+    Puntos REAL NOT NULL DEFAULT 0
+);
+CREATE INDEX IX_FidelizacionCliente_IDClienteRetail ON FidelizacionCliente (IDClienteRetail);
+
+CREATE TABLE MovimientoFidelizacion (
+    IDMovimientoFidelizacion INTEGER PRIMARY KEY,
+    IDFidelizacionCliente INTEGER NOT NULL,
+    Fecha TEXT NOT NULL,
+    Puntos REAL NOT NULL,
+    Descripcion TEXT,
+    Manual INTEGER NOT NULL DEFAULT 0,
+    IDUsuario INTEGER
+);
+CREATE INDEX IX_MovimientoFidelizacion_IDFidelizacionCliente ON MovimientoFidelizacion (IDFidelizacionCliente);
+
+-- Discount coupons mailed to customers: MailEnviado is the address it is (or was last) sent to,
+-- FechaEnvio when it was, FechaUso when it was redeemed.
+CREATE TABLE CuponPromo (
+    IDCuponPromo INTEGER PRIMARY KEY,
+    IDCliente INTEGER NOT NULL,
+    Codigo TEXT,
+    MailEnviado TEXT,
+    FechaEmision TEXT NOT NULL,
+    FechaEnvio TEXT,
+    FechaUso TEXT
+);
+CREATE INDEX IX_CuponPromo_IDCliente ON CuponPromo (IDCliente);
+
+-- Subjects (events) recorded for customers.
+CREATE TABLE TipoAsuntoCliente (
+    IDTipoAsuntoCliente INTEGER PRIMARY KEY,
+    Nombre TEXT
+);
+
+CREATE TABLE AsuntoCliente (
+    IDAsuntoCliente INTEGER PRIMARY KEY,
+    IDTipoAsuntoCliente INTEGER NOT NULL,
+    IDCliente INTEGER NOT NULL,
+    Comentarios TEXT,
+    Vigencia TEXT,
+    FechaCreacion TEXT,
+    UsrCreacion INTEGER
+);
+CREATE INDEX IX_AsuntoCliente_IDCliente ON AsuntoCliente (IDCliente);
+
+-- Employee types whose employees clock in and out.
+ALTER TABLE TipoEmpleado ADD COLUMN HabilitadoControlHorario INTEGER NOT NULL DEFAULT 0;
+
+-- Received e-invoices (CFE) as the tax authority's interface leaves them, with their lines
+-- (DETIndFact: 1 exempt, 2 minimum VAT, 3 basic VAT, 6 not billable; DETCodItem the supplier's
+-- code of the item); IDFacturaCompra is the purchase invoice it was imported as.
+CREATE TABLE EFactura (
+    IDEFactura INTEGER PRIMARY KEY,
+    FEIDDocTipoCFE INTEGER NOT NULL,
+    FEIDDocSerie TEXT,
+    FEIDDocNro INTEGER,
+    FEIDDocFchEmis TEXT NOT NULL,
+    FEIDDocFmaPago INTEGER NOT NULL DEFAULT 1,
+    FEEMIRUCEmisor INTEGER NOT NULL,
+    FEEMIRznSoc TEXT,
+    FEEMIDomFiscal TEXT,
+    FETOTTpoMoneda TEXT,
+    FETOTMntTotal REAL NOT NULL DEFAULT 0,
+    FETOTMntTotRetenido REAL NOT NULL DEFAULT 0,
+    FEAdenda TEXT,
+    IDFacturaCompra INTEGER
+);
+CREATE INDEX IX_EFactura_FEIDDocFchEmis ON EFactura (FEIDDocFchEmis);
+
+CREATE TABLE EFacturaDetalle (
+    IDEFacturaDetalle INTEGER PRIMARY KEY,
+    IDEFactura INTEGER NOT NULL,
+    DETNroLinDet INTEGER,
+    DETCodItem TEXT,
+    DETNomItem TEXT,
+    DETCantidad REAL,
+    DETIndFact INTEGER,
+    DETPrecioUnitario REAL NOT NULL DEFAULT 0,
+    DETDescuentoMonto REAL NOT NULL DEFAULT 0
+);
+CREATE INDEX IX_EFacturaDetalle_IDEFactura ON EFacturaDetalle (IDEFactura);
+
+-- The SKU a supplier's item (its code, else its name) was imported as.
+CREATE TABLE MapeoCodigoProveedor (
+    IDMapeoCodigoProveedor INTEGER PRIMARY KEY,
+    IDProveedor INTEGER NOT NULL,
+    CodigoProveedor TEXT NOT NULL,
+    IDSKUEmpresa INTEGER NOT NULL
+);
+CREATE INDEX IX_MapeoCodigoProveedor_IDProveedor ON MapeoCodigoProveedor (IDProveedor, CodigoProveedor);
+
+CREATE TABLE FacturaCompra (
+    IDFacturaCompra INTEGER PRIMARY KEY,
+    IDTipoDocumento INTEGER NOT NULL,
+    IDEmpresa INTEGER,
+    IDSucursal INTEGER NOT NULL,
+    IDPOS INTEGER,
+    IDProveedor INTEGER NOT NULL,
+    IDEFactura INTEGER,
+    Fecha TEXT NOT NULL,
+    Serie TEXT,
+    Numero INTEGER,
+    Moneda TEXT,
+    Total REAL NOT NULL DEFAULT 0,
+    Observaciones TEXT,
+    OrdenDeCompra TEXT,
+    IDTerminoPago INTEGER,
+    IDTipoMedioPago INTEGER,
+    FechaCreacion TEXT,
+    IDUsuario INTEGER
+);
+
+-- IDSucursalCentroCostos: the branch whose cost centre the line is charged to.
+CREATE TABLE FacturaCompraLinea (
+    IDFacturaCompraLinea INTEGER PRIMARY KEY,
+    IDFacturaCompra INTEGER NOT NULL,
+    IDEFacturaDetalle INTEGER,
+    IDSKUEmpresa INTEGER NOT NULL,
+    Descripcion TEXT,
+    Cantidad REAL NOT NULL,
+    PrecioUnitario REAL NOT NULL DEFAULT 0,
+    TasaIVA REAL,
+    IDSucursalCentroCostos INTEGER
+);
+CREATE INDEX IX_FacturaCompraLinea_IDFacturaCompra ON FacturaCompraLinea (IDFacturaCompra);
+
+-- A supplier's legal name and company data (addresses).
+ALTER TABLE Proveedor ADD COLUMN RazonSocial TEXT;
+ALTER TABLE Proveedor ADD COLUMN IDDatosEmpresa INTEGER;
+
+-- The means of payment a branch enables (all of them when it lists none).
+CREATE TABLE TipoMedioPagoSucursal (
+    IDTipoMedioPagoSucursal INTEGER PRIMARY KEY,
+    IDSucursal INTEGER NOT NULL,
+    IDTipoMedioPago INTEGER NOT NULL,
+    Habilitado INTEGER NOT NULL DEFAULT 1
+);
+
+-- Cash: the moves of a register besides the sales (deposits, withdrawals, expenses), Monto
+-- signed, Cotizacion to the local currency; VW_Movimientos_Caja adds to them the payments of the
+-- sales made in the register's sessions (their IDs offset by 1000000000).
+CREATE TABLE MovimientoCaja (
+    IDMovimientoCaja INTEGER PRIMARY KEY,
+    IDCaja INTEGER NOT NULL,
+    Fecha TEXT NOT NULL,
+    Descripcion TEXT,
+    IDMoneda INTEGER,
+    IDTipoMedioPago INTEGER,
+    Monto REAL NOT NULL,
+    Cotizacion REAL NOT NULL DEFAULT 1,
+    IDUsuario INTEGER
+);
+CREATE INDEX IX_MovimientoCaja_IDCaja ON MovimientoCaja (IDCaja, Fecha);
+
+CREATE VIEW VW_Movimientos_Caja AS
+    SELECT mc.IDMovimientoCaja AS ID_Movimiento_Caja, mc.Fecha AS Fecha_Hora, mc.Descripcion, m.Codigo AS Moneda, mc.Monto, mc.Cotizacion,
+        mc.IDCaja, c.IDSucursal, mc.IDMoneda, mc.IDTipoMedioPago, mc.IDUsuario
+    FROM MovimientoCaja mc JOIN Caja c ON c.IDCaja = mc.IDCaja LEFT JOIN Moneda m ON m.IDMoneda = mc.IDMoneda
+    UNION ALL
+    SELECT 1000000000 + fmp.IDFacturaMedioPago, f.Fecha, 'Venta ' || f.IDFactura, m.Codigo, fmp.Importe, 1,
+        a.IDCaja, c.IDSucursal, fmp.IDMoneda, fmp.IDTipoMedioPago, a.IDUsuario
+    FROM FacturaMedioPago fmp JOIN Factura f ON f.IDFactura = fmp.IDFactura JOIN ArqueoCaja a ON a.IDArqueoCaja = f.IDArqueoCaja
+        JOIN Caja c ON c.IDCaja = a.IDCaja LEFT JOIN Moneda m ON m.IDMoneda = fmp.IDMoneda
+    WHERE f.Anulada = 0;
+
+-- Gift cards: Referencia is what is printed on the card; Estado an EstadoVale (0 Vigente).
+CREATE TABLE Vale (
+    IDVale INTEGER PRIMARY KEY,
+    Referencia TEXT NOT NULL,
+    IDEmpresa INTEGER,
+    Importe REAL NOT NULL DEFAULT 0,
+    Estado INTEGER NOT NULL DEFAULT 0,
+    FechaVencimiento TEXT
+);
+CREATE INDEX IX_Vale_Referencia ON Vale (Referencia COLLATE NOCASE);
+
+ALTER TABLE Banco ADD COLUMN Borrado INTEGER NOT NULL DEFAULT 0;
+
+-- The point of sale a (suspended) invoice belongs to.
+ALTER TABLE Factura ADD COLUMN IDPOS INTEGER;
+
+-- The return order (of the RMA service) whose spare parts a write-off delivery note took.
+ALTER TABLE Remito ADD COLUMN IDRma INTEGER;
+
+-- The units of an order line cancelled (by product) instead of served.
+ALTER TABLE PedidoSKU ADD COLUMN CantidadCancelada REAL NOT NULL DEFAULT 0;
+
+-- Messages from a branch to a user, an area, a branch or the whole company (TipoDestinatario: a TipoDestinatarioMensaje).
+CREATE TABLE NotificacionMensaje (
+    IDNotificacionMensaje INTEGER PRIMARY KEY,
+    TipoDestinatario INTEGER NOT NULL,
+    Titulo TEXT NOT NULL,
+    Mensaje TEXT NOT NULL,
+    IDEmpresa INTEGER NOT NULL,
+    IDSucursalOrigen INTEGER NOT NULL,
+    IDSucursalDestino INTEGER,
+    IDUsuarioDestino INTEGER,
+    IDArea INTEGER,
+    FechaLimite TEXT,
+    Fecha TEXT NOT NULL,
+    IDUsuario INTEGER,
+    Leido INTEGER NOT NULL DEFAULT 0
+);
+
+-- Files attached to documents (IDDocumento of an entity of IDTipoEntidad), kept in the file
+-- store as Ruta; TipoEntidad names the kinds of entity.
+CREATE TABLE TipoEntidad (
+    IDTipoEntidad INTEGER PRIMARY KEY,
+    Nombre TEXT NOT NULL
+);
+
+CREATE TABLE Archivo (
+    IDArchivo INTEGER PRIMARY KEY,
+    IDTipoEntidad INTEGER NOT NULL,
+    IDDocumento INTEGER NOT NULL,
+    Nombre TEXT NOT NULL,
+    Descripcion TEXT,
+    Ruta TEXT NOT NULL,
+    FechaCreacion TEXT,
+    UsrCreacion INTEGER NOT NULL DEFAULT 0,
+    Borrado INTEGER NOT NULL DEFAULT 0
+);
+CREATE INDEX IX_Archivo_Documento ON Archivo (IDTipoEntidad, IDDocumento);
+
+INSERT INTO Parametro (Codigo, Descripcion, ValorPorDefecto) VALUES
+    ('URL_API_REDES_SOCIALES', 'Dirección de la API de usuarios de la red social', NULL),
+    ('URL_API_RMA', 'Dirección del servicio de RMA (devoluciones)', NULL);
+
+-- Pantallas (issue 11)
+-- The units counted of each SKU in an inventory; its expected units are its warehouse's stock
+-- when the count started (FechaInicio), read from MovimientoStock.
+CREATE TABLE InventarioSKU (
+    IDInventarioSKU INTEGER PRIMARY KEY,
+    IDInventario INTEGER NOT NULL,
+    IDSKUEmpresa INTEGER NOT NULL,
+    CantidadContada REAL NOT NULL DEFAULT 0
+);
+CREATE UNIQUE INDEX UX_InventarioSKU ON InventarioSKU (IDInventario, IDSKUEmpresa);
+
+-- Receipts: of a sale from a customer (its TipoDocumento's Tipo is RECIBO) or of a purchase to a
+-- supplier (RECIBO_COMPRA), for Importe in the currency; IDArqueoCaja is the register session (its
+-- opening count) it was made in.
+CREATE TABLE Recibo (
+    IDRecibo INTEGER PRIMARY KEY,
+    IDTipoDocumento INTEGER,
+    Serie TEXT,
+    Numero INTEGER NOT NULL DEFAULT 0,
+    Fecha TEXT NOT NULL,
+    IDCliente INTEGER,
+    IDProveedor INTEGER,
+    IDMoneda INTEGER,
+    Importe REAL NOT NULL DEFAULT 0,
+    IDArqueoCaja INTEGER,
+    Anulado INTEGER NOT NULL DEFAULT 0,
+    Observaciones TEXT
+);
+CREATE INDEX IX_Recibo_IDCliente ON Recibo (IDCliente);
+CREATE INDEX IX_Recibo_IDProveedor ON Recibo (IDProveedor);
+CREATE INDEX IX_Recibo_IDArqueoCaja ON Recibo (IDArqueoCaja);

@@ -10,6 +10,10 @@ namespace MileLio.Entities
         eRemitoNotaDebito,
         eOrdenDeCompraNotaCredito,
         eOrdenDeCompraNotaDebito,
-        eFacturaDeCompraDevolucion
+        eFacturaDeCompraDevolucion,
+        eTicket,
+        eFactura,
+        eRemito,
+        eResguardo
     }
 }

@@ -2,6 +2,7 @@ namespace MileLio.Entities
 {
     public enum EstadoVale
     {
+        Vigente,
         Cancelado,
         Utilizado
     }

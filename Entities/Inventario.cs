@@ -6,5 +6,6 @@ namespace MileLio.Entities
     {
         public Deposito Deposito { get; set; }
         public DateTime FechaInicio { get; set; }
+        public DateTime? FechaRegularizacion { get; set; }
     }
 }

@@ -8,7 +8,7 @@ namespace MileLio.Entities
 
         public string Nombre { get; set; }
 
-        public byte[] Layout { get; set; }
+        public string Layout { get; set; }
 
         public TipoReporte TipoReporte { get; set; }
     }

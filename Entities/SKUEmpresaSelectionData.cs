@@ -36,6 +36,12 @@ namespace MileLio.Entities
         public string Descripcion { get; set; }
         public byte[] Thumbnail { get; set; }
 
+        /// <summary>The sizes its product is sold in, for the labels (see LoadTallesDisponiblesToSKUs).</summary>
+        public string TallesDisponibles { get; set; }
+
+        /// <summary>The variants of its product, for the labels (see LoadVariantesDisponiblesToSKUs).</summary>
+        public string VariantesDisponibles { get; set; }
+
         /// <summary>
         /// The row's value for a category; with soloDatosProducto, only a value held at product
         /// level counts.

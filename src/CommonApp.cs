@@ -13,7 +13,6 @@ using MileLio.Commons.UI.Interfaces;
 using MileLio.Commons.UI.Misc;
 using MileLio.Commons.UI.Stock;
 using MileLio.Commons.Utils;
-using MileLio.Commons.UI.EcommerceUI;
 using MileLio.Common.BL;
 using MileLio.Entities;
 

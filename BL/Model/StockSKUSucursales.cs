@@ -57,6 +57,9 @@ namespace MileLio.Common.BL.Model
 
         public double GetStockSucursal(long idSucursal) => Valor(idSucursal, x => x.Deposito);
 
+        /// <summary>The units in the branch less those its pending delivery notes reserve.</summary>
+        public double GetStockDisponibleSucursal(long idSucursal) => Valor(idSucursal, x => x.Deposito - x.Reservado);
+
         public double GetStockTransitoSucursal(long idSucursal) => Valor(idSucursal, x => x.Transito);
 
         public double GetStockReservadoSucursal(long idSucursal) => Valor(idSucursal, x => x.Reservado);

@@ -29,6 +29,8 @@ namespace MileLio.Commons.Properties
         public const string TIPO_DOCUMENTO_FACTURA_WEB = "TIPO_DOCUMENTO_FACTURA_WEB";
         public const string URL_API_COLECTORES = "URL_API_COLECTORES";
         public const string URL_TOKEN_ETIQUETAS_ML = "URL_TOKEN_ETIQUETAS_ML";
+        public const string URL_API_REDES_SOCIALES = "URL_API_REDES_SOCIALES";
+        public const string URL_API_RMA = "URL_API_RMA";
         public const string USO_CIRCUITO_REMITO = "USO_CIRCUITO_REMITO";
         public const string WS_CLIENT_CODE = "WS_CLIENT_CODE";
     }

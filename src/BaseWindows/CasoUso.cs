@@ -362,9 +362,13 @@ namespace MileLio.Commons.UI.BaseWindows
             return Close(wait);
         }
 
+        /// <summary>
+        /// Escape cancels a popup; a screen docked in the main window ignores it.
+        /// </summary>
         protected virtual void OnEscape(WaitCursorHelper wait)
         {
-            Cancel(wait);
+            if (IsPopup)
+                Cancel(wait);
         }
 
         protected void Save(WaitCursorHelper wait)
@@ -410,11 +414,21 @@ namespace MileLio.Commons.UI.BaseWindows
         protected bool ClosingContainerWindow { get; set; }
 
         /// <summary>
-        /// Closes the window only when it hosts this screen alone; a main window is left open.
+        /// Closes the window when it hosts this screen alone; a main window is asked to remove the
+        /// screen instead, and stays open.
         /// </summary>
         protected void CloseContainerWindow()
         {
-            if (ClosingContainerWindow || !(ContainerWindow is ICasoUsoWindow))
+            if (ClosingContainerWindow || ContainerWindow == null)
+                return;
+
+            if (ContainerWindow is IPrincipal)
+            {
+                ((IPrincipal)ContainerWindow).CloseCasoUsoOnError(this);
+                return;
+            }
+
+            if (!(ContainerWindow is ICasoUsoWindow))
                 return;
 
             try

@@ -353,7 +353,68 @@ namespace MileLio.Commons.UI.BaseWindows
             ViewOptions = new List<string>(){Properties.Labels.VistaTablas,
                                              Properties.Labels.VistaTarjetas};
             SelectedView = Properties.Labels.VistaTablas;
+            // Empty lists, so that a view can add its items to them without declaring the list.
+            BarCustomizations = new ArrayList();
+            RowCellMenuCustomizations = new ArrayList();
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// The filter area; another name for Content.
+        /// </summary>
+        public object FilterContent
+        {
+            get { return Content; }
+            set { Content = value; }
+        }
+
+        /// <summary>
+        /// The grid's columns, as a list a view fills; the same list as GridColumns.
+        /// </summary>
+        public IList Columns
+        {
+            get
+            {
+                if (GridColumns == null)
+                    GridColumns = new ArrayList();
+                return GridColumns;
+            }
+        }
+
+        private ObservableCollection<BarItem> _barItems;
+
+        /// <summary>
+        /// Items a view adds to the bar, each shown in every application (as a CustomBarItem of
+        /// BarCustomizations).
+        /// </summary>
+        public IList BarItems
+        {
+            get
+            {
+                if (_barItems == null)
+                {
+                    _barItems = new ObservableCollection<BarItem>();
+                    _barItems.CollectionChanged += (a, b) =>
+                    {
+                        if (b.NewItems == null)
+                            return;
+                        if (BarCustomizations == null)
+                            BarCustomizations = new ArrayList();
+                        foreach (BarItem item in b.NewItems)
+                            BarCustomizations.Add(new CustomBarItem() { Item = item });
+                    };
+                }
+                return _barItems;
+            }
+        }
+
+        /// <summary>
+        /// The footer detail of the focused row; another name for FooterDataRowTemplate.
+        /// </summary>
+        public DataTemplate DetailTemplate
+        {
+            get { return FooterDataRowTemplate; }
+            set { FooterDataRowTemplate = value; }
         }
 
         void BtnSearch_Click(object sender, RoutedEventArgs e)

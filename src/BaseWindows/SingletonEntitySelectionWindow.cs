@@ -246,6 +246,15 @@ namespace MileLio.Commons.UI.BaseWindows
 
         protected virtual void OnSelectionActivated() { }
 
+        /// <summary>
+        /// Raises PropertyChanged for the window's property that the expression reads, as in
+        /// RaisePropertyChanged(x => x.FechaDesde).
+        /// </summary>
+        protected void RaisePropertyChanged(System.Linq.Expressions.Expression<Func<TSelectionW, object>> property)
+        {
+            RaisePropertyChanged(GetPropertyName(property));
+        }
+
         protected void HideContainerWindow()
         {
             // A main (IPrincipal) container is never hidden.

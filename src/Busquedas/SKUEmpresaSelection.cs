@@ -15,7 +15,6 @@ using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.UI.Controls;
 using MileLio.Common.BL.Utils;
 using System.Windows.Input;
-using Dashboard;
 using MileLio.Common.BL.Model;
 
 namespace MileLio.Commons.UI.Busquedas

@@ -8,7 +8,6 @@ using MileLio.Commons.Utils;
 using MileLio.Entities;
 using System;
 using System.Collections.Generic;
-using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Windows;

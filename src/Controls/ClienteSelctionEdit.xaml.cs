@@ -714,7 +714,8 @@ namespace MileLio.Commons.UI.Controls
 
         long GetClientes(List<ClienteFinalRetailSelectionData> clientesResultadoBusqueda, ClienteSelection.TipoClienteFiltro cliente, WaitCursorHelper wait)
         {
-            var clienteSel = Busquedas.ClienteRetailSelection.GetSingle(App, wait);
+            var clienteSel = Busquedas.ClienteSelection.GetSingle(App, wait);
+            clienteSel.SetTipoCliente(cliente, false);
 
             if (clientesResultadoBusqueda != null && clientesResultadoBusqueda.Any())
             {

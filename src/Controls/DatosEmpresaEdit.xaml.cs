@@ -9,7 +9,6 @@ using MileLio.Entities;
 using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.Utils;
 using MileLio.Common.BL;
-using MileLio.Common.BL.Modulos.Fiscalizacion;
 using System.Linq.Expressions;
 
 namespace MileLio.Commons.UI.Controls

@@ -10,7 +10,6 @@ namespace MileLio.Commons.UI.Ediciones
     using System.Windows.Media.Imaging;
     using System.Windows.Input;
     using System.Linq.Expressions;
-    using MileLio.Common.Utils.MailUtils;
     using MileLio.Commons.Exceptions;
     using MileLio.Commons.Properties;
     using MileLio.Commons.UI.BaseWindows;

@@ -14,7 +14,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using DE = MileLio.Common.BL.ParamObjects.SKUEmpresaTransitoriaDataImportToTable;
 using EntitiesFields = MileLio.Commons.Properties.EntitiesFields;
 using RemitoLineaSelectionData = MileLio.Entities.RemitoSelectionData.RemitoLineaSelectionData;
 using MileLio.Commons.UI.BaseWindows;

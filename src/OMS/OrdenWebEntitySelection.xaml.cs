@@ -7,7 +7,6 @@ using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.UI.Controls;
 using MileLio.Commons.UI.Interfaces;
 using MileLio.Commons.UI.OMS.OMSManual;
-using MileLio.Commons.UI.Remitos;
 using MileLio.Commons.UI.Util;
 using MileLio.Commons.Utils;
 using MileLio.Entities;

@@ -1,9 +1,7 @@
-using Common_UI.CustomClasses;
 
 namespace MileLio.Commons.UI.Popups
 {
     using MileLio.Common.BL;
-    using MileLio.Common.Utils;
     using MileLio.Commons.Utils;
     using MileLio.Commons.UI.BaseWindows;
     using MileLio.Commons.UI.Controls;

@@ -14,10 +14,8 @@ using MileLio.Commons.UI.Controls;
 using MileLio.Commons.UI.Interfaces;
 using MileLio.Commons.UI.Util;
 using MileLio.Commons.Utils;
-using MileLio.Datos.Constantes;
 using MileLio.Entities;
 using MileLio.Entities.PresentationModelDefinitions.RMA;
-using MileLio.Reports.RemitoS;
 
 namespace MileLio.Commons.UI.RMA
 {

@@ -2,7 +2,6 @@ using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.UI.Interfaces;
 using MileLio.Commons.Utils;
 using MileLio.Entities;
-using MileLio.Reports.Commons;
 using System;
 using System.Collections.Generic;
 using System.Linq;

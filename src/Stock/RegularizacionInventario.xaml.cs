@@ -1,14 +1,11 @@
 using MileLio.Commons.Properties;
 using MileLio.Commons.UI.BaseWindows;
-using MileLio.Commons.UI.ClassHelpers;
-using MileLio.Commons.UI.ClassHelpers.Stock;
 using MileLio.Commons.UI.Controls;
 using MileLio.Commons.UI.Interfaces;
 using MileLio.Commons.UI.Properties;
 using MileLio.Commons.Utils;
 using MileLio.Entities;
 using MileLio.Entities.Pantallas;
-using MileLio.Reports.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

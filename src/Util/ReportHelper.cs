@@ -10,10 +10,7 @@ using MileLio.Commons.Utils;
 
 using MileLio.Entities;
 using MileLio.Reports;
-using MileLio.Reports.LibroDiario.Adapters;
-using MileLio.Reports.CuentasCorrientes.Adapters;
 using MileLio.Reports.ListadosOperativos.Adapters;
-using MileLio.Reports.ReservasEstadoComercial.Adapters;
 
 using System;
 using System.Collections.Generic;

@@ -3,11 +3,7 @@ using DevExpress.Xpf.Grid;
 using MileLio.Commons.Exceptions;
 using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.UI.Controls;
-using MileLio.Commons.UI.Dialogs;
-using MileLio.Commons.UI.Filtering;
 using MileLio.Commons.UI.Interfaces;
-using MileLio.Commons.UI.Menu;
-using MileLio.Commons.UI.Menu.ContextMenu;
 using MileLio.Commons.UI.Properties;
 using MileLio.Commons.UI.Util;
 using MileLio.Common.BL.Model;
@@ -29,7 +25,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using MileLio.Commons.UI.MensajesConfirmacion;
 using DevExpress.Xpf.Core;
 
 namespace MileLio.Commons.UI.eCommerce

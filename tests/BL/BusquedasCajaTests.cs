@@ -217,7 +217,9 @@ namespace MileLio.Tests.BL
                     Assert.Contains("Diferencia: -20.00", epl);
                     Assert.EndsWith("P1\n", epl);
                     Assert.Throws<BusinessException>(() => f.PrintCierreZEPL(apertura.GetEntityID(), impresora));
-                    Assert.Equal("CIERRE_Z", f.GetTipoDocumentoInterno("CIERRE_Z").Codigo);
+                    var cierreZ = f.GetTipoDocumentoInterno("cierre_z");
+                    Assert.Equal(("CIERRE_Z", true), (cierreZ.Codigo, cierreZ.InternoSistema));
+                    Assert.Equal(cierreZ.ID, f.GetTipoDocumentoInterno("CIERRE_Z").ID);
                     Assert.Throws<BusinessException>(() => f.GetTipoDocumentoInterno("NO_EXISTE"));
                 }
                 finally

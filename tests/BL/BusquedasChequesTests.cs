@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using MileLio.Commons.Exceptions;
 using MileLio.Commons.Utils;
@@ -53,25 +54,36 @@ namespace MileLio.Tests.BL
         }
 
         [Fact]
-        public void Importar_cheques_resuelve_moneda_y_banco_por_texto_y_rechaza_repetidos_sin_guardar_ninguno()
+        public void Importar_cheques_de_un_archivo_resuelve_moneda_y_banco_por_texto_y_rechaza_repetidos_sin_guardar_ninguno()
         {
             using (var db = new BaseDeDatosTemporal())
             {
                 var d = new BusquedasDatos(db);
                 var brou = db.Guardar(new Banco { Nombre = "BROU" });
                 var f = db.Facade;
-                var importado = new ChequeEmitidoSelectionData { Serie = "A", Numero = 1, Importe = 10, BancoNombre = "brou", MonedaCod = "usd", FechaEmision = DateTime.Today };
+                var formato = db.Guardar(new DataImportFormat { Nombre = "Cheques", DataImportType = DataImportType.ChequesEmitidos, Separador = ";", Campos = "Serie;Numero;Importe;BancoNombre;MonedaCod;FechaEmision;PagueseA" });
+                var archivo = Path.GetTempFileName();
+                try
+                {
+                    var hoy = DateTime.Today.ToString("yyyy-MM-dd");
+                    File.WriteAllLines(archivo, new[] { $"A;1;10.5;brou;usd;{hoy};Juan" });
+                    var importados = f.ParseDataFile(archivo, formato).Cast<ChequeEmitidoSelectionData>().ToList();
 
-                f.SaveChequesEmitidos(new List<ChequeEmitidoSelectionData> { importado });
+                    f.SaveChequesEmitidos(importados);
 
-                var fila = f.GetChequesEmitidosByFilter(null, null, null, null, null, null, DateTime.Today, DateTime.Today, null, null, null, null).Single();
-                Assert.Equal((importado.ID, brou.ID, d.Dolares.ID), (fila.ID, fila.IDBanco, fila.IDMoneda));
+                    var fila = f.GetChequesEmitidosByFilter(null, null, null, null, null, null, DateTime.Today, DateTime.Today, null, null, null, null).Single();
+                    Assert.Equal((importados[0].ID, brou.ID, d.Dolares.ID, 10.5m, "Juan"), (fila.ID, fila.IDBanco, fila.IDMoneda, fila.Importe, fila.PagueseA));
 
-                var nuevo = Cheque("A", 2, 5, brou, d.Pesos, "x", DateTime.Today);
-                var repetido = Cheque("A", 1, 5, brou, d.Pesos, "x", DateTime.Today);
-                Assert.Throws<BusinessException>(() => f.SaveChequesEmitidos(new List<ChequeEmitidoSelectionData> { nuevo, repetido }));
-                Assert.Throws<BusinessException>(() => f.SaveChequesEmitidos(new List<ChequeEmitidoSelectionData> { new ChequeEmitidoSelectionData { Numero = 3, BancoNombre = "BROU", MonedaCod = "EUR" } }));
-                Assert.Single(f.GetChequesEmitidosByFilter(null, null, null, null, null, null, DateTime.Today, DateTime.Today, null, null, null, null));
+                    File.WriteAllLines(archivo, new[] { $"A;2;5;BROU;UYU;{hoy};x", $"A;1;5;BROU;UYU;{hoy};x" });
+                    Assert.Throws<BusinessException>(() => f.SaveChequesEmitidos(f.ParseDataFile(archivo, formato).Cast<ChequeEmitidoSelectionData>().ToList()));
+                    File.WriteAllLines(archivo, new[] { $"A;3;5;BROU;EUR;{hoy};x" });
+                    Assert.Throws<BusinessException>(() => f.SaveChequesEmitidos(f.ParseDataFile(archivo, formato).Cast<ChequeEmitidoSelectionData>().ToList()));
+                    Assert.Single(f.GetChequesEmitidosByFilter(null, null, null, null, null, null, DateTime.Today, DateTime.Today, null, null, null, null));
+                }
+                finally
+                {
+                    File.Delete(archivo);
+                }
             }
         }
 

@@ -97,8 +97,8 @@ namespace MileLio.Tests.BL
                 try
                 {
                     Assert.Throws<BusinessException>(() => f.PrintPrestamo(prestamos, idPOS, true));
-                    d.Sql("INSERT INTO MapeoImpresoraLocal (IDPOS, IDTipoDocumento, NombreImpresoraSistema) VALUES (@pos, (SELECT IDTipoDocumento FROM TipoDocumento WHERE Codigo = 'PRESTAMO'), @impresora)",
-                        new { pos = idPOS, impresora });
+                    d.Sql("INSERT INTO MapeoImpresoraLocal (IDPOS, IDTipoDocumento, NombreImpresoraSistema) VALUES (@pos, @tipo, @impresora)",
+                        new { pos = idPOS, tipo = f.GetTipoDocumentoInterno("PRESTAMO").ID, impresora });
 
                     f.PrintPrestamo(prestamos, idPOS, true);
 

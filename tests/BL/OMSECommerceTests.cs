@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 using MileLio.Common.BL;
 using MileLio.Common.BL.Utils;
 using MileLio.Commons.Exceptions;
@@ -109,7 +110,7 @@ namespace MileLio.Tests.BL
         }
 
         [Fact]
-        public void Etiquetas_desde_la_api_de_colectores()
+        public async Task Etiquetas_desde_la_api_de_colectores()
         {
             using (var db = new BaseDeDatosTemporal())
             using (var api = new ServidorColectoresApi(ServidorColectoresApi.PuertoLibre()))
@@ -121,23 +122,23 @@ namespace MileLio.Tests.BL
                 Entrada(d, "W-2", DateTime.Now, CommonFacade.EstadoECommerceAFacturar, f2);
                 var ordenes = new List<object> { new { WebOrigen = "tienda", Orden = f1 }, new { WebOrigen = (string)null, Orden = f2 } };
 
-                var sinDireccion = Assert.Throws<BusinessException>(() => db.Facade.ObtenerEtiquetasDesdeLaApiDeColectoresAsync(ordenes, "tienda").GetAwaiter().GetResult());
+                var sinDireccion = await Assert.ThrowsAsync<BusinessException>(() => db.Facade.ObtenerEtiquetasDesdeLaApiDeColectoresAsync(ordenes, "tienda"));
                 Assert.Contains(ParametrosCodes.URL_API_COLECTORES, sinDireccion.Message);
                 db.Facade.SetValorParametro(null, ParametrosCodes.URL_API_COLECTORES, api.Direccion);
 
-                var resultado = db.Facade.ObtenerEtiquetasDesdeLaApiDeColectoresAsync(ordenes, "tienda").GetAwaiter().GetResult();
+                var resultado = await db.Facade.ObtenerEtiquetasDesdeLaApiDeColectoresAsync(ordenes, "tienda");
                 Assert.True(resultado.Success, resultado.Message);
                 var etiqueta1 = $"{api.Direccion}etiquetas/tienda/{f1}.PDF";
                 Assert.Equal(etiqueta1 + Environment.NewLine + $"{api.Direccion}etiquetas/tienda/{f2}.PDF", resultado.Data.ToString());
                 Assert.Equal(etiqueta1, db.Facade.GetLogOrdenesECommercePanel(logReference: "W-1").Single().Etiqueta);
                 Assert.Equal(etiqueta1, db.Facade.GetFactura(new EntityID<Factura>(f1)).EnvioVenta.Etiquetas);
 
-                var rechazo = db.Facade.ObtenerEtiquetasDesdeLaApiDeColectoresAsync(new List<object>(), "tienda").GetAwaiter().GetResult();
+                var rechazo = await db.Facade.ObtenerEtiquetasDesdeLaApiDeColectoresAsync(new List<object>(), "tienda");
                 Assert.False(rechazo.Success);
                 Assert.Contains("al menos una orden", rechazo.Message);
 
                 db.Facade.SetValorParametro(null, ParametrosCodes.URL_API_COLECTORES, $"http://localhost:{ServidorColectoresApi.PuertoLibre()}/");
-                Assert.False(db.Facade.ObtenerEtiquetasDesdeLaApiDeColectoresAsync(ordenes, "tienda").GetAwaiter().GetResult().Success);
+                Assert.False((await db.Facade.ObtenerEtiquetasDesdeLaApiDeColectoresAsync(ordenes, "tienda")).Success);
             }
         }
 

@@ -1,5 +1,9 @@
 namespace MileLio.Entities.PresentationModelDefinitions.RMA
 {
+    /// <summary>
+    /// A state of the returns: its stage (EstadoMadre, 0 to 5), progress percentage and colour;
+    /// an order closes in a final one (EsFinal).
+    /// </summary>
     public class RmaEstado
     {
         public long IdEstado { get; set; }
@@ -8,5 +12,6 @@ namespace MileLio.Entities.PresentationModelDefinitions.RMA
         public string Color { get; set; }
         public int EstadoMadre { get; set; }
         public int PtajeProceso { get; set; }
+        public bool EsFinal { get; set; }
     }
 }

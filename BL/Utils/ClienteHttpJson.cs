@@ -1,0 +1,77 @@
+using System;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+using MileLio.Commons.Exceptions;
+using Newtonsoft.Json;
+
+namespace MileLio.Common.BL.Utils
+{
+    /// <summary>
+    /// Calls an outside service that speaks JSON over HTTP, at the base address of a setting
+    /// (parameter); what it answers is read as T whatever the HTTP status, so that the
+    /// service's own error messages reach the caller.
+    /// </summary>
+    internal class ClienteHttpJson
+    {
+        private static readonly HttpClient Http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+
+        private readonly Uri _Base;
+        private readonly string _Servicio;
+
+        public ClienteHttpJson(string urlBase, string servicio)
+        {
+            _Servicio = servicio;
+            if (string.IsNullOrWhiteSpace(urlBase) || !Uri.TryCreate(urlBase.Trim().TrimEnd('/') + "/", UriKind.Absolute, out _Base))
+                throw new BusinessException($"No está configurada la dirección del servicio de {servicio}.");
+        }
+
+        public Task<T> Get<T>(string ruta)
+        {
+            return Enviar<T>(HttpMethod.Get, ruta, null);
+        }
+
+        public Task<T> Post<T>(string ruta, object cuerpo)
+        {
+            return Enviar<T>(HttpMethod.Post, ruta, cuerpo);
+        }
+
+        public Task<T> Delete<T>(string ruta)
+        {
+            return Enviar<T>(HttpMethod.Delete, ruta, null);
+        }
+
+        private async Task<T> Enviar<T>(HttpMethod metodo, string ruta, object cuerpo)
+        {
+            using (var pedido = new HttpRequestMessage(metodo, new Uri(_Base, ruta)))
+            {
+                if (cuerpo != null)
+                    pedido.Content = new StringContent(JsonConvert.SerializeObject(cuerpo), Encoding.UTF8, "application/json");
+                HttpResponseMessage respuesta;
+                try
+                {
+                    respuesta = await Http.SendAsync(pedido).ConfigureAwait(false);
+                }
+                catch (Exception ex) when (ex is HttpRequestException || ex is TaskCanceledException)
+                {
+                    throw new BusinessException($"No se pudo comunicar con el servicio de {_Servicio}: {ex.Message}");
+                }
+                using (respuesta)
+                {
+                    var texto = await respuesta.Content.ReadAsStringAsync().ConfigureAwait(false);
+                    try
+                    {
+                        var valor = JsonConvert.DeserializeObject<T>(texto);
+                        if (valor == null)
+                            throw new JsonException("respuesta vacía");
+                        return valor;
+                    }
+                    catch (JsonException)
+                    {
+                        throw new BusinessException($"El servicio de {_Servicio} respondió {(int)respuesta.StatusCode} sin datos válidos.");
+                    }
+                }
+            }
+        }
+    }
+}

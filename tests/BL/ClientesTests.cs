@@ -1,0 +1,174 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using MileLio.Commons.Exceptions;
+using MileLio.Commons.Properties;
+using MileLio.Commons.Utils;
+using MileLio.Entities;
+using MileLio.Stubs.RedesSocialesApi;
+using Xunit;
+
+namespace MileLio.Tests.BL
+{
+    /// <summary>
+    /// The customer screens: the retail and wholesale customer edits, the employee picker, the
+    /// loyalty screen, the customer subjects and the social network tab; the rules they rest on.
+    /// </summary>
+    public class ClientesTests
+    {
+        private static ClienteFinalRetail NuevoRetail(TarjetaFidelizacion tarjeta, long numero, string documento = "1.234.567-2")
+        {
+            var cliente = new ClienteFinalRetail { Nombre = "Juan", Apellido = "Pérez", DocumentoIdentidad = documento, Email = "juan@correo.example", Celular = "099123456" };
+            cliente.Direcciones.Add(new Direccion { Calle = "Rivera", Numero = "1234", Ciudad = "Montevideo" });
+            cliente.Fidelizaciones.Add(new FidelizacionCliente { Numero = numero, TarjetaFidelizacion = tarjeta, ClienteRetail = cliente });
+            return cliente;
+        }
+
+        [Fact]
+        public void Un_cliente_retail_guardado_se_encuentra_con_sus_direcciones_y_tarjetas()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                var d = new StockDatos(db);
+                var tarjeta = db.Guardar(new TarjetaFidelizacion { Nombre = "Club" });
+                var cliente = NuevoRetail(tarjeta, 555);
+                d.Facade.SaveClienteFinalRetail(cliente);
+
+                var encontrado = d.Facade.QuickFindClientesRetail("pérez", 10).Result.Single();
+                Assert.Equal(cliente.ID, encontrado.ID);
+                Assert.Equal("1.234.567-2", d.Facade.QuickFindClientesRetail("1.234", 10).Result.Single().DocumentoIdentidad);
+                Assert.IsType<ClienteFinalRetail>(d.Facade.GetAllClientesBase(new[] { cliente.ID }.ToList()).Single());
+
+                var leido = db.Facade.GetObjectByID<ClienteFinalRetail>(cliente.ID, null, true, x => x.Direcciones, x => x.Fidelizaciones);
+                Assert.Equal("Rivera", leido.Direcciones.Single().Calle);
+                Assert.Equal(d.Empresa.ID, leido.Empresa.ID);
+                Assert.Equal(555, d.Facade.GetFidelizacionesCliente(cliente.GetEntityID()).Single().Numero);
+            }
+        }
+
+        [Fact]
+        public void Un_cliente_sin_nombre_con_correo_invalido_o_tarjeta_de_otro_no_se_guarda()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                var d = new StockDatos(db);
+                var tarjeta = db.Guardar(new TarjetaFidelizacion { Nombre = "Club" });
+                d.Facade.SaveClienteFinalRetail(NuevoRetail(tarjeta, 1));
+
+                Assert.Throws<BusinessException>(() => d.Facade.SaveClienteFinalRetail(new ClienteFinalRetail { Nombre = " " }));
+                Assert.Throws<BusinessException>(() => d.Facade.SaveClienteFinalRetail(new ClienteFinalRetail { Nombre = "Ana", Email = "ana@" }));
+                var otro = NuevoRetail(tarjeta, 1, "2.345.678-1");
+                var ex = Assert.Throws<BusinessException>(() => d.Facade.SaveClienteFinalRetail(otro));
+                Assert.Contains("Juan Pérez", ex.Message);
+                Assert.Equal(0, otro.ID);
+            }
+        }
+
+        [Fact]
+        public void Los_clientes_mayoristas_se_numeran_y_su_codigo_no_se_repite()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                var d = new StockDatos(db);
+                Assert.Equal("1", d.Facade.GetNextNumeroClienteMayorista());
+                var cliente = new ClienteMayorista { Nombre = "Ferretería", Codigo = "41", NroClienteContabilidad = "900", DatosEmpresa = new DatosEmpresa() };
+                cliente.DatosEmpresa.Direcciones.Add(new DatosEmpresaDireccion { TipoDireccion = TipoDireccion.Todos, Direccion = new Direccion { Calle = "18 de Julio", Ciudad = "Salto" } });
+                d.Facade.SaveClienteMayorista(cliente);
+
+                Assert.Equal("42", d.Facade.GetNextNumeroClienteMayorista());
+                Assert.Equal("901", d.Facade.GetNextNumeroClienteContabilidad());
+                Assert.Equal(cliente.ID, d.Facade.GetClientesMayoristasByFilters(ciudad: "salto").Single().ID);
+                var leido = d.Facade.GetObjectByID<ClienteMayorista>(cliente.ID, null, true, x => x.DatosEmpresa.Direcciones);
+                Assert.Equal(TipoDireccion.Todos, leido.DatosEmpresa.Direcciones.Single().TipoDireccion);
+                Assert.Equal(d.Empresa.ID, leido.IDEmpresa);
+                Assert.Throws<BusinessException>(() => d.Facade.SaveClienteMayorista(new ClienteMayorista { Nombre = "Otra", Codigo = "41" }));
+            }
+        }
+
+        [Fact]
+        public void Los_empleados_se_numeran_y_se_buscan_por_documento_nombre_y_tipo()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                var d = new StockDatos(db);
+                var cajero = db.Guardar(new TipoEmpleado { Nombre = "Cajero" });
+                d.Sql("INSERT INTO TipoEmpleado (Nombre, HabilitadoControlHorario) VALUES ('Vendedor', 1)");
+                var ana = new Empleado { Nombre = "Ana", Apellido = "Silva", DocumentoIdentidad = "3.111.222-3", TipoEmpleado = cajero, EsVendedorMayorista = true };
+                ana.EmpleadosFijos.Add(new SucursalEmpleadosFijos { IDSucursal = d.Centro.ID, TipoEmpleado = cajero });
+                d.Facade.SaveEmpleado(ana);
+                var beto = new Empleado { Nombre = "Beto", Apellido = "Silva" };
+                d.Facade.SaveEmpleado(beto);
+
+                Assert.Equal(1, ana.NumeroEmpleado);
+                Assert.Equal(2, beto.NumeroEmpleado);
+                var porDocumento = d.Facade.GetEmpleadosByFilter("3111222", null, null, null, null, null, null, null, false, true).Single();
+                Assert.True(porDocumento.EsVendedorMayorista);
+                Assert.Equal(2, d.Facade.GetEmpleadosByFilter(null, null, "silva", null, null, null, null, null, false, true).Count);
+                Assert.Equal(ana.ID, d.Facade.GetEmpleadosByFilter(null, null, null, null, null, null, cajero.ID, d.Centro.ID).Single().ID);
+                Assert.Equal(beto.ID, d.Facade.GetEmpleadosByFilter(null, null, null, "2", null, null, null, null).Single().ID);
+                Assert.Equal("Vendedor", d.Facade.GetAllTipoEmpleadosHabilitadosParaControlHorario().Single().Nombre);
+            }
+        }
+
+        [Fact]
+        public void Los_puntos_de_una_tarjeta_se_suman_restan_y_fijan_sin_quedar_negativos()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                var d = new StockDatos(db);
+                var cliente = NuevoRetail(db.Guardar(new TarjetaFidelizacion { Nombre = "Club" }), 7);
+                d.Facade.SaveClienteFinalRetail(cliente);
+                var fid = cliente.Fidelizaciones.Single().GetEntityID();
+                decimal Puntos() => d.Facade.GetFidelizacionesCliente(cliente.GetEntityID()).Single().Puntos;
+
+                d.Facade.MovimientoFidelizacionManual(fid, 100, true, "Bienvenida");
+                d.Facade.MovimientoFidelizacionManual(fid, 30, false, "Canje");
+                Assert.Equal(70, Puntos());
+                Assert.Throws<BusinessException>(() => d.Facade.MovimientoFidelizacionManual(fid, 71, false, "Canje"));
+                d.Facade.UpdatePuntosTarjetaFid(fid, 10);
+                Assert.Equal(10, Puntos());
+                Assert.Throws<BusinessException>(() => d.Facade.UpdatePuntosTarjetaFid(fid, -1));
+                Assert.Throws<EntityNotFoundException>(() => d.Facade.MovimientoFidelizacionManual(new EntityID<FidelizacionCliente>(999), 1, true, "x"));
+            }
+        }
+
+        [Fact]
+        public void Un_asunto_de_cliente_necesita_cliente_y_tipo_existentes()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                var d = new StockDatos(db);
+                var cliente = NuevoRetail(db.Guardar(new TarjetaFidelizacion { Nombre = "Club" }), 1);
+                d.Facade.SaveClienteFinalRetail(cliente);
+                var tipo = db.Guardar(new TipoAsuntoCliente { Nombre = "Reclamo" });
+                var asunto = new AsuntoCliente { IDCliente = cliente.ID, IDTipoAsuntoCliente = tipo.ID, Comentarios = "Llamar", Vigencia = DateTime.Today };
+                d.Facade.SaveAsuntoCliente(asunto);
+
+                Assert.Equal("Llamar", d.Facade.GetObjectByID<AsuntoCliente>(asunto.ID).Comentarios);
+                Assert.Throws<BusinessException>(() => d.Facade.SaveAsuntoCliente(new AsuntoCliente { IDCliente = cliente.ID }));
+                Assert.Throws<EntityNotFoundException>(() => d.Facade.SaveAsuntoCliente(new AsuntoCliente { IDCliente = 999, IDTipoAsuntoCliente = tipo.ID }));
+            }
+        }
+
+        [Fact]
+        public void El_usuario_de_la_red_social_se_pide_al_servicio_configurado()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            using (var servicio = new ServidorRedesSocialesApi(ServidorRedesSocialesApi.PuertoLibre()))
+            {
+                var d = new StockDatos(db);
+                Assert.Throws<BusinessException>(() => d.Facade.GetFacebookUser("10001"));
+                d.Facade.SetValorParametro(null, ParametrosCodes.URL_API_REDES_SOCIALES, servicio.Direccion);
+                using (var http = new HttpClient())
+                    http.PostAsync(servicio.Direccion + "usuarios", new StringContent("{\"id\":\"10001\",\"name\":\"Juan Pérez\",\"liked_at\":\"2024-05-01T10:00:00\"}", Encoding.UTF8)).Result.EnsureSuccessStatusCode();
+
+                var usuario = d.Facade.GetFacebookUser(" 10001 ");
+                Assert.Equal("Juan Pérez", usuario.Item1);
+                Assert.Equal(servicio.Direccion + "10001/picture", usuario.Item2.ToString());
+                Assert.Equal(new DateTime(2024, 5, 1, 10, 0, 0), usuario.Item3);
+                Assert.Contains("no existe", Assert.Throws<BusinessException>(() => d.Facade.GetFacebookUser("20002")).Message);
+            }
+        }
+    }
+}
