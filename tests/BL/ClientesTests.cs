@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
+using System.Threading.Tasks;
 using MileLio.Commons.Exceptions;
 using MileLio.Commons.Properties;
 using MileLio.Commons.Utils;
@@ -26,7 +27,7 @@ namespace MileLio.Tests.BL
         }
 
         [Fact]
-        public void Un_cliente_retail_guardado_se_encuentra_con_sus_direcciones_y_tarjetas()
+        public async Task Un_cliente_retail_guardado_se_encuentra_con_sus_direcciones_y_tarjetas()
         {
             using (var db = new BaseDeDatosTemporal())
             {
@@ -35,9 +36,9 @@ namespace MileLio.Tests.BL
                 var cliente = NuevoRetail(tarjeta, 555);
                 d.Facade.SaveClienteFinalRetail(cliente);
 
-                var encontrado = d.Facade.QuickFindClientesRetail("pérez", 10).Result.Single();
+                var encontrado = (await d.Facade.QuickFindClientesRetail("pérez", 10)).Single();
                 Assert.Equal(cliente.ID, encontrado.ID);
-                Assert.Equal("1.234.567-2", d.Facade.QuickFindClientesRetail("1.234", 10).Result.Single().DocumentoIdentidad);
+                Assert.Equal("1.234.567-2", (await d.Facade.QuickFindClientesRetail("1.234", 10)).Single().DocumentoIdentidad);
                 Assert.IsType<ClienteFinalRetail>(d.Facade.GetAllClientesBase(new[] { cliente.ID }.ToList()).Single());
 
                 var leido = db.Facade.GetObjectByID<ClienteFinalRetail>(cliente.ID, null, true, x => x.Direcciones, x => x.Fidelizaciones);
@@ -152,7 +153,7 @@ namespace MileLio.Tests.BL
         }
 
         [Fact]
-        public void El_usuario_de_la_red_social_se_pide_al_servicio_configurado()
+        public async Task El_usuario_de_la_red_social_se_pide_al_servicio_configurado()
         {
             using (var db = new BaseDeDatosTemporal())
             using (var servicio = new ServidorRedesSocialesApi(ServidorRedesSocialesApi.PuertoLibre()))
@@ -161,7 +162,7 @@ namespace MileLio.Tests.BL
                 Assert.Throws<BusinessException>(() => d.Facade.GetFacebookUser("10001"));
                 d.Facade.SetValorParametro(null, ParametrosCodes.URL_API_REDES_SOCIALES, servicio.Direccion);
                 using (var http = new HttpClient())
-                    http.PostAsync(servicio.Direccion + "usuarios", new StringContent("{\"id\":\"10001\",\"name\":\"Juan Pérez\",\"liked_at\":\"2024-05-01T10:00:00\"}", Encoding.UTF8)).Result.EnsureSuccessStatusCode();
+                    (await http.PostAsync(servicio.Direccion + "usuarios", new StringContent("{\"id\":\"10001\",\"name\":\"Juan Pérez\",\"liked_at\":\"2024-05-01T10:00:00\"}", Encoding.UTF8))).EnsureSuccessStatusCode();
 
                 var usuario = d.Facade.GetFacebookUser(" 10001 ");
                 Assert.Equal("Juan Pérez", usuario.Item1);

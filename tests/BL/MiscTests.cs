@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 using MileLio.Common.BL;
 using MileLio.Common.BL.Model.Licenciamiento;
 using MileLio.Commons.Exceptions;
@@ -22,23 +23,23 @@ namespace MileLio.Tests.BL
     public class MiscTests
     {
         [Fact]
-        public void El_servidor_de_licencias_rechaza_todo_y_el_cliente_no_lo_pasa_por_alto()
+        public async Task El_servidor_de_licencias_rechaza_todo_y_el_cliente_no_lo_pasa_por_alto()
         {
             var anterior = LicenceApiClient.UrlBase;
             try
             {
                 LicenceApiClient.UrlBase = null;
-                Assert.Throws<BusinessException>(() => LicenceApiClient.ValidateLicenceAsync(new LicenceValidationRequest()).GetAwaiter().GetResult());
+                await Assert.ThrowsAsync<BusinessException>(() => LicenceApiClient.ValidateLicenceAsync(new LicenceValidationRequest()));
                 using (var servidor = new ServidorLicenciasApi(ServidorLicenciasApi.PuertoLibre()))
                 {
                     LicenceApiClient.UrlBase = servidor.Direccion;
-                    var validacion = LicenceApiClient.ValidateLicenceAsync(new LicenceValidationRequest { DeviceId = "UUID-1", ProductType = "Manager", RUT_CUIT = "210000000012" }).Result;
+                    var validacion = (await LicenceApiClient.ValidateLicenceAsync(new LicenceValidationRequest { DeviceId = "UUID-1", ProductType = "Manager", RUT_CUIT = "210000000012" }));
                     Assert.False(validacion.Success);
                     Assert.False(validacion.Data?.IsValid == true);
-                    Assert.False(LicenceApiClient.ActivateTrialLicenceAsync(new ActivateTrialLicenceRequest { Uuid = "UUID-1", ProductType = "Manager" }).Result.Data > 0);
-                    Assert.False(LicenceApiClient.ActivateLicenceAsync(new ActivateLicenceRequest { Uuid = "UUID-1", ProductType = "Manager", LicenceType = "Definitive" }).Result.Data > 0);
-                    Assert.Null(LicenceApiClient.GetCompanyByRUTAsync("210000000012").Result.Data);
-                    Assert.Null(LicenceApiClient.GetLicenceSummaryByCompanyAsync(new LicenceSummaryByCompanyRequest { id_Company = 1 }).Result.Data);
+                    Assert.False((await LicenceApiClient.ActivateTrialLicenceAsync(new ActivateTrialLicenceRequest { Uuid = "UUID-1", ProductType = "Manager" })).Data > 0);
+                    Assert.False((await LicenceApiClient.ActivateLicenceAsync(new ActivateLicenceRequest { Uuid = "UUID-1", ProductType = "Manager", LicenceType = "Definitive" })).Data > 0);
+                    Assert.Null((await LicenceApiClient.GetCompanyByRUTAsync("210000000012")).Data);
+                    Assert.Null((await LicenceApiClient.GetLicenceSummaryByCompanyAsync(new LicenceSummaryByCompanyRequest { id_Company = 1 })).Data);
                 }
             }
             finally
@@ -171,7 +172,7 @@ namespace MileLio.Tests.BL
         }
 
         [Fact]
-        public void Los_archivos_de_un_documento_se_suben_listan_bajan_y_borran_del_almacenamiento()
+        public async Task Los_archivos_de_un_documento_se_suben_listan_bajan_y_borran_del_almacenamiento()
         {
             var anterior = ArchivosCommonMgr.UrlAlmacenamiento;
             try
@@ -196,7 +197,7 @@ namespace MileLio.Tests.BL
                     var archivo = mgr.ObtenerArchivosDeDocumento(3, 42, 1).Single();
                     Assert.Equal(("a.txt", "contrato"), (archivo.Nombre, archivo.Descripcion));
                     var seleccion = new ArchivoSelectionData(archivo.IDArchivo, archivo.UsrCreacion, archivo.Nombre, archivo.Descripcion, archivo.FechaCreacion);
-                    using (var lector = new StreamReader(mgr.DownloadFromAzure(42, 3, seleccion).Result))
+                    using (var lector = new StreamReader(await mgr.DownloadFromAzure(42, 3, seleccion)))
                         Assert.Equal("hola", lector.ReadToEnd());
                     Assert.Empty(mgr.FilesToAdd);
 

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
+using System.Threading.Tasks;
 using MileLio.Commons.Exceptions;
 using MileLio.Commons.Properties;
 using MileLio.Commons.Utils;
@@ -64,52 +65,52 @@ namespace MileLio.Tests.BL
         }
 
         [Fact]
-        public void Un_rma_se_abre_de_un_remito_recibido_y_pasa_de_etapa_al_finalizarlo()
+        public async Task Un_rma_se_abre_de_un_remito_recibido_y_pasa_de_etapa_al_finalizarlo()
         {
             using (var e = new Escenario())
             {
                 var f = e.D.Facade;
                 var remito = e.Remito(EstadoRemito.TRANSFERIDO, e.Cliente);
-                f.NewRmaByRemitoId(remito.ID).Wait();
+                await f.NewRmaByRemitoId(remito.ID);
 
-                var abiertos = f.GetRmasByEstado(0, DateTime.Today.AddDays(-1), DateTime.Today).Result.Data;
+                var abiertos = (await f.GetRmasByEstado(0, DateTime.Today.AddDays(-1), DateTime.Today)).Data;
                 var rma = abiertos.Single();
                 Assert.Equal(("Juan Pérez", "Remera", 2, "Recibido"), (rma.Cliente, rma.Producto, rma.Cantidad, rma.Estado));
-                Assert.Equal("1.234.567-2", f.GetRmasByID(rma.Id).Result.Data.ClienteCedula);
-                Assert.Equal(1, f.RMAResumeState(DateTime.Today, DateTime.Today).Result.Data.Single(x => x.EstadoMadre == 0).Cantidad);
+                Assert.Equal("1.234.567-2", (await f.GetRmasByID(rma.Id)).Data.ClienteCedula);
+                Assert.Equal(1, (await f.RMAResumeState(DateTime.Today, DateTime.Today)).Data.Single(x => x.EstadoMadre == 0).Cantidad);
 
-                var final = f.GetEstadosRma(true).Result.Data.Single();
-                f.FinalizarRma(rma.Id, final.IdEstado, "Reparado", DateTime.Now).Wait();
+                var final = (await f.GetEstadosRma(true)).Data.Single();
+                await f.FinalizarRma(rma.Id, final.IdEstado, "Reparado", DateTime.Now);
 
-                Assert.Empty(f.GetRmasByEstado(0, DateTime.Today, DateTime.Today).Result.Data);
-                Assert.Equal("Entregado", f.GetRmasByEstado(5, DateTime.Today, DateTime.Today).Result.Data.Single().Estado);
-                Assert.Equal(5, f.RMAResumeState(DateTime.Today, DateTime.Today).Result.Data.Single().EstadoMadre);
-                Assert.Empty(f.GetRmasByEstado(-1, DateTime.Today.AddDays(1), DateTime.Today.AddDays(2)).Result.Data);
+                Assert.Empty((await f.GetRmasByEstado(0, DateTime.Today, DateTime.Today)).Data);
+                Assert.Equal("Entregado", (await f.GetRmasByEstado(5, DateTime.Today, DateTime.Today)).Data.Single().Estado);
+                Assert.Equal(5, (await f.RMAResumeState(DateTime.Today, DateTime.Today)).Data.Single().EstadoMadre);
+                Assert.Empty((await f.GetRmasByEstado(-1, DateTime.Today.AddDays(1), DateTime.Today.AddDays(2))).Data);
             }
         }
 
         [Fact]
-        public void Solo_un_remito_recibido_abre_rma_una_vez_y_solo_un_estado_final_lo_cierra()
+        public async Task Solo_un_remito_recibido_abre_rma_una_vez_y_solo_un_estado_final_lo_cierra()
         {
             using (var e = new Escenario())
             {
                 var f = e.D.Facade;
-                Assert.Throws<BusinessException>(() => f.NewRmaByRemitoId(e.Remito(EstadoRemito.PENDIENTE).ID).GetAwaiter().GetResult());
-                Assert.Throws<BusinessException>(() => f.NewRmaByRemitoId(999).GetAwaiter().GetResult());
+                await Assert.ThrowsAsync<BusinessException>(() => f.NewRmaByRemitoId(e.Remito(EstadoRemito.PENDIENTE).ID));
+                await Assert.ThrowsAsync<BusinessException>(() => f.NewRmaByRemitoId(999));
                 var remito = e.Remito(EstadoRemito.RESUELTO);
-                f.NewRmaByRemitoId(remito.ID).Wait();
-                Assert.Contains("ya tiene RMA", Assert.Throws<BusinessException>(() => f.NewRmaByRemitoId(remito.ID).GetAwaiter().GetResult()).Message);
+                await f.NewRmaByRemitoId(remito.ID);
+                Assert.Contains("ya tiene RMA", (await Assert.ThrowsAsync<BusinessException>(() => f.NewRmaByRemitoId(remito.ID))).Message);
 
-                var rma = f.GetRmasByEstado(-1, DateTime.Today, DateTime.Today).Result.Data.Single();
-                Assert.Equal("Norte", f.GetRmasByID(rma.Id).Result.Data.SucursalOrigen);
-                var noFinal = f.GetEstadosRma().Result.Data.Single(x => !x.EsFinal);
-                Assert.Throws<BusinessException>(() => f.FinalizarRma(rma.Id, noFinal.IdEstado, "", DateTime.Now).GetAwaiter().GetResult());
-                Assert.Throws<BusinessException>(() => f.NuevoEstadoRma(6, 0, false, "Red", "X", -1).GetAwaiter().GetResult());
-                f.FinalizarRma(rma.Id, f.GetEstadosRma(true).Result.Data.Single().IdEstado, "", DateTime.Now).Wait();
-                Assert.Throws<BusinessException>(() => f.DeleteRMA(rma.Id).GetAwaiter().GetResult());
+                var rma = (await f.GetRmasByEstado(-1, DateTime.Today, DateTime.Today)).Data.Single();
+                Assert.Equal("Norte", (await f.GetRmasByID(rma.Id)).Data.SucursalOrigen);
+                var noFinal = (await f.GetEstadosRma()).Data.Single(x => !x.EsFinal);
+                await Assert.ThrowsAsync<BusinessException>(() => f.FinalizarRma(rma.Id, noFinal.IdEstado, "", DateTime.Now));
+                await Assert.ThrowsAsync<BusinessException>(() => f.NuevoEstadoRma(6, 0, false, "Red", "X", -1));
+                await f.FinalizarRma(rma.Id, (await f.GetEstadosRma(true)).Data.Single().IdEstado, "", DateTime.Now);
+                await Assert.ThrowsAsync<BusinessException>(() => f.DeleteRMA(rma.Id));
 
                 f.SetValorParametro(null, ParametrosCodes.URL_API_RMA, null);
-                Assert.Throws<BusinessException>(() => f.GetEstadosRma().GetAwaiter().GetResult());
+                await Assert.ThrowsAsync<BusinessException>(() => f.GetEstadosRma());
             }
         }
 
@@ -132,39 +133,39 @@ namespace MileLio.Tests.BL
         }
 
         [Fact]
-        public void Los_repuestos_de_un_rma_se_dan_de_baja_una_vez_o_se_facturan_al_cliente()
+        public async Task Los_repuestos_de_un_rma_se_dan_de_baja_una_vez_o_se_facturan_al_cliente()
         {
             using (var e = new Escenario())
             {
                 var f = e.D.Facade;
                 var remito = e.Remito(EstadoRemito.TRANSFERIDO, e.Cliente);
-                f.NewRmaByRemitoId(remito.ID).Wait();
-                var rma = f.GetRmasByEstado(-1, DateTime.Today, DateTime.Today).Result.Data.Single();
-                Assert.False(f.MoverSrockRma(rma.Id).Result.Success);
+                await f.NewRmaByRemitoId(remito.ID);
+                var rma = (await f.GetRmasByEstado(-1, DateTime.Today, DateTime.Today)).Data.Single();
+                Assert.False((await f.MoverSrockRma(rma.Id)).Success);
 
                 e.D.Sql("UPDATE Sucursal SET IDDepositoVentas = @d WHERE IDSucursal = @s", new { d = e.D.DepCentro.ID, s = e.D.Centro.ID });
                 f.ExecuteNonSelectSQL($"update Parametros_RMA set Valor_Parametro = '{e.D.Centro.ID}' where Nombre_Parametro = 'SUCURSAL_SERVICIO_TECNICO_DEFAULT'", false);
                 e.D.PonerStock(e.D.DepCentro, e.D.Pantalon, 5);
                 e.Registrar(rma.Id, "repuestos", $"{{\"IdSkuEmpresa\":{e.D.Pantalon.ID},\"Cantidad\":2,\"PrecioTotal\":300}}");
-                Assert.Contains("repuestos", f.MoverSrockRma(rma.Id).Result.Message);
+                Assert.Contains("repuestos", (await f.MoverSrockRma(rma.Id)).Message);
                 e.D.Sql("UPDATE SKU SET ContabilizaStock = 1");
 
-                var baja = f.MoverSrockRma(rma.Id).Result;
+                var baja = (await f.MoverSrockRma(rma.Id));
                 Assert.True(baja.Success, baja.Message);
                 Assert.Equal(3, e.D.Stock(e.D.DepCentro, e.D.Pantalon));
-                Assert.False(f.MoverSrockRma(rma.Id).Result.Success);
+                Assert.False((await f.MoverSrockRma(rma.Id)).Success);
                 Assert.Equal(3, e.D.Stock(e.D.DepCentro, e.D.Pantalon));
 
                 var pos = e.Db.Guardar(new POS { Sucursal = e.D.Centro, Numero = 1 });
                 var tipo = e.Db.Guardar(new TipoDocumento { Nombre = "e-Ticket", Tipo = TipoDoc.Factura });
                 f.ExecuteNonSelectSQL($"update Parametros_RMA set Valor_Parametro = '{pos.ID}' where Nombre_Parametro = 'POS_SUCURSAL_FACTURACION'", false);
-                Assert.Throws<BusinessException>(() => f.CreateFacturaRMA(rma.Id, "", tipo.ID).GetAwaiter().GetResult());
+                await Assert.ThrowsAsync<BusinessException>(() => f.CreateFacturaRMA(rma.Id, "", tipo.ID));
                 e.Registrar(rma.Id, "garantia", "{\"EsGarantia\":false}");
-                var factura = f.CreateFacturaRMA(rma.Id, "cambio de cierre", tipo.ID).Result;
+                var factura = (await f.CreateFacturaRMA(rma.Id, "cambio de cierre", tipo.ID));
                 var linea = factura.Lineas.Single();
                 Assert.Equal((e.Cliente.ID, pos.ID, e.D.Centro.ID), (factura.Cliente.ID, factura.POS.ID, factura.Sucursal.ID));
                 Assert.Equal((e.D.Pantalon.ID, 2.0, 150m), (linea.SKUEmpresa.ID, linea.Cantidad, linea.PrecioUnitario));
-                Assert.Throws<BusinessException>(() => f.AsociarFacturaFinalRMA(rma.Id, 999).GetAwaiter().GetResult());
+                await Assert.ThrowsAsync<BusinessException>(() => f.AsociarFacturaFinalRMA(rma.Id, 999));
             }
         }
     }
