@@ -315,7 +315,7 @@ namespace MileLio.Common.BL
                         TipoValorArqueo = (TipoValorArqueo)r.GetInt64(2),
                         Moneda = r.IsDBNull(3) ? null : r.GetString(3),
                         TipoMedioPago = r.IsDBNull(4) ? null : r.GetString(4),
-                        TipoMedioPagoTipo = (string)ConversorValores.Leer(r.GetValue(5), typeof(string)),
+                        TipoMedioPagoTipo = (TipoMPago)ConversorValores.Leer(r.GetValue(5), typeof(TipoMPago)),
                         Nombre = r.IsDBNull(6) ? null : r.GetString(6),
                         MontoTeorico = (decimal)r.GetDouble(7),
                         MontoReal = (decimal)r.GetDouble(8),

@@ -149,7 +149,7 @@ namespace MileLio.Common.BL
         /// only those not blacklisted.
         /// </summary>
         public List<EmpleadoSelectionData> GetEmpleadosByFilter(string documento, string nombre, string apellido, string numeroEmpleado, string telefono, string email,
-            long? idTipoEmpleado, long? idSucursal, bool isActive = true, bool isBlackListed = false, QueryHelper qHelper = null)
+            long? idTipoEmpleado, long? idSucursal, bool isBlackListed = false, bool isActive = true, QueryHelper qHelper = null)
         {
             var f = new FiltroSql();
             f.Y("c.Discriminador = 'Empleado'");

@@ -103,12 +103,32 @@ namespace MileLio.Common.BL
         }
 
         /// <summary>
-        /// The price and currency that an outlet label's code stands for. Its encoding is not
-        /// implemented here: no code is decoded and every one is reported as not valid (null).
+        /// The price and the currency's code that an outlet code gives the article of the barcode.
+        /// The code is a currency's code of the Moneda table followed by the price, e.g.
+        /// "USD 59.90" or "uyu1490,50". Null when the code names no currency, its price is not a
+        /// number above 0 or no article has the barcode.
         /// </summary>
         public Tuple<decimal, string> DesencodedCodigoOutlet(string codigoPrecioYMoneda, string codigoBarraArticulo)
         {
-            return null;
+            if (string.IsNullOrWhiteSpace(codigoPrecioYMoneda) || string.IsNullOrWhiteSpace(codigoBarraArticulo))
+                return null;
+            var codigo = codigoPrecioYMoneda.Trim();
+            using (var ctx = AbrirContexto(null))
+            {
+                if (ctx.Escalar("SELECT 1 FROM CodigoBarra WHERE CodigoBarras = @barra COLLATE NOCASE", new { barra = codigoBarraArticulo.Trim() }) == null)
+                    return null;
+                var moneda = GetObjects<Moneda>("trim(coalesce(Codigo, '')) <> ''", null, null, true, true)
+                    .Select(x => x.Codigo.Trim())
+                    .Where(x => codigo.StartsWith(x, StringComparison.OrdinalIgnoreCase))
+                    .OrderByDescending(x => x.Length)
+                    .FirstOrDefault();
+                if (moneda == null)
+                    return null;
+                var precioTexto = codigo.Substring(moneda.Length).Trim().Replace(',', '.');
+                if (!decimal.TryParse(precioTexto, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out var precio) || precio <= 0)
+                    return null;
+                return Tuple.Create(precio, moneda);
+            }
         }
 
         #endregion

@@ -152,9 +152,10 @@ namespace MileLio.Common.BL
 
         /// <summary>
         /// The units of the SKUs (of all, when null) sold in the branches (sales less returns of
-        /// the invoices not cancelled), as the kind of report asks.
+        /// the invoices not cancelled), as the kind of report asks; a date left empty does not limit
+        /// the period.
         /// </summary>
-        public List<RptVentasPorArticulo> GetVentasPorArticulo(List<SKUEmpresaSelectionData> skus, List<long> idsSucursales, DateTime fechaDesde, DateTime fechaHasta,
+        public List<RptVentasPorArticulo> GetVentasPorArticulo(List<SKUEmpresaSelectionData> skus, List<long> idsSucursales, DateTime? fechaDesde, DateTime? fechaHasta,
             TipoReporteVentas tipo, QueryHelper queryHelper = null)
         {
             using (var ctx = AbrirContexto(queryHelper))
@@ -164,9 +165,10 @@ namespace MileLio.Common.BL
                 f.Y($"f.IDSucursal IN ({f.Lista(idsSucursales ?? new List<long>())})");
                 if (skus != null)
                     f.Y($"fl.IDSKUEmpresa IN ({f.Lista(skus.Select(x => x.ID))})");
-                if (tipo != TipoReporteVentas.Historico)
-                    f.Y("f.Fecha >= " + f.Param(fechaDesde));
-                f.Y("f.Fecha <= " + f.Param(fechaHasta));
+                if (tipo != TipoReporteVentas.Historico && fechaDesde.HasValue)
+                    f.Y("f.Fecha >= " + f.Param(fechaDesde.Value));
+                if (fechaHasta.HasValue)
+                    f.Y("f.Fecha <= " + f.Param(fechaHasta.Value));
                 f.YSi(tipo == TipoReporteVentas.TodosSinPlanDeEntrega, "f.ConPlanDeEntrega = 0");
                 var historico = tipo == TipoReporteVentas.Historico;
                 var grupo = historico ? "fl.IDSKUEmpresa, f.IDSucursal, se.EsSaldo, fl.PrecioUnitario, fl.Costo, m.Simbolo" : "fl.IDSKUEmpresa, f.IDSucursal, m.Simbolo";

@@ -42,10 +42,10 @@ namespace MileLio.Common.BL
             return GetObjectByID<ClienteMayorista>(idCliente, queryHelper, false, x => x.DatosEmpresa.Direcciones[0].Direccion);
         }
 
-        /// <summary>The retail customer (an employee is one too) with its addresses; null when there is none.</summary>
-        public ClienteRetail GetClienteRetailByID(long idCliente, QueryHelper queryHelper = null)
+        /// <summary>The retail end customer with its addresses; null when there is none (employees: GetEmpleadoByID).</summary>
+        public ClienteFinalRetail GetClienteRetailByID(long idCliente, QueryHelper queryHelper = null)
         {
-            return GetObjectByID<ClienteRetail>(idCliente, queryHelper, false, x => x.Direcciones);
+            return GetObjectByID<ClienteFinalRetail>(idCliente, queryHelper, false, x => x.Direcciones);
         }
 
         /// <summary>The employee with its addresses; null when there is none.</summary>

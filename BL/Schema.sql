@@ -650,7 +650,7 @@ CREATE INDEX IX_Caja_IDSucursal ON Caja (IDSucursal);
 CREATE TABLE TipoMedioPago (
     IDTipoMedioPago INTEGER PRIMARY KEY,
     Nombre TEXT,
-    TipoMPago TEXT
+    TipoMPago INTEGER
 );
 
 CREATE TABLE ArqueoCaja (

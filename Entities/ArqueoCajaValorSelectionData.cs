@@ -5,7 +5,7 @@ namespace MileLio.Entities
         public TipoValorArqueo TipoValorArqueo { get; set; }
         public string Moneda { get; set; }
         public string TipoMedioPago { get; set; }
-        public string TipoMedioPagoTipo { get; set; }
+        public TipoMPago TipoMedioPagoTipo { get; set; }
         public string Nombre { get; set; }
         public decimal MontoTeorico { get; set; }
         public decimal MontoReal { get; set; }

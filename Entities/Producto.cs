@@ -10,6 +10,7 @@ namespace MileLio.Entities
         public Temporada Temporada { get; set; }
         public int tTemporalidad { get; set; }
         public bool TemporadaANivelProducto { get; set; }
+        public bool UsaLote { get; set; }
         public long? IDImagenPrincipal { get; set; }
         public Imagen ImagenPrincipal { get; set; }
         public TrackableCollection<ProductoEmpresa> ProductosEmpresa { get; set; }

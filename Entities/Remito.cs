@@ -29,5 +29,52 @@ namespace MileLio.Entities
         public int? Bultos { get; set; }
         public Usuario UsuarioConfirmacion { get; set; }
         public TrackableCollection<RemitoLinea> Lineas { get; set; }
+
+        /// <summary>
+        /// Copies the note's values into destino, with its lines as new lines (ID 0) that do not
+        /// yet supply any order line.
+        /// </summary>
+        public void CopyTo(Remito destino)
+        {
+            destino.ID = ID;
+            destino.Moneda = Moneda;
+            destino.SerieInterna = SerieInterna;
+            destino.NumeroInterno = NumeroInterno;
+            destino.Descripcion = Descripcion;
+            destino.IDTipoDocumento = IDTipoDocumento;
+            destino.TipoDocumento = TipoDocumento;
+            destino.EstadoRemito = EstadoRemito;
+            destino.Empresa = Empresa;
+            destino.Sucursal = Sucursal;
+            destino.IDCliente = IDCliente;
+            destino.Cliente = Cliente;
+            destino.IDDepositoOrigen = IDDepositoOrigen;
+            destino.DepositoOrigen = DepositoOrigen;
+            destino.DepositoDestino = DepositoDestino;
+            destino.IDDireccionDestino = IDDireccionDestino;
+            destino.DireccionDestino = DireccionDestino;
+            destino.IDOrdenWeb = IDOrdenWeb;
+            destino.Pedido = Pedido;
+            destino.FechaDocumento = FechaDocumento;
+            destino.FechaEnviar = FechaEnviar;
+            destino.FechaEstimadaArribo = FechaEstimadaArribo;
+            destino.FechaImpresion = FechaImpresion;
+            destino.Bultos = Bultos;
+            destino.UsuarioConfirmacion = UsuarioConfirmacion;
+            destino.Lineas = new TrackableCollection<RemitoLinea>();
+            foreach (var linea in Lineas ?? new TrackableCollection<RemitoLinea>())
+            {
+                destino.Lineas.Add(new RemitoLinea
+                {
+                    IDSKUEmpresa = linea.IDSKUEmpresa,
+                    SKUEmpresa = linea.SKUEmpresa,
+                    PrecioUnitario = linea.PrecioUnitario,
+                    CantidadEnviar = linea.CantidadEnviar,
+                    CantidadEnviada = linea.CantidadEnviada,
+                    CantidadRecibida = linea.CantidadRecibida,
+                    TextoLote = linea.TextoLote
+                });
+            }
+        }
     }
 }

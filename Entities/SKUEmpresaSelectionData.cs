@@ -13,6 +13,7 @@ namespace MileLio.Entities
         public string Producto { get; set; }
         public string ProductoCodigo { get; set; }
         public long IDProductoEmpresa { get; set; }
+        public long? IDCalidad { get; set; }
         public string Calidad { get; set; }
         public string Talle { get; set; }
         public long? IDTemporada { get; set; }
@@ -70,6 +71,7 @@ namespace MileLio.Entities
                 Producto = producto?.Nombre,
                 ProductoCodigo = producto?.CodigoInterno,
                 IDProductoEmpresa = productoEmpresa?.ID ?? 0,
+                IDCalidad = sku.Calidad?.ID,
                 Calidad = sku.Calidad?.Nombre,
                 Talle = sku.SKU?.Talle?.Nombre,
                 IDTemporada = sku.SKU?.Temporada?.ID,
@@ -95,6 +97,7 @@ namespace MileLio.Entities
             };
         }
         public long IDSKU { get; set; }
+        public string Moneda { get; set; }
         public string MonedaSimbolo { get; set; }
         public bool ContabilizaStock { get; set; }
 

@@ -3,6 +3,6 @@ namespace MileLio.Entities
     public class TipoMedioPago : STEntity
     {
         public string Nombre { get; set; }
-        public string TipoMPago { get; set; }
+        public TipoMPago TipoMPago { get; set; }
     }
 }

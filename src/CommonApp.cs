@@ -146,6 +146,14 @@ namespace MileLio.Commons.UI
         {
         }
 
+        public virtual void LoadOrderEditingOMS(Window caller, WaitCursorHelper wait, OrdenWebSelectionData ordenWebData, FacturaSelectionData facturaData)
+        {
+        }
+
+        public virtual void LoadOrderEditingOMS(Window caller, WaitCursorHelper wait, FacturaSelectionData facturaData)
+        {
+        }
+
         public virtual void OpenAddProductWizard(Window caller, WaitCursorHelper wait)
         {
         }

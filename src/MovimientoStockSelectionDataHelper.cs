@@ -6,7 +6,6 @@ using DevExpress.Xpf.Core;
 using System.Windows.Controls;
 using System.Windows;
 using MileLio.Entities;
-using MileLio.BusinessLogic;
 using MileLio.Commons.Properties;
 
 

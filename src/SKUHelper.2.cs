@@ -240,7 +240,7 @@ namespace MileLio.Commons.UI
                         // When the row has no name, or only whitespace, the name is resolved from
                         // IDUnidadGestion.
                         if (StringUtils.IsNullOrWhiteSpace(skuEmpresaSelectionData.UnidadGestionNombre))
-                            val = GetUnidadGestionNombre(skuEmpresaSelectionData.IDUnidadGestion);
+                            val = GetUnidadGestionNombre(skuEmpresaSelectionData.IDUnidadGestion.GetValueOrDefault());
                         else
                             val = skuEmpresaSelectionData.UnidadGestionNombre;
                     }

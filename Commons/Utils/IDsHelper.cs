@@ -17,7 +17,7 @@ namespace MileLio.Commons.Utils
             return entityID == null ? (long?)null : entityID.ID;
         }
 
-        public static long? IdOrNull(ISTEntity entity)
+        public static long? IdOrNull(this ISTEntity entity)
         {
             return entity == null ? (long?)null : entity.ID;
         }

@@ -50,6 +50,16 @@ namespace MileLio.Commons.UI.BaseWindows
         public event EventHandler Opened;
 
         /// <summary>
+        /// Raised after the first load, once the screen's controls exist.
+        /// </summary>
+        public event RoutedEventHandler AfterLoaded;
+
+        /// <summary>
+        /// Raised when the screen is about to close; a handler may cancel the close.
+        /// </summary>
+        public event CancelEventHandler Closing;
+
+        /// <summary>
         /// Raised once the screen has been closed, after the closing handlers let it close.
         /// </summary>
         public event EventHandler Closed;
@@ -243,6 +253,9 @@ namespace MileLio.Commons.UI.BaseWindows
 
                 if (Opened != null)
                     Opened(this, EventArgs.Empty);
+
+                if (AfterLoaded != null)
+                    AfterLoaded(this, e);
             }
             catch (Exception ex)
             {
@@ -373,11 +386,19 @@ namespace MileLio.Commons.UI.BaseWindows
 
         protected void Save(WaitCursorHelper wait)
         {
-            if (!Validate(wait))
-                return;
+            Save(false, wait);
+        }
 
-            if (DoSave(false, wait))
-                IsModified = false;
+        /// <summary>
+        /// Validates and saves; false when the validation or the save failed.
+        /// </summary>
+        protected bool Save(bool closing, WaitCursorHelper wait)
+        {
+            if (!Validate(wait) || !DoSave(closing, wait))
+                return false;
+
+            IsModified = false;
+            return true;
         }
 
         protected void Cancel(WaitCursorHelper wait)
@@ -406,6 +427,14 @@ namespace MileLio.Commons.UI.BaseWindows
             CloseContainerWindow();
             OnClosed(this, EventArgs.Empty, waitCursor);
             return true;
+        }
+
+        public bool Close()
+        {
+            using (WaitCursorHelper wait = WaitCursor())
+            {
+                return Close(wait);
+            }
         }
 
         /// <summary>
@@ -489,6 +518,9 @@ namespace MileLio.Commons.UI.BaseWindows
         /// </summary>
         protected virtual void OnClosing(object sender, CancelEventArgs e, WaitCursorHelper wait)
         {
+            if (Closing != null && !e.Cancel)
+                Closing(this, e);
+
             if (e.Cancel || !IsModified || !IsModificationControlEnabled)
                 return;
 
@@ -643,6 +675,30 @@ namespace MileLio.Commons.UI.BaseWindows
                     ISessionManager session = ISessionManager;
                     e.Item.PrintGridPreview(ContainerWindow, session != null ? session.Sucursal : null, session != null ? session.Usuario : null, Titulo, wait);
                 }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.HandleException(ex, this);
+            }
+        }
+
+        public void ExportExcelGrid_ItemClick(object sender, ItemClickEventArgs e)
+        {
+            try
+            {
+                GridControlHelper.ExportGridToExcel(e.Item);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.HandleException(ex, this);
+            }
+        }
+
+        public void AddUnboundColumn_ItemClick(object sender, ItemClickEventArgs e)
+        {
+            try
+            {
+                GridControlHelper.AddUnboundColumn(e.Item);
             }
             catch (Exception ex)
             {

@@ -439,6 +439,23 @@ namespace MileLio.Commons.UI.BaseWindows
             }
         }
 
+        /// <summary>Shows the whole text of the clicked cell (the link of a long-text column's cell).</summary>
+        protected void TextColumnViewText_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                string texto = ((sender as FrameworkContentElement)?.DataContext as EditGridCellData)?.Value as string;
+                if (string.IsNullOrWhiteSpace(texto))
+                    return;
+
+                MessageHandler.ShowInformationMessage(ContainerWindow, texto);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.HandleException(ex, this);
+            }
+        }
+
         /// <summary>
         /// Asks for confirmation, deletes the focused row's entity and drops the row; returns
         /// whether it was removed.

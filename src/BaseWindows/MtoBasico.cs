@@ -199,8 +199,8 @@ namespace MileLio.Commons.UI.BaseWindows
 		/// <param name="wait"></param>
 		protected override void OnEscape(WaitCursorHelper wait)
 		{
-			// Escape does nothing in View state, so it never cancels when there are no edits.
-			if (MtoControl.State != EditState.View) Cancel(wait);
+			// Escape does nothing in Browsing state, so it never cancels when there are no edits.
+			if (MtoControl.State != EditState.Browsing) Cancel(wait);
 		}
 
 		public ObservableCollection<T> ListItems
@@ -329,8 +329,8 @@ namespace MileLio.Commons.UI.BaseWindows
 
 		public virtual void WindowStateChanged(EditState state)
 		{
-			// Input controls can be edited in any state except View.
-			IsModificationControlEnabled = state != EditState.View;
+			// Input controls can be edited in any state except Browsing.
+			IsModificationControlEnabled = state != EditState.Browsing;
 		}
 
 		public virtual void ActualChanged()

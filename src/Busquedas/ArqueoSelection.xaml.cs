@@ -1218,11 +1218,11 @@ namespace MileLio.Commons.UI.Busquedas
                         var sucursalFilter = inputDlg.GetFieldValue(Commons.Properties.EntitiesFields.Entity_Sucursal) as SucursalSelectionData;
                         // The count is fetched with the same filters used by the reprocess, so the
                         // confirmation shows how many closings will be affected.
-                        var count = Facade.GetCierresPasadosAContabilidad(desde, hasta, sucursalFilter.GetSelectionEntityID<Sucursal>());
+                        var count = Facade.GetCierresPasadosAContabilidad(desde, hasta, sucursalFilter?.GetSelectionEntityID<Sucursal>());
 
                         if (MessageHandler.ShowConfirmationMessage(ContainerWindow, $"Confirma el reproceso de {count} cierres de caja?", wait))
                         {
-                            Facade.ReprocesarCierresPasadosAContabilidad(desde, hasta, sucursalFilter.GetSelectionEntityID<Sucursal>());
+                            Facade.ReprocesarCierresPasadosAContabilidad(desde, hasta, sucursalFilter?.GetSelectionEntityID<Sucursal>());
                             MessageHandler.ShowInformationMessage(ContainerWindow, "Proceso realizado con éxito", wait);
                             this.ExecuteSearch(wait);
                         }

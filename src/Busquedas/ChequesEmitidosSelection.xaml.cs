@@ -400,7 +400,7 @@ namespace MileLio.Commons.UI.Busquedas {
         private void bImprimirCheques_ItemClick(object sender, ItemClickEventArgs e) {
             try {
                 using (var wait = WaitCursor()) {
-                    var reportData = ReportHelper.selectReportPopup(Facade, ISessionManager, TipoReporte.ChequesEmitidos, false, showPredeterminado: true, container: this);
+                    var reportData = ReportHelper.selectReportPopup(Facade, ISessionManager, TipoReporte.ChequesEmitidos, false, true, true, this);
                     if (reportData == null) return;
 
                     var itemsSource = ((IEnumerable)EntitySelectionControl.ItemsSource).Cast<ChequeEmitidoSelectionData>().ToList();

@@ -108,11 +108,11 @@ namespace MileLio.Commons.UI.Busquedas
 
                 case TipoClienteFiltro.EMPLEADO:
                     filas = texto == null
-                        ? Facade.GetEmpleadosByFilter(null, null, null, null, null, null, null, null, true, false, _QueryHelper)
-                        : Facade.GetEmpleadosByFilter(texto, null, null, null, null, null, null, null, true, false, _QueryHelper)
-                            .Concat(Facade.GetEmpleadosByFilter(null, null, null, texto, null, null, null, null, true, false, _QueryHelper))
-                            .Concat(Facade.GetEmpleadosByFilter(null, texto, null, null, null, null, null, null, true, false, _QueryHelper))
-                            .Concat(Facade.GetEmpleadosByFilter(null, null, texto, null, null, null, null, null, true, false, _QueryHelper));
+                        ? Facade.GetEmpleadosByFilter(null, null, null, null, null, null, null, null, false, true, _QueryHelper)
+                        : Facade.GetEmpleadosByFilter(texto, null, null, null, null, null, null, null, false, true, _QueryHelper)
+                            .Concat(Facade.GetEmpleadosByFilter(null, null, null, texto, null, null, null, null, false, true, _QueryHelper))
+                            .Concat(Facade.GetEmpleadosByFilter(null, texto, null, null, null, null, null, null, false, true, _QueryHelper))
+                            .Concat(Facade.GetEmpleadosByFilter(null, null, texto, null, null, null, null, null, false, true, _QueryHelper));
                     break;
 
                 default:

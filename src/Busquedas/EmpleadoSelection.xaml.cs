@@ -36,7 +36,7 @@ namespace MileLio.Commons.UI.Busquedas
 
         public override List<EntitySelectionData> GetFilteredItems(WaitCursorHelper wait)
         {
-            return Facade.GetEmpleadosByFilter(Documento, Nombre, Apellido, NumeroEmpleado, null, null, null, null, true, false, _QueryHelper)
+            return Facade.GetEmpleadosByFilter(Documento, Nombre, Apellido, NumeroEmpleado, null, null, null, null, false, true, _QueryHelper)
                 .Where(x => !SelectOnlyVendedorMayorista || x.EsVendedorMayorista)
                 .Cast<EntitySelectionData>().ToList();
         }

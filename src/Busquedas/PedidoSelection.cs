@@ -125,7 +125,7 @@ namespace MileLio.Commons.UI.Busquedas
 		{
 			PedidoSelection viewer = new PedidoSelection(app, SelectionType.None);
 			// Keeps the constructor defaults: Enviados filter and previous-month lower bound.
-			viewer.EstadoPedido = EstadoPedido.Recibido;
+			viewer.EstadoPedido = Commons.Utils.EstadoPedido.Recibido;
 			viewer.ExecuteSearch(wait);
 			viewer.RaisePropertyChanged("EstadoPedido");
 			return viewer;
@@ -483,7 +483,7 @@ namespace MileLio.Commons.UI.Busquedas
                     Facade.VolverPedidoAEstadoAnterior(pedido.GetSelectionEntityID());
                     // The local row mirrors the server step without reloading. Recibido goes back
                     // to Enviado, and any other state goes to Pendiente.
-                    pedido.EstadoPedido = pedido.EstadoPedido == EstadoPedido.Recibido ? EstadoPedido.Enviado : EstadoPedido.Pendiente;
+                    pedido.EstadoPedido = pedido.EstadoPedido == Commons.Utils.EstadoPedido.Recibido ? Commons.Utils.EstadoPedido.Enviado : Commons.Utils.EstadoPedido.Pendiente;
                     this.RefreshGridData();
                 }
             }
@@ -507,12 +507,12 @@ namespace MileLio.Commons.UI.Busquedas
                     if(App.SessionManager.Sucursal == null || App.SessionManager.Sucursal.IDSucursal == pedido.IDSucursalOrigen)
                     {
                         Facade.AceptarPedido(pedido.GetSelectionEntityID());
-                        pedido.EstadoPedido = EstadoPedido.Recibido;
+                        pedido.EstadoPedido = Commons.Utils.EstadoPedido.Recibido;
                     }
                     else
                     {
                         Facade.ConfirmarPedidoPorSolicitante(pedido.GetSelectionEntityID());
-                        pedido.EstadoPedido = EstadoPedido.Enviado;
+                        pedido.EstadoPedido = Commons.Utils.EstadoPedido.Enviado;
                     }
 
                     this.RefreshGridData();
@@ -533,7 +533,7 @@ namespace MileLio.Commons.UI.Busquedas
                     if (pedido == null) return;
 
                     Facade.AbrirPedido(pedido.GetSelectionEntityID());
-                    pedido.EstadoPedido = EstadoPedido.Recibido;
+                    pedido.EstadoPedido = Commons.Utils.EstadoPedido.Recibido;
 
                     this.RefreshGridData();
                 }
@@ -553,7 +553,7 @@ namespace MileLio.Commons.UI.Busquedas
                     if (pedido == null) return;
 
                     Facade.CerrarPedido(pedido.GetSelectionEntityID());
-                    pedido.EstadoPedido = EstadoPedido.Cerrado;
+                    pedido.EstadoPedido = Commons.Utils.EstadoPedido.Cerrado;
 
                     this.RefreshGridData();
                 }
@@ -574,7 +574,7 @@ namespace MileLio.Commons.UI.Busquedas
 
                     // The count feeds the confirmation text only. The loop below closes every
                     // selected order, including ones already Cerrado.
-                    int itemsToClose = selectedItems.Where(x => x.EstadoPedido != EstadoPedido.Cerrado).ToList().Count();
+                    int itemsToClose = selectedItems.Where(x => x.EstadoPedido != Commons.Utils.EstadoPedido.Cerrado).ToList().Count();
 
                     if (MessageHandler.ShowConfirmationMessage(ContainerWindow, StringUtils.FormatString(Labels.PedidoSelection_ConfirmacionCerrarPedidos, itemsToClose, selectedItems.Count()), wait))
                     {
@@ -583,7 +583,7 @@ namespace MileLio.Commons.UI.Busquedas
                             if (p.Selected)
                             {
                                 Facade.CerrarPedido(p.GetSelectionEntityID());
-                                p.EstadoPedido = EstadoPedido.Cerrado;
+                                p.EstadoPedido = Commons.Utils.EstadoPedido.Cerrado;
                                 // Clearing Selected keeps a closed order out of the next bulk
                                 // action.
                                 p.Selected = false;
@@ -717,19 +717,19 @@ namespace MileLio.Commons.UI.Busquedas
             var item = lists.Where(x => x.Item.Content != null && x.Item.Content.Equals(Labels.PedidoSelection_AsignarUsuarioPicking)).First();
             // Assign shows only for Recibido orders without a picking user. Unassign shows only
             // for Recibido orders that have one.
-            item.Item.IsVisible = pedido.EstadoPedido == EstadoPedido.Recibido && pedido.UsuarioPicking.IsNullOrEmpty();
+            item.Item.IsVisible = pedido.EstadoPedido == Commons.Utils.EstadoPedido.Recibido && pedido.UsuarioPicking.IsNullOrEmpty();
 
             var item2 = lists.Where(x => x.Item.Content != null && x.Item.Content.Equals(Labels.PedidoSelection_DesasignarUsuarioPicking)).First();
-            item2.Item.IsVisible = pedido.EstadoPedido == EstadoPedido.Recibido && !pedido.UsuarioPicking.IsNullOrEmpty();
+            item2.Item.IsVisible = pedido.EstadoPedido == Commons.Utils.EstadoPedido.Recibido && !pedido.UsuarioPicking.IsNullOrEmpty();
 
             var item3 = lists.Where(x => x.Item.Content != null && x.Item.Content.Equals(Labels.PedidoSelection_ConfirmarPedido)).First();
             // For users at a branch other than the origin, Confirmar shows only on Pendiente
             // orders and VolverEstadoAnterior only on Enviado ones. With no session branch, or at
             // the origin branch, both are always shown.
-            item3.Item.IsVisible = (App.SessionManager.Sucursal != null && pedido.IDSucursalOrigen != App.SessionManager.Sucursal.ID) ? pedido.EstadoPedido == EstadoPedido.Pendiente : true;
+            item3.Item.IsVisible = (App.SessionManager.Sucursal != null && pedido.IDSucursalOrigen != App.SessionManager.Sucursal.ID) ? pedido.EstadoPedido == Commons.Utils.EstadoPedido.Pendiente : true;
 
             var item4 = lists.Where(x => x.Item.Content != null && x.Item.Content.Equals(Labels.PedidoSelection_VolverEstadoAnterior)).First();
-            item4.Item.IsVisible = (App.SessionManager.Sucursal != null && pedido.IDSucursalOrigen != App.SessionManager.Sucursal.ID) ? pedido.EstadoPedido == EstadoPedido.Enviado : true;
+            item4.Item.IsVisible = (App.SessionManager.Sucursal != null && pedido.IDSucursalOrigen != App.SessionManager.Sucursal.ID) ? pedido.EstadoPedido == Commons.Utils.EstadoPedido.Enviado : true;
         }
 
         public static void PrintPedido(EntityID<Pedido> idPedido, CommonFacade Facade, IIPointApp App, bool throwErrorOnMapeoNotFound, FrameworkElement parent)
@@ -832,7 +832,7 @@ namespace MileLio.Commons.UI.Busquedas
                     // Only orders in these states can be moved to another branch and warehouse.
                     List<EstadoPedido> estadoPermitidos = new List<EstadoPedido>()
                     {
-                         EstadoPedido.Pendiente, EstadoPedido.Enviado, EstadoPedido.Recibido
+                         Commons.Utils.EstadoPedido.Pendiente, Commons.Utils.EstadoPedido.Enviado, Commons.Utils.EstadoPedido.Recibido
                     };
 
                     int itemsToChange = selectedItems.Where(x => estadoPermitidos.Contains(x.EstadoPedido)).ToList().Count();

@@ -230,7 +230,7 @@ namespace MileLio.Commons.UI.Busquedas
             var imageID = entitySelectionData.IDImagen;
             if (!imageID.HasValue) return;
             var buffer = Facade.GetFullSizeImage(imageID.Value);
-            var imageViewer = new Misc.ImageViewer(buffer, null, url : entitySelectionData.ImageURL);
+            var imageViewer = new Misc.ImageViewer(buffer, null, imageUrl: entitySelectionData.ImageURL);
             imageViewer.ShowDialog();
         }
 

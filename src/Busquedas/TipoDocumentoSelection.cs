@@ -31,9 +31,8 @@ namespace MileLio.Commons.UI.Busquedas
         public override List<EntitySelectionData> GetFilteredItems(WaitCursorHelper wait)
         {
             // Every call returns the full list from GetTiposDocumento, not narrowed by any field
-            // of this window. Cast throws InvalidCastException, raised here by ToList, if any item
-            // is not an EntitySelectionData.
-            return Facade.GetTiposDocumento().Cast<EntitySelectionData>().ToList();
+            // of this window.
+            return Facade.GetTiposDocumento().Select(x => CreateDataFromEntity(x)).ToList();
         }
 
         public override EntitySelectionData CreateDataFromEntity(ISTEntity entity)

@@ -27,6 +27,21 @@ namespace MileLio.Commons.UI.Controls
 
         public event SearchButtonClickHandler SearchButtonClick;
 
+        /// <summary>
+        /// Other names of SearchButtonClick and SerachEntityByCode, which some views use.
+        /// </summary>
+        public event SearchButtonClickHandler SearchClick
+        {
+            add { SearchButtonClick += value; }
+            remove { SearchButtonClick -= value; }
+        }
+
+        public event SearchEntityByCodeHandler SearchByCode
+        {
+            add { SerachEntityByCode += value; }
+            remove { SerachEntityByCode -= value; }
+        }
+
         public EntitySelectionEdit()
         {
             ButtonEdit = new ButtonEdit();

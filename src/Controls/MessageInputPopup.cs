@@ -22,13 +22,18 @@ namespace MileLio.Commons.UI.Controls
     {
         public List<MessageInputField> Fields { get; private set; }
 
+        private readonly bool _livianaConManejoErrores;
+
         /// <summary>
         /// When isEditable is false the whole field group is disabled and Accept is disabled. If
         /// cancel is disabled too, Window_Closing refuses every close, so the dialog cannot be
-        /// closed.
+        /// closed. confirmarSolo shows the Accept button alone, unless mostrarBotonCancelar shows
+        /// Cancel too. With livianaConManejoErrores an error while accepting is shown in the error
+        /// line and the popup stays open.
         /// </summary>
-        public MessageInputPopup(string title, string titleTip = null, bool isEditable = true, bool CanCancel = true)
+        public MessageInputPopup(string title, string titleTip = null, bool isEditable = true, bool CanCancel = true, bool confirmarSolo = false, bool mostrarBotonCancelar = false, bool livianaConManejoErrores = false)
         {
+            _livianaConManejoErrores = livianaConManejoErrores;
             Fields = new List<MessageInputField>();
             InitializeComponent();
             LblTitle.Visibility = Visibility.Collapsed;
@@ -51,6 +56,8 @@ namespace MileLio.Commons.UI.Controls
                 BtnCancel.Visibility = Visibility.Collapsed;
             }
 
+            if (confirmarSolo && !mostrarBotonCancelar)
+                BtnCancel.Visibility = Visibility.Collapsed;
 
             ContentLayoutControl.IsEnabled = isEditable;
 
@@ -74,28 +81,28 @@ namespace MileLio.Commons.UI.Controls
         }
 
 
-        public void AddTextField(string name, string tooltip, bool requeido, MaskType? maskType = null, string mask = null, object initialValue = null, bool readOnly = false, EditValueChangingEventHandler editValueChanging = null, EditValueChangedEventHandler editValueChanged = null)
+        public void AddTextField(string name, string tooltip, bool requeido = false, MaskType? maskType = null, string mask = null, object outputValue = null, bool readOnly = false, EditValueChangingEventHandler editValueChanging = null, EditValueChangedEventHandler editValueChanged = null)
         {
-            AddField(name, tooltip, false, false, requeido, maskType, mask, null, null, initialValue, readOnly, editValueChanging: editValueChanging, editValueChanged: editValueChanged);
+            AddField(name, tooltip, false, false, requeido, maskType, mask, null, null, outputValue, readOnly, editValueChanging: editValueChanging, editValueChanged: editValueChanged);
         }
 
         /// <summary>
         /// Unlike the other Add methods, description fields default to not moving on Enter, so
         /// Enter can be typed into a multi-line description.
         /// </summary>
-        public void AddDescripcionField(string name, string tooltip, bool requeido, MaskType? maskType = null, string mask = null, object initialValue = null, bool readOnly = false, EditValueChangingEventHandler editValueChanging = null, EditValueChangedEventHandler editValueChanged = null, bool moveToNextControlOnEnter = false)
+        public void AddDescripcionField(string name, string tooltip = null, bool requeido = false, MaskType? maskType = null, string mask = null, object initialValue = null, bool readOnly = false, EditValueChangingEventHandler editValueChanging = null, EditValueChangedEventHandler editValueChanged = null, bool moveToNextControlOnEnter = false)
         {
             AddField(name, tooltip, true, false, requeido, maskType, mask, null, null, initialValue, readOnly, editValueChanging: editValueChanging, editValueChanged: editValueChanged, moveNextControlOnEnter: moveToNextControlOnEnter);
         }
 
-        public void AddDateField(string name, string tooltip, bool requeido, string mask = null, object initialValue = null, bool readOnly = false, EditValueChangingEventHandler editValueChanging = null, EditValueChangedEventHandler editValueChanged = null)
+        public void AddDateField(string name, string tooltip, bool requeido = false, string mask = null, object initialValue = null, bool readOnly = false, EditValueChangingEventHandler editValueChanging = null, EditValueChangedEventHandler editValueChanged = null)
         {
             // Dates default to day/month/year when no mask is given.
             if (StringUtils.IsNullOrWhiteSpace(mask)) mask = "dd/MM/yyyy";
             AddField(name, tooltip, false, false, requeido, MaskType.DateTime, mask, null, null, initialValue, readOnly, editValueChanging: editValueChanging, editValueChanged: editValueChanged);
         }
 
-        public void AddComboField(string name, string tooltip, bool requeido, IList itemsSource, string displayMember, object initialValue = null, bool readOnly = false, EditValueChangingEventHandler editValueChanging = null, EditValueChangedEventHandler editValueChanged = null)
+        public void AddComboField(string name, string tooltip, bool requeido, IList itemsSource, string displayMember = null, object initialValue = null, bool readOnly = false, EditValueChangingEventHandler editValueChanging = null, EditValueChangedEventHandler editValueChanged = null)
         {
             AddField(name, tooltip, false, false, requeido, null, null, itemsSource, displayMember, initialValue, readOnly, editValueChanging: editValueChanging, editValueChanged: editValueChanged);
         }
@@ -118,7 +125,7 @@ namespace MileLio.Commons.UI.Controls
             AddField(name, tooltip, false, false, requeido, maskType, mask, null, null, initialValue, readOnly, control: control);
         }
 
-        public void AddLabel(string name, string tooltip, string value)
+        public void AddLabel(string name, string tooltip, string value = null)
         {
             // Labels are added as read-only fields, so they render disabled, are skipped for
             // initial focus and return the given text from GetFieldValue.
@@ -406,7 +413,10 @@ namespace MileLio.Commons.UI.Controls
             }
             catch (Exception ex)
             {
-                ExceptionHandler.HandleException(ex, this);
+                if (_livianaConManejoErrores)
+                    SetError(ex.Message);
+                else
+                    ExceptionHandler.HandleException(ex, this);
             }
         }
 

@@ -533,7 +533,7 @@ namespace MileLio.Commons.UI.Ediciones
             {
                 using (var wait = WaitCursor())
                 {
-                    DireccionPopup Pop = new DireccionPopup(ContainerWindow);
+                    DireccionPopup Pop = new DireccionPopup(ContainerWindow, null);
                     if (Pop.ShowWindowDialog(wait) == true)
                     {
                         Actual.Direcciones.Add(Pop.Direccion);

@@ -59,6 +59,8 @@ namespace MileLio.Commons.UI.Interfaces
         void LoadFacturaCompra(Window caller, WaitCursorHelper wait, FacturaCompraSelectionData factData);
         void OpenFacturacioneCommerceDashboard(Window caller, WaitCursorHelper wait, EntityID<TipoDocumento> idtipoDoc, EntityID<Moneda> idmoneda, string ecommerceOrderNumber);
         void LoadOrderEditingOMS(Window caller, WaitCursorHelper wait, OrdenWebSelectionData webOrderData);
+        void LoadOrderEditingOMS(Window caller, WaitCursorHelper wait, OrdenWebSelectionData webOrderData, FacturaSelectionData facturaData);
+        void LoadOrderEditingOMS(Window caller, WaitCursorHelper wait, FacturaSelectionData facturaData);
         void LoadFacturaCompraOrdenParcial(Window caller, WaitCursorHelper wait, List<OrdenEntregaParcialSelectionData> ordenData);
         void OpenConfiguracionSKUEmpresa(Window caller, EntityID<ProductoEmpresa> producto, WaitCursorHelper wait);
         /// <summary>

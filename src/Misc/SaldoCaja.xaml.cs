@@ -176,6 +176,10 @@ namespace MileLio.Commons.UI.Misc
             }
 
             if (Caja != null) BtnSearch_Click(null, null);
+
+            // Hooked once the constructor has chosen the register, so that only the user's change
+            // of branch reloads the registers.
+            CmbSucursal.SelectedIndexChanged += CmbSucursales_SelectedIndxeChanged;
         }
 
         #endregion

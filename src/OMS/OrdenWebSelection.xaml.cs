@@ -28,7 +28,7 @@ namespace MileLio.Commons.UI.OMS
             {
                 // The invoice is attached to the row before editing, so the editor receives the
                 // order together with its Factura.
-                var factura = Facade.GetFactura(new EntityID<Factura>(order.IDFactura));
+                var factura = Facade.GetFactura(new EntityID<Factura>(order.IDFactura.Value));
                 order.Factura = factura;
 
                 App.LoadOrderEditingOMS(ContainerWindow, wc, order, null);

@@ -549,6 +549,16 @@ namespace MileLio.Commons.UI.OMS
             return branches;
         }
 
+        /// <summary>
+        /// The branch chosen for the article with this SKU code, when it still has stock of it.
+        /// </summary>
+        private bool AvailableInBranch(string skuCode, out Sucursal branch)
+        {
+            BranchData selected = ArticleList.Where(x => x.SKUCode == skuCode).Select(x => x.SelectedBranchData).FirstOrDefault(x => x != null && x.AvailableAmount > 0);
+            branch = selected?.Branch;
+            return branch != null;
+        }
+
         private void RemoveEmptyBranchData()
         {
             // The matching rows are copied to a list before removing them, because removing from

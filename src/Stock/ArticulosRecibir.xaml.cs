@@ -4,9 +4,7 @@ using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.UI.Interfaces;
 using MileLio.Commons.UI.Util;
 using MileLio.Commons.Utils;
-using MileLio.Data;
 using MileLio.Entities;
-using MileLio.BL;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -55,10 +53,10 @@ namespace MileLio.Commons.UI.Stock
             // This must follow InitializeComponent, because GridData, showCategories and
             // BarManager exist only after it.
             _SKUHelper = new SKUEmpresaSelectionDataHelper(
-                gridData: this.GridData,
-                showCategories: this.showCategories,
-                barManager: this.BarManager,
-                retrieveSKUEmpresaDelegate: (int idx) =>
+                this.GridData,
+                this.showCategories,
+                this.BarManager,
+                (int idx) =>
                 {
                     // idx indexes the current Articulos list, so it must match the grid rows bound
                     // to that list.

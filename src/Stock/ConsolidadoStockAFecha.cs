@@ -18,7 +18,6 @@ using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Editors.Settings;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.PivotGrid;
-using Entities.Serialization;
 using MileLio.Common.BL;
 using MileLio.Common.BL.Model;
 using MileLio.Common.BL.ParamObjects;

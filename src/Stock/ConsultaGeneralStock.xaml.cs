@@ -11,7 +11,6 @@ using MileLio.Common.BL.Utils;
 using MileLio.Reports.ListadosOperativos;
 using System.Windows;
 using MileLio.Common.BL.Model;
-using MileLio.Common.BL.Exceptions;
 using MileLio.Reports.ListadosOperativos.Adapters;
 using MileLio.Commons.UI.Interfaces;
 using DevExpress.Xpf.Grid;

@@ -116,7 +116,7 @@ namespace MileLio.Commons.UI.Stock
 							{
 								var popup = new MessageInputPopup(Properties.Labels.ImportData_ImportFormat_Title);
 								var fieldName = Properties.Labels.ImportData_ImportFormat_Label;
-								popup.AddComboField(fieldName, null, true, formats);
+								popup.AddComboField(fieldName, null, true, formats, null);
 								if (popup.ShowWindowDialog(waitCursor).GetValueOrDefault())
 								{
 									selectedFormat = (DataImportFormat)popup.GetFieldValue(fieldName);
@@ -199,7 +199,7 @@ namespace MileLio.Commons.UI.Stock
 								// so three lines of 2, 5 and 1 units of one SKU add a single
 								// article with 8.
 								var cantidad = data.Where(x => x.IDSKUEmpresa == sku.ID).SumIfAny(x => x.Cantidad);
-								this.AddArticulo(waitCursor, cantidad, sku);
+								this.AddArticulo(waitCursor, cantidad, sku, false, false);
 							}
 							var idsSKU = skus.Select(x => x.ID).ToList();
 							// Stock is refreshed only for the articles of the imported SKUs, after
@@ -242,7 +242,7 @@ namespace MileLio.Commons.UI.Stock
 							// always finds a line.
 							var cantidad = lineas[sku.ID].Cantidad;
 
-							this.AddArticulo(waitCursor, cantidad, sku);
+							this.AddArticulo(waitCursor, cantidad, sku, false, false);
 						}
 						var idsSKU = skus.Select(x => x.ID).ToList();
 						UpdateStocksActual(this.ListArticulos.Where(x => idsSKU.Contains(x.Linea.IDSKUEmpresa)).ToList(), waitCursor);
@@ -265,7 +265,7 @@ namespace MileLio.Commons.UI.Stock
 					// This needs a customer on the note; with none, the query decides the outcome.
 					var listPedidos = this.Facade.GetUnidadesPendienteCliente(this.Actual.Cliente);
 					foreach (var item in listPedidos)
-						this.AddArticulo(waitCursor, item.CantidadPendiente, item.SKUEmpresa, pedidoID: item.ID);
+						this.AddArticulo(waitCursor, item.CantidadPendiente, item.SKUEmpresa, false, false, item.ID);
 					var idsSKUs = listPedidos.Select(x => x.IDSKUEmpresa).ToList();
 					UpdateStocksActual(this.ListArticulos.Where(x => idsSKUs.Contains(x.Linea.IDSKUEmpresa)).ToList(), waitCursor);
 					this.OnAddArticulo();

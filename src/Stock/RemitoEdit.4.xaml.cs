@@ -75,7 +75,7 @@ namespace MileLio.Commons.UI.Stock {
                     // Once the line limit is reached, the remaining selections are dropped.
                     // Receiving notes are not limited.
                     if (this.Accion != AccionRemito.Recibir && !AllowAddMoreLineasRemito(wait)) break;
-                    AddNewArticulo(skuEmpresa, cant, wait);
+                    AddNewArticulo(skuEmpresa, cant, wait, false);
                 }
                 // Stock is refreshed in one query for all selected SKUs, including duplicates that
                 // were skipped, after the lines exist.
@@ -184,7 +184,7 @@ namespace MileLio.Commons.UI.Stock {
             // The address is not recomputed while the current entity is being raised, to avoid
             // re-entering that update.
             if (!this._IsRaisingActual) UpdateDireccion();
-            if (Actual != null) base.RaiseActualChanged();
+            if (Actual != null) base.RaiseActualChanged(null);
             return true;
         }
 

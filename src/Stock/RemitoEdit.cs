@@ -266,8 +266,8 @@ namespace MileLio.Commons.UI.Stock
                 return ListArticulos[idx].Linea.SKUEmpresa;
             });          
 
-            ((Resources["remitoEditAccionesDiferenciasLabelConverter"] as RemitoEditAccionesDiferenciasLabelConverter).Grid = GrdArticulos);
-            ((Resources["RemitoLineaUbicacionConverter"] as RemitoEditLineaUbicacionConverter).CasoUso = this); 
+            (Resources["remitoEditAccionesDiferenciasLabelConverter"] as RemitoEditAccionesDiferenciasLabelConverter).Grid = GrdArticulos;
+            (Resources["RemitoLineaUbicacionConverter"] as RemitoEditLineaUbicacionConverter).CasoUso = this; 
 
             // The first UpdateEstado call waits until the window has loaded, because controls it
             // touches do not exist earlier; the flag records that this run happened.
@@ -295,9 +295,8 @@ namespace MileLio.Commons.UI.Stock
                 throw new BusinessException("Error al cargar Remito de OMS conectado a la base Local. Vuelva a acceder al Remito desde la consulta de Remitos");
             }
 
-            // Receiving needs the note in Resuelto state, which the message calls ENVIADO, and,
-            // when a session branch exists, that branch must be the destination warehouse's
-            // branch.
+            // Receiving needs the note ENVIADO (Resuelto is the same state) and, when a session
+            // branch exists, that branch must be the destination warehouse's branch.
             if (Accion == Interfaces.AccionRemito.Recibir)
             {
                 if (remito.EstadoRemito != EstadoRemito.Resuelto)

@@ -429,6 +429,16 @@ namespace MileLio.Commons.UI.Stock
             }
         }
 
+        protected override void SaveEntity(WaitCursorHelper wait)
+        {
+            Facade.SaveRemito(Actual, _QueryHelper);
+        }
+
+        protected override void DeleteEntity(WaitCursorHelper wait)
+        {
+            Facade.DeleteObject(Actual, _QueryHelper);
+        }
+
         /// <summary>
         /// Left empty on purpose so Escape does not close the form.
         /// </summary>

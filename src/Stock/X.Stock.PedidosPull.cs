@@ -327,7 +327,7 @@ namespace MileLio.Commons.UI.Stock
                         return;
                     }
 
-                    var vw = new PreviewPedidosPopup(App, pedidosGenerados);
+                    var vw = new PreviewPedidosPopup(App, pedidosGenerados, false);
                     vw.ShowPopup(Application.Current.MainWindow, wait);
                 }
             }

@@ -10,7 +10,7 @@ namespace MileLio.Commons.UI.Util
         /// element has no visual parent (content elements, templates not yet shown), its logical
         /// parent. Element itself is not considered; null when there is none.
         /// </summary>
-        public static T FindAncestor<T>(DependencyObject element) where T : DependencyObject
+        public static T FindAncestor<T>(this DependencyObject element) where T : DependencyObject
         {
             DependencyObject current = element;
             while (current != null)

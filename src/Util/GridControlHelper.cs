@@ -662,7 +662,7 @@ namespace MileLio.Commons.UI.Util
                     {
                         dlg.Filter = "Archivo separado por comas (*.txt,*.csv)|*.txt;*.csv";
 
-                        MessageInputPopup popup = new MessageInputPopup(GridControl_ExportCSV_Separator_Title, showAceptarCancelar: true, separateWords: true);
+                        MessageInputPopup popup = new MessageInputPopup(GridControl_ExportCSV_Separator_Title);
                         string fieldsSeparatorLabel = GridControl_ExportCSV_Separator_Label;
                         string decimalSeparatorLabel = GridControl_ExportCSV_NumberDecimalSeparator_Label;
                         string includeHeadersLabel = GridControl_ExportCSV_IncludeHeaders;
@@ -960,10 +960,10 @@ namespace MileLio.Commons.UI.Util
             var columnHeaderLabel = GridControl_AddUnbountColumn_ColumnHeaderLabel;
             var columnDataTypeLabel = GridControl_AddUnbountColumn_ColumnDataTypeLabel;
 
-            MessageInputPopup popup = new MessageInputPopup(GridControl_AddUnbountColumn_Title, showAceptarCancelar: true, separateWords: true);
-            popup.AddTextField(columnHeaderLabel, isRequired: true, defaultValue: columnHeader);
-            popup.AddComboField(columnDataTypeLabel, isRequired: true,
-                possibleValues: gridControl == null ? GetFieldUnboundColumnTypes() : (IList)GetUnboundColumnTypes());
+            MessageInputPopup popup = new MessageInputPopup(GridControl_AddUnbountColumn_Title);
+            popup.AddTextField(columnHeaderLabel, null, true, null, null, columnHeader);
+            popup.AddComboField(columnDataTypeLabel, null, true,
+                gridControl == null ? GetFieldUnboundColumnTypes() : (IList)GetUnboundColumnTypes());
 
             if (popup.ShowWindowDialog() == true)
             {

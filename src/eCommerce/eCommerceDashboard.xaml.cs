@@ -617,6 +617,21 @@ namespace MileLio.Commons.UI.eCommerce
             imprimirEnvio_ItemClick(sender, null);
         }
 
+        private void TextColumnViewText_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                var orden = ((sender as FrameworkContentElement)?.DataContext as EditGridCellData)?.Row as LogOrdenECommerce;
+                if (orden == null || orden.Etiqueta.IsNullOrWhiteSpace())
+                    return;
+                System.Diagnostics.Process.Start(orden.Etiqueta);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.HandleException(ex, ContainerWindow);
+            }
+        }
+
         private async void ImprimirYFacturar_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             try

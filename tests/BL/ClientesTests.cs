@@ -44,6 +44,7 @@ namespace MileLio.Tests.BL
                 var leido = db.Facade.GetObjectByID<ClienteFinalRetail>(cliente.ID, null, true, x => x.Direcciones, x => x.Fidelizaciones);
                 Assert.Equal("Rivera", leido.Direcciones.Single().Calle);
                 Assert.Equal(d.Empresa.ID, leido.Empresa.ID);
+                Assert.Equal("Rivera", d.Facade.GetClienteRetailByID(cliente.ID).Direcciones.Single().Calle);
                 Assert.Equal(555, d.Facade.GetFidelizacionesCliente(cliente.GetEntityID()).Single().Numero);
             }
         }
@@ -109,6 +110,9 @@ namespace MileLio.Tests.BL
                 Assert.Equal(ana.ID, d.Facade.GetEmpleadosByFilter(null, null, null, null, null, null, cajero.ID, d.Centro.ID).Single().ID);
                 Assert.Equal(beto.ID, d.Facade.GetEmpleadosByFilter(null, null, null, "2", null, null, null, null).Single().ID);
                 Assert.Equal("Vendedor", d.Facade.GetAllTipoEmpleadosHabilitadosParaControlHorario().Single().Nombre);
+                d.Sql("UPDATE Cliente SET ListaNegra = 1 WHERE IDCliente = @id", new { id = beto.ID });
+                Assert.Equal(ana.ID, d.Facade.GetEmpleadosByFilter(null, null, "silva", null, null, null, null, null, false, true).Single().ID);
+                Assert.Equal(2, d.Facade.GetEmpleadosByFilter(null, null, "silva", null, null, null, null, null, true, true).Count);
             }
         }
 

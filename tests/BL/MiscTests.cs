@@ -215,7 +215,7 @@ namespace MileLio.Tests.BL
         }
 
         [Fact]
-        public void Los_bancos_borrados_se_piden_aparte_y_ningun_codigo_outlet_se_decodifica()
+        public void Los_bancos_borrados_se_piden_aparte()
         {
             using (var db = new BaseDeDatosTemporal())
             {
@@ -223,6 +223,22 @@ namespace MileLio.Tests.BL
                 d.Sql("INSERT INTO Banco (Nombre, Borrado) VALUES ('Ruta', 0), ('Antiguo', 1)");
                 Assert.Equal("Ruta", d.Facade.GetBancos(false).Single().Nombre);
                 Assert.Equal(2, d.Facade.GetBancos(true).Count);
+            }
+        }
+
+        [Fact]
+        public void El_codigo_outlet_da_el_precio_y_la_moneda_del_articulo()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                var d = new StockDatos(db);
+                db.Guardar(new Moneda { Codigo = "USD", Simbolo = "U$S" });
+                Assert.Equal(Tuple.Create(1490m, "UYU"), d.Facade.DesencodedCodigoOutlet("UYU1490", "7790001"));
+                Assert.Equal(Tuple.Create(59.9m, "USD"), d.Facade.DesencodedCodigoOutlet(" usd 59,90 ", "7790002"));
+                Assert.Null(d.Facade.DesencodedCodigoOutlet("UYU1490", "0000000"));
+                Assert.Null(d.Facade.DesencodedCodigoOutlet("EUR1490", "7790001"));
+                Assert.Null(d.Facade.DesencodedCodigoOutlet("UYU0", "7790001"));
+                Assert.Null(d.Facade.DesencodedCodigoOutlet("UYU-5", "7790001"));
                 Assert.Null(d.Facade.DesencodedCodigoOutlet("X7K2-9", "7790001"));
             }
         }

@@ -217,6 +217,7 @@ namespace MileLio.Tests.BL
                 var historico = d.Facade.GetVentasPorArticulo(skus, new List<long> { d.Norte.ID }, hoy.AddDays(-7), hoy, CommonFacade.TipoReporteVentas.Historico);
                 Assert.Equal(new[] { 6.0, 1 }, historico.OrderBy(x => x.PrecioVenta).Select(x => x.Unidades));
                 Assert.Empty(d.Facade.GetVentasPorArticulo(skus, new List<long> { d.Centro.ID }, hoy.AddDays(-7), hoy, CommonFacade.TipoReporteVentas.SoloPeriodo));
+                Assert.Equal(7, d.Facade.GetVentasPorArticulo(skus, new List<long> { d.Norte.ID }, null, null, CommonFacade.TipoReporteVentas.SoloPeriodo).Single().Unidades);
             }
         }
 

@@ -126,7 +126,7 @@ namespace MileLio.Commons.UI.OMS.ReservePopups
                 // Only visible rows are passed to the scan, so a filter narrows which lines a
                 // scanned code can match.
                 OMSPickingHelper.ScanArticle(GridControlHelper.GetVisibleRows<OrdenWebLineaSelectionData>(this.MainReserveLineGrid), text);
-                FadeOutOKImage.Begin();
+                ((System.Windows.Media.Animation.Storyboard)AddOKImage.Resources["FadeOutOKImage"]).Begin();
                 RaisePropertyChanged("ReserveLines");
                 this.MainReserveLineGrid.RefreshData();
                 // The box is cleared so the next scan does not append to the previous code.

@@ -204,4 +204,21 @@ namespace DevExpress.Xpf.Bars
     public class BarItemLinkCollection : ObservableCollection<BarItemLinkBase>
     {
     }
+
+    /// <summary>An action on the links of a bar or menu; ItemLinkIndex is where an added item goes among them.</summary>
+    public abstract class BarItemLinkActionBase : FrameworkContentElement
+    {
+        public static readonly DependencyProperty ItemLinkIndexProperty = DependencyProperty.RegisterAttached(
+            "ItemLinkIndex", typeof(int), typeof(BarItemLinkActionBase), new PropertyMetadata(-1));
+
+        public static int GetItemLinkIndex(DependencyObject obj)
+        {
+            return (int)obj.GetValue(ItemLinkIndexProperty);
+        }
+
+        public static void SetItemLinkIndex(DependencyObject obj, int value)
+        {
+            obj.SetValue(ItemLinkIndexProperty, value);
+        }
+    }
 }

@@ -82,6 +82,9 @@ namespace DevExpress.Xpf.Editors
         public static readonly DependencyProperty StyleSettingsProperty = DependencyProperty.Register(
             "StyleSettings", typeof(BaseEditStyleSettings), typeof(LookUpEditBase), new PropertyMetadata(null));
 
+        public static readonly DependencyProperty FilterConditionProperty = DependencyProperty.Register(
+            "FilterCondition", typeof(DevExpress.Data.Filtering.FilterCondition?), typeof(LookUpEditBase), new PropertyMetadata(null));
+
         public static readonly RoutedEvent SelectedIndexChangedEvent = EventManager.RegisterRoutedEvent(
             "SelectedIndexChanged", RoutingStrategy.Direct, typeof(RoutedEventHandler), typeof(LookUpEditBase));
 
@@ -100,6 +103,13 @@ namespace DevExpress.Xpf.Editors
         {
             get { return GetValue(ItemsSourceProperty); }
             set { SetValue(ItemsSourceProperty, value); }
+        }
+
+        /// <summary>How typed text is matched against the items; null is the editor's default (starts with).</summary>
+        public DevExpress.Data.Filtering.FilterCondition? FilterCondition
+        {
+            get { return (DevExpress.Data.Filtering.FilterCondition?)GetValue(FilterConditionProperty); }
+            set { SetValue(FilterConditionProperty, value); }
         }
 
         public string DisplayMember

@@ -166,6 +166,12 @@ namespace DevExpress.Xpf.Editors
             SelectionLength = (Text ?? string.Empty).Length;
         }
 
+        /// <summary>Selects length characters of the text from start.</summary>
+        public void Select(int start, int length)
+        {
+            SelectionLength = length;
+        }
+
         protected override string FormatValue(object value)
         {
             if (MaskUseAsDisplayFormat && !string.IsNullOrEmpty(Mask) && value is IFormattable formattable

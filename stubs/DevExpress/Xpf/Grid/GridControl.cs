@@ -301,6 +301,22 @@ namespace DevExpress.Xpf.Grid
             GroupCount = 0;
         }
 
+        /// <summary>Groups the rows by the column of that field name, after any grouping already set.</summary>
+        public void GroupBy(string fieldName)
+        {
+            var column = Columns[fieldName];
+            if (column == null || column.GroupIndex >= 0)
+                return;
+            column.GroupIndex = GroupCount;
+            GroupCount++;
+        }
+
+        /// <summary>Groups the rows by the column, as GroupBy(fieldName); the stand-in draws no groups, so expandAll changes nothing.</summary>
+        public void GroupBy(GridColumn column, bool expandAll)
+        {
+            GroupBy(column.FieldName);
+        }
+
         public object GetFocusedRow()
         {
             return View == null ? CurrentItem : GetRow(View.FocusedRowHandle);
