@@ -34,6 +34,7 @@ namespace MileLio.Commons.UI.BaseWindows
         private QueryHelper _queryHelper;
         private Window _containerWindow;
         private string _titulo;
+        private string _title;
         private bool _isModified;
         private bool _isModificationControlEnabled = true;
         private bool _loadedOnce;
@@ -165,6 +166,17 @@ namespace MileLio.Commons.UI.BaseWindows
             {
                 _titulo = value;
                 OnTituloChanged(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>The title that the view gives the screen (a Title attribute); it sets Titulo too.</summary>
+        public string Title
+        {
+            get { return _title; }
+            set
+            {
+                _title = value;
+                Titulo = value;
             }
         }
 

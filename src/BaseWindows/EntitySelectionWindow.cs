@@ -148,11 +148,13 @@ namespace MileLio.Commons.UI.BaseWindows
         }
 
         /// <summary>
-        /// The title names the entity type; in None mode the screen only browses, so the title is
-        /// the plain selection one.
+        /// The view's Title when it gives one; else the title names the entity type, and in None
+        /// mode, where the screen only browses, it is the plain selection one.
         /// </summary>
         public virtual string MakeTitle()
         {
+            if (!string.IsNullOrEmpty(Title))
+                return Title;
             if (SelectionMode == SelectionType.None)
                 return Properties.Labels.EntitySelectionWindow_NoneType_Title;
             return string.Format(Properties.Labels.EntitySelectionWindow_Title, typeof(T).Name);

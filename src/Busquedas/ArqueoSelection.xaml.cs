@@ -280,7 +280,7 @@ namespace MileLio.Commons.UI.Busquedas
             if (this.IsForEntregaCaja)
             {
                 ClearFilteredItems();
-                this.EntitySelectionControl.ExpandExpander();
+                this.EntitySelectionControl.ExpandExpander(true);
             }
         }
 

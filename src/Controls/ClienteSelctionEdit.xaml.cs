@@ -491,7 +491,7 @@ namespace MileLio.Commons.UI.Controls
                 {
                     // The word order is reversed, so "Juan Perez" is searched as "Perez Juan".
                     // This step only runs when the text contains a space.
-                    nombreInvertido = Enumerable.Reverse(splitted).Flatten(" ");
+                    nombreInvertido = splitted.Reverse().Flatten(" ");
                     var resultados = Facade.GetClientesRetailByFilters(nombre: nombreInvertido, isActive: true, isBlackListed: false, qHelper: _QueryHelper);
                     if (resultados.Count == 1)
                     {
