@@ -67,20 +67,31 @@ namespace MileLio.Start
         public override PedidoEdit NewPedido(Window caller, bool esOrigen, Sucursal SucursalOrigen, WaitCursorHelper wait)
         {
             var edit = new PedidoEdit(this);
+            edit.Nuevo(esOrigen, SucursalOrigen, wait);
             Attach(edit, caller, wait);
             return edit;
         }
 
         public override void OpenPedido(Pedido pedido, Window caller, bool editable, WaitCursorHelper wait)
         {
-            var edit = new PedidoEdit(this);
+            var edit = new PedidoEdit(this) { IsReadOnly = !editable };
             edit.Select<Pedido>(pedido.ID, wait);
             Attach(edit, caller, wait);
         }
 
         public override void LoadOrderEditingOMS(Window caller, WaitCursorHelper wait, OrdenWebSelectionData ordenWebData)
         {
-            Attach(new OrderEditingOMS(this, ordenWebData.Factura), caller, wait);
+            LoadOrderEditingOMS(caller, wait, ordenWebData.Factura);
+        }
+
+        public override void LoadOrderEditingOMS(Window caller, WaitCursorHelper wait, OrdenWebSelectionData ordenWebData, FacturaSelectionData facturaData)
+        {
+            LoadOrderEditingOMS(caller, wait, facturaData ?? ordenWebData.Factura);
+        }
+
+        public override void LoadOrderEditingOMS(Window caller, WaitCursorHelper wait, FacturaSelectionData facturaData)
+        {
+            Attach(new OrderEditingOMS(this, facturaData), caller, wait);
         }
     }
 }

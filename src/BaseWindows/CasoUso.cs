@@ -406,12 +406,25 @@ namespace MileLio.Commons.UI.BaseWindows
         /// </summary>
         protected bool Save(bool closing, WaitCursorHelper wait)
         {
-            if (!Validate(wait) || !DoSave(closing, wait))
+            if (!Validate(wait))
                 return false;
+
+            _Guardando = true;
+            try
+            {
+                if (!DoSave(closing, wait))
+                    return false;
+            }
+            finally
+            {
+                _Guardando = false;
+            }
 
             IsModified = false;
             return true;
         }
+
+        private bool _Guardando;
 
         protected void Cancel(WaitCursorHelper wait)
         {
@@ -533,7 +546,7 @@ namespace MileLio.Commons.UI.BaseWindows
             if (Closing != null && !e.Cancel)
                 Closing(this, e);
 
-            if (e.Cancel || !IsModified || !IsModificationControlEnabled)
+            if (e.Cancel || !IsModified || !IsModificationControlEnabled || _Guardando)
                 return;
 
             MessageConfirmationResult res = MessageHandler.ShowConfirmationMessageCancel(ContainerWindow, "Hay cambios sin guardar. ¿Desea guardarlos?", wait, "Sí", "No");
