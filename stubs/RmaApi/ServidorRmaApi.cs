@@ -2,13 +2,10 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Text.Json;
-using System.Threading.Tasks;
+using MileLio.Stubs.Comun;
 
 namespace MileLio.Stubs.RmaApi
 {
@@ -21,11 +18,10 @@ namespace MileLio.Stubs.RmaApi
     /// records), GET /estados?soloFinales, POST /estados (IdEstado -1 creates).
     /// A new order takes the first state of stage 0, or "Ingresado" when there is none.
     /// </summary>
-    public sealed class ServidorRmaApi : IDisposable
+    public sealed class ServidorRmaApi : ServidorHttp
     {
         private static readonly JsonSerializerOptions Opciones = new JsonSerializerOptions { PropertyNameCaseInsensitive = true };
 
-        private readonly HttpListener _Listener = new HttpListener();
         private readonly object _Bloqueo = new object();
         private readonly List<Estado> _Estados = new List<Estado>();
         private readonly List<Rma> _Rmas = new List<Rma>();
@@ -33,57 +29,24 @@ namespace MileLio.Stubs.RmaApi
         private long _UltimoRma;
 
         public ServidorRmaApi(int puerto)
+            : base(puerto)
         {
-            Direccion = $"http://localhost:{puerto}/";
-            _Listener.Prefixes.Add(Direccion);
-            _Listener.Start();
-            Task.Run(Atender);
         }
 
-        public string Direccion { get; }
-
-        /// <summary>A port of localhost that no one listens on now.</summary>
-        public static int PuertoLibre()
+        protected override object Fallo(Exception ex)
         {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            var puerto = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return puerto;
+            return Error(ex.Message);
         }
 
-        private async Task Atender()
+        protected override void Responder(HttpListenerContext ctx)
         {
-            while (_Listener.IsListening)
-            {
-                HttpListenerContext ctx;
-                try
-                {
-                    ctx = await _Listener.GetContextAsync();
-                }
-                catch (Exception) when (!_Listener.IsListening)
-                {
-                    return;
-                }
-                catch (HttpListenerException)
-                {
-                    return;
-                }
-                try
-                {
-                    object respuesta;
-                    lock (_Bloqueo)
-                        respuesta = Responder(ctx.Request);
-                    Json(ctx.Response, 200, respuesta);
-                }
-                catch (Exception ex)
-                {
-                    Json(ctx.Response, 500, Error(ex.Message));
-                }
-            }
+            object respuesta;
+            lock (_Bloqueo)
+                respuesta = Respuesta(ctx.Request);
+            Json(ctx.Response, 200, respuesta);
         }
 
-        private object Responder(HttpListenerRequest pedido)
+        private object Respuesta(HttpListenerRequest pedido)
         {
             var partes = pedido.Url.AbsolutePath.Trim('/').Split('/');
             var metodo = pedido.HttpMethod;
@@ -272,8 +235,7 @@ namespace MileLio.Stubs.RmaApi
 
         private static T Leer<T>(HttpListenerRequest pedido)
         {
-            using (var lector = new StreamReader(pedido.InputStream, Encoding.UTF8))
-                return JsonSerializer.Deserialize<T>(lector.ReadToEnd(), Opciones);
+            return JsonSerializer.Deserialize<T>(LeerCuerpo(pedido), Opciones);
         }
 
         private static object Ok(object datos)
@@ -284,22 +246,6 @@ namespace MileLio.Stubs.RmaApi
         private static object Error(string mensaje)
         {
             return new { Success = false, Message = mensaje, Data = (object)null };
-        }
-
-        private static void Json(HttpListenerResponse respuesta, int estado, object cuerpo)
-        {
-            var bytes = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(cuerpo));
-            respuesta.StatusCode = estado;
-            respuesta.ContentType = "application/json";
-            respuesta.ContentLength64 = bytes.Length;
-            respuesta.OutputStream.Write(bytes, 0, bytes.Length);
-            respuesta.Close();
-        }
-
-        public void Dispose()
-        {
-            _Listener.Stop();
-            _Listener.Close();
         }
 
         private class Estado
