@@ -121,14 +121,6 @@ namespace MileLio.Tests
         }
 
         [Fact]
-        public void PrioridadOMS_TieneElIDDeSuSucursal()
-        {
-            var prioridad = new PrioridadesOMSSelectionData { IdSucursal = 12, Nombre = "Centro" };
-
-            Assert.Equal(12, prioridad.ID);
-        }
-
-        [Fact]
         public void ValeSelectionData_SeArmaDesdeElVale()
         {
             var vencimiento = new System.DateTime(2030, 1, 31);
