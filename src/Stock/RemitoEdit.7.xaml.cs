@@ -10,6 +10,7 @@ using MileLio.Commons.UI.Controls;
 using MileLio.Commons.UI.Interfaces;
 using MileLio.Commons.UI.Misc;
 using MileLio.Commons.UI.Properties;
+using MileLio.Commons.UI.Util;
 using MileLio.Commons.Utils;
 using MileLio.Entities;
 using System;
@@ -127,6 +128,39 @@ namespace MileLio.Commons.UI.Stock
         {
             // OnAddArticulo uses this reference to focus the quantity again.
             _cant = sender as DevExpress.Xpf.Editors.TextEdit;
+        }
+
+        private void bRemoveArticulo_ItemClick(object sender, ItemClickEventArgs e)
+        {
+            try
+            {
+                ArticuloRemito articulo = GrdArticulos.GetFocusedItem<ArticuloRemito>();
+                if (articulo == null)
+                    return;
+                ListArticulos.Remove(articulo);
+                Actual.Lineas.Remove(articulo.Linea);
+                this.SetModified(this.GrdArticulos);
+                GrdArticulos.RefreshData();
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.HandleException(ex, this);
+            }
+        }
+
+        private void TxtCantArticulo_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
+        {
+            if (e.Key != System.Windows.Input.Key.Enter)
+                return;
+            try
+            {
+                using (WaitCursorHelper wait = WaitCursor())
+                    AddArticulo(wait);
+            }
+            catch (Exception ex)
+            {
+                ex.HandleException(this);
+            }
         }
         
         private void SetColumnsVisibility()
