@@ -20,19 +20,19 @@ namespace MileLio.Common.BL
         public List<AreaSelectionData> GetAreasByFilters(string codigo, string nombre, QueryHelper queryHelper = null)
         {
             var f = new FiltroSql();
-            YContiene(f, "Codigo", codigo);
-            YContiene(f, "Nombre", nombre);
+            LectorFilas.YContiene(f, "Codigo", codigo);
+            LectorFilas.YContiene(f, "Nombre", nombre);
             using (var ctx = AbrirContexto(queryHelper))
-                return LeerFilas<AreaSelectionData>(ctx, $"SELECT IDArea AS ID, Codigo, Nombre FROM Area WHERE {f.Where} ORDER BY Nombre", f.Parametros);
+                return LectorFilas.Leer<AreaSelectionData>(ctx, $"SELECT IDArea AS ID, Codigo, Nombre FROM Area WHERE {f.Where} ORDER BY Nombre", f.Parametros);
         }
 
         /// <summary>The defects whose text holds <paramref name="falla"/>, with the name of their type.</summary>
         public List<FallaMercaderiaSelectionData> GetFallasByFilters(string falla, QueryHelper queryHelper = null)
         {
             var f = new FiltroSql();
-            YContiene(f, "fm.Falla", falla);
+            LectorFilas.YContiene(f, "fm.Falla", falla);
             using (var ctx = AbrirContexto(queryHelper))
-                return LeerFilas<FallaMercaderiaSelectionData>(ctx, $@"SELECT fm.IDFallaMercaderia AS ID, fm.Falla, tf.Nombre AS Tipo
+                return LectorFilas.Leer<FallaMercaderiaSelectionData>(ctx, $@"SELECT fm.IDFallaMercaderia AS ID, fm.Falla, tf.Nombre AS Tipo
                     FROM FallaMercaderia fm LEFT JOIN TipoFalla tf ON tf.IDTipoFalla = fm.IDTipoFalla
                     WHERE {f.Where} ORDER BY tf.Nombre, fm.Falla", f.Parametros);
         }
@@ -47,17 +47,17 @@ namespace MileLio.Common.BL
                 f.Y($"Codigo LIKE {p} ESCAPE '\\' OR Nombre LIKE {p} ESCAPE '\\'");
             }
             using (var ctx = AbrirContexto(queryHelper))
-                return LeerFilas<TemporadaSelectionData>(ctx, $"SELECT IDTemporada AS ID, Codigo, Nombre FROM Temporada WHERE {f.Where} ORDER BY Codigo", f.Parametros);
+                return LectorFilas.Leer<TemporadaSelectionData>(ctx, $"SELECT IDTemporada AS ID, Codigo, Nombre FROM Temporada WHERE {f.Where} ORDER BY Codigo", f.Parametros);
         }
 
         /// <summary>The promotions of the type whose name holds <paramref name="nombre"/>, of every company.</summary>
         public List<PromocionSelectionData> GetPromocionesByFilters(string nombre, TipoPromocionComision tipo, QueryHelper queryHelper = null)
         {
             var f = new FiltroSql();
-            YContiene(f, "Nombre", nombre);
+            LectorFilas.YContiene(f, "Nombre", nombre);
             f.Y("TipoPromocionComision = " + f.Param(tipo));
             using (var ctx = AbrirContexto(queryHelper))
-                return LeerFilas<PromocionSelectionData>(ctx, $@"SELECT IDPromocion AS ID, Nombre, Descripcion, Habilitada, coalesce(IDEmpresa, 0) AS IDEmpresa, TipoPromocionComision AS Tipo
+                return LectorFilas.Leer<PromocionSelectionData>(ctx, $@"SELECT IDPromocion AS ID, Nombre, Descripcion, Habilitada, coalesce(IDEmpresa, 0) AS IDEmpresa, TipoPromocionComision AS Tipo
                     FROM Promocion WHERE {f.Where} ORDER BY Nombre", f.Parametros);
         }
 
@@ -72,13 +72,13 @@ namespace MileLio.Common.BL
         public List<ProveedorSelectionData> GetProveedoresByFilters(string codigo = null, string nombre = null, string ruc = null, bool filtrarPorEmpresa = true, QueryHelper queryHelper = null)
         {
             var f = new FiltroSql();
-            YContiene(f, "Codigo", codigo);
-            YContiene(f, "Nombre", nombre);
-            YContiene(f, "NumRegImpositivo", ruc);
+            LectorFilas.YContiene(f, "Codigo", codigo);
+            LectorFilas.YContiene(f, "Nombre", nombre);
+            LectorFilas.YContiene(f, "NumRegImpositivo", ruc);
             if (filtrarPorEmpresa && Empresa != null)
                 f.Y("IDEmpresa IS NULL OR IDEmpresa = " + f.Param(Empresa.ID));
             using (var ctx = AbrirContexto(queryHelper))
-                return LeerFilas<ProveedorSelectionData>(ctx, $"SELECT IDProveedor AS ID, Codigo, Nombre, NumRegImpositivo, NroContabilidad FROM Proveedor WHERE {f.Where} ORDER BY Nombre", f.Parametros);
+                return LectorFilas.Leer<ProveedorSelectionData>(ctx, $"SELECT IDProveedor AS ID, Codigo, Nombre, NumRegImpositivo, NroContabilidad FROM Proveedor WHERE {f.Where} ORDER BY Nombre", f.Parametros);
         }
 
         /// <summary>Deletes a supplier that no product, purchase order or issued cheque names.</summary>
@@ -115,22 +115,22 @@ namespace MileLio.Common.BL
         {
             var f = new FiltroSql();
             f.Y("c.Discriminador = 'ClienteMayorista'");
-            YContiene(f, "c.Codigo", codigo);
-            YContiene(f, "c.Nombre", nombre);
+            LectorFilas.YContiene(f, "c.Codigo", codigo);
+            LectorFilas.YContiene(f, "c.Nombre", nombre);
             if (!string.IsNullOrWhiteSpace(telefono))
             {
                 var p = f.Contiene(telefono);
                 f.Y($"c.Telefono1 LIKE {p} ESCAPE '\\' OR c.Telefono2 LIKE {p} ESCAPE '\\'");
             }
-            YContiene(f, "c.NumeroRegistroImpositivo", rucNumero);
-            YContiene(f, "c.EmpresaCliente", empresa);
+            LectorFilas.YContiene(f, "c.NumeroRegistroImpositivo", rucNumero);
+            LectorFilas.YContiene(f, "c.EmpresaCliente", empresa);
             if (!string.IsNullOrWhiteSpace(ciudad))
                 f.Y($@"EXISTS (SELECT 1 FROM DatosEmpresaDireccion dd JOIN Direccion d ON d.IDDireccion = dd.IDDireccion
                     WHERE dd.IDDatosEmpresa = c.IDDatosEmpresa AND d.Ciudad LIKE {f.Contiene(ciudad)} ESCAPE '\')");
             f.YSi(isActive, "c.Borrado = 0");
             f.YSi(!isBlackListed, "c.ListaNegra = 0");
             using (var ctx = AbrirContexto(qHelper))
-                return LeerFilas<ClienteMayoristaSelectionData>(ctx, $@"SELECT c.IDCliente AS ID, c.Codigo, c.Nombre, c.Telefono1, c.Telefono2, c.Email,
+                return LectorFilas.Leer<ClienteMayoristaSelectionData>(ctx, $@"SELECT c.IDCliente AS ID, c.Codigo, c.Nombre, c.Telefono1, c.Telefono2, c.Email,
                         c.EmpresaCliente AS RazonSocial, c.NumeroRegistroImpositivo, c.Borrado, cat.Nombre AS ClasificacionClienteRetail,
                         c.DatosEnvio, c.FechaCreacion, c.CondicionesFacturacion
                     FROM Cliente c LEFT JOIN CategoriaClienteRetail cat ON cat.IDCategoriaClienteRetail = c.IDCategoriaCliente
@@ -142,7 +142,7 @@ namespace MileLio.Common.BL
         {
             using (var ctx = AbrirContexto(queryHelper))
             {
-                var fila = LeerFilas<ClienteMayoristaSelectionData>(ctx, "SELECT IDCliente AS ID, Nombre, Borrado FROM Cliente WHERE IDCliente = @id AND Discriminador = 'ClienteMayorista'", new { id = cliente.ID })
+                var fila = LectorFilas.Leer<ClienteMayoristaSelectionData>(ctx, "SELECT IDCliente AS ID, Nombre, Borrado FROM Cliente WHERE IDCliente = @id AND Discriminador = 'ClienteMayorista'", new { id = cliente.ID })
                     .FirstOrDefault() ?? throw new EntityNotFoundException(typeof(ClienteMayorista), cliente.ID);
                 if (fila.Borrado)
                     throw new BusinessException($"El cliente {fila.Nombre} ya está eliminado.");
@@ -158,7 +158,7 @@ namespace MileLio.Common.BL
         public List<VendedorSelectionData> GetVendedoresSucursalByFilter(string nombreUsuario, string nombreApellido, long? idTipoEmpleado, bool soloActivos, QueryHelper queryHelper = null)
         {
             var f = new FiltroSql();
-            YContiene(f, "u.NombreUsuario", nombreUsuario);
+            LectorFilas.YContiene(f, "u.NombreUsuario", nombreUsuario);
             if (!string.IsNullOrWhiteSpace(nombreApellido))
             {
                 var p = f.Contiene(nombreApellido);
@@ -170,7 +170,7 @@ namespace MileLio.Common.BL
                 f.Y("EXISTS (SELECT 1 FROM SucursalEmpleadosFijos sf WHERE sf.IDCliente = e.IDCliente AND sf.IDSucursal = " + f.Param(Sucursal.ID) + ")");
             f.YSi(soloActivos, "u.Activo = 1 AND e.Borrado = 0");
             using (var ctx = AbrirContexto(queryHelper))
-                return LeerFilas<VendedorSelectionData>(ctx, $@"SELECT u.IDUsuario AS ID, u.NombreUsuario, e.Nombre, e.Apellido, te.Nombre AS TipoEmpleado, e.NumeroEmpleado
+                return LectorFilas.Leer<VendedorSelectionData>(ctx, $@"SELECT u.IDUsuario AS ID, u.NombreUsuario, e.Nombre, e.Apellido, te.Nombre AS TipoEmpleado, e.NumeroEmpleado
                     FROM Usuario u JOIN Cliente e ON e.IDCliente = u.IDEmpleado
                     LEFT JOIN TipoEmpleado te ON te.IDTipoEmpleado = e.IDTipoEmpleado
                     WHERE {f.Where} ORDER BY e.Apellido, e.Nombre", f.Parametros);
@@ -184,8 +184,8 @@ namespace MileLio.Common.BL
         public List<UsuarioSelectionData> GetUsuariosByFilters(string nombre, string nombreUsuario, EntityID<Rol> rol = null, EntityID<Sucursal> sucursal = null, bool soloActivos = false, QueryHelper queryHelper = null)
         {
             var f = new FiltroSql();
-            YContiene(f, "u.Nombre", nombre);
-            YContiene(f, "u.NombreUsuario", nombreUsuario);
+            LectorFilas.YContiene(f, "u.Nombre", nombre);
+            LectorFilas.YContiene(f, "u.NombreUsuario", nombreUsuario);
             f.YSi(soloActivos, "u.Activo = 1");
             if (rol != null || sucursal != null)
             {
@@ -204,20 +204,13 @@ namespace MileLio.Common.BL
                 f.Y($"EXISTS (SELECT 1 FROM UsuarioRol ur WHERE {condicion})");
             }
             using (var ctx = AbrirContexto(queryHelper))
-                return LeerFilas<UsuarioSelectionData>(ctx, $"SELECT u.IDUsuario AS ID, u.NombreUsuario, u.Nombre FROM Usuario u WHERE {f.Where} ORDER BY u.NombreUsuario", f.Parametros);
+                return LectorFilas.Leer<UsuarioSelectionData>(ctx, $"SELECT u.IDUsuario AS ID, u.NombreUsuario, u.Nombre FROM Usuario u WHERE {f.Where} ORDER BY u.NombreUsuario", f.Parametros);
         }
 
         /// <summary>The branches by code and name, of the company when given; the deleted ones only with incluirBorradas.</summary>
         public List<SucursalSelectionData> GetSucursalesByFilters(string codigo, string nombre, EntityID<Empresa> empresa, bool incluirBorradas, QueryHelper queryHelper = null)
         {
-            var f = new FiltroSql();
-            YContiene(f, "Codigo", codigo);
-            YContiene(f, "Nombre", nombre);
-            if (empresa != null)
-                f.Y("IDEmpresa = " + f.Param(empresa.ID));
-            f.YSi(!incluirBorradas, "Borrado = 0");
-            using (var ctx = AbrirContexto(queryHelper))
-                return LeerFilas<SucursalSelectionData>(ctx, $"SELECT IDSucursal AS ID, Nombre FROM Sucursal WHERE {f.Where} ORDER BY Nombre", f.Parametros);
+            return SearchSucursales(codigo, nombre, empresa, null, incluirBorradas, false, queryHelper);
         }
 
         #endregion
@@ -272,8 +265,8 @@ namespace MileLio.Common.BL
         public List<CarpetaImportacion> GetCarpetasDeImportacionByFilter(string numeroCarpeta, string descripcion, string estado, QueryHelper queryHelper)
         {
             var f = new FiltroSql();
-            YContiene(f, "NumeroCarpeta", numeroCarpeta);
-            YContiene(f, "Descripcion", descripcion);
+            LectorFilas.YContiene(f, "NumeroCarpeta", numeroCarpeta);
+            LectorFilas.YContiene(f, "Descripcion", descripcion);
             if (!string.IsNullOrWhiteSpace(estado))
                 f.Y("Estado = " + f.Param(estado));
             using (var ctx = AbrirContexto(queryHelper))
@@ -306,22 +299,6 @@ namespace MileLio.Common.BL
                     throw new BusinessException($"La carpeta {c.NumeroCarpeta} no se pasó a contabilidad.");
                 ctx.Ejecutar("UPDATE CarpetaImportacion SET FechaPasajeContabilidad = NULL WHERE IDCarpetaImportacion = @id", new { id = carpeta.ID });
             }
-        }
-
-        #endregion
-
-        #region Helpers
-
-        /// <summary>Adds "campo holds texto" to the filter, unless the text is empty.</summary>
-        private static void YContiene(FiltroSql f, string campo, string texto)
-        {
-            if (!string.IsNullOrWhiteSpace(texto))
-                f.Y($"{campo} LIKE {f.Contiene(texto)} ESCAPE '\\'");
-        }
-
-        private static List<T> LeerFilas<T>(Contexto ctx, string sql, object parametros) where T : new()
-        {
-            return LectorFilas.Leer<T>(ctx, sql, parametros);
         }
 
         #endregion

@@ -297,7 +297,7 @@ namespace MileLio.Common.BL
 
         private static List<ArqueoCajaSelectionData> Arqueos(Contexto ctx, FiltroSql f)
         {
-            var arqueos = LeerFilas<ArqueoCajaSelectionData>(ctx, $"{SqlArqueos} WHERE {f.Where} ORDER BY s.Nombre, a.Fecha, a.IDArqueoCaja", f.Parametros);
+            var arqueos = LectorFilas.Leer<ArqueoCajaSelectionData>(ctx, $"{SqlArqueos} WHERE {f.Where} ORDER BY s.Nombre, a.Fecha, a.IDArqueoCaja", f.Parametros);
             var valores = new Dictionary<long, List<ArqueoCajaValorSelectionData>>();
             var fv = new FiltroSql();
             var sql = $@"SELECT v.IDArqueoCaja, v.IDArqueoValorCaja, v.tTipoValorArqueo, m.Nombre, t.Nombre, t.TipoMPago, v.Nombre, v.MontoTeorico, v.MontoReal
@@ -331,11 +331,10 @@ namespace MileLio.Common.BL
             var apertura = cierre.IDAperturaCaja.HasValue ? ctx.Escalar("SELECT Fecha FROM ArqueoCaja WHERE IDArqueoCaja = @id", new { id = cierre.IDAperturaCaja.Value }) : null;
             return new CierreCajaDatos
             {
-                IDArqueoCaja = cierre.ID,
                 Sucursal = cierre.NombreSucursal,
                 Caja = cierre.NombreCaja,
                 Usuario = cierre.NombreUsuario,
-                SerieNumero = string.IsNullOrEmpty(cierre.SerieInterna) ? cierre.NumeroInterno.ToString(CultureInfo.InvariantCulture) : cierre.SerieInterna + "-" + cierre.NumeroInterno,
+                SerieNumero = NumeroDocumento(cierre.SerieInterna, cierre.NumeroInterno),
                 FechaApertura = (DateTime?)ConversorValores.Leer(apertura, typeof(DateTime?)),
                 FechaCierre = cierre.Fecha,
                 TotalVentasML = cierre.TotalVentasML,
@@ -367,9 +366,8 @@ namespace MileLio.Common.BL
                 f.Y("a.IDUsuarioAutorizaSistema = " + f.Param(idUsuarioAutorizaSistema.Value));
             if (estado.HasValue)
                 f.Y("a.EstadoAuditoria = " + f.Param(estado.Value));
-            const string nombre = "CASE WHEN {0}.IDCliente IS NULL THEN NULL ELSE trim(coalesce({0}.Nombre, '') || ' ' || coalesce({0}.Apellido, '')) END";
             var sql = $@"SELECT a.IDAutorizacion AS ID, a.Entidad AS Entity, a.IDEntidad AS EntityID, a.Fecha,
-                    {string.Format(nombre, "e1")} AS UsuarioAutorizaAccion, {string.Format(nombre, "e2")} AS UsuarioAutorizaSistema,
+                    {string.Format(NombreCliente, "e1")} AS UsuarioAutorizaAccion, {string.Format(NombreCliente, "e2")} AS UsuarioAutorizaSistema,
                     a.TextoAutorizacion, a.TextoAutorizacionUsuario, CASE WHEN p.IDPOS IS NULL THEN NULL ELSE coalesce(s.Nombre, '') END AS Sucursal,
                     p.Numero AS POSNumero, a.EstadoAuditoria AS EstadoAuditoriaAutorizacion, a.ComentariosAuditoria, ua.NombreUsuario AS NombreUsuarioAuditoria
                 FROM Autorizacion a
@@ -379,7 +377,7 @@ namespace MileLio.Common.BL
                 LEFT JOIN Usuario ua ON ua.IDUsuario = a.IDUsuarioAuditoria
                 WHERE {f.Where} ORDER BY a.Fecha DESC, a.IDAutorizacion DESC";
             using (var ctx = AbrirContexto(queryHelper))
-                return LeerFilas<AutorizacionSelectionData>(ctx, sql, f.Parametros);
+                return LectorFilas.Leer<AutorizacionSelectionData>(ctx, sql, f.Parametros);
         }
 
         /// <summary>Gives the authorization another audit state (not the one it has), with the comments and the auditor.</summary>
@@ -417,7 +415,7 @@ namespace MileLio.Common.BL
             if (cliente != null)
                 f.Y("fa.IDCliente = " + f.Param(cliente.ID));
             using (var ctx = AbrirContexto(queryHelper))
-                return LeerFilas<ChequeRecibidoSelectionData>(ctx, $@"SELECT mp.IDFacturaMedioPago AS ID, fa.Fecha, trim(coalesce(c.Nombre, '') || ' ' || coalesce(c.Apellido, '')) AS Cliente,
+                return LectorFilas.Leer<ChequeRecibidoSelectionData>(ctx, $@"SELECT mp.IDFacturaMedioPago AS ID, fa.Fecha, trim(coalesce(c.Nombre, '') || ' ' || coalesce(c.Apellido, '')) AS Cliente,
                         mp.NumeroCheque, b.Nombre AS Banco, mp.FechaVencimiento, m.Simbolo AS MonedaSimbolo, mp.Importe
                     FROM FacturaMedioPago mp JOIN Factura fa ON fa.IDFactura = mp.IDFactura
                     LEFT JOIN ArqueoCaja a ON a.IDArqueoCaja = fa.IDArqueoCaja LEFT JOIN Cliente c ON c.IDCliente = fa.IDCliente
@@ -446,7 +444,7 @@ namespace MileLio.Common.BL
             if (banco != null)
                 f.Y("ch.IDBanco = " + f.Param(banco.ID));
             f.Y("ch.FechaEmision >= " + f.Param(fechaDesde.Date)).Y("ch.FechaEmision < " + f.Param(fechaHasta.Date.AddDays(1)));
-            YContiene(f, "ch.PagueseA", pagueseA);
+            LectorFilas.YContiene(f, "ch.PagueseA", pagueseA);
             if (importeDesde.HasValue)
                 f.Y("ch.Importe >= " + f.Param(importeDesde.Value));
             if (importeHasta.HasValue)
@@ -454,7 +452,7 @@ namespace MileLio.Common.BL
             if (estado.HasValue)
                 f.Y("ch.Estado = " + f.Param(estado.Value));
             using (var ctx = AbrirContexto(queryHelper))
-                return LeerFilas<ChequeEmitidoSelectionData>(ctx, $@"SELECT ch.IDChequeEmitido AS ID, ch.FechaPagoDiferido, ch.PagueseA, m.Codigo AS MonedaCod, ch.Importe, ch.Numero,
+                return LectorFilas.Leer<ChequeEmitidoSelectionData>(ctx, $@"SELECT ch.IDChequeEmitido AS ID, ch.FechaPagoDiferido, ch.PagueseA, m.Codigo AS MonedaCod, ch.Importe, ch.Numero,
                         ch.Serie, b.Nombre AS BancoNombre, ch.Estado, ch.FechaEmision, ch.FechaImpresion, p.Nombre AS Proveedor, ch.IngresoManual,
                         m.Simbolo AS MonedaSimbolo, ch.IDMoneda, ch.IDBanco, ch.IDProveedor
                     FROM ChequeEmitido ch LEFT JOIN Moneda m ON m.IDMoneda = ch.IDMoneda LEFT JOIN Banco b ON b.IDBanco = ch.IDBanco
@@ -516,7 +514,7 @@ namespace MileLio.Common.BL
                 {
                     foreach (var id in idsCheques.Distinct())
                     {
-                        var cheque = LeerFilas<ChequeEmitidoSelectionData>(ctx, "SELECT IDChequeEmitido AS ID, Serie, Numero, FechaImpresion FROM ChequeEmitido WHERE IDChequeEmitido = @id", new { id })
+                        var cheque = LectorFilas.Leer<ChequeEmitidoSelectionData>(ctx, "SELECT IDChequeEmitido AS ID, Serie, Numero, FechaImpresion FROM ChequeEmitido WHERE IDChequeEmitido = @id", new { id })
                             .FirstOrDefault() ?? throw new EntityNotFoundException(typeof(ChequeEmitido), id);
                         if (fechaImpresion.HasValue && cheque.FechaImpresion.HasValue)
                             throw new BusinessException($"El cheque {cheque.SerieNumero} ya está impreso.");

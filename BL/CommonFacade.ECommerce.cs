@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using MileLio.Common.BL.Model;
 using MileLio.Common.BL.Utils;
 using MileLio.Commons.Exceptions;
-using MileLio.Commons.Interfaces;
 using MileLio.Commons.Properties;
 using MileLio.Commons.Utils;
 using MileLio.Entities;
@@ -41,23 +40,8 @@ namespace MileLio.Common.BL
             using (var ctx = AbrirContexto(queryHelper))
             {
                 var f = FiltroLogECommerce(fechaDesde, fechaHasta, estado, logReference, estadoOms, dataAreaId, interfaz, integracionExterna);
-                var entradas = new List<LogOrdenECommerce>();
-                using (var cmd = ctx.Comando($@"SELECT l.IdOrden, l.IdDocumento, l.LogDate, l.Estado, l.Interfaz, l.WebOrigen, l.Alias, l.Etiqueta
-                    FROM LogOrdenECommerce l WHERE {f.Where} ORDER BY l.LogDate DESC, l.IDLogOrdenECommerce DESC", f.Parametros))
-                using (var r = cmd.ExecuteReader())
-                    while (r.Read())
-                        entradas.Add(new LogOrdenECommerce
-                        {
-                            IdOrden = r.GetString(0),
-                            IdDocumento = r.IsDBNull(1) ? (long?)null : r.GetInt64(1),
-                            LogDate = (DateTime)ConversorValores.Leer(r.GetValue(2), typeof(DateTime)),
-                            Estado = r.IsDBNull(3) ? null : r.GetString(3),
-                            Interfaz = r.IsDBNull(4) ? null : r.GetString(4),
-                            WebOrigen = r.IsDBNull(5) ? null : r.GetString(5),
-                            Alias = r.IsDBNull(6) ? null : r.GetString(6),
-                            Etiqueta = r.IsDBNull(7) ? null : r.GetString(7),
-                        });
-                return entradas;
+                return LectorFilas.Leer<LogOrdenECommerce>(ctx, $@"SELECT l.IdOrden, l.IdDocumento, l.LogDate, l.Estado, l.Interfaz, l.WebOrigen, l.Alias, l.Etiqueta
+                    FROM LogOrdenECommerce l WHERE {f.Where} ORDER BY l.LogDate DESC, l.IDLogOrdenECommerce DESC", f.Parametros);
             }
         }
 
@@ -210,7 +194,7 @@ namespace MileLio.Common.BL
         /// <summary>The document type of the web sales' invoices (parameter TIPO_DOCUMENTO_FACTURA_WEB).</summary>
         public EntityID<TipoDocumento> GetTipoDocumentoWeb(QueryHelper queryHelper = null)
         {
-            var id = ValorParametroSesion(ParametrosCodes.TIPO_DOCUMENTO_FACTURA_WEB, "el tipo de documento de las facturas web", queryHelper);
+            var id = ValorParametroSesion(ParametrosCodes.TIPO_DOCUMENTO_FACTURA_WEB, "el tipo de documento de las facturas web");
             if (!long.TryParse(id.Trim(), out var idTipo) || GetEmptyObjectByID<TipoDocumento>(idTipo, queryHelper) == null)
                 throw new BusinessException($"El tipo de documento de las facturas web ({id}) no existe.");
             return new EntityID<TipoDocumento>(idTipo);
@@ -223,13 +207,13 @@ namespace MileLio.Common.BL
         /// <summary>The client code of the company before the e-commerce services (parameter WS_CLIENT_CODE).</summary>
         public string GetWSClientCode(QueryHelper queryHelper = null)
         {
-            return ValorParametroSesion(ParametrosCodes.WS_CLIENT_CODE, "el código de cliente de los servicios de e-commerce", queryHelper);
+            return ValorParametroSesion(ParametrosCodes.WS_CLIENT_CODE, "el código de cliente de los servicios de e-commerce");
         }
 
         /// <summary>The address that gives the token to download MercadoLibre's labels (parameter URL_TOKEN_ETIQUETAS_ML).</summary>
         public string GetEtiquetasMLTokenUrl(QueryHelper queryHelper = null)
         {
-            return ValorParametroSesion(ParametrosCodes.URL_TOKEN_ETIQUETAS_ML, "la dirección del token de las etiquetas de MercadoLibre", queryHelper);
+            return ValorParametroSesion(ParametrosCodes.URL_TOKEN_ETIQUETAS_ML, "la dirección del token de las etiquetas de MercadoLibre");
         }
 
         /// <summary>
@@ -241,7 +225,7 @@ namespace MileLio.Common.BL
         /// </summary>
         public async Task<ApiResponseRMA<ResponseRMA>> ObtenerEtiquetasDesdeLaApiDeColectoresAsync(IEnumerable<object> listadoOrdenes, string webOrigen, QueryHelper queryHelper = null)
         {
-            var url = ValorParametroSesion(ParametrosCodes.URL_API_COLECTORES, "la dirección de la API de colectores", queryHelper).Trim().TrimEnd('/') + "/etiquetas";
+            var url = ValorParametroSesion(ParametrosCodes.URL_API_COLECTORES, "la dirección de la API de colectores").Trim().TrimEnd('/') + "/etiquetas";
             var pedido = JsonConvert.SerializeObject(new { WebOrigen = webOrigen, Ordenes = listadoOrdenes ?? Enumerable.Empty<object>() });
             JObject respuesta;
             try
@@ -301,9 +285,9 @@ namespace MileLio.Common.BL
         }
 
         /// <summary>The value of the parameter for the session's branch (or company); a BusinessException naming it when it is not set.</summary>
-        private string ValorParametroSesion(string codigo, string descripcion, QueryHelper queryHelper)
+        private string ValorParametroSesion(string codigo, string descripcion)
         {
-            var valor = GetValorParametro((ISTEntity)Sucursal ?? Empresa, codigo, false, queryHelper)?.Valor;
+            var valor = ValorParametroSesion(codigo);
             if (string.IsNullOrWhiteSpace(valor))
                 throw new BusinessException($"No está configurado {descripcion} (parámetro {codigo}).");
             return valor;

@@ -136,8 +136,7 @@ namespace MileLio.Common.BL
         public List<FacturaCompraSelectionData> GetFacturaCompra(EntityID<FacturaCompra> facturaCompra, QueryHelper queryHelper = null)
         {
             using (var ctx = AbrirContexto(queryHelper))
-                return LectorFilas.Leer<FacturaCompraSelectionData>(ctx, @"SELECT fc.IDFacturaCompra AS ID, fc.Fecha, fc.Serie, fc.Numero, p.Nombre AS Proveedor, fc.Moneda, fc.Total
-                    FROM FacturaCompra fc LEFT JOIN Proveedor p ON p.IDProveedor = fc.IDProveedor WHERE fc.IDFacturaCompra = @id", new { id = facturaCompra.ID });
+                return LectorFilas.Leer<FacturaCompraSelectionData>(ctx, SqlFacturasCompra + " WHERE fc.IDFacturaCompra = @id", new { id = facturaCompra.ID });
         }
 
         /// <summary>

@@ -71,8 +71,7 @@ namespace MileLio.Common.BL
                             OR EXISTS (SELECT 1 FROM OrdenWebLinea l WHERE l.IDOrdenWeb = o.IDOrdenWeb AND coalesce(l.IDSucursalOrigen, {f.Param(IDParametroOMS(ctx, ParametroOMSAbastecimiento))}) = {s})
                             OR EXISTS (SELECT 1 FROM Remito r JOIN Deposito d ON d.IDDeposito = r.IDDepositoOrigen WHERE r.IDOrdenWeb = o.IDOrdenWeb AND d.IDSucursal = {s})");
                 }
-                if (!string.IsNullOrWhiteSpace(despachante))
-                    f.Y($"o.Despachante LIKE {f.Contiene(despachante)} ESCAPE '\\'");
+                LectorFilas.YContiene(f, "o.Despachante", despachante);
                 if (!incluirFinalizadas)
                     f.Y($"o.Estado NOT IN ({f.Lista(new[] { OrdenWebEstado.Despachada, OrdenWebEstado.Cancelada })})");
 
@@ -170,20 +169,10 @@ namespace MileLio.Common.BL
             using (var ctx = AbrirContexto(queryHelper))
             {
                 ExigirOrdenWeb(ctx, ordenWeb.ID);
-                var estados = new List<OrdenWebEstadoLineasDTO>();
-                using (var cmd = ctx.Comando(@"SELECT coalesce(l.IDSucursalOrigen, @abastecimiento), r.IDRemito, r.EstadoRemito
+                return LectorFilas.Leer<OrdenWebEstadoLineasDTO>(ctx, @"SELECT coalesce(l.IDSucursalOrigen, @abastecimiento) AS IDSucursalOrigen, r.IDRemito, r.EstadoRemito
                     FROM OrdenWebLinea l LEFT JOIN Remito r ON r.IDRemito = l.IDRemito
                     WHERE l.IDOrdenWeb = @id ORDER BY l.IDOrdenWebLinea",
-                    new { id = ordenWeb.ID, abastecimiento = IDParametroOMS(ctx, ParametroOMSAbastecimiento) }))
-                using (var r = cmd.ExecuteReader())
-                    while (r.Read())
-                        estados.Add(new OrdenWebEstadoLineasDTO
-                        {
-                            IDSucursalOrigen = r.IsDBNull(0) ? 0 : r.GetInt64(0),
-                            IDRemito = r.IsDBNull(1) ? 0 : r.GetInt64(1),
-                            EstadoRemito = r.IsDBNull(2) ? EstadoRemito.NODEFINIDO : (EstadoRemito)r.GetInt64(2),
-                        });
-                return estados;
+                    new { id = ordenWeb.ID, abastecimiento = IDParametroOMS(ctx, ParametroOMSAbastecimiento) });
             }
         }
 
@@ -329,10 +318,7 @@ namespace MileLio.Common.BL
             {
                 var sucursales = GetBranchesPriorities(queryHelper).Select(x => x.IdSucursal).ToList();
                 if (sucursales.Count == 0)
-                    using (var cmd = ctx.Comando("SELECT IDSucursal FROM Sucursal WHERE Borrado = 0 ORDER BY IDSucursal"))
-                    using (var r = cmd.ExecuteReader())
-                        while (r.Read())
-                            sucursales.Add(r.GetInt64(0));
+                    sucursales = IDsDe(ctx, "SELECT IDSucursal FROM Sucursal WHERE Borrado = 0 ORDER BY IDSucursal", null);
                 var skus = (skusEmpresa ?? new List<long>()).Distinct().Select(id => new SKUEmpresaSelectionData { ID = id }).ToList();
                 var filas = GetConsultaStockSKUsEmpresa(skus, sucursales, false, queryHelper: queryHelper);
                 filas.ForEach(x => x.SKUEmpresaData = null);
@@ -366,13 +352,8 @@ namespace MileLio.Common.BL
         {
             using (var ctx = AbrirContexto(queryHelper))
             {
-                var prioridades = new List<PrioridadesOMSSelectionData>();
-                using (var cmd = ctx.Comando(@"SELECT p.IDSucursal, s.Nombre, p.Prioridad FROM PrioridadSucursalOMS p JOIN Sucursal s ON s.IDSucursal = p.IDSucursal
-                    WHERE s.Borrado = 0 ORDER BY p.Prioridad, p.IDSucursal"))
-                using (var r = cmd.ExecuteReader())
-                    while (r.Read())
-                        prioridades.Add(new PrioridadesOMSSelectionData { IdSucursal = r.GetInt64(0), Nombre = r.IsDBNull(1) ? null : r.GetString(1), Prioridad = (int)r.GetInt64(2) });
-                return prioridades;
+                return LectorFilas.Leer<PrioridadesOMSSelectionData>(ctx, @"SELECT p.IDSucursal AS IdSucursal, s.Nombre, p.Prioridad FROM PrioridadSucursalOMS p
+                    JOIN Sucursal s ON s.IDSucursal = p.IDSucursal WHERE s.Borrado = 0 ORDER BY p.Prioridad, p.IDSucursal");
             }
         }
 
@@ -541,21 +522,14 @@ namespace MileLio.Common.BL
             using (var ctx = AbrirContexto(queryHelper))
             {
                 var f = new FiltroSql();
-                if (!string.IsNullOrWhiteSpace(codigo))
-                    f.Y($"Codigo LIKE {f.Contiene(codigo)} ESCAPE '\\'");
-                if (!string.IsNullOrWhiteSpace(nombre))
-                    f.Y($"Nombre LIKE {f.Contiene(nombre)} ESCAPE '\\'");
+                LectorFilas.YContiene(f, "Codigo", codigo);
+                LectorFilas.YContiene(f, "Nombre", nombre);
                 if (empresa != null)
                     f.Y("IDEmpresa = " + f.Param(empresa.ID));
                 if (tipoSucursal.HasValue)
                     f.Y("TipoSucursal = " + f.Param(tipoSucursal.Value));
                 f.YSi(!incluirBorradas, "Borrado = 0").YSi(soloConsignacion, "EsConsignacion = 1");
-                var sucursales = new List<SucursalSelectionData>();
-                using (var cmd = ctx.Comando($"SELECT IDSucursal, Nombre FROM Sucursal WHERE {f.Where} ORDER BY Nombre, IDSucursal", f.Parametros))
-                using (var r = cmd.ExecuteReader())
-                    while (r.Read())
-                        sucursales.Add(new SucursalSelectionData { ID = r.GetInt64(0), Nombre = r.IsDBNull(1) ? null : r.GetString(1) });
-                return sucursales;
+                return LectorFilas.Leer<SucursalSelectionData>(ctx, $"SELECT IDSucursal AS ID, Nombre FROM Sucursal WHERE {f.Where} ORDER BY Nombre, IDSucursal", f.Parametros);
             }
         }
 
@@ -582,37 +556,22 @@ namespace MileLio.Common.BL
                     var texto = f.Contiene(nombre);
                     f.Y($"Nombre LIKE {texto} ESCAPE '\\' OR (Nombre || ' ' || coalesce(Apellido, '')) LIKE {texto} ESCAPE '\\'");
                 }
-                if (!string.IsNullOrWhiteSpace(apellido))
-                    f.Y($"Apellido LIKE {f.Contiene(apellido)} ESCAPE '\\'");
+                LectorFilas.YContiene(f, "Apellido", apellido);
                 if (!string.IsNullOrWhiteSpace(documento))
                     f.Y($"{documentoNormalizado} = {f.Param(SoloDocumento(documento))}");
                 if (!string.IsNullOrWhiteSpace(ci))
                     f.Y($"{documentoNormalizado} LIKE {f.Param(SoloDocumento(ci).Replace("%", "").Replace("_", "") + "%")}");
                 if (!string.IsNullOrWhiteSpace(razonSocial))
                     f.Y($"EmpresaCliente LIKE {f.Contiene(razonSocial)} ESCAPE '\\' OR replace(coalesce(NumeroRegistroImpositivo, ''), ' ', '') = {f.Param(razonSocial.Replace(" ", ""))}");
-                if (!string.IsNullOrWhiteSpace(email))
-                    f.Y($"Email LIKE {f.Contiene(email)} ESCAPE '\\'");
+                LectorFilas.YContiene(f, "Email", email);
                 if (isActive.HasValue)
                     f.Y("Borrado = " + f.Param(!isActive.Value));
                 if (isBlackListed.HasValue)
                     f.Y("ListaNegra = " + f.Param(isBlackListed.Value));
                 if (id.HasValue)
                     f.Y("IDCliente = " + f.Param(id.Value));
-                var clientes = new List<ClienteFinalRetailSelectionData>();
-                using (var cmd = ctx.Comando($@"SELECT IDCliente, Nombre, Apellido, DocumentoIdentidad, Celular, Email FROM Cliente
-                    WHERE {f.Where} ORDER BY Apellido, Nombre, IDCliente", f.Parametros))
-                using (var r = cmd.ExecuteReader())
-                    while (r.Read())
-                        clientes.Add(new ClienteFinalRetailSelectionData
-                        {
-                            ID = r.GetInt64(0),
-                            Nombre = r.IsDBNull(1) ? null : r.GetString(1),
-                            Apellido = r.IsDBNull(2) ? null : r.GetString(2),
-                            DocumentoIdentidad = r.IsDBNull(3) ? null : r.GetString(3),
-                            Celular = r.IsDBNull(4) ? null : r.GetString(4),
-                            Email = r.IsDBNull(5) ? null : r.GetString(5),
-                        });
-                return clientes;
+                return LectorFilas.Leer<ClienteFinalRetailSelectionData>(ctx, $@"SELECT IDCliente AS ID, Nombre, Apellido, DocumentoIdentidad, Celular, Email FROM Cliente
+                    WHERE {f.Where} ORDER BY Apellido, Nombre, IDCliente", f.Parametros);
             }
         }
 

@@ -282,6 +282,9 @@ namespace MileLio.Common.BL
                     WHERE {f.Where} ORDER BY r.Fecha DESC, r.IDRecibo DESC", f.Parametros);
         }
 
+        private const string SqlFacturasCompra = @"SELECT fc.IDFacturaCompra AS ID, fc.Fecha, fc.Serie, fc.Numero, p.Nombre AS Proveedor, fc.Moneda, fc.Total
+            FROM FacturaCompra fc LEFT JOIN Proveedor p ON p.IDProveedor = fc.IDProveedor";
+
         /// <summary>
         /// The purchase invoices whose supplier's name holds the text, between the days (both
         /// whole) when given, newest first. With a register session (its opening count), only
@@ -304,9 +307,7 @@ namespace MileLio.Common.BL
                 f.Y($"fc.Fecha <= coalesce((SELECT max(Fecha) FROM ArqueoCaja WHERE IDAperturaCaja = {a}), '9999')");
             }
             using (var ctx = AbrirContexto(queryHelper))
-                return LectorFilas.Leer<FacturaCompraSelectionData>(ctx, $@"SELECT fc.IDFacturaCompra AS ID, fc.Fecha, fc.Serie, fc.Numero, p.Nombre AS Proveedor, fc.Moneda, fc.Total
-                    FROM FacturaCompra fc LEFT JOIN Proveedor p ON p.IDProveedor = fc.IDProveedor
-                    WHERE {f.Where} ORDER BY fc.Fecha DESC, fc.IDFacturaCompra DESC", f.Parametros);
+                return LectorFilas.Leer<FacturaCompraSelectionData>(ctx, $"{SqlFacturasCompra} WHERE {f.Where} ORDER BY fc.Fecha DESC, fc.IDFacturaCompra DESC", f.Parametros);
         }
 
         #endregion

@@ -52,7 +52,7 @@ namespace MileLio.Common.BL
             if (usuarioPicking != null)
                 f.Y("p.IDUsuarioPicking = " + f.Param(usuarioPicking.ID));
             f.YSi(!mostrarCancelados, "p.Cancelado = 0");
-            YContiene(f, "p.NroPedidoExterno", nroPedidoExterno);
+            LectorFilas.YContiene(f, "p.NroPedidoExterno", nroPedidoExterno);
             if (temporada != null)
                 f.Y($@"EXISTS (SELECT 1 FROM PedidoSKU ps JOIN SKUEmpresa se ON se.IDSKUEmpresa = ps.IDSKUEmpresa JOIN SKU s ON s.IDSKU = se.IDSKU
                     LEFT JOIN Producto pr ON pr.IDProducto = s.IDProducto
@@ -61,7 +61,7 @@ namespace MileLio.Common.BL
                 f.Y("p.IDEmpresa IS NULL OR p.IDEmpresa = " + f.Param(Empresa.ID));
             using (var ctx = AbrirContexto(queryHelper))
             {
-                var pedidos = LeerFilas<PedidoSelectionData>(ctx, $@"SELECT p.IDPedido AS ID, p.SerieYNroInterno, p.Descripcion, p.IDMoneda, p.IDSucursalOrigen, p.IDSucursalDestino,
+                var pedidos = LectorFilas.Leer<PedidoSelectionData>(ctx, $@"SELECT p.IDPedido AS ID, p.SerieYNroInterno, p.Descripcion, p.IDMoneda, p.IDSucursalOrigen, p.IDSucursalDestino,
                         p.IDDepositoDestino, u.NombreUsuario AS UsuarioPicking, p.EstadoPedido
                     FROM Pedido p LEFT JOIN Usuario u ON u.IDUsuario = p.IDUsuarioPicking
                     WHERE {f.Where} ORDER BY p.Fecha DESC, p.IDPedido DESC", f.Parametros);
@@ -130,14 +130,14 @@ namespace MileLio.Common.BL
                     else
                     {
                         pedido.SerieInterna = SeriePedidos;
-                        pedido.NumeroInterno = 1 + Convert.ToInt64(ctx.Escalar("SELECT coalesce(max(NumeroInterno), 0) FROM Pedido WHERE SerieInterna = @serie", new { serie = SeriePedidos }));
+                        pedido.NumeroInterno = SiguienteNumeroPedido(ctx, SeriePedidos);
                         pedido.SerieYNroInterno = NumeroDocumento(SeriePedidos, pedido.NumeroInterno);
                         pedido.Fecha = DateTime.Now;
                         pedido.EstadoPedido = EstadoPedido.Pendiente;
                         pedido.IDEmpresa = Empresa?.ID;
-                        var tipo = ctx.Escalar("SELECT IDTipoDocumento FROM TipoDocumento WHERE Tipo = @tipo AND Activo = 1 ORDER BY IDTipoDocumento LIMIT 1", new { tipo = TipoDoc.PEDIDO });
+                        var tipo = TipoDocumentoPedido(ctx);
                         if (tipo != null)
-                            pedido.IDTipoDocumento = Convert.ToInt64(tipo);
+                            pedido.IDTipoDocumento = tipo.Value;
                     }
                     ctx.Guardar(pedido);
                 });
@@ -174,8 +174,7 @@ namespace MileLio.Common.BL
                 var fila = PedidoPorID(ctx, original.ID);
                 ctx.EnTransaccion(() =>
                 {
-                    var numero = Convert.ToInt64(ctx.Escalar("SELECT coalesce(max(NumeroInterno), 0) + 1 FROM Pedido WHERE coalesce(SerieInterna, '') = coalesce(@serie, '')",
-                        new { serie = fila.SerieInterna }));
+                    var numero = SiguienteNumeroPedido(ctx, fila.SerieInterna);
                     var columnas = ColumnasCopiables(ctx, "Pedido", "IDPedido");
                     var valores = columnas.Select(c =>
                         c == "EstadoPedido" ? "@estado" : c == "Fecha" ? "@fecha" : c == "NumeroInterno" ? "@numero" : c == "SerieYNroInterno" ? "@serieNumero"
@@ -186,7 +185,7 @@ namespace MileLio.Common.BL
                         estado = EstadoPedido.Pendiente,
                         fecha = DateTime.Now,
                         numero,
-                        serieNumero = string.IsNullOrEmpty(fila.SerieInterna) ? numero.ToString(CultureInfo.InvariantCulture) : fila.SerieInterna + "-" + numero,
+                        serieNumero = NumeroDocumento(fila.SerieInterna, numero),
                         id = original.ID,
                     }));
                     var columnasLinea = ColumnasCopiables(ctx, "PedidoSKU", "IDPedidoSKU");
@@ -345,7 +344,7 @@ namespace MileLio.Common.BL
 
         private static FilaPedido PedidoPorID(Contexto ctx, long id)
         {
-            return LeerFilas<FilaPedido>(ctx, @"SELECT p.IDPedido AS ID, p.SerieInterna, p.SerieYNroInterno, p.EstadoPedido, u.NombreUsuario AS UsuarioPicking
+            return LectorFilas.Leer<FilaPedido>(ctx, @"SELECT p.IDPedido AS ID, p.SerieInterna, p.SerieYNroInterno, p.EstadoPedido, u.NombreUsuario AS UsuarioPicking
                     FROM Pedido p LEFT JOIN Usuario u ON u.IDUsuario = p.IDUsuarioPicking WHERE p.IDPedido = @id", new { id })
                 .FirstOrDefault() ?? throw new EntityNotFoundException(typeof(Pedido), id);
         }
@@ -388,7 +387,7 @@ namespace MileLio.Common.BL
             f.YSi(soloPendientes, "Cantidad - CantidadDevuelta - CantidadFacturada > 0");
             using (var ctx = AbrirContexto(queryHelper))
             {
-                var prestamos = LeerFilas<PrestamoMercaderiaSelectionData>(ctx, $@"SELECT IDPrestamoMercaderia AS ID, Fecha, IDCliente, IDSucursal, coalesce(IDMoneda, 0) AS IDMoneda,
+                var prestamos = LectorFilas.Leer<PrestamoMercaderiaSelectionData>(ctx, $@"SELECT IDPrestamoMercaderia AS ID, Fecha, IDCliente, IDSucursal, coalesce(IDMoneda, 0) AS IDMoneda,
                         IDSKUEmpresa, PrecioUnitario, Comentarios
                     FROM PrestamoMercaderia WHERE {f.Where} ORDER BY Fecha DESC, IDPrestamoMercaderia", f.Parametros);
                 if (getAllData && prestamos.Count > 0)
@@ -397,7 +396,7 @@ namespace MileLio.Common.BL
                         .ToDictionary(x => x.ID);
                     foreach (var p in prestamos)
                         if (skus.TryGetValue(p.IDSKUEmpresa, out var sku))
-                            p.SKUEmpresa = (SKUEmpresaSelectionData)new SKUEmpresaSelectionData().CreateSelectionDataFromEntity(sku);
+                            p.SKUEmpresa = DatoSKU(sku);
                 }
                 return prestamos;
             }

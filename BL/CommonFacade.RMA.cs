@@ -182,12 +182,8 @@ namespace MileLio.Common.BL
                 if (deposito == null)
                     return Fallo("La sucursal de servicio técnico no tiene depósito de ventas.");
                 var idDeposito = Convert.ToInt64(deposito, CultureInfo.InvariantCulture);
-                var cuentanStock = new HashSet<long>();
-                using (var cmd = ctx.Comando($@"SELECT se.IDSKUEmpresa FROM SKUEmpresa se JOIN SKU s ON s.IDSKU = se.IDSKU
-                    WHERE s.ContabilizaStock = 1 AND se.IDSKUEmpresa IN ({string.Join(", ", repuestos.Select(x => x.IdSkuEmpresa).DefaultIfEmpty(0))})"))
-                using (var r = cmd.ExecuteReader())
-                    while (r.Read())
-                        cuentanStock.Add(r.GetInt64(0));
+                var cuentanStock = new HashSet<long>(IDsDe(ctx, $@"SELECT se.IDSKUEmpresa FROM SKUEmpresa se JOIN SKU s ON s.IDSKU = se.IDSKU
+                    WHERE s.ContabilizaStock = 1 AND se.IDSKUEmpresa IN ({string.Join(", ", repuestos.Select(x => x.IdSkuEmpresa).DefaultIfEmpty(0))})", null));
                 repuestos = repuestos.Where(x => cuentanStock.Contains(x.IdSkuEmpresa)).ToList();
                 if (!repuestos.Any())
                     return Fallo($"El RMA {idRma} no tiene repuestos que muevan stock.");
@@ -203,13 +199,13 @@ namespace MileLio.Common.BL
                             VALUES (@descripcion, @estado, (SELECT IDEmpresa FROM Sucursal WHERE IDSucursal = @sucursal), @sucursal, @deposito, @ahora, @ahora, @usuario, @idRma)",
                             new { idRma, descripcion = $"Baja de stock RMA {idRma}", estado = EstadoRemito.CONFIRMADO, sucursal = parametros.IDSucursalServicioTecnico.ID, deposito = idDeposito, ahora, usuario = ctx.Usuario?.ID });
                         idRemito = (long)ctx.Escalar("SELECT last_insert_rowid()");
-                        var ubicacion = ctx.Escalar("SELECT IDUbicacionDefault FROM Deposito WHERE IDDeposito = @id", new { id = idDeposito });
+                        var ubicacion = UbicacionDefault(ctx, idDeposito);
                         foreach (var repuesto in repuestos)
                         {
                             var precio = repuesto.Cantidad == 0 ? 0m : repuesto.PrecioTotal / (decimal)repuesto.Cantidad;
                             ctx.Ejecutar(@"INSERT INTO RemitoLinea (IDRemito, IDSKUEmpresa, PrecioUnitario, CantidadEnviar, CantidadEnviada)
                                 VALUES (@idRemito, @sku, @precio, @cantidad, @cantidad)", new { idRemito, sku = repuesto.IdSkuEmpresa, precio, cantidad = repuesto.Cantidad });
-                            RegistrarMovimiento(ctx, repuesto.IdSkuEmpresa, idDeposito, ubicacion == null ? (long?)null : Convert.ToInt64(ubicacion, CultureInfo.InvariantCulture),
+                            RegistrarMovimiento(ctx, repuesto.IdSkuEmpresa, idDeposito, ubicacion,
                                 -repuesto.Cantidad, TipoMovimientoStock.SalidaRemito, idRemito, comentarios: $"RMA {idRma}");
                         }
                     });

@@ -440,7 +440,7 @@ namespace MileLio.Common.BL
                 new { fecha = DateTime.Now, idSKUEmpresa, idDeposito, idUbicacion, cantidad, tipo, idRemito, idInventario, idOrdenEntregaParcial, idUsuario = ctx.Usuario?.ID, comentarios });
         }
 
-        private static long? UbicacionDefault(Contexto ctx, long idDeposito)
+        internal static long? UbicacionDefault(Contexto ctx, long idDeposito)
         {
             var existe = ctx.Escalar("SELECT count(*) FROM Deposito WHERE IDDeposito = @idDeposito", new { idDeposito });
             if (Convert.ToInt64(existe) == 0)

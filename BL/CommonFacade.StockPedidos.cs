@@ -18,6 +18,19 @@ namespace MileLio.Common.BL
     {
         private const string SeriePedidos = "PED";
 
+        /// <summary>The number that follows the last order of the series.</summary>
+        private static long SiguienteNumeroPedido(Contexto ctx, string serie)
+        {
+            return 1 + Convert.ToInt64(ctx.Escalar("SELECT coalesce(max(NumeroInterno), 0) FROM Pedido WHERE coalesce(SerieInterna, '') = coalesce(@serie, '')", new { serie }));
+        }
+
+        /// <summary>The first active document type of the orders (null when there is none).</summary>
+        private static long? TipoDocumentoPedido(Contexto ctx)
+        {
+            var tipo = ctx.Escalar("SELECT IDTipoDocumento FROM TipoDocumento WHERE Tipo = @tipo AND Activo = 1 ORDER BY IDTipoDocumento LIMIT 1", new { tipo = TipoDoc.PEDIDO });
+            return tipo == null ? (long?)null : Convert.ToInt64(tipo);
+        }
+
         /// <summary>
         /// The orders (not saved) that serve the lines (SKU, destination branch, units, destination
         /// warehouse) from the origin branch: one order per destination warehouse, split every
@@ -85,12 +98,12 @@ namespace MileLio.Common.BL
             }
             using (var ctx = AbrirContexto(queryHelper))
             {
-                var tipo = ctx.Escalar("SELECT IDTipoDocumento FROM TipoDocumento WHERE Tipo = @tipo AND Activo = 1 ORDER BY IDTipoDocumento LIMIT 1", new { tipo = TipoDoc.PEDIDO });
+                var tipo = TipoDocumentoPedido(ctx);
                 ctx.EnTransaccion(() =>
                 {
                     foreach (var p in pedidos)
                     {
-                        var numero = 1 + Convert.ToInt64(ctx.Escalar("SELECT coalesce(max(NumeroInterno), 0) FROM Pedido WHERE SerieInterna = @serie", new { serie = SeriePedidos }));
+                        var numero = SiguienteNumeroPedido(ctx, SeriePedidos);
                         var serieYNumero = NumeroDocumento(SeriePedidos, numero);
                         ctx.Ejecutar(@"INSERT INTO Pedido (SerieInterna, NumeroInterno, SerieYNroInterno, Descripcion, IDTipoDocumento, EstadoPedido, IDEmpresa,
                                 IDSucursalOrigen, IDSucursalDestino, IDDepositoDestino, IDMoneda, Fecha)

@@ -40,8 +40,7 @@ namespace MileLio.Common.BL
                 var c = f.Contiene(codigo);
                 f.Y($"Codigo LIKE {c} ESCAPE '\\' OR Nombre LIKE {c} ESCAPE '\\'");
             }
-            if (!string.IsNullOrWhiteSpace(nombre))
-                f.Y($"Nombre LIKE {f.Contiene(nombre)} ESCAPE '\\'");
+            LectorFilas.YContiene(f, "Nombre", nombre);
             f.YSi(!incluirInactivas, "Activa = 1");
             return GetObjects<ListaPrecio>(f.Where, f.Parametros, queryHelper, false, true)
                 .Select(x => (ListaPrecioSelectionData)new ListaPrecioSelectionData().CreateSelectionDataFromEntity(x))

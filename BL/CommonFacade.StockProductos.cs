@@ -304,7 +304,7 @@ namespace MileLio.Common.BL
         /// <summary>The search rows of the SKUs, with the date their product went on sale and, when asked, the image's thumbnail.</summary>
         private List<SKUEmpresaSelectionData> DatosSKUs(Contexto ctx, List<SKUEmpresa> skus, bool incluirCategorias, bool incluirImagen)
         {
-            var filas = skus.Select(x => (SKUEmpresaSelectionData)new SKUEmpresaSelectionData().CreateSelectionDataFromEntity(x)).ToList();
+            var filas = skus.Select(DatoSKU).ToList();
             var f = new FiltroSql();
             var inicio = new Dictionary<long, DateTime?>();
             using (var cmd = ctx.Comando($"SELECT IDProductoEmpresa, FechaInicioVenta FROM ProductoEmpresa WHERE IDProductoEmpresa IN ({f.Lista(filas.Select(x => x.IDProductoEmpresa))})", f.Parametros))

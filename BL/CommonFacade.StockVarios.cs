@@ -115,22 +115,9 @@ namespace MileLio.Common.BL
 
         private List<MapeoImpresoraLocal> LeerMapeos(string where, object parametros, QueryHelper queryHelper)
         {
-            var mapeos = new List<MapeoImpresoraLocal>();
             using (var ctx = AbrirContexto(queryHelper))
-            using (var cmd = ctx.Comando($@"SELECT IDMapeoImpresoraLocal, IDPOS, IDTipoDocumento, IDReporteLayout, NombreImpresoraSistema, ImplImprimible
-                FROM MapeoImpresoraLocal WHERE {where} ORDER BY IDMapeoImpresoraLocal", parametros))
-            using (var r = cmd.ExecuteReader())
-                while (r.Read())
-                    mapeos.Add(new MapeoImpresoraLocal
-                    {
-                        IDMapeoImpresoraLocal = r.GetInt64(0),
-                        IDPOS = r.GetInt64(1),
-                        IDTipoDocumento = r.GetInt64(2),
-                        IDReporteLayout = r.IsDBNull(3) ? (long?)null : r.GetInt64(3),
-                        NombreImpresoraSistema = r.IsDBNull(4) ? null : r.GetString(4),
-                        ImplImprimible = r.IsDBNull(5) ? null : r.GetString(5),
-                    });
-            return mapeos;
+                return LectorFilas.Leer<MapeoImpresoraLocal>(ctx, $@"SELECT IDReporteLayout, NombreImpresoraSistema, ImplImprimible
+                    FROM MapeoImpresoraLocal WHERE {where} ORDER BY IDMapeoImpresoraLocal", parametros);
         }
 
         #endregion

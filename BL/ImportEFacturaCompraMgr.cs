@@ -89,8 +89,7 @@ namespace MileLio.Common.BL
                     if (p.TipoDocumento.MueveStock)
                     {
                         var idDeposito = Convert.ToInt64(deposito, CultureInfo.InvariantCulture);
-                        var ubicacion = ctx.Escalar("SELECT IDUbicacionDefault FROM Deposito WHERE IDDeposito = @id", new { id = idDeposito });
-                        _Facade.RegistrarMovimiento(ctx, idSku, idDeposito, ubicacion == null ? (long?)null : Convert.ToInt64(ubicacion, CultureInfo.InvariantCulture),
+                        _Facade.RegistrarMovimiento(ctx, idSku, idDeposito, CommonFacade.UbicacionDefault(ctx, idDeposito),
                             signo * cantidad, TipoMovimientoStock.IngresoOrdenCompra, comentarios: "Factura de compra " + idFactura.ToString(CultureInfo.InvariantCulture));
                     }
                 }

@@ -326,9 +326,7 @@ CREATE TABLE ListaPrecio (
     IDMoneda INTEGER,
     TipoListaPrecios INTEGER NOT NULL DEFAULT 0,
     PreciosIncluyenIVA INTEGER NOT NULL DEFAULT 1,
-    Activa INTEGER NOT NULL DEFAULT 1,
-    FechaVigenciaDesde TEXT,
-    FechaVigenciaHasta TEXT
+    Activa INTEGER NOT NULL DEFAULT 1
 );
 
 CREATE TABLE ListaPrecioSucursal (
@@ -1241,8 +1239,7 @@ CREATE TABLE NotificacionMensaje (
     IDArea INTEGER,
     FechaLimite TEXT,
     Fecha TEXT NOT NULL,
-    IDUsuario INTEGER,
-    Leido INTEGER NOT NULL DEFAULT 0
+    IDUsuario INTEGER
 );
 
 -- Files attached to documents (IDDocumento of an entity of IDTipoEntidad), kept in the file

@@ -8,20 +8,19 @@ namespace MileLio.Entities
     /// </summary>
     public abstract class STEntity : ISTEntity, IObjectWithChangeTracker
     {
-        private bool nulleableTracking;
-
         public long ID { get; set; }
 
         public ObjectChangeTracker ChangeTracker { get; } = new ObjectChangeTracker();
 
+        /// <summary>
+        /// Nothing reads a record of the changes, so none is kept.
+        /// </summary>
         public void StartNulleableTracking()
         {
-            nulleableTracking = true;
         }
 
         public void StopNulleableTracking()
         {
-            nulleableTracking = false;
         }
 
         public void StartTracking()

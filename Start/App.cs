@@ -63,7 +63,7 @@ namespace MileLio.Start
             }
 
             var app = new App();
-            foreach (string estilo in new[] { "ClientesDataTemplate", "ContentTitle", "DatoXFieldEditorStyle", "EditorButtons", "GridResources", "MaskTextEditStyle", "TextEditStyle" })
+            foreach (string estilo in new[] { "ClientesDataTemplate", "ContentTitle", "DatoXFieldEditorStyle", "EditorButtons", "GridResources", "TextEditStyle" })
                 app.Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("/Commons_UI;component/Styles/" + estilo + ".xaml", UriKind.Relative) });
             var aplicacion = new AplicacionComun(sesion, facade, null);
             app.Startup += (s, e) => aplicacion.Attach((CasoUso)Activator.CreateInstance(tipo, aplicacion), null, null);

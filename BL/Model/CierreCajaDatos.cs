@@ -10,7 +10,6 @@ namespace MileLio.Common.BL.Model
     /// </summary>
     public class CierreCajaDatos
     {
-        public long IDArqueoCaja { get; set; }
 
         public string Sucursal { get; set; }
 

@@ -7,12 +7,6 @@ namespace MileLio.Common.BL.Model
     /// </summary>
     public class MapeoImpresoraLocal
     {
-        public long IDMapeoImpresoraLocal { get; set; }
-
-        public long IDPOS { get; set; }
-
-        public long IDTipoDocumento { get; set; }
-
         public long? IDReporteLayout { get; set; }
 
         public string NombreImpresoraSistema { get; set; }

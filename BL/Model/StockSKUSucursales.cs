@@ -28,13 +28,9 @@ namespace MileLio.Common.BL.Model
 
         public double StockTotalAuditoria => _Sucursales.Values.Sum(x => x.Auditoria);
 
-        public double StockTotalReservado => _Sucursales.Values.Sum(x => x.Reservado);
-
         public double VentaTotal => _Sucursales.Values.Sum(x => x.Venta);
 
         public bool TodosLosStocksSonCero => _Sucursales.Values.All(x => x.Deposito == 0 && x.Transito == 0 && x.Reservado == 0 && x.Auditoria == 0);
-
-        public List<long> IDsSucursales => _Sucursales.Keys.ToList();
 
         public void SetStockSucursal(Sucursal sucursal, double deposito, double transito, double reservado, double auditoria)
         {

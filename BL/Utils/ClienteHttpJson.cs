@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -43,6 +44,23 @@ namespace MileLio.Common.BL.Utils
 
         private async Task<T> Enviar<T>(HttpMethod metodo, string ruta, object cuerpo)
         {
+            var respuesta = await EnviarTexto(metodo, ruta, cuerpo).ConfigureAwait(false);
+            try
+            {
+                var valor = JsonConvert.DeserializeObject<T>(respuesta.Item2);
+                if (valor == null)
+                    throw new JsonException("respuesta vacía");
+                return valor;
+            }
+            catch (JsonException)
+            {
+                throw new BusinessException($"El servicio de {_Servicio} respondió {(int)respuesta.Item1} sin datos válidos.");
+            }
+        }
+
+        /// <summary>The HTTP status and the text of what the service answers.</summary>
+        public async Task<Tuple<HttpStatusCode, string>> EnviarTexto(HttpMethod metodo, string ruta, object cuerpo)
+        {
             using (var pedido = new HttpRequestMessage(metodo, new Uri(_Base, ruta)))
             {
                 if (cuerpo != null)
@@ -57,20 +75,7 @@ namespace MileLio.Common.BL.Utils
                     throw new BusinessException($"No se pudo comunicar con el servicio de {_Servicio}: {ex.Message}");
                 }
                 using (respuesta)
-                {
-                    var texto = await respuesta.Content.ReadAsStringAsync().ConfigureAwait(false);
-                    try
-                    {
-                        var valor = JsonConvert.DeserializeObject<T>(texto);
-                        if (valor == null)
-                            throw new JsonException("respuesta vacía");
-                        return valor;
-                    }
-                    catch (JsonException)
-                    {
-                        throw new BusinessException($"El servicio de {_Servicio} respondió {(int)respuesta.StatusCode} sin datos válidos.");
-                    }
-                }
+                    return Tuple.Create(respuesta.StatusCode, await respuesta.Content.ReadAsStringAsync().ConfigureAwait(false));
             }
         }
     }

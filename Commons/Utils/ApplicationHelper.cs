@@ -8,7 +8,7 @@ namespace MileLio.Commons.Utils
         /// <summary>
         /// Environment variable that marks a development or testing PC: DESARROLLO or TESTING.
         /// </summary>
-        public const string VariableEntorno = "MILELIO_ENTORNO";
+        private const string VariableEntorno = "MILELIO_ENTORNO";
 
         /// <summary>
         /// The program that is running; the program sets it when it starts.

@@ -9,7 +9,7 @@ namespace MileLio.Commons.Utils
     {
         public static EntityID<T> GetEntityID<T>(T entity) where T : ISTEntity
         {
-            return entity == null ? null : new EntityID<T>(entity.ID);
+            return entity.GetEntityID();
         }
 
         public static long? GetIDOrNull<T>(EntityID<T> entityID)

@@ -11,7 +11,7 @@ namespace MileLio.Commons.Utils
     {
         private static readonly object bloqueo = new object();
 
-        public static string CarpetaLogs
+        private static string CarpetaLogs
         {
             get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MileLio", "Logs"); }
         }

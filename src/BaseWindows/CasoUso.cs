@@ -482,13 +482,14 @@ namespace MileLio.Commons.UI.BaseWindows
                 return;
             }
 
-            if (!(ContainerWindow is ICasoUsoWindow))
+            ICasoUsoWindow casoUsoWindow = ContainerWindow as ICasoUsoWindow;
+            if (casoUsoWindow == null)
                 return;
 
             try
             {
                 _closingByCode = true;
-                ContainerWindow.Close();
+                casoUsoWindow.CloseCasoUsoOnError();
             }
             finally
             {

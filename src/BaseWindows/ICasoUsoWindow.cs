@@ -5,8 +5,6 @@ namespace MileLio.Commons.UI.BaseWindows
     /// </summary>
     public interface ICasoUsoWindow
     {
-        CasoUso CasoUso { get; }
-
         void CloseCasoUsoOnError();
     }
 }

@@ -10,11 +10,10 @@ namespace MileLio.Commons.UI.Controls
     public class ComboBoxTree : ComboBox
     {
         /// <summary>
-        /// The entry shown above the tree: none, an empty one, or one that stands for all.
+        /// The entry shown above the tree: an empty one, or one that stands for all.
         /// </summary>
         public enum NullItemEnum
         {
-            None,
             Empty,
             All
         }

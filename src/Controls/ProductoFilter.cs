@@ -30,29 +30,12 @@ namespace MileLio.Commons.UI.Controls
             cmbUnidadGestion = new ComboBoxTree() { Margin = new Thickness(4), DisplayMemberPath = "Nombre" };
             _chkImagen = new CheckEdit() { Margin = new Thickness(4), Content = "Incluir imagen" };
 
-            Grid grid = new Grid();
-            grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = GridLength.Auto });
-            grid.ColumnDefinitions.Add(new ColumnDefinition());
-            AddRow(grid, "Código", CmbCodigoProducto);
-            AddRow(grid, "Buscar", _txtBuscar);
-            AddRow(grid, "Unidad de gestión", cmbUnidadGestion);
-            AddRow(grid, null, _chkImagen);
+            Grid grid = FilterLayout.CreateGrid();
+            FilterLayout.AddRow(grid, "Código", CmbCodigoProducto);
+            FilterLayout.AddRow(grid, "Buscar", _txtBuscar);
+            FilterLayout.AddRow(grid, "Unidad de gestión", cmbUnidadGestion);
+            FilterLayout.AddRow(grid, null, _chkImagen);
             Content = grid;
-        }
-
-        private static void AddRow(Grid grid, string label, FrameworkElement editor)
-        {
-            int row = grid.RowDefinitions.Count;
-            grid.RowDefinitions.Add(new RowDefinition() { Height = GridLength.Auto });
-            if (label != null)
-            {
-                TextBlock text = new TextBlock() { Text = label, Margin = new Thickness(4), VerticalAlignment = VerticalAlignment.Center };
-                Grid.SetRow(text, row);
-                grid.Children.Add(text);
-            }
-            Grid.SetRow(editor, row);
-            Grid.SetColumn(editor, 1);
-            grid.Children.Add(editor);
         }
 
         public TextEdit CmbCodigoProducto { get; private set; }
@@ -99,7 +82,7 @@ namespace MileLio.Commons.UI.Controls
         {
             List<SKUEmpresaSelectionData> skus = _facade.GetSKUsEmpresaByFilter(GetFilter(), null, PrincipalBase.SKUFilterUnidadesGestionHabilitadas, QHelper: _QueryHelper);
 
-            List<EntitySelectionData> result = new List<EntitySelectionData>();
+            List<ProductoEmpresaSelectionData> result = new List<ProductoEmpresaSelectionData>();
             foreach (long idProductoEmpresa in skus.Select(x => x.IDProductoEmpresa).Where(x => x != 0).Distinct())
             {
                 ProductoEmpresa productoEmpresa = _facade.GetObjectByID<ProductoEmpresa>(idProductoEmpresa, _QueryHelper, true,
@@ -112,7 +95,7 @@ namespace MileLio.Commons.UI.Controls
                     row.Thumbnail = null;
                 result.Add(row);
             }
-            return result.Cast<ProductoEmpresaSelectionData>().OrderBy(x => x.CodigoInterno).Cast<EntitySelectionData>().ToList();
+            return result.OrderBy(x => x.CodigoInterno).Cast<EntitySelectionData>().ToList();
         }
 
         /// <summary>

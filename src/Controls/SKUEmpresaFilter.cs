@@ -56,30 +56,13 @@ namespace MileLio.Commons.UI.Controls
             checks.Children.Add(_chkStockEmpresa);
             checks.Children.Add(_chkImagen);
 
-            Grid grid = new Grid();
-            grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = GridLength.Auto });
-            grid.ColumnDefinitions.Add(new ColumnDefinition());
-            AddRow(grid, "Código", _txtCodigoSKU);
-            AddRow(grid, "Buscar", TxtBuscarTexto);
-            AddRow(grid, "Unidad de gestión", _cmbUnidadGestion);
-            AddRow(grid, "Lista de precios", _cmbListaPrecio);
-            AddRow(grid, null, checks);
+            Grid grid = FilterLayout.CreateGrid();
+            FilterLayout.AddRow(grid, "Código", _txtCodigoSKU);
+            FilterLayout.AddRow(grid, "Buscar", TxtBuscarTexto);
+            FilterLayout.AddRow(grid, "Unidad de gestión", _cmbUnidadGestion);
+            FilterLayout.AddRow(grid, "Lista de precios", _cmbListaPrecio);
+            FilterLayout.AddRow(grid, null, checks);
             Content = grid;
-        }
-
-        private static void AddRow(Grid grid, string label, FrameworkElement editor)
-        {
-            int row = grid.RowDefinitions.Count;
-            grid.RowDefinitions.Add(new RowDefinition() { Height = GridLength.Auto });
-            if (label != null)
-            {
-                TextBlock text = new TextBlock() { Text = label, Margin = new Thickness(4), VerticalAlignment = VerticalAlignment.Center };
-                Grid.SetRow(text, row);
-                grid.Children.Add(text);
-            }
-            Grid.SetRow(editor, row);
-            Grid.SetColumn(editor, 1);
-            grid.Children.Add(editor);
         }
 
         /// <summary>

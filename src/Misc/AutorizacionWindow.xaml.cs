@@ -36,11 +36,6 @@ namespace MileLio.Commons.UI.Misc
 
         public Usuario UsuarioAutorizado { get; private set; }
 
-        /// <summary>
-        /// The action changes an entity that exists already, so its ID must be known.
-        /// </summary>
-        public bool IsUpdateEntity { get; private set; }
-
         public AutorizacionWindow(IIPointApp app, Window owner, Type tipoEntidad, long idEntidad, string accion, string mensajeDenegado,
             string textoAutorizacion = null, QueryHelper queryHelper = null, bool isUpdateEntity = false, params string[] funciones)
             : this(app, owner, tipoEntidad.Name, idEntidad, accion, mensajeDenegado, textoAutorizacion, queryHelper, isUpdateEntity, funciones, null)
@@ -72,7 +67,6 @@ namespace MileLio.Commons.UI.Misc
             _textoAutorizacion = textoAutorizacion;
             _funciones = (funciones ?? new string[0]).Where(x => !StringUtils.IsNullOrWhiteSpace(x)).ToList();
             _roles = roles ?? new List<EntityID<Rol>>();
-            IsUpdateEntity = isUpdateEntity;
 
             InitializeComponent();
             if (owner != null && owner.IsVisible)

@@ -50,14 +50,7 @@ namespace MaterialDesignThemes.Wpf
     /// <summary>Names an icon by <see cref="Kind"/>; the stand-in draws no icons.</summary>
     public class PackIcon : Control
     {
-        public static readonly DependencyProperty KindProperty = DependencyProperty.Register(
-            "Kind", typeof(PackIconKind), typeof(PackIcon), new PropertyMetadata(PackIconKind.Information));
-
-        public PackIconKind Kind
-        {
-            get { return (PackIconKind)GetValue(KindProperty); }
-            set { SetValue(KindProperty, value); }
-        }
+        public PackIconKind Kind { get; set; } = PackIconKind.Information;
     }
 
     /// <summary>Messages waiting to be shown by the snackbars that use this queue.</summary>
@@ -89,9 +82,6 @@ namespace MaterialDesignThemes.Wpf
         public static readonly DependencyProperty MessageQueueProperty = DependencyProperty.Register(
             "MessageQueue", typeof(SnackbarMessageQueue), typeof(Snackbar), new PropertyMetadata(null, OnMessageQueueChanged));
 
-        public static readonly DependencyProperty IsActiveProperty = DependencyProperty.Register(
-            "IsActive", typeof(bool), typeof(Snackbar), new PropertyMetadata(false));
-
         private DispatcherTimer _Timer;
 
         public SnackbarMessageQueue MessageQueue
@@ -100,11 +90,7 @@ namespace MaterialDesignThemes.Wpf
             set { SetValue(MessageQueueProperty, value); }
         }
 
-        public bool IsActive
-        {
-            get { return (bool)GetValue(IsActiveProperty); }
-            set { SetValue(IsActiveProperty, value); }
-        }
+        public bool IsActive { get; set; }
 
         private void Show(object content, TimeSpan duration)
         {

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using Microsoft.Data.Sqlite;
 using MileLio.Common.BL;
@@ -29,6 +31,29 @@ namespace MileLio.Tests.BL
         {
             Facade.SaveObject(entidad);
             return entidad;
+        }
+
+        /// <summary>
+        /// Runs SQL on the database, for the data that no call writes (parameters: the properties
+        /// of an object, or a dictionary); the first column of its first row, null when none.
+        /// </summary>
+        public object Sql(string sql, object parametros = null)
+        {
+            var valores = parametros as IDictionary<string, object>
+                ?? parametros?.GetType().GetProperties().ToDictionary(p => p.Name, p => p.GetValue(parametros))
+                ?? new Dictionary<string, object>();
+            using (var cn = new SqliteConnection(ConnectionString))
+            {
+                cn.Open();
+                using (var cmd = cn.CreateCommand())
+                {
+                    cmd.CommandText = sql;
+                    foreach (var v in valores)
+                        cmd.Parameters.AddWithValue("@" + v.Key, v.Value ?? DBNull.Value);
+                    var valor = cmd.ExecuteScalar();
+                    return valor is DBNull ? null : valor;
+                }
+            }
         }
 
         public void Dispose()

@@ -1,5 +1,4 @@
 using System;
-using Microsoft.Data.Sqlite;
 using MileLio.Common.BL;
 using MileLio.Entities;
 
@@ -35,35 +34,12 @@ namespace MileLio.Tests.BL
         /// <summary>Runs SQL on the database, for the data that no call of these windows writes; the ID of the row it inserted.</summary>
         public long Sql(string sql, object parametros = null)
         {
-            using (var cn = new SqliteConnection(Db.ConnectionString))
-            {
-                cn.Open();
-                using (var cmd = cn.CreateCommand())
-                {
-                    cmd.CommandText = sql + "; SELECT last_insert_rowid();";
-                    if (parametros != null)
-                        foreach (var p in parametros.GetType().GetProperties())
-                            cmd.Parameters.AddWithValue("@" + p.Name, p.GetValue(parametros) ?? DBNull.Value);
-                    return Convert.ToInt64(cmd.ExecuteScalar());
-                }
-            }
+            return Convert.ToInt64(Db.Sql(sql + "; SELECT last_insert_rowid();", parametros));
         }
 
         public object Valor(string sql, object parametros = null)
         {
-            using (var cn = new SqliteConnection(Db.ConnectionString))
-            {
-                cn.Open();
-                using (var cmd = cn.CreateCommand())
-                {
-                    cmd.CommandText = sql;
-                    if (parametros != null)
-                        foreach (var p in parametros.GetType().GetProperties())
-                            cmd.Parameters.AddWithValue("@" + p.Name, p.GetValue(parametros) ?? DBNull.Value);
-                    var valor = cmd.ExecuteScalar();
-                    return valor is DBNull ? null : valor;
-                }
-            }
+            return Db.Sql(sql, parametros);
         }
 
         /// <summary>An employee (a customer row) with its user.</summary>

@@ -1,5 +1,6 @@
 using System;
-using Microsoft.Data.Sqlite;
+using System.Collections.Generic;
+using System.Linq;
 using MileLio.Entities;
 using MileLio.Entities.OMS;
 
@@ -87,39 +88,18 @@ namespace MileLio.Tests.BL
         /// <summary>Runs the statement; the key of the row it inserted.</summary>
         public long Sql(string sql, params object[] valores)
         {
-            using (var conexion = new SqliteConnection(Db.ConnectionString))
-            {
-                conexion.Open();
-                using (var cmd = conexion.CreateCommand())
-                {
-                    cmd.CommandText = sql;
-                    for (int i = 0; i < valores.Length; i++)
-                        cmd.Parameters.AddWithValue("@p" + i, valores[i] ?? DBNull.Value);
-                    cmd.ExecuteNonQuery();
-                }
-                using (var cmd = conexion.CreateCommand())
-                {
-                    cmd.CommandText = "SELECT last_insert_rowid()";
-                    return (long)cmd.ExecuteScalar();
-                }
-            }
+            return Convert.ToInt64(Db.Sql(sql + "; SELECT last_insert_rowid();", Parametros(valores)));
         }
 
         /// <summary>The first column of the first row of the query.</summary>
         public object Valor(string sql, params object[] valores)
         {
-            using (var conexion = new SqliteConnection(Db.ConnectionString))
-            {
-                conexion.Open();
-                using (var cmd = conexion.CreateCommand())
-                {
-                    cmd.CommandText = sql;
-                    for (int i = 0; i < valores.Length; i++)
-                        cmd.Parameters.AddWithValue("@p" + i, valores[i] ?? DBNull.Value);
-                    var valor = cmd.ExecuteScalar();
-                    return valor is DBNull ? null : valor;
-                }
-            }
+            return Db.Sql(sql, Parametros(valores));
+        }
+
+        private static Dictionary<string, object> Parametros(object[] valores)
+        {
+            return valores.Select((v, i) => new { v, i }).ToDictionary(x => "p" + x.i, x => x.v);
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Microsoft.Data.Sqlite;
 using MileLio.Commons.Exceptions;
 using MileLio.Commons.Properties;
 using MileLio.Commons.Utils;
@@ -16,17 +15,7 @@ namespace MileLio.Tests.BL
     {
         private static long Insertar(BaseDeDatosTemporal db, string sql, object parametros)
         {
-            using (var cn = new SqliteConnection(db.ConnectionString))
-            {
-                cn.Open();
-                using (var cmd = cn.CreateCommand())
-                {
-                    cmd.CommandText = sql + "; SELECT last_insert_rowid();";
-                    foreach (var p in parametros.GetType().GetProperties())
-                        cmd.Parameters.AddWithValue("@" + p.Name, p.GetValue(parametros) ?? DBNull.Value);
-                    return Convert.ToInt64(cmd.ExecuteScalar());
-                }
-            }
+            return Convert.ToInt64(db.Sql(sql + "; SELECT last_insert_rowid();", parametros));
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Microsoft.Data.Sqlite;
 using MileLio.Common.BL;
 using MileLio.Commons.Utils;
 using MileLio.Entities;
@@ -90,18 +89,7 @@ namespace MileLio.Tests.BL
         /// <summary>Runs SQL on the database, for the data that no call of these screens writes.</summary>
         public void Sql(string sql, object parametros = null)
         {
-            using (var cn = new SqliteConnection(Db.ConnectionString))
-            {
-                cn.Open();
-                using (var cmd = cn.CreateCommand())
-                {
-                    cmd.CommandText = sql;
-                    if (parametros != null)
-                        foreach (var p in parametros.GetType().GetProperties())
-                            cmd.Parameters.AddWithValue("@" + p.Name, p.GetValue(parametros) ?? DBNull.Value);
-                    cmd.ExecuteNonQuery();
-                }
-            }
+            Db.Sql(sql, parametros);
         }
     }
 }

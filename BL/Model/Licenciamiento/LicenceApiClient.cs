@@ -1,8 +1,7 @@
 using System;
 using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
-using MileLio.Commons.Exceptions;
+using MileLio.Common.BL.Utils;
 using Newtonsoft.Json;
 
 namespace MileLio.Common.BL.Model.Licenciamiento
@@ -14,8 +13,6 @@ namespace MileLio.Common.BL.Model.Licenciamiento
     /// </summary>
     public static class LicenceApiClient
     {
-        private static readonly HttpClient Http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
-
         /// <summary>The licence server's address (from the program's settings).</summary>
         public static string UrlBase { get; set; }
 
@@ -46,34 +43,15 @@ namespace MileLio.Common.BL.Model.Licenciamiento
 
         private static async Task<LicenceApiResponse<T>> Enviar<T>(HttpMethod metodo, string ruta, object cuerpo)
         {
-            if (string.IsNullOrWhiteSpace(UrlBase) || !Uri.TryCreate(UrlBase.Trim().TrimEnd('/') + "/", UriKind.Absolute, out var baseUri))
-                throw new BusinessException("No está configurada la dirección del servidor de licencias.");
-            using (var pedido = new HttpRequestMessage(metodo, new Uri(baseUri, ruta)))
+            var respuesta = await new ClienteHttpJson(UrlBase, "licencias").EnviarTexto(metodo, ruta, cuerpo).ConfigureAwait(false);
+            try
             {
-                if (cuerpo != null)
-                    pedido.Content = new StringContent(JsonConvert.SerializeObject(cuerpo), Encoding.UTF8, "application/json");
-                HttpResponseMessage respuesta;
-                try
-                {
-                    respuesta = await Http.SendAsync(pedido).ConfigureAwait(false);
-                }
-                catch (Exception ex) when (ex is HttpRequestException || ex is TaskCanceledException)
-                {
-                    throw new BusinessException("No se pudo comunicar con el servidor de licencias: " + ex.Message);
-                }
-                using (respuesta)
-                {
-                    var texto = await respuesta.Content.ReadAsStringAsync().ConfigureAwait(false);
-                    try
-                    {
-                        return JsonConvert.DeserializeObject<LicenceApiResponse<T>>(texto)
-                            ?? new LicenceApiResponse<T> { Success = false, Message = "El servidor de licencias no respondió." };
-                    }
-                    catch (JsonException)
-                    {
-                        return new LicenceApiResponse<T> { Success = false, Message = $"El servidor de licencias respondió {(int)respuesta.StatusCode} sin datos válidos." };
-                    }
-                }
+                return JsonConvert.DeserializeObject<LicenceApiResponse<T>>(respuesta.Item2)
+                    ?? new LicenceApiResponse<T> { Success = false, Message = "El servidor de licencias no respondió." };
+            }
+            catch (JsonException)
+            {
+                return new LicenceApiResponse<T> { Success = false, Message = $"El servidor de licencias respondió {(int)respuesta.Item1} sin datos válidos." };
             }
         }
     }

@@ -32,17 +32,8 @@ namespace DevExpress.Xpf.Bars
         public static readonly DependencyProperty ContentProperty = DependencyProperty.Register(
             "Content", typeof(object), typeof(BarItem), new PropertyMetadata(null));
 
-        public static readonly DependencyProperty GlyphProperty = DependencyProperty.Register(
-            "Glyph", typeof(ImageSource), typeof(BarItem), new PropertyMetadata(null));
-
         public static readonly DependencyProperty IsVisibleProperty = DependencyProperty.Register(
             "IsVisible", typeof(bool), typeof(BarItem), new PropertyMetadata(true));
-
-        public static readonly DependencyProperty CommandTargetProperty = DependencyProperty.Register(
-            "CommandTarget", typeof(IInputElement), typeof(BarItem), new PropertyMetadata(null));
-
-        public static readonly DependencyProperty KeyGestureProperty = DependencyProperty.Register(
-            "KeyGesture", typeof(KeyGesture), typeof(BarItem), new PropertyMetadata(null));
 
         public static readonly RoutedEvent ItemClickEvent = EventManager.RegisterRoutedEvent(
             "ItemClick", RoutingStrategy.Bubble, typeof(ItemClickEventHandler), typeof(BarItem));
@@ -58,11 +49,7 @@ namespace DevExpress.Xpf.Bars
             set { SetValue(ContentProperty, value); }
         }
 
-        public ImageSource Glyph
-        {
-            get { return (ImageSource)GetValue(GlyphProperty); }
-            set { SetValue(GlyphProperty, value); }
-        }
+        public ImageSource Glyph { get; set; }
 
         public bool IsVisible
         {
@@ -71,17 +58,9 @@ namespace DevExpress.Xpf.Bars
         }
 
         /// <summary>The element the item works on (a grid view, a pivot grid).</summary>
-        public IInputElement CommandTarget
-        {
-            get { return (IInputElement)GetValue(CommandTargetProperty); }
-            set { SetValue(CommandTargetProperty, value); }
-        }
+        public IInputElement CommandTarget { get; set; }
 
-        public KeyGesture KeyGesture
-        {
-            get { return (KeyGesture)GetValue(KeyGestureProperty); }
-            set { SetValue(KeyGestureProperty, value); }
-        }
+        public KeyGesture KeyGesture { get; set; }
 
         /// <summary>The links that show this item.</summary>
         public ObservableCollection<BarItemLink> Links { get; }
@@ -154,16 +133,9 @@ namespace DevExpress.Xpf.Bars
     /// <summary>Shows the item named <see cref="BarItemName"/>; <see cref="Item"/> is that item once a bar manager has found it.</summary>
     public class BarItemLink : BarItemLinkBase
     {
-        public static readonly DependencyProperty BarItemNameProperty = DependencyProperty.Register(
-            "BarItemName", typeof(string), typeof(BarItemLink), new PropertyMetadata(null));
-
         private BarItem _Item;
 
-        public string BarItemName
-        {
-            get { return (string)GetValue(BarItemNameProperty); }
-            set { SetValue(BarItemNameProperty, value); }
-        }
+        public string BarItemName { get; set; }
 
         public BarItem Item
         {
@@ -210,11 +182,6 @@ namespace DevExpress.Xpf.Bars
     {
         public static readonly DependencyProperty ItemLinkIndexProperty = DependencyProperty.RegisterAttached(
             "ItemLinkIndex", typeof(int), typeof(BarItemLinkActionBase), new PropertyMetadata(-1));
-
-        public static int GetItemLinkIndex(DependencyObject obj)
-        {
-            return (int)obj.GetValue(ItemLinkIndexProperty);
-        }
 
         public static void SetItemLinkIndex(DependencyObject obj, int value)
         {

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
+using DevExpress.Xpf.Core;
 
 namespace DevExpress.Xpf.Bars
 {
@@ -20,52 +21,24 @@ namespace DevExpress.Xpf.Bars
     /// <summary>Names the <see cref="BarContainerControl"/> a bar is docked in.</summary>
     public class BarDockInfo : DependencyObject
     {
-        public static readonly DependencyProperty ContainerNameProperty = DependencyProperty.Register(
-            "ContainerName", typeof(string), typeof(BarDockInfo), new PropertyMetadata(null));
-
-        public string ContainerName
-        {
-            get { return (string)GetValue(ContainerNameProperty); }
-            set { SetValue(ContainerNameProperty, value); }
-        }
+        public string ContainerName { get; set; }
     }
 
     /// <summary>A tool bar: a row of links to the manager's items.</summary>
     [ContentProperty("ItemLinks")]
     public class Bar : FrameworkContentElement
     {
-        public static readonly DependencyProperty CaptionProperty = DependencyProperty.Register(
-            "Caption", typeof(string), typeof(Bar), new PropertyMetadata(null));
-
-        public static readonly DependencyProperty UseWholeRowProperty = DependencyProperty.Register(
-            "UseWholeRow", typeof(bool), typeof(Bar), new PropertyMetadata(false));
-
-        public static readonly DependencyProperty DockInfoProperty = DependencyProperty.Register(
-            "DockInfo", typeof(BarDockInfo), typeof(Bar), new PropertyMetadata(null));
-
         public Bar()
         {
             ItemLinks = new BarItemLinkCollection();
             ItemLinks.CollectionChanged += (s, e) => (Parent as BarManager)?.ResolveLinks();
         }
 
-        public string Caption
-        {
-            get { return (string)GetValue(CaptionProperty); }
-            set { SetValue(CaptionProperty, value); }
-        }
+        public string Caption { get; set; }
 
-        public bool UseWholeRow
-        {
-            get { return (bool)GetValue(UseWholeRowProperty); }
-            set { SetValue(UseWholeRowProperty, value); }
-        }
+        public bool UseWholeRow { get; set; }
 
-        public BarDockInfo DockInfo
-        {
-            get { return (BarDockInfo)GetValue(DockInfoProperty); }
-            set { SetValue(DockInfoProperty, value); }
-        }
+        public BarDockInfo DockInfo { get; set; }
 
         public BarItemLinkCollection ItemLinks { get; }
     }
@@ -95,11 +68,6 @@ namespace DevExpress.Xpf.Bars
 
         public BarCollection Bars { get; }
 
-        public static PopupMenu GetDXContextMenu(DependencyObject element)
-        {
-            return (PopupMenu)element.GetValue(DXContextMenuProperty);
-        }
-
         public static void SetDXContextMenu(DependencyObject element, PopupMenu value)
         {
             element.SetValue(DXContextMenuProperty, value);
@@ -117,16 +85,7 @@ namespace DevExpress.Xpf.Bars
 
         private void Children_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            if (e.OldItems != null)
-            {
-                foreach (var child in e.OldItems)
-                    RemoveLogicalChild(child);
-            }
-            if (e.NewItems != null)
-            {
-                foreach (var child in e.NewItems)
-                    AddLogicalChild(child);
-            }
+            ChildCollections.Update(e, AddLogicalChild, RemoveLogicalChild);
             ResolveLinks();
         }
     }
@@ -134,68 +93,26 @@ namespace DevExpress.Xpf.Bars
     /// <summary>The place where the bars whose dock info names it are shown; it may also hold a tool bar as its content.</summary>
     public class BarContainerControl : ContentControl
     {
-        public static readonly DependencyProperty ContainerTypeProperty = DependencyProperty.Register(
-            "ContainerType", typeof(BarContainerType), typeof(BarContainerControl), new PropertyMetadata(BarContainerType.None));
-
-        public BarContainerType ContainerType
-        {
-            get { return (BarContainerType)GetValue(ContainerTypeProperty); }
-            set { SetValue(ContainerTypeProperty, value); }
-        }
+        public BarContainerType ContainerType { get; set; }
     }
 
     /// <summary>A stand-alone tool bar whose items are placed directly inside it.</summary>
     [ContentProperty("Items")]
     public class ToolBarControl : Control
     {
-        public static readonly DependencyProperty CaptionProperty = DependencyProperty.Register(
-            "Caption", typeof(string), typeof(ToolBarControl), new PropertyMetadata(null));
-
-        public static readonly DependencyProperty AllowQuickCustomizationProperty = DependencyProperty.Register(
-            "AllowQuickCustomization", typeof(bool), typeof(ToolBarControl), new PropertyMetadata(true));
-
-        public static readonly DependencyProperty ShowDragWidgetProperty = DependencyProperty.Register(
-            "ShowDragWidget", typeof(bool), typeof(ToolBarControl), new PropertyMetadata(true));
-
         public ToolBarControl()
         {
             Items = new BarItemCollection();
-            Items.CollectionChanged += Items_CollectionChanged;
+            Items.CollectionChanged += (s, e) => ChildCollections.Update(e, AddLogicalChild, RemoveLogicalChild);
         }
 
-        public string Caption
-        {
-            get { return (string)GetValue(CaptionProperty); }
-            set { SetValue(CaptionProperty, value); }
-        }
+        public string Caption { get; set; }
 
-        public bool AllowQuickCustomization
-        {
-            get { return (bool)GetValue(AllowQuickCustomizationProperty); }
-            set { SetValue(AllowQuickCustomizationProperty, value); }
-        }
+        public bool AllowQuickCustomization { get; set; } = true;
 
-        public bool ShowDragWidget
-        {
-            get { return (bool)GetValue(ShowDragWidgetProperty); }
-            set { SetValue(ShowDragWidgetProperty, value); }
-        }
+        public bool ShowDragWidget { get; set; } = true;
 
         public BarItemCollection Items { get; }
-
-        private void Items_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
-        {
-            if (e.OldItems != null)
-            {
-                foreach (var child in e.OldItems)
-                    RemoveLogicalChild(child);
-            }
-            if (e.NewItems != null)
-            {
-                foreach (var child in e.NewItems)
-                    AddLogicalChild(child);
-            }
-        }
     }
 
     /// <summary>A context menu made of bar items placed directly inside it.</summary>

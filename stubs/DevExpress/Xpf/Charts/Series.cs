@@ -1,5 +1,4 @@
 // Stand-in for the DevExpress suite (DevExpress.Xpf.Charts): written from the callers in src/.
-using System.Windows;
 using System.Windows.Controls;
 
 namespace DevExpress.Xpf.Charts
@@ -11,59 +10,21 @@ namespace DevExpress.Xpf.Charts
 
     public abstract class Series : Control
     {
-        public static readonly DependencyProperty ArgumentDataMemberProperty =
-            DependencyProperty.Register("ArgumentDataMember", typeof(string), typeof(Series));
-        public static readonly DependencyProperty ValueDataMemberProperty =
-            DependencyProperty.Register("ValueDataMember", typeof(string), typeof(Series));
-        public static readonly DependencyProperty LabelProperty =
-            DependencyProperty.Register("Label", typeof(SeriesLabel), typeof(Series));
-        public static readonly DependencyProperty LabelsVisibilityProperty =
-            DependencyProperty.Register("LabelsVisibility", typeof(bool), typeof(Series));
-        public static readonly DependencyProperty LegendTextPatternProperty =
-            DependencyProperty.Register("LegendTextPattern", typeof(string), typeof(Series));
+        public string ArgumentDataMember { get; set; }
 
-        public string ArgumentDataMember
-        {
-            get { return (string)GetValue(ArgumentDataMemberProperty); }
-            set { SetValue(ArgumentDataMemberProperty, value); }
-        }
+        public string ValueDataMember { get; set; }
 
-        public string ValueDataMember
-        {
-            get { return (string)GetValue(ValueDataMemberProperty); }
-            set { SetValue(ValueDataMemberProperty, value); }
-        }
+        public SeriesLabel Label { get; set; }
 
-        public SeriesLabel Label
-        {
-            get { return (SeriesLabel)GetValue(LabelProperty); }
-            set { SetValue(LabelProperty, value); }
-        }
+        public bool LabelsVisibility { get; set; }
 
-        public bool LabelsVisibility
-        {
-            get { return (bool)GetValue(LabelsVisibilityProperty); }
-            set { SetValue(LabelsVisibilityProperty, value); }
-        }
-
-        public string LegendTextPattern
-        {
-            get { return (string)GetValue(LegendTextPatternProperty); }
-            set { SetValue(LegendTextPatternProperty, value); }
-        }
+        public string LegendTextPattern { get; set; }
     }
 
     /// <summary>A series drawn as filled shapes, whose fill can be made see-through.</summary>
     public abstract class FilledSeries : Series, ISupportTransparency
     {
-        public static readonly DependencyProperty TransparencyProperty =
-            DependencyProperty.Register("Transparency", typeof(double), typeof(FilledSeries));
-
-        public double Transparency
-        {
-            get { return (double)GetValue(TransparencyProperty); }
-            set { SetValue(TransparencyProperty, value); }
-        }
+        public double Transparency { get; set; }
     }
 
     public class SeriesLabel : Control

@@ -84,20 +84,11 @@ namespace DevExpress.Xpf.Editors
         public static readonly DependencyProperty IsReadOnlyProperty = DependencyProperty.Register(
             "IsReadOnly", typeof(bool), typeof(BaseEdit), new PropertyMetadata(false));
 
-        public static readonly DependencyProperty NullTextProperty = DependencyProperty.Register(
-            "NullText", typeof(string), typeof(BaseEdit), new PropertyMetadata(null));
-
         public static readonly DependencyProperty HasValidationErrorProperty = DependencyProperty.Register(
             "HasValidationError", typeof(bool), typeof(BaseEdit), new PropertyMetadata(false));
 
         public static readonly DependencyProperty DisplayTextConverterProperty = DependencyProperty.Register(
             "DisplayTextConverter", typeof(IValueConverter), typeof(BaseEdit), new PropertyMetadata(null, OnDisplayTextConverterChanged));
-
-        public static readonly DependencyProperty ShowBorderProperty = DependencyProperty.Register(
-            "ShowBorder", typeof(bool), typeof(BaseEdit), new PropertyMetadata(true));
-
-        public static readonly DependencyProperty ValidateOnTextInputProperty = DependencyProperty.Register(
-            "ValidateOnTextInput", typeof(bool), typeof(BaseEdit), new PropertyMetadata(true));
 
         public static readonly RoutedEvent EditValueChangedEvent = EventManager.RegisterRoutedEvent(
             "EditValueChanged", RoutingStrategy.Direct, typeof(EditValueChangedEventHandler), typeof(BaseEdit));
@@ -120,11 +111,7 @@ namespace DevExpress.Xpf.Editors
             set { SetValue(IsReadOnlyProperty, value); }
         }
 
-        public string NullText
-        {
-            get { return (string)GetValue(NullTextProperty); }
-            set { SetValue(NullTextProperty, value); }
-        }
+        public string NullText { get; set; }
 
         public bool HasValidationError
         {
@@ -139,17 +126,9 @@ namespace DevExpress.Xpf.Editors
             set { SetValue(DisplayTextConverterProperty, value); }
         }
 
-        public bool ShowBorder
-        {
-            get { return (bool)GetValue(ShowBorderProperty); }
-            set { SetValue(ShowBorderProperty, value); }
-        }
+        public bool ShowBorder { get; set; } = true;
 
-        public bool ValidateOnTextInput
-        {
-            get { return (bool)GetValue(ValidateOnTextInputProperty); }
-            set { SetValue(ValidateOnTextInputProperty, value); }
-        }
+        public bool ValidateOnTextInput { get; set; } = true;
 
         /// <summary>The value as shown, or <see cref="NullText"/> when empty.</summary>
         public virtual string DisplayText

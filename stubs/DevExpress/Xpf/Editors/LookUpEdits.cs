@@ -73,9 +73,6 @@ namespace DevExpress.Xpf.Editors
             "SelectedIndex", typeof(int), typeof(LookUpEditBase),
             new FrameworkPropertyMetadata(-1, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSelectedIndexChanged));
 
-        public static readonly DependencyProperty IsTextEditableProperty = DependencyProperty.Register(
-            "IsTextEditable", typeof(bool), typeof(LookUpEditBase), new PropertyMetadata(true));
-
         public static readonly DependencyProperty ItemTemplateProperty = DependencyProperty.Register(
             "ItemTemplate", typeof(DataTemplate), typeof(LookUpEditBase), new PropertyMetadata(null));
 
@@ -136,11 +133,7 @@ namespace DevExpress.Xpf.Editors
             set { SetValue(SelectedIndexProperty, value); }
         }
 
-        public bool IsTextEditable
-        {
-            get { return (bool)GetValue(IsTextEditableProperty); }
-            set { SetValue(IsTextEditableProperty, value); }
-        }
+        public bool IsTextEditable { get; set; } = true;
 
         public DataTemplate ItemTemplate
         {
@@ -366,29 +359,15 @@ namespace DevExpress.Xpf.Editors
     /// <summary>A drop-down list; its items come from <see cref="LookUpEditBase.ItemsSource"/> or, when that is not set, from <see cref="Items"/>.</summary>
     public class ComboBoxEdit : LookUpEditBase
     {
-        public static readonly DependencyProperty AutoCompleteProperty = DependencyProperty.Register(
-            "AutoComplete", typeof(bool), typeof(ComboBoxEdit), new PropertyMetadata(false));
-
-        public static readonly DependencyProperty ShowCustomItemsProperty = DependencyProperty.Register(
-            "ShowCustomItems", typeof(bool), typeof(ComboBoxEdit), new PropertyMetadata(false));
-
         public ComboBoxEdit()
         {
             Items = new ComboBoxEditItemCollection();
             Items.CollectionChanged += (s, e) => OnItemsSourceChanged(ItemsSource, ItemsSource);
         }
 
-        public bool AutoComplete
-        {
-            get { return (bool)GetValue(AutoCompleteProperty); }
-            set { SetValue(AutoCompleteProperty, value); }
-        }
+        public bool AutoComplete { get; set; }
 
-        public bool ShowCustomItems
-        {
-            get { return (bool)GetValue(ShowCustomItemsProperty); }
-            set { SetValue(ShowCustomItemsProperty, value); }
-        }
+        public bool ShowCustomItems { get; set; }
 
         public ComboBoxEditItemCollection Items { get; }
 

@@ -17,9 +17,6 @@ namespace DevExpress.Xpf.Editors
             "IsChecked", typeof(bool?), typeof(CheckEdit),
             new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnIsCheckedChanged));
 
-        public static readonly DependencyProperty IsThreeStateProperty = DependencyProperty.Register(
-            "IsThreeState", typeof(bool), typeof(CheckEdit), new PropertyMetadata(false));
-
         public static readonly DependencyProperty ContentProperty = DependencyProperty.Register(
             "Content", typeof(object), typeof(CheckEdit), new PropertyMetadata(null));
 
@@ -40,11 +37,7 @@ namespace DevExpress.Xpf.Editors
             set { SetValue(IsCheckedProperty, value); }
         }
 
-        public bool IsThreeState
-        {
-            get { return (bool)GetValue(IsThreeStateProperty); }
-            set { SetValue(IsThreeStateProperty, value); }
-        }
+        public bool IsThreeState { get; set; }
 
         public object Content
         {
@@ -120,23 +113,9 @@ namespace DevExpress.Xpf.Editors
     /// <summary>A progress bar; <see cref="Value"/> and <see cref="BaseEdit.EditValue"/> hold the same number.</summary>
     public class ProgressBarEdit : BaseEdit
     {
-        public static readonly DependencyProperty MinimumProperty = DependencyProperty.Register(
-            "Minimum", typeof(double), typeof(ProgressBarEdit), new PropertyMetadata(0d));
+        public double Minimum { get; set; }
 
-        public static readonly DependencyProperty MaximumProperty = DependencyProperty.Register(
-            "Maximum", typeof(double), typeof(ProgressBarEdit), new PropertyMetadata(100d));
-
-        public double Minimum
-        {
-            get { return (double)GetValue(MinimumProperty); }
-            set { SetValue(MinimumProperty, value); }
-        }
-
-        public double Maximum
-        {
-            get { return (double)GetValue(MaximumProperty); }
-            set { SetValue(MaximumProperty, value); }
-        }
+        public double Maximum { get; set; } = 100d;
 
         public double Value
         {

@@ -26,9 +26,6 @@ namespace DevExpress.Xpf.Editors
             "Text", typeof(string), typeof(TextEditBase),
             new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnTextChanged));
 
-        public static readonly DependencyProperty EditValueTypeProperty = DependencyProperty.Register(
-            "EditValueType", typeof(Type), typeof(TextEditBase), new PropertyMetadata(null));
-
         private bool _SyncingText;
 
         public string Text
@@ -37,11 +34,7 @@ namespace DevExpress.Xpf.Editors
             set { SetValue(TextProperty, value); }
         }
 
-        public Type EditValueType
-        {
-            get { return (Type)GetValue(EditValueTypeProperty); }
-            set { SetValue(EditValueTypeProperty, value); }
-        }
+        public Type EditValueType { get; set; }
 
         protected override void UpdateDisplay()
         {
@@ -108,15 +101,6 @@ namespace DevExpress.Xpf.Editors
         public static readonly DependencyProperty MaskUseAsDisplayFormatProperty = DependencyProperty.Register(
             "MaskUseAsDisplayFormat", typeof(bool), typeof(TextEdit), new PropertyMetadata(false, OnMaskChanged));
 
-        public static readonly DependencyProperty AcceptsReturnProperty = DependencyProperty.Register(
-            "AcceptsReturn", typeof(bool), typeof(TextEdit), new PropertyMetadata(false));
-
-        public static readonly DependencyProperty TextWrappingProperty = DependencyProperty.Register(
-            "TextWrapping", typeof(TextWrapping), typeof(TextEdit), new PropertyMetadata(TextWrapping.NoWrap));
-
-        public static readonly DependencyProperty SelectAllOnGotFocusProperty = DependencyProperty.Register(
-            "SelectAllOnGotFocus", typeof(bool), typeof(TextEdit), new PropertyMetadata(true));
-
         /// <summary>Raised by a spin (up/down) gesture on the editor.</summary>
         public static readonly RoutedEvent SpinEvent = EventManager.RegisterRoutedEvent(
             "Spin", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TextEdit));
@@ -139,23 +123,11 @@ namespace DevExpress.Xpf.Editors
             set { SetValue(MaskUseAsDisplayFormatProperty, value); }
         }
 
-        public bool AcceptsReturn
-        {
-            get { return (bool)GetValue(AcceptsReturnProperty); }
-            set { SetValue(AcceptsReturnProperty, value); }
-        }
+        public bool AcceptsReturn { get; set; }
 
-        public TextWrapping TextWrapping
-        {
-            get { return (TextWrapping)GetValue(TextWrappingProperty); }
-            set { SetValue(TextWrappingProperty, value); }
-        }
+        public TextWrapping TextWrapping { get; set; } = TextWrapping.NoWrap;
 
-        public bool SelectAllOnGotFocus
-        {
-            get { return (bool)GetValue(SelectAllOnGotFocusProperty); }
-            set { SetValue(SelectAllOnGotFocusProperty, value); }
-        }
+        public bool SelectAllOnGotFocus { get; set; } = true;
 
         /// <summary>The length of the selected part of <see cref="TextEditBase.Text"/>.</summary>
         public int SelectionLength { get; set; }

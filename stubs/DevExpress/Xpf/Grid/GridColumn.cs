@@ -23,23 +23,11 @@ namespace DevExpress.Xpf.Grid
     /// <summary>The place and look of a column: header, visibility, position and width.</summary>
     public abstract class BaseColumn : FrameworkContentElement
     {
-        public static readonly DependencyProperty HeaderProperty = DependencyProperty.Register(
-            "Header", typeof(object), typeof(BaseColumn), new PropertyMetadata(null));
-
-        public static readonly DependencyProperty HeaderToolTipProperty = DependencyProperty.Register(
-            "HeaderToolTip", typeof(object), typeof(BaseColumn), new PropertyMetadata(null));
-
         public static readonly DependencyProperty VisibleProperty = DependencyProperty.Register(
             "Visible", typeof(bool), typeof(BaseColumn), new PropertyMetadata(true, OnLayoutChanged));
 
-        public static readonly DependencyProperty VisibleIndexProperty = DependencyProperty.Register(
-            "VisibleIndex", typeof(int), typeof(BaseColumn), new PropertyMetadata(-1));
-
         public static readonly DependencyProperty ColumnPositionProperty = DependencyProperty.Register(
             "ColumnPosition", typeof(int), typeof(BaseColumn), new PropertyMetadata(-1));
-
-        public static readonly DependencyProperty ShowInColumnChooserProperty = DependencyProperty.Register(
-            "ShowInColumnChooser", typeof(bool), typeof(BaseColumn), new PropertyMetadata(true));
 
         public static readonly DependencyProperty WidthProperty = DependencyProperty.Register(
             "Width", typeof(double), typeof(BaseColumn), new PropertyMetadata(double.NaN));
@@ -47,23 +35,12 @@ namespace DevExpress.Xpf.Grid
         public static readonly DependencyProperty MinWidthProperty = DependencyProperty.Register(
             "MinWidth", typeof(double), typeof(BaseColumn), new PropertyMetadata(0d));
 
-        public static readonly DependencyProperty FixedWidthProperty = DependencyProperty.Register(
-            "FixedWidth", typeof(bool), typeof(BaseColumn), new PropertyMetadata(false));
-
         public static readonly DependencyProperty FixedProperty = DependencyProperty.Register(
             "Fixed", typeof(FixedStyle), typeof(BaseColumn), new PropertyMetadata(FixedStyle.None));
 
-        public object Header
-        {
-            get { return GetValue(HeaderProperty); }
-            set { SetValue(HeaderProperty, value); }
-        }
+        public object Header { get; set; }
 
-        public object HeaderToolTip
-        {
-            get { return GetValue(HeaderToolTipProperty); }
-            set { SetValue(HeaderToolTipProperty, value); }
-        }
+        public object HeaderToolTip { get; set; }
 
         public bool Visible
         {
@@ -72,11 +49,7 @@ namespace DevExpress.Xpf.Grid
         }
 
         /// <summary>The column's place among the visible columns, -1 when hidden.</summary>
-        public int VisibleIndex
-        {
-            get { return (int)GetValue(VisibleIndexProperty); }
-            set { SetValue(VisibleIndexProperty, value); }
-        }
+        public int VisibleIndex { get; set; } = -1;
 
         /// <summary>The column's place among all the grid's columns.</summary>
         public int ColumnPosition
@@ -85,11 +58,7 @@ namespace DevExpress.Xpf.Grid
             set { SetValue(ColumnPositionProperty, value); }
         }
 
-        public bool ShowInColumnChooser
-        {
-            get { return (bool)GetValue(ShowInColumnChooserProperty); }
-            set { SetValue(ShowInColumnChooserProperty, value); }
-        }
+        public bool ShowInColumnChooser { get; set; } = true;
 
         public double Width
         {
@@ -103,11 +72,7 @@ namespace DevExpress.Xpf.Grid
             set { SetValue(MinWidthProperty, value); }
         }
 
-        public bool FixedWidth
-        {
-            get { return (bool)GetValue(FixedWidthProperty); }
-            set { SetValue(FixedWidthProperty, value); }
-        }
+        public bool FixedWidth { get; set; }
 
         public FixedStyle Fixed
         {
@@ -131,17 +96,8 @@ namespace DevExpress.Xpf.Grid
         public static readonly DependencyProperty FieldNameProperty = DependencyProperty.Register(
             "FieldName", typeof(string), typeof(ColumnBase), new PropertyMetadata(null));
 
-        public static readonly DependencyProperty ReadOnlyProperty = DependencyProperty.Register(
-            "ReadOnly", typeof(bool), typeof(ColumnBase), new PropertyMetadata(false));
-
         public static readonly DependencyProperty AllowEditingProperty = DependencyProperty.Register(
             "AllowEditing", typeof(DefaultBoolean), typeof(ColumnBase), new PropertyMetadata(DefaultBoolean.Default));
-
-        public static readonly DependencyProperty AllowSortingProperty = DependencyProperty.Register(
-            "AllowSorting", typeof(DefaultBoolean), typeof(ColumnBase), new PropertyMetadata(DefaultBoolean.Default));
-
-        public static readonly DependencyProperty AllowColumnFilteringProperty = DependencyProperty.Register(
-            "AllowColumnFiltering", typeof(DefaultBoolean), typeof(ColumnBase), new PropertyMetadata(DefaultBoolean.Default));
 
         public static readonly DependencyProperty SortIndexProperty = DependencyProperty.Register(
             "SortIndex", typeof(int), typeof(ColumnBase), new PropertyMetadata(-1, OnLayoutChanged));
@@ -155,20 +111,11 @@ namespace DevExpress.Xpf.Grid
         public static readonly DependencyProperty UnboundTypeProperty = DependencyProperty.Register(
             "UnboundType", typeof(UnboundColumnType), typeof(ColumnBase), new PropertyMetadata(UnboundColumnType.Bound));
 
-        public static readonly DependencyProperty UnboundDataTypeProperty = DependencyProperty.Register(
-            "UnboundDataType", typeof(Type), typeof(ColumnBase), new PropertyMetadata(null));
-
         public static readonly DependencyProperty UnboundExpressionProperty = DependencyProperty.Register(
             "UnboundExpression", typeof(string), typeof(ColumnBase), new PropertyMetadata(null));
 
-        public static readonly DependencyProperty AllowUnboundExpressionEditorProperty = DependencyProperty.Register(
-            "AllowUnboundExpressionEditor", typeof(bool), typeof(ColumnBase), new PropertyMetadata(false));
-
         public static readonly DependencyProperty CellTemplateProperty = DependencyProperty.Register(
             "CellTemplate", typeof(DataTemplate), typeof(ColumnBase), new PropertyMetadata(null));
-
-        public static readonly DependencyProperty PrintCellStyleProperty = DependencyProperty.Register(
-            "PrintCellStyle", typeof(Style), typeof(ColumnBase), new PropertyMetadata(null));
 
         public static readonly DependencyProperty EditSettingsProperty = DependencyProperty.Register(
             "EditSettings", typeof(BaseEditSettings), typeof(ColumnBase), new PropertyMetadata(null, OnEditSettingsChanged));
@@ -184,11 +131,7 @@ namespace DevExpress.Xpf.Grid
             set { SetValue(FieldNameProperty, value); }
         }
 
-        public bool ReadOnly
-        {
-            get { return (bool)GetValue(ReadOnlyProperty); }
-            set { SetValue(ReadOnlyProperty, value); }
-        }
+        public bool ReadOnly { get; set; }
 
         public DefaultBoolean AllowEditing
         {
@@ -196,17 +139,9 @@ namespace DevExpress.Xpf.Grid
             set { SetValue(AllowEditingProperty, value); }
         }
 
-        public DefaultBoolean AllowSorting
-        {
-            get { return (DefaultBoolean)GetValue(AllowSortingProperty); }
-            set { SetValue(AllowSortingProperty, value); }
-        }
+        public DefaultBoolean AllowSorting { get; set; } = DefaultBoolean.Default;
 
-        public DefaultBoolean AllowColumnFiltering
-        {
-            get { return (DefaultBoolean)GetValue(AllowColumnFilteringProperty); }
-            set { SetValue(AllowColumnFilteringProperty, value); }
-        }
+        public DefaultBoolean AllowColumnFiltering { get; set; } = DefaultBoolean.Default;
 
         public int SortIndex
         {
@@ -232,11 +167,7 @@ namespace DevExpress.Xpf.Grid
             set { SetValue(UnboundTypeProperty, value); }
         }
 
-        public Type UnboundDataType
-        {
-            get { return (Type)GetValue(UnboundDataTypeProperty); }
-            set { SetValue(UnboundDataTypeProperty, value); }
-        }
+        public Type UnboundDataType { get; set; }
 
         /// <summary>Kept for the callers; the stand-in does not evaluate expressions.</summary>
         public string UnboundExpression
@@ -245,11 +176,7 @@ namespace DevExpress.Xpf.Grid
             set { SetValue(UnboundExpressionProperty, value); }
         }
 
-        public bool AllowUnboundExpressionEditor
-        {
-            get { return (bool)GetValue(AllowUnboundExpressionEditorProperty); }
-            set { SetValue(AllowUnboundExpressionEditorProperty, value); }
-        }
+        public bool AllowUnboundExpressionEditor { get; set; }
 
         public DataTemplate CellTemplate
         {
@@ -257,11 +184,7 @@ namespace DevExpress.Xpf.Grid
             set { SetValue(CellTemplateProperty, value); }
         }
 
-        public Style PrintCellStyle
-        {
-            get { return (Style)GetValue(PrintCellStyleProperty); }
-            set { SetValue(PrintCellStyleProperty, value); }
-        }
+        public Style PrintCellStyle { get; set; }
 
         public BaseEditSettings EditSettings
         {
@@ -336,29 +259,15 @@ namespace DevExpress.Xpf.Grid
         public static readonly DependencyProperty FieldNameProperty = DependencyProperty.Register(
             "FieldName", typeof(string), typeof(GridSummaryItem), new PropertyMetadata(null));
 
-        public static readonly DependencyProperty ShowInColumnProperty = DependencyProperty.Register(
-            "ShowInColumn", typeof(string), typeof(GridSummaryItem), new PropertyMetadata(null));
-
-        public static readonly DependencyProperty SummaryTypeProperty = DependencyProperty.Register(
-            "SummaryType", typeof(SummaryItemType), typeof(GridSummaryItem), new PropertyMetadata(SummaryItemType.Sum));
-
         public string FieldName
         {
             get { return (string)GetValue(FieldNameProperty); }
             set { SetValue(FieldNameProperty, value); }
         }
 
-        public string ShowInColumn
-        {
-            get { return (string)GetValue(ShowInColumnProperty); }
-            set { SetValue(ShowInColumnProperty, value); }
-        }
+        public string ShowInColumn { get; set; }
 
-        public SummaryItemType SummaryType
-        {
-            get { return (SummaryItemType)GetValue(SummaryTypeProperty); }
-            set { SetValue(SummaryTypeProperty, value); }
-        }
+        public SummaryItemType SummaryType { get; set; } = SummaryItemType.Sum;
     }
 
     public class GridSummaryItemCollection : ObservableCollection<GridSummaryItem>
@@ -368,32 +277,11 @@ namespace DevExpress.Xpf.Grid
     /// <summary>A rule that formats cells or whole rows where <see cref="Expression"/> holds; kept, not applied.</summary>
     public class FormatCondition : FrameworkContentElement
     {
-        public static readonly DependencyProperty ExpressionProperty = DependencyProperty.Register(
-            "Expression", typeof(string), typeof(FormatCondition), new PropertyMetadata(null));
+        public string Expression { get; set; }
 
-        public static readonly DependencyProperty ApplyToRowProperty = DependencyProperty.Register(
-            "ApplyToRow", typeof(bool), typeof(FormatCondition), new PropertyMetadata(false));
+        public bool ApplyToRow { get; set; }
 
-        public static readonly DependencyProperty PredefinedFormatNameProperty = DependencyProperty.Register(
-            "PredefinedFormatName", typeof(string), typeof(FormatCondition), new PropertyMetadata(null));
-
-        public string Expression
-        {
-            get { return (string)GetValue(ExpressionProperty); }
-            set { SetValue(ExpressionProperty, value); }
-        }
-
-        public bool ApplyToRow
-        {
-            get { return (bool)GetValue(ApplyToRowProperty); }
-            set { SetValue(ApplyToRowProperty, value); }
-        }
-
-        public string PredefinedFormatName
-        {
-            get { return (string)GetValue(PredefinedFormatNameProperty); }
-            set { SetValue(PredefinedFormatNameProperty, value); }
-        }
+        public string PredefinedFormatName { get; set; }
     }
 
     public class FormatConditionCollection : ObservableCollection<FormatCondition>

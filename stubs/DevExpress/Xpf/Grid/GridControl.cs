@@ -14,6 +14,7 @@ using System.Windows.Data;
 using System.Xml.Linq;
 using DevExpress.Data;
 using DevExpress.Data.Filtering;
+using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Core.Serialization;
 using DevExpress.Xpf.Editors;
 using DevExpress.XtraGrid;
@@ -132,21 +133,6 @@ namespace DevExpress.Xpf.Grid
         public static readonly DependencyProperty ViewProperty = DependencyProperty.Register(
             "View", typeof(DataViewBase), typeof(GridControl), new PropertyMetadata(null, OnViewChanged));
 
-        public static readonly DependencyProperty SelectionModeProperty = DependencyProperty.Register(
-            "SelectionMode", typeof(MultiSelectMode), typeof(GridControl), new PropertyMetadata(MultiSelectMode.None));
-
-        public static readonly DependencyProperty AutoGenerateColumnsProperty = DependencyProperty.Register(
-            "AutoGenerateColumns", typeof(AutoGenerateColumnsMode), typeof(GridControl), new PropertyMetadata(AutoGenerateColumnsMode.None));
-
-        public static readonly DependencyProperty CurrentColumnProperty = DependencyProperty.Register(
-            "CurrentColumn", typeof(GridColumn), typeof(GridControl), new PropertyMetadata(null));
-
-        public static readonly DependencyProperty GroupCountProperty = DependencyProperty.Register(
-            "GroupCount", typeof(int), typeof(GridControl), new PropertyMetadata(0));
-
-        public static readonly DependencyProperty AutoExpandAllGroupsProperty = DependencyProperty.Register(
-            "AutoExpandAllGroups", typeof(bool), typeof(GridControl), new PropertyMetadata(false));
-
         private IList _Source = new ArrayList();
         private List<int> _VisibleHandles = new List<int>();
         private bool _SyncingSelection;
@@ -169,37 +155,17 @@ namespace DevExpress.Xpf.Grid
             set { SetValue(ViewProperty, value); }
         }
 
-        public MultiSelectMode SelectionMode
-        {
-            get { return (MultiSelectMode)GetValue(SelectionModeProperty); }
-            set { SetValue(SelectionModeProperty, value); }
-        }
+        public MultiSelectMode SelectionMode { get; set; } = MultiSelectMode.None;
 
-        public AutoGenerateColumnsMode AutoGenerateColumns
-        {
-            get { return (AutoGenerateColumnsMode)GetValue(AutoGenerateColumnsProperty); }
-            set { SetValue(AutoGenerateColumnsProperty, value); }
-        }
+        public AutoGenerateColumnsMode AutoGenerateColumns { get; set; } = AutoGenerateColumnsMode.None;
 
         /// <summary>The focused column; moved by the view's MoveNextCell.</summary>
-        public GridColumn CurrentColumn
-        {
-            get { return (GridColumn)GetValue(CurrentColumnProperty); }
-            set { SetValue(CurrentColumnProperty, value); }
-        }
+        public GridColumn CurrentColumn { get; set; }
 
         /// <summary>The number of grouping levels; kept for the callers, the stand-in does not group rows.</summary>
-        public int GroupCount
-        {
-            get { return (int)GetValue(GroupCountProperty); }
-            set { SetValue(GroupCountProperty, value); }
-        }
+        public int GroupCount { get; set; }
 
-        public bool AutoExpandAllGroups
-        {
-            get { return (bool)GetValue(AutoExpandAllGroupsProperty); }
-            set { SetValue(AutoExpandAllGroupsProperty, value); }
-        }
+        public bool AutoExpandAllGroups { get; set; }
 
         public GridColumnCollection Columns { get; }
 
@@ -628,16 +594,7 @@ namespace DevExpress.Xpf.Grid
 
         private void Columns_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            if (e.OldItems != null)
-            {
-                foreach (GridColumn column in e.OldItems)
-                    RemoveLogicalChild(column);
-            }
-            if (e.NewItems != null)
-            {
-                foreach (GridColumn column in e.NewItems)
-                    AddLogicalChild(column);
-            }
+            ChildCollections.Update(e, AddLogicalChild, RemoveLogicalChild);
             OnColumnsChanged();
         }
 

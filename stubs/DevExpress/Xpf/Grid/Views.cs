@@ -34,15 +34,6 @@ namespace DevExpress.Xpf.Grid
         public static readonly DependencyProperty AllowEditingProperty = DependencyProperty.Register(
             "AllowEditing", typeof(bool), typeof(DataViewBase), new PropertyMetadata(true));
 
-        public static readonly DependencyProperty NavigationStyleProperty = DependencyProperty.Register(
-            "NavigationStyle", typeof(GridViewNavigationStyle), typeof(DataViewBase), new PropertyMetadata(GridViewNavigationStyle.Cell));
-
-        public static readonly DependencyProperty SearchStringProperty = DependencyProperty.Register(
-            "SearchString", typeof(string), typeof(DataViewBase), new PropertyMetadata(null));
-
-        public static readonly DependencyProperty IsRowCellMenuEnabledProperty = DependencyProperty.Register(
-            "IsRowCellMenuEnabled", typeof(bool), typeof(DataViewBase), new PropertyMetadata(true));
-
         public static readonly RoutedEvent FocusedRowHandleChangedEvent = EventManager.RegisterRoutedEvent(
             "FocusedRowHandleChanged", RoutingStrategy.Direct, typeof(FocusedRowHandleChangedEventHandler), typeof(DataViewBase));
 
@@ -97,23 +88,11 @@ namespace DevExpress.Xpf.Grid
             set { SetValue(AllowEditingProperty, value); }
         }
 
-        public GridViewNavigationStyle NavigationStyle
-        {
-            get { return (GridViewNavigationStyle)GetValue(NavigationStyleProperty); }
-            set { SetValue(NavigationStyleProperty, value); }
-        }
+        public GridViewNavigationStyle NavigationStyle { get; set; } = GridViewNavigationStyle.Cell;
 
-        public string SearchString
-        {
-            get { return (string)GetValue(SearchStringProperty); }
-            set { SetValue(SearchStringProperty, value); }
-        }
+        public string SearchString { get; set; }
 
-        public bool IsRowCellMenuEnabled
-        {
-            get { return (bool)GetValue(IsRowCellMenuEnabledProperty); }
-            set { SetValue(IsRowCellMenuEnabledProperty, value); }
-        }
+        public bool IsRowCellMenuEnabled { get; set; } = true;
 
         /// <summary>Bar items and links added to the context menu of the rows.</summary>
         public ObservableCollection<object> RowCellMenuCustomizations { get; }
@@ -290,26 +269,12 @@ namespace DevExpress.Xpf.Grid
 
     public abstract class GridViewBase : DataViewBase
     {
-        public static readonly DependencyProperty ShowGroupPanelProperty = DependencyProperty.Register(
-            "ShowGroupPanel", typeof(bool), typeof(GridViewBase), new PropertyMetadata(true));
-
-        public static readonly DependencyProperty ShowTotalSummaryProperty = DependencyProperty.Register(
-            "ShowTotalSummary", typeof(bool), typeof(GridViewBase), new PropertyMetadata(false));
-
         public static readonly RoutedEvent ValidateRowEvent = EventManager.RegisterRoutedEvent(
             "ValidateRow", RoutingStrategy.Direct, typeof(GridRowValidationEventHandler), typeof(GridViewBase));
 
-        public bool ShowGroupPanel
-        {
-            get { return (bool)GetValue(ShowGroupPanelProperty); }
-            set { SetValue(ShowGroupPanelProperty, value); }
-        }
+        public bool ShowGroupPanel { get; set; } = true;
 
-        public bool ShowTotalSummary
-        {
-            get { return (bool)GetValue(ShowTotalSummaryProperty); }
-            set { SetValue(ShowTotalSummaryProperty, value); }
-        }
+        public bool ShowTotalSummary { get; set; }
 
         /// <summary>Raised where an edited row is committed; the stand-in opens no cell editors.</summary>
         public event GridRowValidationEventHandler ValidateRow
@@ -321,36 +286,6 @@ namespace DevExpress.Xpf.Grid
 
     public class TableView : GridViewBase
     {
-        public static readonly DependencyProperty AutoWidthProperty = DependencyProperty.Register(
-            "AutoWidth", typeof(bool), typeof(TableView), new PropertyMetadata(false));
-
-        public static readonly DependencyProperty ShowColumnHeadersProperty = DependencyProperty.Register(
-            "ShowColumnHeaders", typeof(bool), typeof(TableView), new PropertyMetadata(true));
-
-        public static readonly DependencyProperty ShowHorizontalLinesProperty = DependencyProperty.Register(
-            "ShowHorizontalLines", typeof(bool), typeof(TableView), new PropertyMetadata(true));
-
-        public static readonly DependencyProperty ShowVerticalLinesProperty = DependencyProperty.Register(
-            "ShowVerticalLines", typeof(bool), typeof(TableView), new PropertyMetadata(true));
-
-        public static readonly DependencyProperty NewItemRowPositionProperty = DependencyProperty.Register(
-            "NewItemRowPosition", typeof(NewItemRowPosition), typeof(TableView), new PropertyMetadata(NewItemRowPosition.None));
-
-        public static readonly DependencyProperty DataRowTemplateProperty = DependencyProperty.Register(
-            "DataRowTemplate", typeof(DataTemplate), typeof(TableView), new PropertyMetadata(null));
-
-        public static readonly DependencyProperty ShowGroupedColumnsProperty = DependencyProperty.Register(
-            "ShowGroupedColumns", typeof(bool), typeof(TableView), new PropertyMetadata(false));
-
-        public static readonly DependencyProperty AllowBestFitProperty = DependencyProperty.Register(
-            "AllowBestFit", typeof(bool), typeof(TableView), new PropertyMetadata(true));
-
-        public static readonly DependencyProperty PrintAutoWidthProperty = DependencyProperty.Register(
-            "PrintAutoWidth", typeof(bool), typeof(TableView), new PropertyMetadata(true));
-
-        public static readonly DependencyProperty PrintColumnHeadersProperty = DependencyProperty.Register(
-            "PrintColumnHeaders", typeof(bool), typeof(TableView), new PropertyMetadata(true));
-
         public static readonly RoutedEvent CustomRowAppearanceEvent = EventManager.RegisterRoutedEvent(
             "CustomRowAppearance", RoutingStrategy.Direct, typeof(CustomRowAppearanceEventHandler), typeof(TableView));
 
@@ -362,65 +297,25 @@ namespace DevExpress.Xpf.Grid
             FormatConditions = new FormatConditionCollection();
         }
 
-        public bool AutoWidth
-        {
-            get { return (bool)GetValue(AutoWidthProperty); }
-            set { SetValue(AutoWidthProperty, value); }
-        }
+        public bool AutoWidth { get; set; }
 
-        public bool ShowColumnHeaders
-        {
-            get { return (bool)GetValue(ShowColumnHeadersProperty); }
-            set { SetValue(ShowColumnHeadersProperty, value); }
-        }
+        public bool ShowColumnHeaders { get; set; } = true;
 
-        public bool ShowHorizontalLines
-        {
-            get { return (bool)GetValue(ShowHorizontalLinesProperty); }
-            set { SetValue(ShowHorizontalLinesProperty, value); }
-        }
+        public bool ShowHorizontalLines { get; set; } = true;
 
-        public bool ShowVerticalLines
-        {
-            get { return (bool)GetValue(ShowVerticalLinesProperty); }
-            set { SetValue(ShowVerticalLinesProperty, value); }
-        }
+        public bool ShowVerticalLines { get; set; } = true;
 
-        public NewItemRowPosition NewItemRowPosition
-        {
-            get { return (NewItemRowPosition)GetValue(NewItemRowPositionProperty); }
-            set { SetValue(NewItemRowPositionProperty, value); }
-        }
+        public NewItemRowPosition NewItemRowPosition { get; set; } = NewItemRowPosition.None;
 
-        public DataTemplate DataRowTemplate
-        {
-            get { return (DataTemplate)GetValue(DataRowTemplateProperty); }
-            set { SetValue(DataRowTemplateProperty, value); }
-        }
+        public DataTemplate DataRowTemplate { get; set; }
 
-        public bool ShowGroupedColumns
-        {
-            get { return (bool)GetValue(ShowGroupedColumnsProperty); }
-            set { SetValue(ShowGroupedColumnsProperty, value); }
-        }
+        public bool ShowGroupedColumns { get; set; }
 
-        public bool AllowBestFit
-        {
-            get { return (bool)GetValue(AllowBestFitProperty); }
-            set { SetValue(AllowBestFitProperty, value); }
-        }
+        public bool AllowBestFit { get; set; } = true;
 
-        public bool PrintAutoWidth
-        {
-            get { return (bool)GetValue(PrintAutoWidthProperty); }
-            set { SetValue(PrintAutoWidthProperty, value); }
-        }
+        public bool PrintAutoWidth { get; set; } = true;
 
-        public bool PrintColumnHeaders
-        {
-            get { return (bool)GetValue(PrintColumnHeadersProperty); }
-            set { SetValue(PrintColumnHeadersProperty, value); }
-        }
+        public bool PrintColumnHeaders { get; set; } = true;
 
         /// <summary>The grid's filter as shown in the filter panel.</summary>
         public string FilterPanelText

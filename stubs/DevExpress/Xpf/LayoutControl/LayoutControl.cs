@@ -17,23 +17,9 @@ namespace DevExpress.Xpf.LayoutControl
     /// <summary>A group of layout items and groups, stacked in its orientation.</summary>
     public class LayoutGroup : StackPanel
     {
-        public static readonly DependencyProperty HeaderProperty = DependencyProperty.Register(
-            "Header", typeof(object), typeof(LayoutGroup), new PropertyMetadata(null));
+        public object Header { get; set; }
 
-        public static readonly DependencyProperty ViewProperty = DependencyProperty.Register(
-            "View", typeof(LayoutGroupView), typeof(LayoutGroup), new PropertyMetadata(LayoutGroupView.Group));
-
-        public object Header
-        {
-            get { return GetValue(HeaderProperty); }
-            set { SetValue(HeaderProperty, value); }
-        }
-
-        public LayoutGroupView View
-        {
-            get { return (LayoutGroupView)GetValue(ViewProperty); }
-            set { SetValue(ViewProperty, value); }
-        }
+        public LayoutGroupView View { get; set; }
 
         /// <summary>The group's child elements; only the visible ones when <paramref name="visibleOnly"/> is set.</summary>
         public IList<FrameworkElement> GetChildren(bool visibleOnly)
@@ -50,14 +36,7 @@ namespace DevExpress.Xpf.LayoutControl
     [ContentProperty("Content")]
     public class LayoutItem : Decorator
     {
-        public static readonly DependencyProperty LabelProperty = DependencyProperty.Register(
-            "Label", typeof(object), typeof(LayoutItem), new PropertyMetadata(null));
-
-        public object Label
-        {
-            get { return GetValue(LabelProperty); }
-            set { SetValue(LabelProperty, value); }
-        }
+        public object Label { get; set; }
 
         public UIElement Content
         {

@@ -55,26 +55,12 @@ namespace DevExpress.Xpf.Map
 
     public class ImageLayer : LayerBase
     {
-        public static readonly DependencyProperty DataProviderProperty =
-            DependencyProperty.Register("DataProvider", typeof(OpenStreetMapDataProvider), typeof(ImageLayer));
-
-        public OpenStreetMapDataProvider DataProvider
-        {
-            get { return (OpenStreetMapDataProvider)GetValue(DataProviderProperty); }
-            set { SetValue(DataProviderProperty, value); }
-        }
+        public OpenStreetMapDataProvider DataProvider { get; set; }
     }
 
     public class VectorLayer : LayerBase
     {
-        public static readonly DependencyProperty DataProperty =
-            DependencyProperty.Register("Data", typeof(MapItemStorage), typeof(VectorLayer));
-
-        public MapItemStorage Data
-        {
-            get { return (MapItemStorage)GetValue(DataProperty); }
-            set { SetValue(DataProperty, value); }
-        }
+        public MapItemStorage Data { get; set; }
     }
 
     public class MapWebRequestEventArgs : EventArgs
@@ -110,37 +96,12 @@ namespace DevExpress.Xpf.Map
 
     public class MapDot : MapItem
     {
-        public static readonly DependencyProperty LocationProperty =
-            DependencyProperty.Register("Location", typeof(GeoPoint), typeof(MapDot));
-        public static readonly DependencyProperty FillProperty =
-            DependencyProperty.Register("Fill", typeof(Brush), typeof(MapDot));
-        public static readonly DependencyProperty SizeProperty =
-            DependencyProperty.Register("Size", typeof(double), typeof(MapDot));
-        public static readonly DependencyProperty TitleOptionsProperty =
-            DependencyProperty.Register("TitleOptions", typeof(ShapeTitleOptions), typeof(MapDot));
+        public GeoPoint Location { get; set; }
 
-        public GeoPoint Location
-        {
-            get { return (GeoPoint)GetValue(LocationProperty); }
-            set { SetValue(LocationProperty, value); }
-        }
+        public Brush Fill { get; set; }
 
-        public Brush Fill
-        {
-            get { return (Brush)GetValue(FillProperty); }
-            set { SetValue(FillProperty, value); }
-        }
+        public double Size { get; set; }
 
-        public double Size
-        {
-            get { return (double)GetValue(SizeProperty); }
-            set { SetValue(SizeProperty, value); }
-        }
-
-        public ShapeTitleOptions TitleOptions
-        {
-            get { return (ShapeTitleOptions)GetValue(TitleOptionsProperty); }
-            set { SetValue(TitleOptionsProperty, value); }
-        }
+        public ShapeTitleOptions TitleOptions { get; set; }
     }
 }

@@ -21,14 +21,6 @@ namespace DevExpress.Xpf.PivotGrid
     {
         public static readonly DependencyProperty DataSourceProperty =
             DependencyProperty.Register("DataSource", typeof(object), typeof(PivotGridControl));
-        public static readonly DependencyProperty PrintUnusedFilterFieldsProperty =
-            DependencyProperty.Register("PrintUnusedFilterFields", typeof(bool), typeof(PivotGridControl), new PropertyMetadata(true));
-        public static readonly DependencyProperty PrefilterCriteriaProperty =
-            DependencyProperty.Register("PrefilterCriteria", typeof(CriteriaOperator), typeof(PivotGridControl));
-        public static readonly DependencyProperty FieldListAllowedLayoutsProperty =
-            DependencyProperty.Register("FieldListAllowedLayouts", typeof(FieldListAllowedLayouts), typeof(PivotGridControl));
-        public static readonly DependencyProperty FieldListStyleProperty =
-            DependencyProperty.Register("FieldListStyle", typeof(FieldListStyle), typeof(PivotGridControl));
 
         /// <summary>The field properties a saved layout holds.</summary>
         private static readonly DependencyProperty[] LayoutProperties =
@@ -55,29 +47,13 @@ namespace DevExpress.Xpf.PivotGrid
 
         public PivotGridFieldCollection Fields { get; }
 
-        public bool PrintUnusedFilterFields
-        {
-            get { return (bool)GetValue(PrintUnusedFilterFieldsProperty); }
-            set { SetValue(PrintUnusedFilterFieldsProperty, value); }
-        }
+        public bool PrintUnusedFilterFields { get; set; } = true;
 
-        public CriteriaOperator PrefilterCriteria
-        {
-            get { return (CriteriaOperator)GetValue(PrefilterCriteriaProperty); }
-            set { SetValue(PrefilterCriteriaProperty, value); }
-        }
+        public CriteriaOperator PrefilterCriteria { get; set; }
 
-        public FieldListAllowedLayouts FieldListAllowedLayouts
-        {
-            get { return (FieldListAllowedLayouts)GetValue(FieldListAllowedLayoutsProperty); }
-            set { SetValue(FieldListAllowedLayoutsProperty, value); }
-        }
+        public FieldListAllowedLayouts FieldListAllowedLayouts { get; set; }
 
-        public FieldListStyle FieldListStyle
-        {
-            get { return (FieldListStyle)GetValue(FieldListStyleProperty); }
-            set { SetValue(FieldListStyleProperty, value); }
-        }
+        public FieldListStyle FieldListStyle { get; set; }
 
         public bool IsUpdateLocked
         {

@@ -74,8 +74,6 @@ namespace DevExpress.Xpf.PivotGrid
             DependencyProperty.Register("UnboundExpression", typeof(string), typeof(PivotGridField));
         public static readonly DependencyProperty UnboundExpressionModeProperty =
             DependencyProperty.Register("UnboundExpressionMode", typeof(FieldUnboundExpressionMode), typeof(PivotGridField));
-        public static readonly DependencyProperty AllowUnboundExpressionEditorProperty =
-            DependencyProperty.Register("AllowUnboundExpressionEditor", typeof(bool), typeof(PivotGridField));
         public static readonly DependencyProperty GroupIntervalProperty =
             DependencyProperty.Register("GroupInterval", typeof(FieldGroupInterval), typeof(PivotGridField));
 
@@ -126,11 +124,7 @@ namespace DevExpress.Xpf.PivotGrid
             set { SetValue(UnboundExpressionModeProperty, value); }
         }
 
-        public bool AllowUnboundExpressionEditor
-        {
-            get { return (bool)GetValue(AllowUnboundExpressionEditorProperty); }
-            set { SetValue(AllowUnboundExpressionEditorProperty, value); }
-        }
+        public bool AllowUnboundExpressionEditor { get; set; }
 
         public FieldGroupInterval GroupInterval
         {

@@ -18,24 +18,9 @@ namespace DevExpress.Xpf.Editors.Settings
     /// </summary>
     public class BaseEditSettings : FrameworkElement
     {
-        public static readonly DependencyProperty DisplayFormatProperty = DependencyProperty.Register(
-            "DisplayFormat", typeof(string), typeof(BaseEditSettings), new PropertyMetadata(null));
+        public string DisplayFormat { get; set; }
 
-        public static readonly DependencyProperty HorizontalContentAlignmentProperty = DependencyProperty.Register(
-            "HorizontalContentAlignment", typeof(EditSettingsHorizontalAlignment), typeof(BaseEditSettings),
-            new PropertyMetadata(EditSettingsHorizontalAlignment.Default));
-
-        public string DisplayFormat
-        {
-            get { return (string)GetValue(DisplayFormatProperty); }
-            set { SetValue(DisplayFormatProperty, value); }
-        }
-
-        public EditSettingsHorizontalAlignment HorizontalContentAlignment
-        {
-            get { return (EditSettingsHorizontalAlignment)GetValue(HorizontalContentAlignmentProperty); }
-            set { SetValue(HorizontalContentAlignmentProperty, value); }
-        }
+        public EditSettingsHorizontalAlignment HorizontalContentAlignment { get; set; } = EditSettingsHorizontalAlignment.Default;
 
         /// <summary>Applies the settings to a cell editor made from them; the stand-in makes no cell editors.</summary>
         protected virtual void AssignToEditCore(IBaseEdit edit)
@@ -45,51 +30,15 @@ namespace DevExpress.Xpf.Editors.Settings
 
     public class TextEditSettings : BaseEditSettings
     {
-        public static readonly DependencyProperty MaskProperty = DependencyProperty.Register(
-            "Mask", typeof(string), typeof(TextEditSettings), new PropertyMetadata(null));
+        public string Mask { get; set; }
 
-        public static readonly DependencyProperty MaskTypeProperty = DependencyProperty.Register(
-            "MaskType", typeof(MaskType), typeof(TextEditSettings), new PropertyMetadata(MaskType.None));
+        public MaskType MaskType { get; set; } = MaskType.None;
 
-        public static readonly DependencyProperty MaskUseAsDisplayFormatProperty = DependencyProperty.Register(
-            "MaskUseAsDisplayFormat", typeof(bool), typeof(TextEditSettings), new PropertyMetadata(false));
+        public bool MaskUseAsDisplayFormat { get; set; }
 
-        public static readonly DependencyProperty AllowNullInputProperty = DependencyProperty.Register(
-            "AllowNullInput", typeof(bool), typeof(TextEditSettings), new PropertyMetadata(false));
+        public bool AllowNullInput { get; set; }
 
-        public static readonly DependencyProperty NullValueProperty = DependencyProperty.Register(
-            "NullValue", typeof(object), typeof(TextEditSettings), new PropertyMetadata(null));
-
-        public string Mask
-        {
-            get { return (string)GetValue(MaskProperty); }
-            set { SetValue(MaskProperty, value); }
-        }
-
-        public MaskType MaskType
-        {
-            get { return (MaskType)GetValue(MaskTypeProperty); }
-            set { SetValue(MaskTypeProperty, value); }
-        }
-
-        public bool MaskUseAsDisplayFormat
-        {
-            get { return (bool)GetValue(MaskUseAsDisplayFormatProperty); }
-            set { SetValue(MaskUseAsDisplayFormatProperty, value); }
-        }
-
-        public bool AllowNullInput
-        {
-            get { return (bool)GetValue(AllowNullInputProperty); }
-            set { SetValue(AllowNullInputProperty, value); }
-        }
-
-        public object NullValue
-        {
-            get { return GetValue(NullValueProperty); }
-            set { SetValue(NullValueProperty, value); }
-        }
-
+        public object NullValue { get; set; }
     }
 
     public class DateEditSettings : TextEditSettings
@@ -101,30 +50,15 @@ namespace DevExpress.Xpf.Editors.Settings
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(
             "ItemsSource", typeof(object), typeof(ComboBoxEditSettings), new PropertyMetadata(null));
 
-        public static readonly DependencyProperty DisplayMemberProperty = DependencyProperty.Register(
-            "DisplayMember", typeof(string), typeof(ComboBoxEditSettings), new PropertyMetadata(null));
-
-        public static readonly DependencyProperty ValueMemberProperty = DependencyProperty.Register(
-            "ValueMember", typeof(string), typeof(ComboBoxEditSettings), new PropertyMetadata(null));
-
         public object ItemsSource
         {
             get { return GetValue(ItemsSourceProperty); }
             set { SetValue(ItemsSourceProperty, value); }
         }
 
-        public string DisplayMember
-        {
-            get { return (string)GetValue(DisplayMemberProperty); }
-            set { SetValue(DisplayMemberProperty, value); }
-        }
+        public string DisplayMember { get; set; }
 
-        public string ValueMember
-        {
-            get { return (string)GetValue(ValueMemberProperty); }
-            set { SetValue(ValueMemberProperty, value); }
-        }
-
+        public string ValueMember { get; set; }
     }
 
     public class CheckEditSettings : BaseEditSettings
