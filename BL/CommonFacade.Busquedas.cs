@@ -184,7 +184,8 @@ namespace MileLio.Common.BL
         public List<UsuarioSelectionData> GetUsuariosByFilters(string nombre, string nombreUsuario, EntityID<Rol> rol = null, EntityID<Sucursal> sucursal = null, bool soloActivos = false, QueryHelper queryHelper = null)
         {
             var f = new FiltroSql();
-            LectorFilas.YContiene(f, "u.Nombre", nombre);
+            const string nombreEmpleado = "trim(coalesce(e.Nombre, '') || ' ' || coalesce(e.Apellido, ''))";
+            LectorFilas.YContiene(f, nombreEmpleado, nombre);
             LectorFilas.YContiene(f, "u.NombreUsuario", nombreUsuario);
             f.YSi(soloActivos, "u.Activo = 1");
             if (rol != null || sucursal != null)
@@ -204,7 +205,8 @@ namespace MileLio.Common.BL
                 f.Y($"EXISTS (SELECT 1 FROM UsuarioRol ur WHERE {condicion})");
             }
             using (var ctx = AbrirContexto(queryHelper))
-                return LectorFilas.Leer<UsuarioSelectionData>(ctx, $"SELECT u.IDUsuario AS ID, u.NombreUsuario, u.Nombre FROM Usuario u WHERE {f.Where} ORDER BY u.NombreUsuario", f.Parametros);
+                return LectorFilas.Leer<UsuarioSelectionData>(ctx, $@"SELECT u.IDUsuario AS ID, u.NombreUsuario, {nombreEmpleado} AS Nombre
+                    FROM Usuario u LEFT JOIN Cliente e ON e.IDCliente = u.IDEmpleado WHERE {f.Where} ORDER BY u.NombreUsuario", f.Parametros);
         }
 
         /// <summary>The branches by code and name, of the company when given; the deleted ones only with incluirBorradas.</summary>

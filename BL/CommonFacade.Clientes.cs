@@ -201,7 +201,7 @@ namespace MileLio.Common.BL
                 OR c.DocumentoIdentidad LIKE {p} ESCAPE '\' OR c.Celular LIKE {p} ESCAPE '\' OR c.Email LIKE {p} ESCAPE '\'");
             using (var ctx = AbrirContexto(queryHelper))
                 return Task.FromResult(LectorFilas.Leer<ClienteFinalRetailSelectionData>(ctx, $@"SELECT c.IDCliente AS ID, c.Nombre, c.Apellido, c.DocumentoIdentidad, c.Celular, c.Email
-                    FROM Cliente c WHERE {f.Where} ORDER BY c.Apellido, c.Nombre LIMIT {Math.Max(cantidad, 0)}", f.Parametros));
+                    FROM Cliente c WHERE {f.Where} ORDER BY c.Apellido, c.Nombre LIMIT {f.Param(Math.Max(cantidad, 0))}", f.Parametros));
         }
 
         /// <summary>Up to <paramref name="cantidad"/> live wholesale customers whose code, name, company name or tax number holds the text.</summary>
@@ -216,7 +216,7 @@ namespace MileLio.Common.BL
             using (var ctx = AbrirContexto(queryHelper))
                 return Task.FromResult(LectorFilas.Leer<ClienteMayoristaSelectionData>(ctx, $@"SELECT c.IDCliente AS ID, c.Codigo, c.Nombre, c.Telefono1, c.Telefono2, c.Email,
                         c.EmpresaCliente AS RazonSocial, c.NumeroRegistroImpositivo, c.Borrado, c.DatosEnvio, c.FechaCreacion, c.CondicionesFacturacion
-                    FROM Cliente c WHERE {f.Where} ORDER BY c.Nombre LIMIT {Math.Max(cantidad, 0)}", f.Parametros));
+                    FROM Cliente c WHERE {f.Where} ORDER BY c.Nombre LIMIT {f.Param(Math.Max(cantidad, 0))}", f.Parametros));
         }
 
         /// <summary>Up to <paramref name="cantidad"/> live employees whose name, surname, document or number holds the text.</summary>
@@ -231,7 +231,7 @@ namespace MileLio.Common.BL
                 OR c.DocumentoIdentidad LIKE {p} ESCAPE '\' OR CAST(c.NumeroEmpleado AS TEXT) = {f.Param(texto.Trim())}");
             using (var ctx = AbrirContexto(queryHelper))
                 return Task.FromResult(LectorFilas.Leer<EmpleadoSelectionData>(ctx, $@"SELECT c.IDCliente AS ID, c.Nombre, c.Apellido, c.DocumentoIdentidad, c.NumeroEmpleado, c.EsVendedorMayorista
-                    FROM Cliente c WHERE {f.Where} ORDER BY c.Apellido, c.Nombre LIMIT {Math.Max(cantidad, 0)}", f.Parametros));
+                    FROM Cliente c WHERE {f.Where} ORDER BY c.Apellido, c.Nombre LIMIT {f.Param(Math.Max(cantidad, 0))}", f.Parametros));
         }
 
         #endregion

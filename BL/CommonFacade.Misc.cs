@@ -170,7 +170,8 @@ namespace MileLio.Common.BL
         /// <summary>
         /// The balance of the register, in the means of payment and currency, at the start of
         /// the day <paramref name="fechaDesde"/>: what the last count (opening or closing) before
-        /// then found, with the count's date; 0 at the start of that day when there is none.
+        /// then found, in the local currency at the interbank rates of the count's date, with the
+        /// count's date; 0 at the start of that day when there is none.
         /// </summary>
         public Tuple<decimal, DateTime> GetSaldoInicialCaja(DateTime? fechaDesde, EntityID<TipoMedioPago> tipoMedioPago, EntityID<Moneda> moneda, Caja caja, QueryHelper queryHelper = null)
         {
@@ -189,7 +190,10 @@ namespace MileLio.Common.BL
                     f.Y("IDTipoMedioPago = " + f.Param(tipoMedioPago.ID));
                 if (moneda != null)
                     f.Y("IDMoneda = " + f.Param(moneda.ID));
-                var monto = ctx.Escalar($"SELECT coalesce(sum(MontoReal), 0) FROM ArqueoValorCaja WHERE {f.Where}", f.Parametros);
+                var monto = ctx.Escalar($@"SELECT coalesce(sum(MontoReal * CASE WHEN IDMoneda IS NULL OR IDMoneda IN (SELECT e.IDMonedaLocal FROM Caja c JOIN Sucursal s ON s.IDSucursal = c.IDSucursal
+                        JOIN Empresa e ON e.IDEmpresa = s.IDEmpresa WHERE c.IDCaja = {f.Param(caja.ID)}) THEN 1 ELSE coalesce((SELECT ci.Cotizacion FROM CotizacionInterbancaria ci
+                        WHERE ci.IDMoneda = ArqueoValorCaja.IDMoneda AND ci.Fecha <= {f.Param(arqueo.Fecha)} ORDER BY ci.Fecha DESC, ci.IDCotizacionInterbancaria DESC LIMIT 1), 1) END), 0)
+                    FROM ArqueoValorCaja WHERE {f.Where}", f.Parametros);
                 return Tuple.Create(Convert.ToDecimal(monto, CultureInfo.InvariantCulture), arqueo.Fecha);
             }
         }
@@ -228,7 +232,8 @@ namespace MileLio.Common.BL
 
         /// <summary>
         /// Moves the suspended invoice to the branch and point of sale given (each only when not
-        /// null; the point of sale must be of the invoice's branch) and sets its observations.
+        /// null; the point of sale must be of the invoice's branch, and without one it keeps its
+        /// own only when that is of the branch) and sets its observations.
         /// </summary>
         public void AsignarSucursalPOSFactura(EntityID<Factura> factura, EntityID<Sucursal> sucursal, EntityID<POS> pos, string observaciones, QueryHelper queryHelper = null)
         {
@@ -244,8 +249,8 @@ namespace MileLio.Common.BL
                         throw new BusinessException($"No existe la sucursal {sucursal.ID}.");
                     if (pos != null && ctx.Escalar("SELECT 1 FROM POS WHERE IDPOS = @pos AND IDSucursal IS @sucursal", new { pos = pos.ID, sucursal = idSucursal }) == null)
                         throw new BusinessException("El POS no es de la sucursal de la factura.");
-                    ctx.Ejecutar(@"UPDATE Factura SET IDSucursal = @sucursal, IDPOS = CASE WHEN @pos IS NULL THEN IDPOS ELSE @pos END, Observaciones = @observaciones
-                        WHERE IDFactura = @id", new { sucursal = idSucursal, pos = pos?.ID, observaciones, id = factura.ID });
+                    ctx.Ejecutar(@"UPDATE Factura SET IDSucursal = @sucursal, IDPOS = coalesce(@pos, (SELECT IDPOS FROM POS WHERE IDPOS = Factura.IDPOS AND IDSucursal IS @sucursal)),
+                        Observaciones = @observaciones WHERE IDFactura = @id", new { sucursal = idSucursal, pos = pos?.ID, observaciones, id = factura.ID });
                 });
         }
 
@@ -278,7 +283,7 @@ namespace MileLio.Common.BL
                         new
                         {
                             tipoDestinatario, titulo = titulo.Trim(), mensaje, idEmpresa, idSucursalOrigen,
-                            idSucursalDestino = tipoDestinatario == TipoDestinatarioMensaje.Sucursal ? idSucursalDestino : null,
+                            idSucursalDestino = tipoDestinatario == TipoDestinatarioMensaje.Sucursal || tipoDestinatario == TipoDestinatarioMensaje.Area ? idSucursalDestino : null,
                             idUsuario = tipoDestinatario == TipoDestinatarioMensaje.Usuario ? idUsuario : null,
                             idArea = tipoDestinatario == TipoDestinatarioMensaje.Area ? idArea : null,
                             fechaLimite, fecha = DateTime.Now, usuario = ctx.Usuario?.ID

@@ -417,17 +417,18 @@ namespace MileLio.Common.BL
         #region Invoices of web orders
 
         /// <summary>
-        /// The invoice as the order screens show it: its lines (SKU, units, text), its customer's
-        /// document, whether it is suspended, its notes and its shipment's label; null when there is
-        /// no such invoice.
+        /// The invoice as the order screens show it: its code (document type and number), its lines
+        /// (SKU, units, text), its customer's document, whether it is suspended, its notes and its
+        /// shipment's label; null when there is no such invoice.
         /// </summary>
         public FacturaSelectionData GetFactura(EntityID<Factura> factura, QueryHelper queryHelper = null)
         {
             using (var ctx = AbrirContexto(queryHelper))
             {
                 FacturaSelectionData datos = null;
-                using (var cmd = ctx.Comando(@"SELECT f.IDFactura, f.Suspendida, f.Observaciones, c.DocumentoIdentidad
-                    FROM Factura f LEFT JOIN Cliente c ON c.IDCliente = f.IDCliente WHERE f.IDFactura = @id", new { id = factura.ID }))
+                using (var cmd = ctx.Comando(@"SELECT f.IDFactura, f.Suspendida, f.Observaciones, c.DocumentoIdentidad, coalesce(td.Nombre, 'Factura') || ' ' || f.IDFactura
+                    FROM Factura f LEFT JOIN Cliente c ON c.IDCliente = f.IDCliente LEFT JOIN TipoDocumento td ON td.IDTipoDocumento = f.IDTipoDocumento
+                    WHERE f.IDFactura = @id", new { id = factura.ID }))
                 using (var r = cmd.ExecuteReader())
                     if (r.Read())
                         datos = new FacturaSelectionData
@@ -436,6 +437,7 @@ namespace MileLio.Common.BL
                             Suspendida = r.GetInt64(1) != 0,
                             Observaciones = r.IsDBNull(2) ? null : r.GetString(2),
                             ClienteNroDocumento = r.IsDBNull(3) ? null : r.GetString(3),
+                            CodigoGenerado = r.GetString(4),
                             Lineas = new List<FacturaSelectionData.FacturaLineaSelectionData>(),
                         };
                 if (datos == null)

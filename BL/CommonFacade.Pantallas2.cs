@@ -107,7 +107,8 @@ namespace MileLio.Common.BL
 
         /// <summary>
         /// Adds a spare part to the repair: the article, its units and unit price (what the
-        /// invoice to the customer charges); the order's budget is the sum of its parts.
+        /// invoice to the customer charges); the order's budget is the sum of its parts, in the
+        /// local currency.
         /// </summary>
         public async Task AgregarRepuestoRma(long idRma, EntityID<SKUEmpresa> skuEmpresa, double cantidad, decimal precioUnitario)
         {
@@ -121,7 +122,7 @@ namespace MileLio.Common.BL
                 if (ctx.Escalar("SELECT 1 FROM SKUEmpresa WHERE IDSKUEmpresa = @id", new { id = skuEmpresa.ID }) == null)
                     throw new BusinessException($"No existe el artículo {skuEmpresa.ID}.");
             var total = Math.Round((decimal)cantidad * precioUnitario, 2);
-            Exigir(await ApiRMA().AgregarRepuesto(idRma, skuEmpresa.ID, cantidad, total).ConfigureAwait(false));
+            Exigir(await ApiRMA().AgregarRepuesto(idRma, skuEmpresa.ID, cantidad, total, GetMonedaLocal()?.Simbolo).ConfigureAwait(false));
         }
 
         #endregion

@@ -253,11 +253,10 @@ namespace MileLio.Common.BL
             CambiarEstadoPedido(pedido.ID, EstadoPedido.Recibido, queryHelper, EstadoPedido.Cerrado);
         }
 
-        /// <summary>Closes an order that is not closed yet.</summary>
+        /// <summary>Closes an order; one already closed stays so.</summary>
         public void CerrarPedido(EntityID<Pedido> pedido, QueryHelper queryHelper = null)
         {
-            CambiarEstadoPedido(pedido.ID, EstadoPedido.Cerrado, queryHelper,
-                Enum.GetValues(typeof(EstadoPedido)).Cast<EstadoPedido>().Where(x => x != EstadoPedido.Cerrado).ToArray());
+            CambiarEstadoPedido(pedido.ID, EstadoPedido.Cerrado, queryHelper, (EstadoPedido[])Enum.GetValues(typeof(EstadoPedido)));
         }
 
         /// <summary>Gives a Recibido order without one the user that picks it.</summary>

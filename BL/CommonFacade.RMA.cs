@@ -182,8 +182,9 @@ namespace MileLio.Common.BL
                 if (deposito == null)
                     return Fallo("La sucursal de servicio técnico no tiene depósito de ventas.");
                 var idDeposito = Convert.ToInt64(deposito, CultureInfo.InvariantCulture);
+                var f = new FiltroSql();
                 var cuentanStock = new HashSet<long>(IDsDe(ctx, $@"SELECT se.IDSKUEmpresa FROM SKUEmpresa se JOIN SKU s ON s.IDSKU = se.IDSKU
-                    WHERE s.ContabilizaStock = 1 AND se.IDSKUEmpresa IN ({string.Join(", ", repuestos.Select(x => x.IdSkuEmpresa).DefaultIfEmpty(0))})", null));
+                    WHERE s.ContabilizaStock = 1 AND se.IDSKUEmpresa IN ({f.Lista(repuestos.Select(x => x.IdSkuEmpresa))})", f.Parametros));
                 repuestos = repuestos.Where(x => cuentanStock.Contains(x.IdSkuEmpresa)).ToList();
                 if (!repuestos.Any())
                     return Fallo($"El RMA {idRma} no tiene repuestos que muevan stock.");
@@ -248,7 +249,8 @@ namespace MileLio.Common.BL
             if (pos == null)
                 throw new BusinessException("No está configurado el POS de facturación (Parámetros RMA).");
             var cliente = GetObjectByID<Cliente>(rma.IdCliente.Value) ?? throw new BusinessException($"No existe el cliente {rma.IdCliente} del RMA.");
-            var skus = GetObjects<SKUEmpresa>($"IDSKUEmpresa IN ({string.Join(", ", repuestos.Select(x => x.IdSkuEmpresa))})", null, null, false, true, x => x.SKU.Producto)
+            var f = new FiltroSql();
+            var skus = GetObjects<SKUEmpresa>($"IDSKUEmpresa IN ({f.Lista(repuestos.Select(x => x.IdSkuEmpresa))})", f.Parametros, null, false, true, x => x.SKU.Producto)
                 .ToDictionary(x => x.ID);
             var factura = new Factura
             {

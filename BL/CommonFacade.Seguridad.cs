@@ -21,12 +21,12 @@ namespace MileLio.Common.BL
     {
         private const int IteracionesHash = 100000;
 
-        /// <summary>The full user of that name and password; null when either does not match.</summary>
+        /// <summary>The full active user of that name and password; null when either does not match.</summary>
         public Usuario GetUsuario(string nombreUsuario, string password, QueryHelper queryHelper = null)
         {
             long id;
             using (var ctx = AbrirContexto(queryHelper))
-            using (var cmd = ctx.Comando("SELECT IDUsuario, PasswordHash FROM Usuario WHERE NombreUsuario = @nombreUsuario COLLATE NOCASE", new { nombreUsuario = nombreUsuario?.Trim() }))
+            using (var cmd = ctx.Comando("SELECT IDUsuario, PasswordHash FROM Usuario WHERE NombreUsuario = @nombreUsuario COLLATE NOCASE AND Activo = 1", new { nombreUsuario = nombreUsuario?.Trim() }))
             using (var reader = cmd.ExecuteReader())
             {
                 if (!reader.Read() || reader.IsDBNull(1) || !VerificarPassword(password, reader.GetString(1)))

@@ -42,16 +42,16 @@ namespace MileLio.Common.BL
             return GetObjectByID<ClienteMayorista>(idCliente, queryHelper, false, x => x.DatosEmpresa.Direcciones[0].Direccion);
         }
 
-        /// <summary>The retail end customer with its addresses; null when there is none (employees: GetEmpleadoByID).</summary>
+        /// <summary>The retail end customer with its addresses and loyalty cards; null when there is none (employees: GetEmpleadoByID).</summary>
         public ClienteFinalRetail GetClienteRetailByID(long idCliente, QueryHelper queryHelper = null)
         {
-            return GetObjectByID<ClienteFinalRetail>(idCliente, queryHelper, false, x => x.Direcciones);
+            return GetObjectByID<ClienteFinalRetail>(idCliente, queryHelper, false, x => x.Direcciones, x => x.Fidelizaciones[0].TarjetaFidelizacion);
         }
 
-        /// <summary>The employee with its addresses; null when there is none.</summary>
+        /// <summary>The employee with its addresses and loyalty cards; null when there is none.</summary>
         public Empleado GetEmpleadoByID(long idCliente, QueryHelper queryHelper = null)
         {
-            return GetObjectByID<Empleado>(idCliente, queryHelper, false, x => x.Direcciones);
+            return GetObjectByID<Empleado>(idCliente, queryHelper, false, x => x.Direcciones, x => x.Fidelizaciones[0].TarjetaFidelizacion);
         }
 
         /// <summary>

@@ -222,6 +222,17 @@ CREATE TABLE Temporada (
     Nombre TEXT
 );
 
+-- The extra fields (Datos X) that the edit forms show for a table: a property of the entity,
+-- its label and its type (BOOL, INT, STRING, ...).
+CREATE TABLE ConfiguracionCampoDatoX (
+    IDConfiguracionCampoDatoX INTEGER PRIMARY KEY,
+    NombreTabla TEXT NOT NULL,
+    NombreCampo TEXT NOT NULL,
+    TextoMostrar TEXT,
+    TipoDatos TEXT NOT NULL,
+    DatosLov TEXT
+);
+
 CREATE TABLE Imagen (
     IDImagen INTEGER PRIMARY KEY,
     Img BLOB,
@@ -971,7 +982,7 @@ CREATE TABLE CasoUsoGridView (
 -- Clientes, RMA, eFactura, Misc (issue 9)
 -- Retail customers (ClienteFinalRetail) and employees (Empleado): identity document type, tax
 -- condition, birth date, sex (Sexo), audit; wholesale customers (ClienteMayorista): accounting
--- number, credit currency, seller (IDVendedor, an employee), web password.
+-- number, credit currency, seller (IDVendedor, an employee), web password, price list.
 ALTER TABLE Cliente ADD COLUMN IDTipoDocIdentidad INTEGER;
 ALTER TABLE Cliente ADD COLUMN CondicionIVA INTEGER NOT NULL DEFAULT 0;
 ALTER TABLE Cliente ADD COLUMN FechaNacimiento TEXT;
@@ -988,6 +999,7 @@ ALTER TABLE Cliente ADD COLUMN IDCreditoMoneda INTEGER;
 ALTER TABLE Cliente ADD COLUMN CantMaxMostrarStock REAL;
 ALTER TABLE Cliente ADD COLUMN Password TEXT;
 ALTER TABLE Cliente ADD COLUMN IDVendedor INTEGER;
+ALTER TABLE Cliente ADD COLUMN IDListaPrecio INTEGER;
 ALTER TABLE Cliente ADD COLUMN EsVendedorMayorista INTEGER NOT NULL DEFAULT 0;
 
 CREATE TABLE TipoDocumentoIdentidad (
@@ -1179,7 +1191,8 @@ CREATE TABLE TipoMedioPagoSucursal (
 
 -- Cash: the moves of a register besides the sales (deposits, withdrawals, expenses), Monto
 -- signed, Cotizacion to the local currency; VW_Movimientos_Caja adds to them the payments of the
--- sales made in the register's sessions (their IDs offset by 1000000000).
+-- sales made in the register's sessions (their IDs offset by 1000000000, their Cotizacion the
+-- interbank rate of the sale's date).
 CREATE TABLE MovimientoCaja (
     IDMovimientoCaja INTEGER PRIMARY KEY,
     IDCaja INTEGER NOT NULL,
@@ -1198,10 +1211,13 @@ CREATE VIEW VW_Movimientos_Caja AS
         mc.IDCaja, c.IDSucursal, mc.IDMoneda, mc.IDTipoMedioPago, mc.IDUsuario
     FROM MovimientoCaja mc JOIN Caja c ON c.IDCaja = mc.IDCaja LEFT JOIN Moneda m ON m.IDMoneda = mc.IDMoneda
     UNION ALL
-    SELECT 1000000000 + fmp.IDFacturaMedioPago, f.Fecha, 'Venta ' || f.IDFactura, m.Codigo, fmp.Importe, 1,
+    SELECT 1000000000 + fmp.IDFacturaMedioPago, f.Fecha, 'Venta ' || f.IDFactura, m.Codigo, fmp.Importe,
+        CASE WHEN fmp.IDMoneda IS NULL OR fmp.IDMoneda IS e.IDMonedaLocal THEN 1 ELSE coalesce((SELECT ci.Cotizacion FROM CotizacionInterbancaria ci
+            WHERE ci.IDMoneda = fmp.IDMoneda AND ci.Fecha <= f.Fecha ORDER BY ci.Fecha DESC, ci.IDCotizacionInterbancaria DESC LIMIT 1), 1) END,
         a.IDCaja, c.IDSucursal, fmp.IDMoneda, fmp.IDTipoMedioPago, a.IDUsuario
     FROM FacturaMedioPago fmp JOIN Factura f ON f.IDFactura = fmp.IDFactura JOIN ArqueoCaja a ON a.IDArqueoCaja = f.IDArqueoCaja
         JOIN Caja c ON c.IDCaja = a.IDCaja LEFT JOIN Moneda m ON m.IDMoneda = fmp.IDMoneda
+        LEFT JOIN Sucursal s ON s.IDSucursal = c.IDSucursal LEFT JOIN Empresa e ON e.IDEmpresa = s.IDEmpresa
     WHERE f.Anulada = 0;
 
 -- Gift cards: Referencia is what is printed on the card; Estado an EstadoVale (0 Vigente).
@@ -1248,6 +1264,7 @@ CREATE TABLE TipoEntidad (
     IDTipoEntidad INTEGER PRIMARY KEY,
     Nombre TEXT NOT NULL
 );
+INSERT INTO TipoEntidad (IDTipoEntidad, Nombre) VALUES (1, 'ClienteFinalRetail'), (2, 'Remito');
 
 CREATE TABLE Archivo (
     IDArchivo INTEGER PRIMARY KEY,

@@ -25,5 +25,6 @@ namespace MileLio.Entities
         public string CantMaxMostrarStockStr { get; set; }
         public string Password { get; set; }
         public Empleado Vendedor { get; set; }
+        public ListaPrecio ListaPrecio { get; set; }
     }
 }

@@ -12,7 +12,18 @@ namespace MileLio.Entities
         public decimal? TasaIVAEFactura { get; set; }
         public decimal? TasaIVAMilelio { get; set; }
         public long? IDSKUEmpresa { get; set; }
-        public SKUEmpresa SKUEmpresaMilelio { get; set; }
+        private SKUEmpresa skuEmpresaMilelio;
+
+        /// <summary>The SKU picked for the line; picking it gives the line its product's VAT rate.</summary>
+        public SKUEmpresa SKUEmpresaMilelio
+        {
+            get => skuEmpresaMilelio;
+            set
+            {
+                skuEmpresaMilelio = value;
+                TasaIVAMilelio = value == null ? (decimal?)null : (decimal)(value.ProductoEmpresa?.Impuesto?.Tasa ?? 0);
+            }
+        }
         public long? IDSucursalCentroCostos { get; set; }
 
         public bool TasasAreEqual => TasaIVAEFactura == TasaIVAMilelio;

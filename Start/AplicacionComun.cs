@@ -1,6 +1,10 @@
+using System;
+using System.Linq;
 using System.Windows;
+using System.Windows.Threading;
 using MileLio.Common.BL;
 using MileLio.Commons.UI;
+using MileLio.Commons.UI.Busquedas;
 using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.UI.Interfaces;
 using MileLio.Commons.UI.OMS;
@@ -28,6 +32,11 @@ namespace MileLio.Start
             get { return _Sesion; }
         }
 
+        public override ApplicationID ApplicationID
+        {
+            get { return ApplicationHelper.CurrentApplication; }
+        }
+
         public override IIPointApp CreateNew(CasoUsoID id)
         {
             return new AplicacionComun(_Sesion, Facade, id);
@@ -45,13 +54,29 @@ namespace MileLio.Start
 
         public override bool Attach(CasoUso casoUso, Window caller, WaitCursorHelper wait)
         {
-            new CasoUsoWindow(caller, casoUso).Show();
+            var window = new CasoUsoWindow(caller, casoUso);
+            casoUso.OnTituloChanged(casoUso, EventArgs.Empty);
+            window.IsVisibleChanged += (s, e) => TerminarSinPantallas();
+            window.Show();
             return true;
+        }
+
+        /// <summary>
+        /// Ends the program once no screen is visible (a selection window hides instead of closing),
+        /// after the current work: a screen that closes itself may be opening the next one.
+        /// </summary>
+        public static void TerminarSinPantallas()
+        {
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                if (!Application.Current.Windows.Cast<Window>().Any(w => w.IsVisible))
+                    Application.Current.Shutdown();
+            }), DispatcherPriority.ApplicationIdle);
         }
 
         public override RemitoEdit OpenRemito(Remito remito, AccionRemito accion, Window caller, bool editable, WaitCursorHelper wait, bool useMainServerConnection = false)
         {
-            var edit = new RemitoEdit(this, remito.TipoDocumento?.ID ?? -1, useMainServerConnection);
+            var edit = new RemitoEdit(this, remito.TipoDocumento?.ID ?? -1, useMainServerConnection) { Accion = accion, IsReadOnly = !editable };
             edit.Select<Remito>(remito.ID, wait);
             Attach(edit, caller, wait);
             return edit;
@@ -60,6 +85,7 @@ namespace MileLio.Start
         public override RemitoEdit NewRemito(Window caller, long idTipoDocumento, WaitCursorHelper wait)
         {
             var edit = new RemitoEdit(this, idTipoDocumento);
+            edit.Select<Remito>(null, wait);
             Attach(edit, caller, wait);
             return edit;
         }
@@ -91,7 +117,14 @@ namespace MileLio.Start
 
         public override void LoadOrderEditingOMS(Window caller, WaitCursorHelper wait, FacturaSelectionData facturaData)
         {
-            Attach(new OrderEditingOMS(this, facturaData), caller, wait);
+            Attach(new OrderEditingOMS(this, facturaData.Lineas != null ? facturaData : Facade.GetFactura(new EntityID<Factura>(facturaData.ID))), caller, wait);
+        }
+
+        public override EntitySelectionWindow<T> GetEntitySelectionWindow<T>(WaitCursorHelper wait)
+        {
+            if (typeof(T) == typeof(ProductoEmpresa))
+                return (EntitySelectionWindow<T>)(object)SingletonEntitySelectionWindow<ProductoEmpresa, ProductoEmpresaSelection>.GetSingle(this, wait, false);
+            return base.GetEntitySelectionWindow<T>(wait);
         }
     }
 }

@@ -1,12 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.Linq;
+using System.Reflection;
 using System.Windows;
 using MileLio.Common.BL;
 using MileLio.Common.BL.Model.Licenciamiento;
 using MileLio.Commons;
 using MileLio.Commons.UI;
 using MileLio.Commons.UI.BaseWindows;
+using MileLio.Commons.UI.Interfaces;
+using MileLio.Commons.UI.Stock;
 using MileLio.Commons.Utils;
 using MileLio.Entities;
 
@@ -38,6 +42,9 @@ namespace MileLio.Start
             };
             LicenceApiClient.UrlBase = ConfigurationManager.AppSettings["UrlLicencias"];
             ArchivosCommonMgr.UrlAlmacenamiento = ConfigurationManager.AppSettings["UrlAlmacenamientoArchivos"];
+            ApplicationID applicationID;
+            if (Enum.TryParse(ConfigurationManager.AppSettings["ApplicationID"], out applicationID))
+                ApplicationHelper.CurrentApplication = applicationID;
 
             if (facade.GetAllEmptyObject<Usuario>().Count == 0)
             {
@@ -54,6 +61,15 @@ namespace MileLio.Start
                 return 1;
             }
 
+            List<UnidadGestion> unidadesGestion = facade.GetAllEmptyObject<UnidadGestion>(null, false, x => x.Estructura[0].Categoria);
+            PrincipalBase.SKUFilterCalidadesHabilitadas = facade.GetAllEmptyObject<Calidad>();
+            PrincipalBase.SKUFilterUnidadesGestionHabilitadas = unidadesGestion;
+            PrincipalBase.SKUFilterUnidadesGestionAll = unidadesGestion;
+            PrincipalBase.SKUFilterUnidadesGestionAllConEstructuraYValoresCategorias = unidadesGestion;
+            PrincipalBase.AllCategoriasProducto = facade.GetAllEmptyObject<CategoriaProducto>();
+            PrincipalBase.AllTemporadas = facade.GetAllEmptyObject<Temporada>();
+            PrincipalBase.ConfiguracionCamposDato = facade.GetAllEmptyObject<ConfiguracionCampoDatoX>();
+
             Type tipo = typeof(CommonApp).Assembly.GetTypes()
                 .FirstOrDefault(t => t.Name == args[2] && typeof(CasoUso).IsAssignableFrom(t) && !t.IsAbstract);
             if (tipo == null)
@@ -62,12 +78,54 @@ namespace MileLio.Start
                 return 1;
             }
 
-            var app = new App();
+            var app = new App { ShutdownMode = ShutdownMode.OnExplicitShutdown };
             foreach (string estilo in new[] { "ClientesDataTemplate", "ContentTitle", "DatoXFieldEditorStyle", "EditorButtons", "GridResources", "TextEditStyle" })
                 app.Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("/Commons_UI;component/Styles/" + estilo + ".xaml", UriKind.Relative) });
             var aplicacion = new AplicacionComun(sesion, facade, null);
-            app.Startup += (s, e) => aplicacion.Attach((CasoUso)Activator.CreateInstance(tipo, aplicacion), null, null);
+            app.DispatcherUnhandledException += (s, e) =>
+            {
+                e.Handled = true;
+                ExceptionHandler.HandleException(e.Exception);
+                AplicacionComun.TerminarSinPantallas();
+            };
+            app.Startup += (s, e) => Abrir(aplicacion, tipo);
             return app.Run();
+        }
+
+        /// <summary>
+        /// Opens the screen as the program's own code does: a selection window through its base's
+        /// GetInstance, with no selection; an edit form on a new record (a delivery note of the first
+        /// remito document type, an order through Nuevo); any other with its constructor's defaults.
+        /// </summary>
+        private static void Abrir(AplicacionComun aplicacion, Type tipo)
+        {
+            using (var wait = new WaitCursorHelper(null))
+            {
+                if (tipo == typeof(RemitoEdit))
+                {
+                    aplicacion.NewRemito(null, aplicacion.Facade.GetTiposDocumento(TipoDoc.REMITO).First().ID, wait);
+                    return;
+                }
+                if (tipo == typeof(PedidoEdit))
+                {
+                    aplicacion.NewPedido(null, false, null, wait);
+                    return;
+                }
+                CasoUso casoUso;
+                MethodInfo getInstance = tipo.GetMethod("GetInstance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy,
+                    null, new[] { typeof(IIPointApp), typeof(SelectionType), typeof(WaitCursorHelper), typeof(bool) }, null);
+                if (getInstance != null)
+                    casoUso = (CasoUso)getInstance.Invoke(null, new object[] { aplicacion, SelectionType.None, wait, false });
+                else
+                {
+                    ConstructorInfo constructor = tipo.GetConstructors().First(c => c.GetParameters().FirstOrDefault()?.ParameterType == typeof(IIPointApp)
+                        && c.GetParameters().Skip(1).All(p => p.IsOptional));
+                    casoUso = (CasoUso)constructor.Invoke(new object[] { aplicacion }.Concat(constructor.GetParameters().Skip(1).Select(p => p.DefaultValue)).ToArray());
+                }
+                if (casoUso is EntityEditForm)
+                    typeof(EntityEditForm).GetMethod("Select").MakeGenericMethod(tipo.BaseType.GetGenericArguments()[0]).Invoke(casoUso, new object[] { null, wait });
+                aplicacion.Attach(casoUso, null, wait);
+            }
         }
 
         private static long? Setting(string clave)

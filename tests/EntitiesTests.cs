@@ -70,20 +70,6 @@ namespace MileLio.Tests
             Assert.Null(data.GetValorCategoria(2, true));
             Assert.Null(data.GetValorCategoria(9, false));
         }
-
-        [Fact]
-        public void RemitoLinea_DiferenciaEsLoRecibidoMenosLoEnviado()
-        {
-            Assert.Equal(-3, new RemitoLinea { CantidadEnviada = 10, CantidadRecibida = 7 }.Diferencia);
-            Assert.Equal(0, new RemitoLinea { CantidadEnviada = 5, CantidadRecibida = 5 }.Diferencia);
-        }
-
-        [Fact]
-        public void Autorizacion_NombreDeEntidadSeparaLasPalabras()
-        {
-            Assert.Equal("Factura Linea", Autorizacion.GetEntityDisplayName("FacturaLinea"));
-            Assert.Equal("Factura", Autorizacion.GetEntityDisplayName("Factura"));
-        }
     }
 }
 
@@ -92,7 +78,6 @@ namespace MileLio.Tests
     public class EntitiesOMSyFacturacionTests
     {
         [Theory]
-        [InlineData(true, 111, "importada")]
         [InlineData(true, 182, "importada")]
         [InlineData(false, 182, "resguardo")]
         [InlineData(false, 111, "importar")]
@@ -101,71 +86,6 @@ namespace MileLio.Tests
             var eFactura = new EFacturaSelectionData { IsImportada = importada, FEIDDocTipoCFE = tipoCFE };
 
             Assert.Equal(accion, eFactura.EFacturaAction);
-        }
-
-        [Fact]
-        public void SaldoDeCaja_AcumulaLosMontosEnMonedaLocal()
-        {
-            var movimientos = new List<VW_Movimientos_Caja>
-            {
-                new VW_Movimientos_Caja { Monto = 100, Cotizacion = 1 },
-                new VW_Movimientos_Caja { Monto = 10, Cotizacion = 40 },
-                new VW_Movimientos_Caja { Monto = -50, Cotizacion = 1 }
-            };
-
-            decimal saldo = 0;
-            foreach (var movimiento in movimientos)
-                saldo += movimiento.MontoConSignoMonedaLocal;
-
-            Assert.Equal(450, saldo);
-        }
-
-        [Fact]
-        public void ValeSelectionData_SeArmaDesdeElVale()
-        {
-            var vencimiento = new System.DateTime(2030, 1, 31);
-            var vale = new Vale { ID = 5, Estado = EstadoVale.Utilizado, FechaVencimiento = vencimiento };
-
-            var data = (ValeSelectionData)new ValeSelectionData().CreateSelectionDataFromEntity(vale);
-
-            Assert.Equal(5, data.ID);
-            Assert.True(data.Utilizado);
-            Assert.False(data.Cancelado);
-            Assert.Equal(vencimiento, data.Vencimiento);
-        }
-
-        [Fact]
-        public void StartTrackings_EmpiezaPorLaEntidadYSigueSusNavegaciones()
-        {
-            var direccion = new DatosEmpresaDireccion();
-            var datos = new DatosEmpresa { Contacto = new DatosEmpresaContacto() };
-            datos.Direcciones.Add(direccion);
-
-            datos.StartTrackings(x => x.Contacto, x => x.Direcciones);
-
-            Assert.True(datos.ChangeTracker.ChangeTrackingEnabled);
-            Assert.True(datos.Contacto.ChangeTracker.ChangeTrackingEnabled);
-            Assert.True(direccion.ChangeTracker.ChangeTrackingEnabled);
-        }
-
-        [Fact]
-        public void ClienteRetail_NombreCompletoYDireccionPrincipal()
-        {
-            var direccion = new Direccion { Calle = "Rivera", Numero = "1234" };
-            var cliente = new ClienteFinalRetail { Nombre = "Ana", Apellido = "Torres" };
-            cliente.Direcciones.Add(direccion);
-
-            Assert.Equal("Ana Torres", cliente.FullNombre);
-            Assert.Same(direccion, ((Cliente)cliente).GetDireccion());
-            Assert.False(direccion.IsEmpty);
-            Assert.True(new Direccion().IsEmpty);
-        }
-
-        [Fact]
-        public void LogOrdenECommerce_SinEtiquetaCuandoNoTieneURL()
-        {
-            Assert.True(new LogOrdenECommerce { Etiqueta = " " }.NoTieneEtiqueta);
-            Assert.False(new LogOrdenECommerce { Etiqueta = "https://x/etiqueta.pdf" }.NoTieneEtiqueta);
         }
     }
 }

@@ -58,9 +58,9 @@ namespace MileLio.Common.BL.Utils
             return _Http.Post<ApiResponseRMA<ResponseRMA>>("rmas", rma);
         }
 
-        public Task<ApiResponseRMA<ResponseRMA>> AgregarRepuesto(long id, long idSkuEmpresa, double cantidad, decimal precioTotal)
+        public Task<ApiResponseRMA<ResponseRMA>> AgregarRepuesto(long id, long idSkuEmpresa, double cantidad, decimal precioTotal, string monedaSimbolo)
         {
-            return _Http.Post<ApiResponseRMA<ResponseRMA>>($"rmas/{id}/repuestos", new { IdSkuEmpresa = idSkuEmpresa, Cantidad = cantidad, PrecioTotal = precioTotal });
+            return _Http.Post<ApiResponseRMA<ResponseRMA>>($"rmas/{id}/repuestos", new { IdSkuEmpresa = idSkuEmpresa, Cantidad = cantidad, PrecioTotal = precioTotal, MonedaSimbolo = monedaSimbolo });
         }
 
         public Task<ApiResponseRMA<ResponseRMA>> SetGarantia(long id, bool? esGarantia)

@@ -36,6 +36,11 @@ namespace MileLio.Commons.UI.Busquedas
         {
         }
 
+        protected ChequeRecibidoSelection(IIPointApp app, SelectionType mode)
+            : this(app, mode, true)
+        {
+        }
+
         protected ChequeRecibidoSelection(IIPointApp app, SelectionType mode, bool fechaFilter = true)
             : base(app, mode)
         {

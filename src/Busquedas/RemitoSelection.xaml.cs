@@ -40,6 +40,17 @@ namespace MileLio.Commons.UI.Busquedas
         {
             InitializeComponent();
             AllowEdit = false;
+            ShowEditEntityControl = mode == SelectionType.None;
+        }
+
+        /// <summary>
+        /// Opens the note through the application; a web order's note is opened with the main
+        /// server's connection flag, as RemitoEdit requires.
+        /// </summary>
+        protected override void ShowEditForm(long? id, WaitCursorHelper wait)
+        {
+            Remito remito = Facade.GetEmptyObjectByID<Remito>(id.Value, _QueryHelper, true, x => x.TipoDocumento);
+            App.OpenRemito(remito, AccionRemito.Editar, ContainerWindow, true, wait, remito.IDOrdenWeb != null);
         }
 
         /// <summary>

@@ -32,7 +32,7 @@ namespace MileLio.Commons.UI.OMS
             InitializeComponent();
         }
 
-        public OrdenWebEntitySelection(IIPointApp app, SelectionType mode)
+        protected OrdenWebEntitySelection(IIPointApp app, SelectionType mode)
             : base(app, mode)
         {
             // The default search window starts 30 days back. GetFilteredItems clears it whenever

@@ -1,4 +1,5 @@
 using DevExpress.Xpf.Grid;
+using MileLio.Commons.Exceptions;
 using MileLio.Commons.Utils;
 using MileLio.Commons.UI.Interfaces;
 using System;
@@ -24,6 +25,8 @@ namespace MileLio.Commons.UI.OMS
         private void ClickEvent(object sender, MouseButtonEventArgs e)
         {
             var order = this.gridControl.GetFocusedRow() as OrdenWebSelectionData;
+            if (!order.IDFactura.HasValue)
+                throw new BusinessException("No se puede editar una Orden Sin Factura (Orden Cancelada)", ExceptionType.OperationCanceledException);
             using (var wc = WaitCursor())
             {
                 // The invoice is attached to the row before editing, so the editor receives the

@@ -52,7 +52,7 @@ namespace MileLio.Commons.UI.RMA
             // ItemsSource.
             this.cmbReporteRMA.SelectedIndex = reportRMAList.FindIndex(x => (x as ReporteLayout).ID == parametrosRMA.IDReporteRMA);
             //POS
-            var sucIdForPosQuery = (this.cmbSucursalServicioTecnico.SelectedItem as SucursalSelectionData).GetSelectionEntityID();
+            var sucIdForPosQuery = (this.cmbSucursalServicioTecnico.SelectedItem as SucursalSelectionData)?.GetSelectionEntityID();
             var posForBranch = this.GetPosFromSuc(sucIdForPosQuery).ToList();
             // A second query for the same branch is made here; its order must match the one bound
             // by the handler for this index to point at the same POS.

@@ -620,6 +620,8 @@ namespace MileLio.Commons.UI.Stock
                 {
                     throw new BusinessException("No se puede dividir un Remito de OMS", ExceptionType.UsuarioNoExiste);
                 }
+                if (!IsEditable || Actual.EstadoRemito != EstadoRemito.BORRADOR)
+                    throw new BusinessException("Sólo se puede dividir un Remito pendiente que se esté editando", ExceptionType.UsuarioNoExiste);
                 using (WaitCursorHelper wait = WaitCursor())
                 {
                     // Two lines sharing a barcode block the split. The repeated codes are listed

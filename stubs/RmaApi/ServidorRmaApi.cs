@@ -105,6 +105,7 @@ namespace MileLio.Stubs.RmaApi
                             return Error("El repuesto necesita artículo y cantidad.");
                         rma.RmaSkuRepuesto.Add(repuesto);
                         rma.PresupuestoImporte = rma.RmaSkuRepuesto.Sum(x => x.PrecioTotal);
+                        rma.PresupuestoMonedaSimbolo = repuesto.MonedaSimbolo;
                         return Ok(new { Resultado = rma.RmaSkuRepuesto.Count.ToString(CultureInfo.InvariantCulture) });
                     case "garantia":
                         rma.EsGarantia = Leer<Garantia>(pedido).EsGarantia;
@@ -264,6 +265,7 @@ namespace MileLio.Stubs.RmaApi
             public long IdSkuEmpresa { get; set; }
             public double Cantidad { get; set; }
             public decimal PrecioTotal { get; set; }
+            public string MonedaSimbolo { get; set; }
         }
 
         private class Rma

@@ -167,6 +167,20 @@ namespace MileLio.Tests.BL
         }
 
         [Fact]
+        public void Buscar_usuarios_por_el_nombre_de_su_empleado()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                var d = new BusquedasDatos(db);
+                var lia = d.CrearEmpleado("lia", "Lía", "Gómez");
+                d.CrearEmpleado("juan", "Juan", "Pérez");
+
+                var fila = db.Facade.GetUsuariosByFilters("lía gó", null, null, null, true).Single();
+                Assert.Equal((lia.ID, "Lía Gómez"), (fila.ID, fila.Nombre));
+            }
+        }
+
+        [Fact]
         public void Borrar_producto_de_la_empresa_solo_sin_movimientos_y_cambiar_su_imagen()
         {
             using (var db = new BaseDeDatosTemporal())

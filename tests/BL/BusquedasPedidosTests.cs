@@ -107,7 +107,6 @@ namespace MileLio.Tests.BL
 
                 f.CerrarPedido(pedido);
                 Assert.Equal(EstadoPedido.Cerrado, Estado(d, id));
-                Assert.Throws<BusinessException>(() => f.CerrarPedido(pedido));
                 Assert.Throws<BusinessException>(() => f.VolverPedidoAEstadoAnterior(pedido));
                 f.AbrirPedido(pedido);
                 Assert.Equal(EstadoPedido.Recibido, Estado(d, id));
@@ -115,6 +114,22 @@ namespace MileLio.Tests.BL
 
                 f.ModificarObservacionPedido(id, "urgente");
                 Assert.Equal("urgente", f.GetPedidosByFilter(pedido, null, null, null, null, null, null, null, null, true, null, true, null).Single().Descripcion);
+            }
+        }
+
+        [Fact]
+        public void Cerrar_los_seleccionados_cierra_todos_aunque_uno_ya_este_cerrado()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                var d = new StockDatos(db);
+                var ids = new[] { EstadoPedido.Pendiente, EstadoPedido.Cerrado, EstadoPedido.Recibido }
+                    .Select((e, i) => Pedido(d, d.Centro, d.Norte, e, DateTime.Now, "P-" + (i + 1))).ToList();
+
+                foreach (var id in ids)
+                    d.Facade.CerrarPedido(new EntityID<Pedido>(id));
+
+                Assert.All(ids, id => Assert.Equal(EstadoPedido.Cerrado, Estado(d, id)));
             }
         }
 

@@ -50,6 +50,26 @@ namespace MileLio.Tests.BL
         }
 
         [Fact]
+        public void Un_cliente_o_empleado_con_tarjeta_se_abre_con_su_tipo_y_se_vuelve_a_guardar()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                var d = new StockDatos(db);
+                var tarjeta = db.Guardar(new TarjetaFidelizacion { Nombre = "Club" });
+                var cliente = NuevoRetail(tarjeta, 555);
+                d.Facade.SaveClienteFinalRetail(cliente);
+                var empleado = new Empleado { Nombre = "Ana" };
+                empleado.Fidelizaciones.Add(new FidelizacionCliente { Numero = 7, TarjetaFidelizacion = tarjeta, ClienteRetail = empleado });
+                d.Facade.SaveEmpleado(empleado);
+
+                var abierto = d.Facade.GetClienteRetailByID(cliente.ID);
+                Assert.Equal("Club", abierto.Fidelizaciones.Single().TarjetaFidelizacion.Nombre);
+                d.Facade.SaveClienteFinalRetail(abierto);
+                d.Facade.SaveEmpleado(d.Facade.GetEmpleadoByID(empleado.ID));
+            }
+        }
+
+        [Fact]
         public void Un_cliente_sin_nombre_con_correo_invalido_o_tarjeta_de_otro_no_se_guarda()
         {
             using (var db = new BaseDeDatosTemporal())
@@ -85,6 +105,27 @@ namespace MileLio.Tests.BL
                 Assert.Equal(TipoDireccion.Todos, leido.DatosEmpresa.Direcciones.Single().TipoDireccion);
                 Assert.Equal(d.Empresa.ID, leido.IDEmpresa);
                 Assert.Throws<BusinessException>(() => d.Facade.SaveClienteMayorista(new ClienteMayorista { Nombre = "Otra", Codigo = "41" }));
+            }
+        }
+
+        [Fact]
+        public void Un_cliente_mayorista_nuevo_se_guarda_con_su_vendedor_y_su_lista_de_precios()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                var d = new StockDatos(db);
+                var vendedor = new Empleado { Nombre = "Ana", Apellido = "Silva", DocumentoIdentidad = "3.111.222-3", EsVendedorMayorista = true };
+                d.Facade.SaveEmpleado(vendedor);
+                var lista = db.Guardar(new ListaPrecio { Nombre = "Mayorista", Moneda = d.Moneda, Activa = true });
+                var cliente = new ClienteMayorista { Nombre = "Ferretería", Codigo = "41", EmpresaCliente = "Ferretería SA", NumeroRegistroImpositivo = "210000000012" };
+                cliente.Vendedor = d.Facade.GetObjectByID<Empleado>(d.Facade.GetEmpleadosByFilter("3111222", null, null, null, null, null, null, null, false, true).Single().ID);
+                cliente.ListaPrecio = d.Facade.GetObjectByID<ListaPrecio>(d.Facade.GetListasPreciosByFilters("mayor").Single().ID);
+                d.Facade.SaveClienteMayorista(cliente);
+
+                var leido = d.Facade.GetClienteMayoristaByID(cliente.ID);
+                Assert.Equal(("Ferretería", "41", "Ferretería SA", "210000000012"), (leido.Nombre, leido.Codigo, leido.EmpresaCliente, leido.NumeroRegistroImpositivo));
+                Assert.Equal(vendedor.ID, leido.Vendedor.ID);
+                Assert.Equal(lista.ID, leido.ListaPrecio.ID);
             }
         }
 

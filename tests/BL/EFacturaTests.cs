@@ -52,8 +52,7 @@ namespace MileLio.Tests.BL
 
                 var proveedor = new Proveedor { Codigo = "210000000012", NumRegImpositivo = "210000000012", Nombre = "Textil SA", DatosEmpresa = new DatosEmpresa() };
                 d.Facade.SaveProveedor(proveedor);
-                remera.SKUEmpresaMilelio = d.Remera;
-                remera.TasaIVAMilelio = 22;
+                remera.SKUEmpresaMilelio = d.Facade.GetSKUEmpersaForFacturacion(null, "7790001", null, null);
                 efactura.EFacturaDetalles.Add(remera);
                 var compra = d.Facade.ImportarEFactura(efactura, Parametros(d, pos, proveedor, tipo, termino));
 
@@ -88,7 +87,8 @@ namespace MileLio.Tests.BL
                 Assert.Throws<BusinessException>(() => d.Facade.ImportarEFactura(efactura, Parametros(d, pos, proveedor, tipo, termino)));
                 linea.SKUEmpresaMilelio = d.Remera;
                 Assert.Contains("IVA", Assert.Throws<BusinessException>(() => d.Facade.ImportarEFactura(efactura, Parametros(d, pos, proveedor, tipo, termino))).Message);
-                linea.TasaIVAMilelio = 22;
+                d.Sql("INSERT INTO Impuesto (Codigo, Tasa) VALUES ('IVA', 22); UPDATE ProductoEmpresa SET IDImpuesto = (SELECT max(IDImpuesto) FROM Impuesto);");
+                linea.SKUEmpresaMilelio = d.Facade.GetSKUEmpersaForFacturacion(d.Remera.GetEntityID(), null, null, null);
                 Assert.Throws<BusinessException>(() => d.Facade.ImportarEFactura(efactura, Parametros(d, pos, proveedor, tipo, null)));
                 d.Facade.ImportarEFactura(efactura, Parametros(d, pos, proveedor, tipo, termino));
                 Assert.Contains("ya fue importada", Assert.Throws<BusinessException>(() => d.Facade.ImportarEFactura(efactura, Parametros(d, pos, proveedor, tipo, termino))).Message);

@@ -94,17 +94,6 @@ namespace MileLio.Tests.BL
         }
 
         [Fact]
-        public void ID_desconocido_y_codigo_desconocido_dan_null()
-        {
-            using (var db = new BaseDeDatosTemporal())
-            {
-                Assert.Null(db.Facade.GetObjectByID<Sucursal>(999));
-                Assert.Null(db.Facade.GetEmptyObjectByID<Usuario>(999));
-                Assert.Null(db.Facade.GetObjectByCode<Moneda>("XXX"));
-            }
-        }
-
-        [Fact]
         public void Codigo_busca_por_Codigo_sin_mayusculas_ni_blancos()
         {
             using (var db = new BaseDeDatosTemporal())
@@ -112,6 +101,7 @@ namespace MileLio.Tests.BL
                 var dolar = db.Guardar(new Moneda { Codigo = "USD", Nombre = "Dólar" });
 
                 Assert.Equal(dolar.ID, db.Facade.GetObjectByCode<Moneda>(" usd ").ID);
+                Assert.Null(db.Facade.GetObjectByCode<Moneda>("XXX"));
                 Assert.Equal("Dólar", db.Facade.GetEmptyObjectByCode<Moneda>("USD").Nombre);
                 Assert.Throws<ErrorDeProgramacionException>(() => db.Facade.GetObjectByCode<Deposito>("X"));
             }

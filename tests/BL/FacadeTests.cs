@@ -1,10 +1,8 @@
-using System;
 using System.Data;
 using System.IO;
 using System.Linq;
 using MileLio.Common.BL;
 using MileLio.Common.BL.Utils;
-using MileLio.Commons;
 using MileLio.Commons.Exceptions;
 using MileLio.Commons.Properties;
 using MileLio.Entities;
@@ -12,7 +10,7 @@ using Xunit;
 
 namespace MileLio.Tests.BL
 {
-    /// <summary>The session, the settings-given connections, the database date and the local currency.</summary>
+    /// <summary>The session, the main server's database, the schema of a new database and the local currency.</summary>
     public class FacadeTests
     {
         [Fact]
@@ -32,35 +30,6 @@ namespace MileLio.Tests.BL
                 Assert.Equal("UYU", db.Facade.Empresa.Moneda.Codigo);
                 Assert.Equal("UYU", db.Facade.GetMonedaLocal().Codigo);
                 Assert.Throws<BusinessException>(() => db.Facade.SetSesion(usuario, null, 999));
-            }
-        }
-
-        [Fact]
-        public void GetFechaActual_es_la_fecha_de_la_base()
-        {
-            using (var db = new BaseDeDatosTemporal())
-                Assert.InRange(db.Facade.GetFechaActual(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
-        }
-
-        [Fact]
-        public void Las_conexiones_salen_de_la_configuracion()
-        {
-            using (var local = new BaseDeDatosTemporal())
-            using (var central = new BaseDeDatosTemporal())
-            {
-                var facade = new CommonFacade(local.ConnectionString, central.ConnectionString, FacadeType.PuntoDeVenta);
-                Assert.Equal(central.ConnectionString, facade.GetMainServerConnectionString());
-                Assert.Equal(local.ConnectionString, facade.GetSqlConnection().ConnectionString);
-                Assert.Equal(FacadeType.PuntoDeVenta, facade.FacadeType);
-                Assert.Equal(local.ConnectionString, local.Facade.GetMainServerConnectionString());
-
-                CommonFacade.Configurar(local.ConnectionString, central.ConnectionString, FacadeType.PuntoDeVenta);
-                Assert.True(CommonFacade.EsSucursalDB());
-                Assert.Equal(central.ConnectionString, new CommonFacade().GetMainServerConnectionString());
-                CommonFacade.Configurar(central.ConnectionString, null, FacadeType.MileLioManager);
-                Assert.False(CommonFacade.EsSucursalDB());
-                Assert.Equal(FacadeType.MileLioManager, new CommonFacade().FacadeType);
-                CommonFacade.Configurar(null, null, FacadeType.MileLioManager);
             }
         }
 

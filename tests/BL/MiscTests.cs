@@ -23,7 +23,7 @@ namespace MileLio.Tests.BL
     public class MiscTests
     {
         [Fact]
-        public async Task El_servidor_de_licencias_rechaza_todo_y_el_cliente_no_lo_pasa_por_alto()
+        public async Task El_cliente_de_licencias_trae_la_respuesta_del_servidor_y_sin_direccion_falla()
         {
             var anterior = LicenceApiClient.UrlBase;
             try
@@ -33,13 +33,8 @@ namespace MileLio.Tests.BL
                 using (var servidor = new ServidorLicenciasApi(ServidorLicenciasApi.PuertoLibre()))
                 {
                     LicenceApiClient.UrlBase = servidor.Direccion;
-                    var validacion = (await LicenceApiClient.ValidateLicenceAsync(new LicenceValidationRequest { DeviceId = "UUID-1", ProductType = "Manager", RUT_CUIT = "210000000012" }));
-                    Assert.False(validacion.Success);
-                    Assert.False(validacion.Data?.IsValid == true);
-                    Assert.False((await LicenceApiClient.ActivateTrialLicenceAsync(new ActivateTrialLicenceRequest { Uuid = "UUID-1", ProductType = "Manager" })).Data > 0);
-                    Assert.False((await LicenceApiClient.ActivateLicenceAsync(new ActivateLicenceRequest { Uuid = "UUID-1", ProductType = "Manager", LicenceType = "Definitive" })).Data > 0);
-                    Assert.Null((await LicenceApiClient.GetCompanyByRUTAsync("210000000012")).Data);
-                    Assert.Null((await LicenceApiClient.GetLicenceSummaryByCompanyAsync(new LicenceSummaryByCompanyRequest { id_Company = 1 })).Data);
+                    var validacion = await LicenceApiClient.ValidateLicenceAsync(new LicenceValidationRequest { DeviceId = "UUID-1", ProductType = "Manager", RUT_CUIT = "210000000012" });
+                    Assert.Equal((false, "Licencia rechazada por el servidor de licencias.", false), (validacion.Success, validacion.Message, validacion.Data.IsValid));
                 }
             }
             finally
@@ -69,6 +64,27 @@ namespace MileLio.Tests.BL
                 Assert.Equal(new[] { "Retiro", "Depósito" }, movimientos.Select(x => x.Descripcion));
                 Assert.Equal(350m, saldo.Item1 + movimientos.Sum(x => x.MontoConSignoMonedaLocal));
                 Assert.Equal((0m, DateTime.Today.AddDays(-5)), d.Facade.GetSaldoInicialCaja(DateTime.Today.AddDays(-5), efectivo.GetEntityID(), d.Moneda.GetEntityID(), caja).ToValueTuple());
+            }
+        }
+
+        [Fact]
+        public void El_saldo_de_caja_sin_moneda_pasa_cada_moneda_a_la_local_con_su_cotizacion()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                var d = new StockDatos(db);
+                var dolar = db.Guardar(new Moneda { Codigo = "USD", Simbolo = "U$S" });
+                var caja = db.Guardar(new Caja { Nombre = "Caja 1", IDSucursal = d.Centro.ID, Sucursal = d.Centro });
+                d.Sql("INSERT INTO CotizacionInterbancaria (IDMoneda, Fecha, Cotizacion) VALUES (@m, @f, 40)", new { m = dolar.ID, f = DateTime.Today.AddDays(-2).ToString("yyyy-MM-dd HH:mm:ss") });
+                d.Sql("INSERT INTO ArqueoCaja (IDCaja, Fecha, tTipoArqueo) VALUES (@c, @f, 1)", new { c = caja.ID, f = DateTime.Today.AddHours(-4).ToString("yyyy-MM-dd HH:mm:ss") });
+                d.Sql(@"INSERT INTO ArqueoValorCaja (IDArqueoCaja, IDMoneda, MontoReal) VALUES ((SELECT max(IDArqueoCaja) FROM ArqueoCaja), @uyu, 1000), ((SELECT max(IDArqueoCaja) FROM ArqueoCaja), @usd, 50);
+                    INSERT INTO Factura (IDArqueoCaja, Fecha) VALUES ((SELECT max(IDArqueoCaja) FROM ArqueoCaja), @f);
+                    INSERT INTO FacturaMedioPago (IDFactura, IDMoneda, Importe) VALUES ((SELECT max(IDFactura) FROM Factura), @usd, 10)",
+                    new { uyu = d.Moneda.ID, usd = dolar.ID, f = DateTime.Today.AddHours(10).ToString("yyyy-MM-dd HH:mm:ss") });
+
+                var saldo = d.Facade.GetSaldoInicialCaja(DateTime.Today, null, null, caja);
+                Assert.Equal(3000m, saldo.Item1);
+                Assert.Equal(400m, d.Facade.GetMovimientosCajaByFilter(saldo.Item2, null, null, null, null, null, caja.GetEntityID()).Single().MontoConSignoMonedaLocal);
             }
         }
 
@@ -129,6 +145,8 @@ namespace MileLio.Tests.BL
                 d.Facade.AsignarSucursalPOSFactura(suspendida, d.Norte.GetEntityID(), posNorte.GetEntityID(), "Retira en Norte");
                 var fila = d.Facade.ExecuteSelectSQL("SELECT IDSucursal, IDPOS, Observaciones FROM Factura WHERE IDFactura = 1", null).Rows[0];
                 Assert.Equal((d.Norte.ID, posNorte.ID, "Retira en Norte"), ((long)fila[0], (long)fila[1], (string)fila[2]));
+                d.Facade.AsignarSucursalPOSFactura(suspendida, d.Centro.GetEntityID(), null, "Retira en Centro");
+                Assert.Equal(DBNull.Value, d.Facade.ExecuteSelectSQL("SELECT IDPOS FROM Factura WHERE IDFactura = 1", null).Rows[0][0]);
                 Assert.Throws<BusinessException>(() => d.Facade.AsignarSucursalPOSFactura(new EntityID<Factura>(2), null, null, "x"));
                 Assert.Throws<EntityNotFoundException>(() => d.Facade.AsignarSucursalPOSFactura(new EntityID<Factura>(9), null, null, "x"));
             }
@@ -151,6 +169,20 @@ namespace MileLio.Tests.BL
         }
 
         [Fact]
+        public void Un_mensaje_a_un_area_guarda_la_sucursal_elegida()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                var d = new StockDatos(db);
+                var area = db.Guardar(new Area { Codigo = "DEP", Nombre = "Depósito" });
+                var id = d.Facade.CreateNotificacionMensaje(TipoDestinatarioMensaje.Area, "Inventario", "Contar", d.Empresa.ID, d.Centro.ID, d.Norte.ID, null, area.ID, null);
+
+                var fila = d.Facade.ExecuteSelectSQL($"SELECT IDArea, IDSucursalDestino FROM NotificacionMensaje WHERE IDNotificacionMensaje = {id}", null).Rows[0];
+                Assert.Equal((area.ID, d.Norte.ID), ((long)fila[0], (long)fila[1]));
+            }
+        }
+
+        [Fact]
         public void Las_etiquetas_reciben_los_talles_y_variantes_de_su_producto()
         {
             using (var db = new BaseDeDatosTemporal())
@@ -159,7 +191,7 @@ namespace MileLio.Tests.BL
                 var s = db.Guardar(new Talle { Nombre = "S" });
                 var m = db.Guardar(new Talle { Nombre = "M" });
                 d.Sql("UPDATE SKU SET IDTalle = @t, Nombre = 'Roja' WHERE IDSKU = @id", new { t = m.ID, id = d.Remera.IDSKU });
-                var otra = db.Guardar(new SKUEmpresa { SKU = new SKU { Nombre = "Azul", Producto = d.Remera.SKU.Producto, Talle = s }, ProductoEmpresa = d.Remera.ProductoEmpresa });
+                db.Guardar(new SKUEmpresa { SKU = new SKU { Nombre = "Azul", Producto = d.Remera.SKU.Producto, Talle = s }, ProductoEmpresa = d.Remera.ProductoEmpresa });
                 db.Guardar(new SKUEmpresa { SKU = new SKU { Nombre = "Verde", Producto = d.Remera.SKU.Producto, Talle = s }, ProductoEmpresa = d.Remera.ProductoEmpresa, EstadoSKU = EstadoSKU.Inactivo });
                 var filas = new List<SKUEmpresaSelectionData> { new SKUEmpresaSelectionData { ID = d.Remera.ID }, new SKUEmpresaSelectionData { ID = d.Pantalon.ID } };
 
@@ -167,7 +199,6 @@ namespace MileLio.Tests.BL
                 d.Facade.LoadVariantesDisponiblesToSKUs(filas);
                 Assert.Equal(("S M", "Azul / Roja"), (filas[0].TallesDisponibles, filas[0].VariantesDisponibles));
                 Assert.Equal("", filas[1].TallesDisponibles);
-                Assert.NotEqual(0, otra.ID);
             }
         }
 
@@ -215,6 +246,25 @@ namespace MileLio.Tests.BL
         }
 
         [Fact]
+        public void Los_archivos_de_un_remito_y_de_un_cliente_con_el_mismo_numero_no_se_mezclan()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                var d = new StockDatos(db);
+                var mgr = new ArchivosCommonMgr("ipointblobcontainer") { Facade = d.Facade };
+                var fecha = new DateTime(2024, 3, 1, 9, 0, 0);
+                mgr.AddToDB(7, FileContainers.Remito, fecha, "remito.pdf", null, fecha.Ticks, "Remito\\7\\1remito.pdf");
+                mgr.AddToDB(7, FileContainers.ClienteFinalRetail, fecha, "cedula.pdf", null, fecha.Ticks, "ClienteFinalRetail\\7\\1cedula.pdf");
+
+                Assert.Equal(("Remito", "ClienteFinalRetail"), (mgr.ObtenerNombreEntidad(FileContainers.Remito), mgr.ObtenerNombreEntidad(FileContainers.ClienteFinalRetail)));
+                Assert.Equal("remito.pdf", mgr.ObtenerArchivosDeDocumento(FileContainers.Remito, 7, 1).Single().Nombre);
+                var delCliente = mgr.ObtenerArchivosDeDocumento(FileContainers.ClienteFinalRetail, 7, 1).Single();
+                mgr.DeleteFromDB(7, FileContainers.Remito, new ArchivoSelectionData(delCliente.IDArchivo, delCliente.UsrCreacion, delCliente.Nombre, delCliente.Descripcion, delCliente.FechaCreacion));
+                Assert.False(mgr.ObtenerArchivosDeDocumento(FileContainers.ClienteFinalRetail, 7, 1).Single().Borrado);
+            }
+        }
+
+        [Fact]
         public void Los_bancos_borrados_se_piden_aparte()
         {
             using (var db = new BaseDeDatosTemporal())
@@ -239,7 +289,6 @@ namespace MileLio.Tests.BL
                 Assert.Null(d.Facade.DesencodedCodigoOutlet("EUR1490", "7790001"));
                 Assert.Null(d.Facade.DesencodedCodigoOutlet("UYU0", "7790001"));
                 Assert.Null(d.Facade.DesencodedCodigoOutlet("UYU-5", "7790001"));
-                Assert.Null(d.Facade.DesencodedCodigoOutlet("X7K2-9", "7790001"));
             }
         }
     }

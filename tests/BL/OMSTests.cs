@@ -183,6 +183,18 @@ namespace MileLio.Tests.BL
         }
 
         [Fact]
+        public void La_factura_de_la_orden_se_muestra_con_su_codigo()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                var d = new OMSDatos(db);
+                var factura = d.Factura(false);
+                d.Sql("UPDATE Factura SET IDTipoDocumento = @p0 WHERE IDFactura = @p1", d.Sql("INSERT INTO TipoDocumento (Nombre) VALUES ('e-Ticket')"), factura);
+                Assert.Equal("e-Ticket " + factura, db.Facade.GetFactura(new EntityID<Factura>(factura)).CodigoGenerado);
+            }
+        }
+
+        [Fact]
         public void Parametros_y_prioridades_de_sucursales_OMS()
         {
             using (var db = new BaseDeDatosTemporal())

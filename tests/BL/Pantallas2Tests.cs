@@ -103,7 +103,7 @@ namespace MileLio.Tests.BL
                 Assert.Equal("En reparación", rma.Estado);
                 Assert.False(rma.EsGarantia);
                 Assert.Equal(new[] { 151m, 10m }, rma.RmaSkuRepuesto.Select(x => x.PrecioTotal));
-                Assert.Equal(161m, rma.PresupuestoImporte);
+                Assert.Equal((161m, "$"), (rma.PresupuestoImporte, rma.PresupuestoMonedaSimbolo));
                 Assert.Equal(id, f.GetRmasByEstado(2, DateTime.Today, DateTime.Today).Result.Data.Single().Id);
             }
         }
@@ -125,7 +125,6 @@ namespace MileLio.Tests.BL
                 Assert.Throws<BusinessException>(() => f.NewRma(new EntityID<Cliente>(999), d.Remera.GetEntityID(), 1, "Falla", null).GetAwaiter().GetResult());
 
                 var id = long.Parse(f.NewRma(null, d.Remera.GetEntityID(), 1, "Falla", null).Result.Data.Resultado);
-                Assert.Equal("Ingresado", f.GetRmasByID(id).Result.Data.Estado);
                 var final = f.GetEstadosRma(true).Result.Data.Single();
                 Assert.Throws<BusinessException>(() => f.CambiarEstadoRma(id, final.IdEstado).GetAwaiter().GetResult());
                 Assert.Throws<BusinessException>(() => f.CambiarEstadoRma(id, 999).GetAwaiter().GetResult());

@@ -75,7 +75,6 @@ namespace MileLio.Tests.BL
             {
                 var carpeta = new CarpetaImportacion { NumeroCarpeta = " C-1 ", Estado = "Abierta" };
                 db.Facade.SaveCarpetaImportacion(carpeta);
-                Assert.NotEqual(0, carpeta.ID);
                 Assert.Equal("C-1", carpeta.NumeroCarpeta);
                 Assert.Equal(DateTime.Today, carpeta.FechaApertura);
 

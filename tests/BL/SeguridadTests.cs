@@ -31,6 +31,19 @@ namespace MileLio.Tests.BL
         }
 
         [Fact]
+        public void Un_usuario_inactivo_no_inicia_sesion()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                var usuario = db.Guardar(new Usuario { NombreUsuario = "ana" });
+                db.Facade.SetPassword(usuario.ID, "secreta");
+                db.Sql("UPDATE Usuario SET Activo = 0 WHERE IDUsuario = @id", new { id = usuario.ID });
+
+                Assert.Null(db.Facade.GetUsuario("ana", "secreta"));
+            }
+        }
+
+        [Fact]
         public void Un_permiso_sobre_la_empresa_alcanza_a_sus_sucursales_y_depositos()
         {
             using (var db = new BaseDeDatosTemporal())

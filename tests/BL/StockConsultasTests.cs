@@ -268,5 +268,32 @@ namespace MileLio.Tests.BL
                 Assert.Throws<BusinessException>(() => d.Facade.GetPrecioCotizacionInterbancaria(1, euro.GetEntityID(), d.Moneda.GetEntityID()));
             }
         }
+
+        [Fact]
+        public void Las_listas_compartidas_que_el_inicio_lee_de_la_base_encuentran_por_codigo_un_SKU_con_calidad_y_unidad_de_gestion()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                var d = new StockDatos(db);
+                var color = db.Guardar(new CategoriaProducto { Nombre = "Color" });
+                d.Remera.SKU.Producto.UnidadGestion = new UnidadGestion
+                {
+                    Nombre = "Ropa",
+                    Estructura = new TrackableCollection<EstructuraUnidadGestion> { new EstructuraUnidadGestion { Categoria = color } }
+                };
+                db.Guardar(d.Remera.SKU.Producto);
+                d.Remera.Calidad = new Calidad { Nombre = "Primera" };
+                db.Guardar(d.Remera);
+                db.Guardar(new ConfiguracionCampoDatoX { NombreTabla = "Pedido", NombreCampo = "DatoX1", TipoDatos = "STRING" });
+
+                var unidadesGestion = d.Facade.GetAllEmptyObject<UnidadGestion>(null, false, x => x.Estructura[0].Categoria);
+                var calidades = d.Facade.GetAllEmptyObject<Calidad>();
+
+                Assert.Null(d.Facade.GetSKUEmpresaByCodigoBarras("7790001", new List<Calidad>(), new List<UnidadGestion>()));
+                Assert.Equal(d.Remera.ID, d.Facade.GetSKUEmpresaByCodigoBarras("7790001", calidades, unidadesGestion).ID);
+                Assert.Equal("Color", unidadesGestion.Single().Estructura.Single().Categoria.Nombre);
+                Assert.Equal("DatoX1", d.Facade.GetAllEmptyObject<ConfiguracionCampoDatoX>().Single().NombreCampo);
+            }
+        }
     }
 }

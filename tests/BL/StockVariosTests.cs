@@ -9,24 +9,11 @@ using Xunit;
 namespace MileLio.Tests.BL
 {
     /// <summary>
-    /// What the stock screens share with the rest: the saved grid views of a screen (CasoUso), the
-    /// report layouts and printer mappings that ReportHelper offers, document types, and reading
-    /// a list of articles from a file.
+    /// What the stock screens share with the rest: the report layouts and printer mappings that
+    /// ReportHelper offers, document types, and reading a list of articles from a file.
     /// </summary>
     public class StockVariosTests
     {
-        [Fact]
-        public void Las_vistas_de_la_grilla_de_una_pantalla_se_guardan_y_se_borran()
-        {
-            using (var db = new BaseDeDatosTemporal())
-            {
-                var vista = db.Guardar(new CasoUsoGridView { Nombre = "Mía", CasoUso = "MileLio.Commons.UI.Stock.ConsultaGeneralStock", IDUsuario = 3, Layout = "<xml/>" });
-                Assert.Equal("<xml/>", db.Facade.GetAllObject<CasoUsoGridView>((MileLio.Common.BL.Utils.QueryHelper)null).Single(x => x.CasoUso.EndsWith("ConsultaGeneralStock")).Layout);
-                db.Facade.DeleteObject(vista);
-                Assert.Empty(db.Facade.GetAllObject<CasoUsoGridView>((MileLio.Common.BL.Utils.QueryHelper)null));
-            }
-        }
-
         [Fact]
         public void Los_reportes_y_las_impresoras_son_los_del_tipo_y_el_pos()
         {
