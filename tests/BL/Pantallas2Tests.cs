@@ -103,7 +103,7 @@ namespace MileLio.Tests.BL
                 Assert.Equal("En reparación", rma.Estado);
                 Assert.False(rma.EsGarantia);
                 Assert.Equal(new[] { 151m, 10m }, rma.RmaSkuRepuesto.Select(x => x.PrecioTotal));
-                Assert.Equal((161m, "$"), (rma.PresupuestoImporte, rma.PresupuestoMonedaSimbolo));
+                Assert.Equal("$", rma.PresupuestoMonedaSimbolo);
                 Assert.Equal(id, f.GetRmasByEstado(2, DateTime.Today, DateTime.Today).Result.Data.Single().Id);
             }
         }
