@@ -560,9 +560,9 @@ namespace MileLio.Common.BL
                 }
                 LectorFilas.YContiene(f, "Apellido", apellido);
                 if (!string.IsNullOrWhiteSpace(documento))
-                    f.Y($"{documentoNormalizado} = {f.Param(SoloDocumento(documento))}");
+                    f.Y($"{documentoNormalizado} = {f.Param(documento.QuitSpaces_Dots_Dash())}");
                 if (!string.IsNullOrWhiteSpace(ci))
-                    f.Y($"{documentoNormalizado} LIKE {f.Param(SoloDocumento(ci).Replace("%", "").Replace("_", "") + "%")}");
+                    f.Y($"{documentoNormalizado} LIKE {f.Param(ci.QuitSpaces_Dots_Dash().Replace("%", "").Replace("_", "") + "%")}");
                 if (!string.IsNullOrWhiteSpace(razonSocial))
                     f.Y($"EmpresaCliente LIKE {f.Contiene(razonSocial)} ESCAPE '\\' OR replace(coalesce(NumeroRegistroImpositivo, ''), ' ', '') = {f.Param(razonSocial.Replace(" ", ""))}");
                 LectorFilas.YContiene(f, "Email", email);
@@ -575,11 +575,6 @@ namespace MileLio.Common.BL
                 return LectorFilas.Leer<ClienteFinalRetailSelectionData>(ctx, $@"SELECT IDCliente AS ID, Nombre, Apellido, DocumentoIdentidad, Celular, Email FROM Cliente
                     WHERE {f.Where} ORDER BY Apellido, Nombre, IDCliente", f.Parametros);
             }
-        }
-
-        private static string SoloDocumento(string documento)
-        {
-            return documento.Replace(".", "").Replace("-", "").Replace(" ", "").Trim();
         }
 
         /// <summary>

@@ -399,9 +399,7 @@ namespace MileLio.Common.BL
                         if (faltante < 0 && (accion == ArticuloRemito.AccionesDiferenciasRemito.AjustarStock || accion == ArticuloRemito.AccionesDiferenciasRemito.GenerarNC
                             || accion == ArticuloRemito.AccionesDiferenciasRemito.DevolverFaltanteMail))
                             throw new BusinessException("A un artículo con sobrante sólo le corresponde devolverlo o una nota de débito.");
-                        if (accion == ArticuloRemito.AccionesDiferenciasRemito.AjustarStock)
-                            RegistrarMovimiento(ctx, l.IDSKUEmpresa, datos.IDDepositoOrigen, ubicacionOrigen, faltante, TipoMovimientoStock.AjusteDiferenciaRemito, idRemito: remito.ID);
-                        else if (accion == ArticuloRemito.AccionesDiferenciasRemito.GenerarND)
+                        if (accion == ArticuloRemito.AccionesDiferenciasRemito.AjustarStock || accion == ArticuloRemito.AccionesDiferenciasRemito.GenerarND)
                             RegistrarMovimiento(ctx, l.IDSKUEmpresa, datos.IDDepositoOrigen, ubicacionOrigen, faltante, TipoMovimientoStock.AjusteDiferenciaRemito, idRemito: remito.ID);
                         else if (accion == ArticuloRemito.AccionesDiferenciasRemito.GenerarRemitoDevolucion || accion == ArticuloRemito.AccionesDiferenciasRemito.DevolverSobranteMail)
                             devolucion.Add(new RemitoLinea { IDSKUEmpresa = l.IDSKUEmpresa, SKUEmpresa = new SKUEmpresa { ID = l.IDSKUEmpresa }, CantidadEnviar = -faltante, PrecioUnitario = l.PrecioUnitario });
@@ -644,22 +642,8 @@ namespace MileLio.Common.BL
 
         private static List<RemitoLinea> LineasGuardadas(Contexto ctx, long idRemito)
         {
-            var lineas = new List<RemitoLinea>();
-            using (var cmd = ctx.Comando(@"SELECT IDRemitoLinea, IDSKUEmpresa, CantidadEnviar, CantidadEnviada, CantidadRecibida, IDPedidoSKUAbastece, PrecioUnitario
-                FROM RemitoLinea WHERE IDRemito = @idRemito ORDER BY IDRemitoLinea", new { idRemito }))
-            using (var r = cmd.ExecuteReader())
-                while (r.Read())
-                    lineas.Add(new RemitoLinea
-                    {
-                        ID = r.GetInt64(0),
-                        IDSKUEmpresa = r.GetInt64(1),
-                        CantidadEnviar = r.GetDouble(2),
-                        CantidadEnviada = r.GetDouble(3),
-                        CantidadRecibida = r.GetDouble(4),
-                        IDPedidoSKUAbastece = r.IsDBNull(5) ? (long?)null : r.GetInt64(5),
-                        PrecioUnitario = (decimal)r.GetDouble(6),
-                    });
-            return lineas;
+            return LectorFilas.Leer<RemitoLinea>(ctx, @"SELECT IDRemitoLinea, IDSKUEmpresa, CantidadEnviar, CantidadEnviada, CantidadRecibida, IDPedidoSKUAbastece, PrecioUnitario
+                FROM RemitoLinea WHERE IDRemito = @idRemito ORDER BY IDRemitoLinea", new { idRemito });
         }
 
         private static bool MueveStock(Contexto ctx, long? idTipoDocumento)

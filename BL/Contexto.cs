@@ -437,12 +437,12 @@ namespace MileLio.Common.BL
             IList lista;
             if (nav.Propiedad.CanWrite)
             {
-                lista = tipo.IsInterface || tipo.IsAbstract || tipo.IsArray
+                lista = tipo.IsInterface || tipo.IsAbstract
                     ? (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(nav.TipoDestino))
                     : (IList)Activator.CreateInstance(tipo);
                 foreach (var item in items)
                     lista.Add(item);
-                nav.Propiedad.SetValue(obj, tipo.IsArray ? ToArray(lista, nav.TipoDestino) : lista);
+                nav.Propiedad.SetValue(obj, lista);
             }
             else if ((lista = nav.Propiedad.GetValue(obj) as IList) != null)
             {
@@ -451,13 +451,6 @@ namespace MileLio.Common.BL
                     lista.Add(item);
             }
             MarcarLista(obj, nav.Propiedad.Name);
-        }
-
-        private static Array ToArray(IList lista, Type tipo)
-        {
-            var array = Array.CreateInstance(tipo, lista.Count);
-            lista.CopyTo(array, 0);
-            return array;
         }
 
         /// <summary>Sets on a child the reference to its owner, when it has one through that column.</summary>

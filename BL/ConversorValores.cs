@@ -23,12 +23,6 @@ namespace MileLio.Common.BL
                 return valor is string b ? (b == "1" || bool.Parse(b)) : Convert.ToInt64(valor, CultureInfo.InvariantCulture) != 0;
             if (t == typeof(DateTime))
                 return valor is string d ? DateTime.Parse(d, CultureInfo.InvariantCulture) : new DateTime(Convert.ToInt64(valor));
-            if (t == typeof(DateTimeOffset))
-                return DateTimeOffset.Parse(Convert.ToString(valor, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
-            if (t == typeof(TimeSpan))
-                return TimeSpan.Parse(Convert.ToString(valor, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
-            if (t == typeof(Guid))
-                return valor is byte[] g ? new Guid(g) : Guid.Parse(Convert.ToString(valor, CultureInfo.InvariantCulture));
             if (t == typeof(string))
                 return Convert.ToString(valor, CultureInfo.InvariantCulture);
             return Convert.ChangeType(valor, t, CultureInfo.InvariantCulture);

@@ -137,8 +137,7 @@ namespace MileLio.Common.BL
         public static bool EsEscalar(Type tipo)
         {
             var t = Nullable.GetUnderlyingType(tipo) ?? tipo;
-            return t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal) || t == typeof(DateTime)
-                || t == typeof(DateTimeOffset) || t == typeof(TimeSpan) || t == typeof(Guid) || t == typeof(byte[]);
+            return t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal) || t == typeof(DateTime) || t == typeof(byte[]);
         }
 
         /// <summary>The most derived declaration of a property (a subclass may hide its base's).</summary>

@@ -34,9 +34,6 @@ namespace MileLio.Common.BL
                     Recorrer(m.Expression, ruta);
                     ruta.Add(m.Member.Name);
                     return;
-                case BinaryExpression b when b.NodeType == ExpressionType.ArrayIndex:
-                    Recorrer(b.Left, ruta);
-                    return;
                 case MethodCallExpression c when c.Object != null && c.Method.Name == "get_Item":
                     Recorrer(c.Object, ruta);
                     return;

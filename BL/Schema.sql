@@ -9,9 +9,7 @@
 -- Core: organisation, currency, users and permissions, parameters
 
 CREATE TABLE GrupoComercial (
-    IDGrupoComercial INTEGER PRIMARY KEY,
-    Codigo TEXT,
-    Nombre TEXT
+    IDGrupoComercial INTEGER PRIMARY KEY
 );
 
 CREATE TABLE Moneda (
@@ -23,7 +21,6 @@ CREATE TABLE Moneda (
 
 CREATE TABLE Empresa (
     IDEmpresa INTEGER PRIMARY KEY,
-    Codigo TEXT,
     Nombre TEXT,
     RazonSocial TEXT,
     NroRegImpositivo TEXT,
@@ -61,26 +58,36 @@ CREATE INDEX IX_Deposito_IDSucursal ON Deposito (IDSucursal);
 
 CREATE TABLE DepositoUbicacion (
     IDDepositoUbicacion INTEGER PRIMARY KEY,
-    Codigo TEXT,
-    Nombre TEXT,
     IDDeposito INTEGER,
+    IDPasillo INTEGER,
+    IDEstanteria INTEGER,
+    IDEstante INTEGER,
     Activa INTEGER NOT NULL DEFAULT 1
 );
 CREATE INDEX IX_DepositoUbicacion_IDDeposito ON DepositoUbicacion (IDDeposito);
 
+CREATE TABLE Pasillo (
+    IDPasillo INTEGER PRIMARY KEY,
+    Activo INTEGER NOT NULL DEFAULT 1
+);
+
+CREATE TABLE Estanteria (
+    IDEstanteria INTEGER PRIMARY KEY
+);
+
+CREATE TABLE Estante (
+    IDEstante INTEGER PRIMARY KEY
+);
+
 CREATE TABLE Usuario (
     IDUsuario INTEGER PRIMARY KEY,
     NombreUsuario TEXT NOT NULL UNIQUE COLLATE NOCASE,
-    Nombre TEXT,
-    Email TEXT,
     IDEmpleado INTEGER,
     PasswordHash TEXT
 );
 
 CREATE TABLE Rol (
-    IDRol INTEGER PRIMARY KEY,
-    Codigo TEXT,
-    Nombre TEXT
+    IDRol INTEGER PRIMARY KEY
 );
 
 -- A function (FuncionesSeguridadCodes) that a role grants.
@@ -173,7 +180,6 @@ INSERT INTO Parametros_RMA (Nombre_Parametro, Valor_Parametro) VALUES
 
 CREATE TABLE UnidadGestion (
     IDUnidadGestion INTEGER PRIMARY KEY,
-    Codigo TEXT,
     Nombre TEXT,
     UsaTalles INTEGER NOT NULL DEFAULT 0
 );
@@ -189,7 +195,6 @@ CREATE INDEX IX_EstructuraUnidadGestion_IDUnidadGestion ON EstructuraUnidadGesti
 
 CREATE TABLE CategoriaProducto (
     IDCategoriaProducto INTEGER PRIMARY KEY,
-    Codigo TEXT,
     Nombre TEXT
 );
 
@@ -206,7 +211,6 @@ CREATE INDEX IX_CategoriaProductoValor_IDSKU ON CategoriaProductoValor (IDSKU);
 
 CREATE TABLE Calidad (
     IDCalidad INTEGER PRIMARY KEY,
-    Codigo TEXT,
     Nombre TEXT
 );
 
@@ -251,8 +255,12 @@ CREATE TABLE Proveedor (
 CREATE TABLE Impuesto (
     IDImpuesto INTEGER PRIMARY KEY,
     Codigo TEXT,
-    Nombre TEXT,
     Tasa REAL NOT NULL DEFAULT 0
+);
+
+CREATE TABLE TipoProducto (
+    IDTipoProducto INTEGER PRIMARY KEY,
+    Nombre TEXT
 );
 
 CREATE TABLE Producto (
@@ -261,7 +269,7 @@ CREATE TABLE Producto (
     GTIN TEXT,
     Nombre TEXT,
     Descripcion TEXT,
-    TipoProducto INTEGER,
+    IDTipoProducto INTEGER,
     IDUnidadGestion INTEGER,
     IDTemporada INTEGER,
     tTemporalidad INTEGER NOT NULL DEFAULT 0,
@@ -404,6 +412,13 @@ CREATE TABLE POS (
     Nombre TEXT
 );
 
+-- The document types a point of sale issues.
+CREATE TABLE TipoDocumentoUsuario (
+    IDTipoDocumentoUsuario INTEGER PRIMARY KEY,
+    IDPOS INTEGER NOT NULL,
+    IDTipoDocumento INTEGER
+);
+
 -- The next number of a document type at a point of sale (IDPOS NULL: the company's own series).
 CREATE TABLE NumeradorDocumento (
     IDNumeradorDocumento INTEGER PRIMARY KEY,
@@ -455,8 +470,7 @@ CREATE TABLE Autorizacion (
     IDPOS INTEGER,
     EstadoAuditoria INTEGER NOT NULL DEFAULT 0,
     ComentariosAuditoria TEXT,
-    IDUsuarioAuditoria INTEGER,
-    CodigoFuncion TEXT
+    IDUsuarioAuditoria INTEGER
 );
 
 -- Customers (a hierarchy told apart by Discriminador) and the sales that stock queries read.
@@ -475,11 +489,9 @@ CREATE TABLE Cliente (
 CREATE TABLE Factura (
     IDFactura INTEGER PRIMARY KEY,
     IDTipoDocumento INTEGER,
-    IDEmpresa INTEGER,
     IDSucursal INTEGER,
     IDCliente INTEGER,
     IDMoneda INTEGER,
-    IDRemito INTEGER,
     Fecha TEXT,
     Anulada INTEGER NOT NULL DEFAULT 0,
     ConPlanDeEntrega INTEGER NOT NULL DEFAULT 0
@@ -522,7 +534,6 @@ CREATE TABLE PedidoSKU (
     IDSKUEmpresa INTEGER NOT NULL,
     Cantidad REAL NOT NULL,
     CantidadServida REAL NOT NULL DEFAULT 0,
-    PrecioUnitario REAL NOT NULL DEFAULT 0,
     PrecioUnitarioIvaInc REAL NOT NULL DEFAULT 0,
     Total_Linea REAL NOT NULL DEFAULT 0
 );
@@ -1090,9 +1101,7 @@ CREATE TABLE AsuntoCliente (
     IDTipoAsuntoCliente INTEGER NOT NULL,
     IDCliente INTEGER NOT NULL,
     Comentarios TEXT,
-    Vigencia TEXT,
-    FechaCreacion TEXT,
-    UsrCreacion INTEGER
+    Vigencia TEXT
 );
 CREATE INDEX IX_AsuntoCliente_IDCliente ON AsuntoCliente (IDCliente);
 
@@ -1225,7 +1234,6 @@ CREATE TABLE Vale (
     IDVale INTEGER PRIMARY KEY,
     Referencia TEXT NOT NULL,
     IDEmpresa INTEGER,
-    Importe REAL NOT NULL DEFAULT 0,
     Estado INTEGER NOT NULL DEFAULT 0,
     FechaVencimiento TEXT
 );

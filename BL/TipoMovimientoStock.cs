@@ -19,7 +19,5 @@ namespace MileLio.Common.BL
         ArmadoPack = 7,
         /// <summary>A partial delivery of a purchase order received.</summary>
         IngresoOrdenCompra = 8,
-        /// <summary>A received delivery note returned to its origin (the extra units of a reception).</summary>
-        DevolucionRemito = 9,
     }
 }

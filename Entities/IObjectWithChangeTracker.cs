@@ -5,8 +5,6 @@ namespace MileLio.Entities
     /// </summary>
     public interface IObjectWithChangeTracker
     {
-        ObjectChangeTracker ChangeTracker { get; }
-
         void StartTracking();
 
         void StopTracking();

@@ -33,8 +33,6 @@ namespace MileLio.Entities
         public DateTime Fecha { get; set; }
         public OrdenWebEstado Estado { get; set; }
         public string Despachante { get; set; }
-        public string MotivoCancelacion { get; set; }
-        public DateTime? FechaCancelacion { get; set; }
         public TrackableCollection<OrdenWebLinea> Lineas { get; set; }
     }
 }

@@ -398,8 +398,6 @@ namespace MileLio.Commons.UI.BaseWindows
                     {
                         if (b.NewItems == null)
                             return;
-                        if (BarCustomizations == null)
-                            BarCustomizations = new ArrayList();
                         foreach (BarItem item in b.NewItems)
                             BarCustomizations.Add(new CustomBarItem() { Item = item });
                     };

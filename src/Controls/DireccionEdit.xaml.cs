@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using System.Linq;
-using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using DevExpress.Xpf.Editors;
@@ -21,19 +18,11 @@ namespace MileLio.Commons.UI.Controls
         /// </summary>
         public void SaveNewLocationData()
         {
-            foreach (BaseEdit campo in Campos(this))
-                BindingOperations.GetBindingExpression(campo, BaseEdit.EditValueProperty)?.UpdateSource();
-        }
-
-        private static IEnumerable<BaseEdit> Campos(DependencyObject padre)
-        {
-            foreach (var hijo in LogicalTreeHelper.GetChildren(padre).OfType<DependencyObject>())
+            UIHelper.IterateFrameworkElementsInVisual(this, campo =>
             {
-                if (hijo is BaseEdit campo)
-                    yield return campo;
-                foreach (var nieto in Campos(hijo))
-                    yield return nieto;
-            }
+                BindingOperations.GetBindingExpression(campo, BaseEdit.EditValueProperty)?.UpdateSource();
+                return false;
+            });
         }
     }
 }

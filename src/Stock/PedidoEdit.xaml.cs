@@ -268,8 +268,8 @@ namespace MileLio.Commons.UI.Stock
             {
                 using (WaitCursorHelper wait = WaitCursor())
                 {
-                    if (IsModified)
-                        Save(wait);
+                    if (IsModified && !Save(false, wait))
+                        return;
                     accion(Actual.GetEntityID(), _QueryHelper);
                     RetriveActual();
                     IsModified = false;

@@ -56,6 +56,12 @@ namespace MileLio.Tests.BL
             }
         }
 
+        /// <summary>Runs an INSERT as Sql does; the ID of the row it inserted.</summary>
+        public long Insertar(string sql, object parametros = null)
+        {
+            return Convert.ToInt64(Sql(sql + "; SELECT last_insert_rowid();", parametros));
+        }
+
         public void Dispose()
         {
             SqliteConnection.ClearAllPools();

@@ -34,7 +34,7 @@ namespace MileLio.Tests.BL
         /// <summary>Runs SQL on the database, for the data that no call of these windows writes; the ID of the row it inserted.</summary>
         public long Sql(string sql, object parametros = null)
         {
-            return Convert.ToInt64(Db.Sql(sql + "; SELECT last_insert_rowid();", parametros));
+            return Db.Insertar(sql, parametros);
         }
 
         public object Valor(string sql, object parametros = null)

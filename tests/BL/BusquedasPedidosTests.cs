@@ -16,12 +16,7 @@ namespace MileLio.Tests.BL
             d.Sql(@"INSERT INTO Pedido (SerieInterna, NumeroInterno, SerieYNroInterno, EstadoPedido, IDEmpresa, IDSucursalOrigen, IDSucursalDestino, Fecha, Cancelado, NroPedidoExterno, IDCliente)
                 VALUES ('P', @n, @numero, @estado, @empresa, @origen, @destino, @fecha, @cancelado, @externo, @idCliente)",
                 new { n = long.Parse(numero.Substring(2)), numero, estado = (int)estado, empresa = d.Empresa.ID, origen = origen.ID, destino = destino?.ID, fecha, cancelado, externo, idCliente });
-            return Ultimo(d, "Pedido");
-        }
-
-        private static long Ultimo(StockDatos d, string tabla)
-        {
-            return Convert.ToInt64(d.Facade.ExecuteSelectSQL($"SELECT max(ID{tabla}) FROM {tabla}", null).Rows[0][0]);
+            return d.Ultimo("Pedido");
         }
 
         private static void Linea(StockDatos d, long idPedido, SKUEmpresa sku, double cantidad, double servida = 0)
@@ -43,7 +38,7 @@ namespace MileLio.Tests.BL
                 var d = new StockDatos(db);
                 var f = db.Facade;
                 d.Sql("INSERT INTO Cliente (Discriminador, Nombre) VALUES ('ClienteMayorista', 'Tienda')");
-                var idCliente = Ultimo(d, "Cliente");
+                var idCliente = d.Ultimo("Cliente");
                 var temporada = db.Guardar(new Temporada { Codigo = "V25", Nombre = "Verano" });
                 d.Sql("UPDATE SKU SET IDTemporada = @t WHERE IDSKU = (SELECT IDSKU FROM SKUEmpresa WHERE IDSKUEmpresa = @id)", new { t = temporada.ID, id = d.Pantalon.ID });
                 var hoy = DateTime.Today.AddHours(10);

@@ -18,18 +18,13 @@ namespace MileLio.Tests.BL
             d.Sql(@"INSERT INTO PrestamoMercaderia (Fecha, IDCliente, IDSucursal, IDMoneda, IDSKUEmpresa, Cantidad, CantidadDevuelta, PrecioUnitario, Comentarios)
                 VALUES (@fecha, @idCliente, @idSucursal, @idMoneda, @idSKU, @cantidad, @devuelta, @precio, 'talle M')",
                 new { fecha, idCliente, idSucursal = sucursal.ID, idMoneda = d.Moneda.ID, idSKU = sku.ID, cantidad, devuelta, precio });
-            return Ultimo(d, "PrestamoMercaderia");
-        }
-
-        private static long Ultimo(StockDatos d, string tabla)
-        {
-            return Convert.ToInt64(d.Facade.ExecuteSelectSQL($"SELECT max(ID{tabla}) FROM {tabla}", null).Rows[0][0]);
+            return d.Ultimo("PrestamoMercaderia");
         }
 
         private static long Cliente(StockDatos d, string nombre)
         {
             d.Sql("INSERT INTO Cliente (Discriminador, Nombre) VALUES ('ClienteMayorista', @nombre)", new { nombre });
-            return Ultimo(d, "Cliente");
+            return d.Ultimo("Cliente");
         }
 
         [Fact]
@@ -91,7 +86,7 @@ namespace MileLio.Tests.BL
                 Prestamo(d, tienda, d.Centro, d.Remera, hora, 3, precio: 100);
                 Prestamo(d, tienda, d.Centro, d.Pantalon, hora, 1, precio: 50);
                 d.Sql("INSERT INTO POS (IDSucursal, Numero) VALUES (@suc, 1)", new { suc = d.Centro.ID });
-                var idPOS = Ultimo(d, "POS");
+                var idPOS = d.Ultimo("POS");
                 var impresora = Path.Combine(Path.GetTempPath(), "prestamo-" + Guid.NewGuid().ToString("N") + ".prn");
                 var prestamos = f.GetPrestamosByFilter(null, new EntityID<Cliente>(tienda), hora.AddSeconds(-1), hora.AddSeconds(1), false, getAllData: true);
                 try

@@ -88,7 +88,7 @@ namespace MileLio.Tests.BL
         /// <summary>Runs the statement; the key of the row it inserted.</summary>
         public long Sql(string sql, params object[] valores)
         {
-            return Convert.ToInt64(Db.Sql(sql + "; SELECT last_insert_rowid();", Parametros(valores)));
+            return Db.Insertar(sql, Parametros(valores));
         }
 
         /// <summary>The first column of the first row of the query.</summary>

@@ -13,11 +13,6 @@ namespace MileLio.Tests.BL
     /// <summary>The calls of the screens that the shared screens open (issue 11).</summary>
     public class PantallasTests
     {
-        private static long Insertar(BaseDeDatosTemporal db, string sql, object parametros)
-        {
-            return Convert.ToInt64(db.Sql(sql + "; SELECT last_insert_rowid();", parametros));
-        }
-
         [Fact]
         public void PuedeAutorizar_pide_un_usuario_activo_con_la_funcion_y_el_rol()
         {
@@ -100,16 +95,16 @@ namespace MileLio.Tests.BL
                 var proveedor = db.Guardar(new Proveedor { Nombre = "Textil" });
                 long Orden(double remeras, double pantalones)
                 {
-                    var id = Insertar(db, "INSERT INTO Orden (IDProveedor, IDSucursalRecepcion) VALUES (@p, @s)", new { p = proveedor.ID, s = d.Centro.ID });
+                    var id = db.Insertar("INSERT INTO Orden (IDProveedor, IDSucursalRecepcion) VALUES (@p, @s)", new { p = proveedor.ID, s = d.Centro.ID });
                     d.Sql("INSERT INTO OrdenSKU (IDOrden, IDSKUEmpresa, Cantidad) VALUES (@id, @sku, @c)", new { id, sku = d.Remera.ID, c = remeras });
                     d.Sql("INSERT INTO OrdenSKU (IDOrden, IDSKUEmpresa, Cantidad) VALUES (@id, @sku, @c)", new { id, sku = d.Pantalon.ID, c = pantalones });
                     return id;
                 }
                 var primera = Orden(10, 5);
                 var segunda = Orden(2, 0);
-                var entrega = Insertar(db, "INSERT INTO OrdenEntregaParcial (IDOrden, FechaRecepcion) VALUES (@id, @f)", new { id = segunda, f = DateTime.Now });
+                var entrega = db.Insertar("INSERT INTO OrdenEntregaParcial (IDOrden, FechaRecepcion) VALUES (@id, @f)", new { id = segunda, f = DateTime.Now });
                 d.Sql("INSERT INTO OrdenEntregaParcialSKU (IDEntregaParcial, IDSKUEmpresa, CantEntregada) VALUES (@e, @sku, 2)", new { e = entrega, sku = d.Remera.ID });
-                var sinRecibir = Insertar(db, "INSERT INTO OrdenEntregaParcial (IDOrden) VALUES (@id)", new { id = primera });
+                var sinRecibir = db.Insertar("INSERT INTO OrdenEntregaParcial (IDOrden) VALUES (@id)", new { id = primera });
                 d.Sql("INSERT INTO OrdenEntregaParcialSKU (IDEntregaParcial, IDSKUEmpresa, CantEntregada) VALUES (@e, @sku, 4)", new { e = sinRecibir, sku = d.Remera.ID });
 
                 var ordenes = db.Facade.GetOrdenesByFilter(null, null, null, false);

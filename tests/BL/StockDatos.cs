@@ -91,5 +91,11 @@ namespace MileLio.Tests.BL
         {
             Db.Sql(sql, parametros);
         }
+
+        /// <summary>The highest ID of the table: that of the row inserted last.</summary>
+        public long Ultimo(string tabla)
+        {
+            return Convert.ToInt64(Facade.ExecuteSelectSQL($"SELECT max(ID{tabla}) FROM {tabla}", null).Rows[0][0]);
+        }
     }
 }

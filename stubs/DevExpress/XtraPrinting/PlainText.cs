@@ -32,14 +32,6 @@ namespace DevExpress.XtraPrinting
             return string.Join("; ", values);
         }
 
-        internal static object GetValue(object row, string propertyName)
-        {
-            if (row == null || string.IsNullOrEmpty(propertyName))
-                return null;
-            var property = row.GetType().GetProperty(propertyName, BindingFlags.Public | BindingFlags.Instance);
-            return property != null && property.GetIndexParameters().Length == 0 ? property.GetValue(row, null) : null;
-        }
-
         private static bool IsSimple(Type type)
         {
             type = Nullable.GetUnderlyingType(type) ?? type;

@@ -25,16 +25,12 @@ namespace DevExpress.Xpf.Grid
     {
         None,
         Row,
-        MultipleRow,
-        Cell,
     }
 
     public enum AutoGenerateColumnsMode
     {
         None,
         AddNew,
-        KeepOld,
-        RemoveOld,
     }
 
     /// <summary>
@@ -88,12 +84,6 @@ namespace DevExpress.Xpf.Grid
         {
             get { return (string)GetValue(FilterStringProperty); }
             set { SetValue(FilterStringProperty, value); }
-        }
-
-        public CriteriaOperator FilterCriteria
-        {
-            get { return (CriteriaOperator)GetValue(FilterCriteriaProperty); }
-            set { SetValue(FilterCriteriaProperty, value); }
         }
 
         /// <summary>The view of the grid that owns <paramref name="element"/> (a column or the grid itself).</summary>
@@ -363,12 +353,12 @@ namespace DevExpress.Xpf.Grid
         public void SaveLayoutToStream(Stream stream)
         {
             var layout = new XElement("GridLayout");
-            if (AllowLayoutProperty(FilterStringProperty) && FilterString != null)
+            if (DXSerializer.AllowProperty(this, FilterStringProperty) && FilterString != null)
                 layout.SetAttributeValue(FilterStringProperty.Name, FilterString);
             foreach (var column in Columns.Where(x => !string.IsNullOrEmpty(x.Name)))
             {
                 var element = new XElement("Column", new XAttribute("Name", column.Name));
-                foreach (var property in LayoutProperties.Where(AllowLayoutProperty))
+                foreach (var property in LayoutProperties.Where(x => DXSerializer.AllowProperty(this, x)))
                 {
                     var value = column.GetValue(property);
                     if (value != null)
@@ -389,7 +379,7 @@ namespace DevExpress.Xpf.Grid
             try
             {
                 var filter = layout.Attribute(FilterStringProperty.Name);
-                if (filter != null && AllowLayoutProperty(FilterStringProperty))
+                if (filter != null && DXSerializer.AllowProperty(this, FilterStringProperty))
                     FilterString = filter.Value;
                 foreach (var element in layout.Elements("Column"))
                 {
@@ -399,7 +389,7 @@ namespace DevExpress.Xpf.Grid
                     foreach (var property in LayoutProperties)
                     {
                         var attribute = element.Attribute(property.Name);
-                        if (attribute != null && AllowLayoutProperty(property))
+                        if (attribute != null && DXSerializer.AllowProperty(this, property))
                             column.SetValue(property, TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString(attribute.Value));
                     }
                 }
@@ -463,13 +453,10 @@ namespace DevExpress.Xpf.Grid
             {
                 var row = GetRow(rowHandle);
                 CurrentItem = row;
-                if (SelectionMode != MultiSelectMode.MultipleRow)
-                {
-                    SelectedItem = row;
-                    SelectedItems.Clear();
-                    if (row != null)
-                        SelectedItems.Add(row);
-                }
+                SelectedItem = row;
+                SelectedItems.Clear();
+                if (row != null)
+                    SelectedItems.Add(row);
             }
             finally
             {
@@ -513,13 +500,6 @@ namespace DevExpress.Xpf.Grid
             ColumnBase.SortIndexProperty, ColumnBase.SortModeProperty, ColumnBase.SortOrderProperty, GridColumn.GroupIndexProperty,
             ColumnBase.UnboundTypeProperty, ColumnBase.UnboundExpressionProperty,
         };
-
-        private bool AllowLayoutProperty(DependencyProperty property)
-        {
-            var args = new AllowPropertyEventArgs(property) { RoutedEvent = DXSerializer.AllowPropertyEvent, Source = this };
-            RaiseEvent(args);
-            return args.Allow;
-        }
 
         private static string GetMemberPath(ColumnBase column)
         {
@@ -576,8 +556,6 @@ namespace DevExpress.Xpf.Grid
         {
             if (AutoGenerateColumns == AutoGenerateColumnsMode.None)
                 return;
-            if (AutoGenerateColumns == AutoGenerateColumnsMode.RemoveOld)
-                Columns.Clear();
             PropertyDescriptorCollection properties = null;
             if (_Source is ITypedList typedList)
                 properties = typedList.GetItemProperties(null);

@@ -8,7 +8,7 @@ using System.Windows.Controls;
 using System.Xml.Linq;
 using DevExpress.Data.Filtering;
 using DevExpress.Xpf.Core.Serialization;
-using DevExpress.XtraPrinting;
+using DevExpress.Xpf.Editors;
 
 namespace DevExpress.Xpf.PivotGrid
 {
@@ -83,10 +83,8 @@ namespace DevExpress.Xpf.PivotGrid
                 var element = new XElement("Field", new XAttribute("Name", field.Name ?? string.Empty));
                 foreach (DependencyProperty property in LayoutProperties)
                 {
-                    var args = new AllowPropertyEventArgs(property) { RoutedEvent = DXSerializer.AllowPropertyEvent, Source = this };
-                    RaiseEvent(args);
                     object value = field.GetValue(property);
-                    if (args.Allow && value != null)
+                    if (value != null && DXSerializer.AllowProperty(this, property))
                         element.Add(new XAttribute(property.Name, value));
                 }
                 root.Add(element);
@@ -118,11 +116,7 @@ namespace DevExpress.Xpf.PivotGrid
                 foreach (DependencyProperty property in LayoutProperties)
                 {
                     var attribute = element.Attribute(property.Name);
-                    if (attribute == null)
-                        continue;
-                    var args = new AllowPropertyEventArgs(property) { RoutedEvent = DXSerializer.AllowPropertyEvent, Source = this };
-                    RaiseEvent(args);
-                    if (!args.Allow)
+                    if (attribute == null || !DXSerializer.AllowProperty(this, property))
                         continue;
                     Type type = property.PropertyType;
                     object value = type.IsEnum ? Enum.Parse(type, attribute.Value) : Convert.ChangeType(attribute.Value, type);
@@ -160,14 +154,14 @@ namespace DevExpress.Xpf.PivotGrid
             var lines = new List<string> { string.Join("\t", fields.Select(x => x.Caption ?? x.FieldName)) };
 
             int index = 0;
-            foreach (object row in PlainText.Rows(DataSource))
+            foreach (object row in ItemMembers.ToList(DataSource))
             {
                 var values = new List<object>();
                 foreach (PivotGridField field in fields)
                 {
                     if (field.UnboundType == FieldUnboundColumnType.Bound)
                     {
-                        values.Add(PlainText.GetValue(row, field.FieldName));
+                        values.Add(ItemMembers.GetValue(row, field.FieldName));
                     }
                     else
                     {

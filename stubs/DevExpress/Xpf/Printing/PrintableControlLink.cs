@@ -69,20 +69,7 @@ namespace DevExpress.Xpf.Printing
         {
             if (_control is PivotGridControl)
                 return ((PivotGridControl)_control).GetPrintLines();
-
-            var lines = new List<string>();
-            var view = _control as DataViewBase;
-            if (view != null && view.Grid != null)
-            {
-                var columns = view.VisibleColumns;
-                lines.Add(string.Join("\t", columns.Select(x => (x.Header ?? x.FieldName)?.ToString())));
-                for (int i = 0; i < view.Grid.VisibleRowCount; i++)
-                {
-                    int rowHandle = view.Grid.GetRowHandleByVisibleIndex(i);
-                    lines.Add(string.Join("\t", columns.Select(x => view.Grid.GetCellDisplayText(rowHandle, x))));
-                }
-            }
-            return lines;
+            return (_control as DataViewBase)?.GetTextLines("\t", true, false) ?? Enumerable.Empty<string>();
         }
     }
 }

@@ -40,5 +40,13 @@ namespace DevExpress.Xpf.Core.Serialization
         {
             obj.SetValue(SerializationIDProperty, value);
         }
+
+        /// <summary>Raises AllowPropertyEvent on <paramref name="owner"/> for the property; false when a handler leaves it out.</summary>
+        internal static bool AllowProperty(UIElement owner, DependencyProperty property)
+        {
+            var args = new AllowPropertyEventArgs(property) { RoutedEvent = AllowPropertyEvent, Source = owner };
+            owner.RaiseEvent(args);
+            return args.Allow;
+        }
     }
 }
