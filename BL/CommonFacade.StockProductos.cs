@@ -28,8 +28,8 @@ namespace MileLio.Common.BL
         /// given, are the ones allowed. With incluirCategorias the rows carry the category values;
         /// with incluirPrecios (or GetPrecioWorkInProgress, from the first current list of the
         /// session's branch) the price of the list; with withStockDisponible only SKUs with units in
-        /// the branch (the session's when none is given) are found; showActivos leaves out inactive
-        /// ones whatever the filter says. Weights are not kept, so includePeso changes nothing.
+        /// the branch (the session's when none is given) are found; with sucursalStock the rows carry
+        /// the units in that branch; showActivos leaves out inactive ones whatever the filter says. Weights are not kept, so includePeso changes nothing.
         /// </summary>
         public List<SKUEmpresaSelectionData> GetSKUsEmpresaByFilter(ProductoFilterParam filtro, List<Calidad> CalidadesFilter = null,
             List<UnidadGestion> AllAvailablesEstructuras = null, bool incluirCategorias = false, bool incluirPrecios = false,
@@ -94,6 +94,12 @@ namespace MileLio.Common.BL
                     idLista = GetPrimeraListaPrecioSucursalVigente(Sucursal.GetEntityID(), QHelper)?.ListaPrecio?.ID;
                 if ((incluirPrecios || GetPrecioWorkInProgress) && idLista.HasValue)
                     PonerPrecios(ctx, filas, idLista.Value);
+                if (sucursalStock != null && filas.Count > 0)
+                {
+                    var stock = GetConsultaStockSKUsEmpresa(filas, new List<long> { sucursalStock.ID }, false, queryHelper: QHelper)
+                        .ToDictionary(x => x.IDSkuEmpresa, x => x.CantDeposito);
+                    filas.ForEach(x => x.StockSucursal = stock.GetValue(x.ID));
+                }
                 return filas;
             }
         }
@@ -180,14 +186,8 @@ namespace MileLio.Common.BL
         {
             if (string.IsNullOrWhiteSpace(texto))
                 return Task.FromResult(new List<SKUEmpresaSelectionData>());
-            var filas = GetSKUsEmpresaByFilter(new ProductoFilterParam { BusquedaTodosLosCampos = texto, IncluirImagen = true }, QHelper: queryHelper);
-            if (sucursal != null && filas.Count > 0)
-            {
-                var stock = GetConsultaStockSKUsEmpresa(filas, new List<long> { sucursal.ID }, false, queryHelper: queryHelper)
-                    .ToDictionary(x => x.IDSkuEmpresa, x => x.CantDeposito);
-                filas = filas.OrderByDescending(x => stock.GetValue(x.ID) > 0).ToList();
-            }
-            return Task.FromResult(filas.Take(maxToGet).ToList());
+            var filas = GetSKUsEmpresaByFilter(new ProductoFilterParam { BusquedaTodosLosCampos = texto, IncluirImagen = true }, sucursalStock: sucursal, QHelper: queryHelper);
+            return Task.FromResult(filas.OrderByDescending(x => x.StockSucursal > 0).Take(maxToGet).ToList());
         }
 
         /// <summary>The structure of the management unit: the categories its products are described by, in order.</summary>

@@ -34,6 +34,7 @@ namespace MileLio.Entities
         public List<Tuple<string, bool>> CodigosBarra { get; set; }
         public List<TuplaCategoriaValor> ValoresCategorias { get; set; }
         public decimal PrecioIVAInc { get; set; }
+        public double StockSucursal { get; set; }
         public string Descripcion { get; set; }
         public byte[] Thumbnail { get; set; }
 

@@ -38,7 +38,11 @@ namespace MileLio.Start
             {
                 Servidor = ConfigurationManager.AppSettings["ServidorMail"],
                 Puerto = (int)(Setting("PuertoMail") ?? 25),
-                Remitente = ConfigurationManager.AppSettings["RemitenteMail"]
+                Remitente = ConfigurationManager.AppSettings["RemitenteMail"],
+                NombreRemitente = ConfigurationManager.AppSettings["NombreRemitenteMail"],
+                UsarSSL = ConfigurationManager.AppSettings["UsarSSLMail"] == "true",
+                Usuario = ConfigurationManager.AppSettings["UsuarioMail"],
+                Password = ConfigurationManager.AppSettings["PasswordMail"]
             };
             LicenceApiClient.UrlBase = ConfigurationManager.AppSettings["UrlLicencias"];
             ArchivosCommonMgr.UrlAlmacenamiento = ConfigurationManager.AppSettings["UrlAlmacenamientoArchivos"];

@@ -70,7 +70,7 @@ namespace MileLio.Commons.UI.Busquedas
                     sucursalOrigen: TipoFiltro == TipoFiltroRemito.Enviados ? sucursal : null,
                     sucursalDestino: TipoFiltro == TipoFiltroRemito.Recibidos ? sucursal : null,
                     fechaDesde: FechaDesde,
-                    fechaHasta: FechaHasta.HasValue ? FechaHasta.Value.Date.AddDays(1).AddTicks(-1) : (DateTime?)null,
+                    fechaHasta: FechaHasta.GetDateCeilingOrNull(),
                     numero: Numero,
                     queryHelper: _QueryHelper)
                 .Cast<EntitySelectionData>().ToList();

@@ -81,6 +81,7 @@ namespace MileLio.Tests.BL
                 Assert.Equal(2, d.Facade.GetSKUsEmpresaByIDs(new List<EntityID<SKUEmpresa>> { d.Remera.GetEntityID(), inactivo.GetEntityID() }, true).Count);
                 Assert.Equal(d.Remera.ID, d.Facade.GetProductoEmpresaByCoditoInternoOrGTIN(" rem ").SKUsEmpresa.Single().ID);
                 Assert.Equal(d.Pantalon.ID, d.Facade.QuickFindProductos("7790", d.Centro.GetEntityID(), 1).Result.Single().ID);
+                Assert.Equal(1, d.Facade.GetSKUsEmpresaByFilter(new ProductoFilterParam(new List<long> { d.Pantalon.ID }), sucursalStock: d.Centro.GetEntityID()).Single().StockSucursal);
             }
         }
 
