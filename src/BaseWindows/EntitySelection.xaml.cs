@@ -1234,7 +1234,7 @@ namespace MileLio.Commons.UI.BaseWindows
                     // RowData ends in the exception handler.
                     RowData rowData = GridData.View.FocusedRowData as RowData;
                     if (rowData.RowHandle.Value >= 0)
-                        FooterTemplateContentControl.Content = rowData;
+                        FooterTemplateContentControl.Content = rowData.Row;
                     else
                         FooterTemplateContentControl.Content = null;
                 }
