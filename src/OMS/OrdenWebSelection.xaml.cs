@@ -69,7 +69,7 @@ namespace MileLio.Commons.UI.OMS
                     ordenWebTipoPickup = (OrdenWebTipoPickup?)this.OrderTypeCMB.SelectedIndex;
                 var clientName = this.ClientNameTE.EditValue as string;
 
-                this.gridControl.ItemsSource = Facade.GetOrdenesWebByFilter(idOrdenWebEntityID, dataDesde, dataHasta, ordenWebEstado, ordenWebTipoPickup, clientName, null, null, null, false);
+                this.gridControl.ItemsSource = Facade.GetOrdenesWebByFilter(idOrdenWebEntityID, dataDesde, dataHasta.GetDateCeilingOrNull(), ordenWebEstado, ordenWebTipoPickup, clientName, null, null, null, false);
                 this.gridControl.RefreshData();
             }
             catch(Exception ex)
