@@ -55,7 +55,7 @@ namespace MileLio.Commons.UI.Misc
 			: base(app)
 		{
             this.IsModificationControlEnabled = false;
-            this.GetPreciosSucursal = true;
+            this.GetPreciosSucursal = App.ApplicationID == ApplicationID.SIGES;
 
             this.ListArticulos = new ObservableCollection<ArticuloCantidad> ();
             // Filled before InitializeComponent because the combo's Loaded handler reads this
@@ -68,7 +68,7 @@ namespace MileLio.Commons.UI.Misc
             : base(app)
         {
             this.IsModificationControlEnabled = false;
-            this.GetPreciosSucursal = true;
+            this.GetPreciosSucursal = App.ApplicationID == ApplicationID.SIGES;
             
             this.ListArticulos = new ObservableCollection<ArticuloCantidad>();
             // Each dictionary key becomes one row with its count, so this path never yields
@@ -90,8 +90,8 @@ namespace MileLio.Commons.UI.Misc
             // known.
             if (listaArtículos != null && listaArtículos.Any () && App.ApplicationID != default(ApplicationID))
             {
-                // The combo has not loaded yet, so this refresh runs with the branch-price default
-                // set above.
+                // The combo has not loaded yet, so this refresh prices by branch in SIGES; elsewhere
+                // the combo's Loaded prices the rows from its first list.
                 bActualizarPrecios_ItemClick(null, null);
             }
 
