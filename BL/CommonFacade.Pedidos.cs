@@ -329,6 +329,7 @@ namespace MileLio.Common.BL
                 if (!desde.Contains(fila.EstadoPedido))
                     throw new BusinessException($"El pedido {fila.SerieYNroInterno} está {fila.EstadoPedido} y no puede pasar a {nuevo}.");
                 ctx.Ejecutar("UPDATE Pedido SET EstadoPedido = @nuevo WHERE IDPedido = @idPedido", new { nuevo, idPedido });
+                ctx.Refrescar(ctx.PorIDs(typeof(Pedido), new[] { idPedido })[idPedido]);
             }
         }
 

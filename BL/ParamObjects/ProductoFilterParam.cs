@@ -16,11 +16,12 @@ namespace MileLio.Common.BL.ParamObjects
             Filters = new List<CategoriaValorFilter>();
         }
 
-        /// <summary>The SKUs with these IDs.</summary>
+        /// <summary>The SKUs with these IDs, the inactive ones too.</summary>
         public ProductoFilterParam(List<long> idsSKUsEmpresa)
             : this()
         {
             IdsSKUsEmpresa = idsSKUsEmpresa;
+            IncluirInactivos = true;
         }
 
         /// <summary>The SKUs with one of these barcodes.</summary>

@@ -243,6 +243,7 @@ namespace MileLio.Commons.UI.Stock
                 x => x.Componentes[0].Componente.Calidad,
                 x => x.Componentes[0].Componente.SKU.Temporada,
                 x => x.Componentes[0].Componente.CodigosBarras,
+                x => x.Componentes[0].Componente.CodigoInterno,
                 x => x.Componentes[0].Componente.SKU.Talle
                 );
         }

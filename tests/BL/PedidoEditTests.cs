@@ -1,4 +1,5 @@
 using System.Linq;
+using MileLio.Common.BL.Utils;
 using MileLio.Commons.Exceptions;
 using MileLio.Commons.Utils;
 using MileLio.Entities;
@@ -37,6 +38,21 @@ namespace MileLio.Tests.BL
                 f.AceptarPedido(pedido.GetEntityID());
                 Assert.Throws<BusinessException>(() => f.SavePedido(leido));
                 Assert.Throws<BusinessException>(() => f.SavePedido(new Pedido { SucursalOrigen = d.Centro, SucursalDestino = d.Norte }));
+            }
+        }
+
+        [Fact]
+        public void Tras_cambiar_de_estado_el_pedido_releido_con_el_mismo_QueryHelper_tiene_el_estado_nuevo()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            using (var qh = new QueryHelper())
+            {
+                var d = new StockDatos(db);
+                var pedido = new Pedido { SucursalOrigen = d.Centro, SucursalDestino = d.Norte, DepositoDestino = d.DepNorte };
+                pedido.SKUs.Add(new PedidoSKU { SKUEmpresa = d.Remera, Cantidad = 1 });
+                db.Facade.SavePedido(pedido, qh);
+                db.Facade.ConfirmarPedidoPorSolicitante(pedido.GetEntityID(), qh);
+                Assert.Equal(EstadoPedido.Enviado, db.Facade.GetPedidoForEdit(pedido.GetEntityID(), qh).EstadoPedido);
             }
         }
     }

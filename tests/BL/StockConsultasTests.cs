@@ -73,6 +73,7 @@ namespace MileLio.Tests.BL
                 Assert.Equal(new[] { d.Pantalon.ID }, Buscar(new ProductoFilterParam(), conStock: true));
                 Assert.Empty(Buscar(new ProductoFilterParam { Nombre = "zapato" }));
                 Assert.Equal(new[] { inactivo.ID }, Buscar(new ProductoFilterParam { Nombre = "zapato", IncluirInactivos = true }));
+                Assert.Equal(new[] { inactivo.ID }, Buscar(new ProductoFilterParam(new List<long> { inactivo.ID })));
 
                 Assert.Null(d.Facade.GetSKUEmpresaByCodigoBarras("7790003"));
                 Assert.Equal("Remera", d.Facade.GetSKUEmpresaByCodigoBarras("7790001").SKU.Producto.Nombre);
