@@ -42,16 +42,19 @@ namespace MileLio.Common.BL
 
         /// <summary>
         /// The note with what its edit screen shows: document type (with its authorised roles),
-        /// warehouses with their branches and addresses, customer, order, confirming user, and each
-        /// line's SKU (product, image, size, quality, barcodes) and the order line it serves.
+        /// warehouses with their branches (with the branches' warehouses) and addresses, customer,
+        /// order, confirming user, and each line's SKU (product, image, size, quality, barcodes) and
+        /// the order line it serves.
         /// </summary>
         public Remito GetRemitoForEdit(EntityID<Remito> remito, QueryHelper queryHelper = null)
         {
             var r = GetObjectByID<Remito>(remito.ID, queryHelper, false,
                 x => x.TipoDocumento.RolesAutorizados,
                 x => x.DepositoOrigen.Sucursal.Direccion,
+                x => x.DepositoOrigen.Sucursal.Depositos,
                 x => x.DepositoOrigen.UbicacionDefault,
                 x => x.DepositoDestino.Sucursal.Direccion,
+                x => x.DepositoDestino.Sucursal.Depositos[0].SucursalesDepositoVentas,
                 x => x.DepositoDestino.Direccion,
                 x => x.UsuarioConfirmacion.Empleado,
                 x => x.Lineas[0].PedidoSKUAbastece);

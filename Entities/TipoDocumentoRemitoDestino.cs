@@ -1,5 +1,9 @@
 namespace MileLio.Entities
 {
+    /// <summary>
+    /// The destination that a remito document type fixes for its notes. Names from the screens
+    /// that stand for one destination share its value.
+    /// </summary>
     public enum TipoDocumentoRemitoDestino
     {
         SIN_ESPECIFICAR,
@@ -7,7 +11,7 @@ namespace MileLio.Entities
         A_CLIENTE,
         INTERNO,
         CONSIGNACION,
-        CLIENTE,
-        NODETERMINADO
+        CLIENTE = A_CLIENTE,
+        NODETERMINADO = SIN_ESPECIFICAR
     }
 }

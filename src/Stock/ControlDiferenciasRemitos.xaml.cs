@@ -52,7 +52,10 @@ namespace MileLio.Commons.UI.Stock
                         if (articulo != null)
                         {
                             if (articulo.Control == 0)
+                            {
+                                _articulos.Remove(articulo);
                                 continue;
+                            }
                             articulo.CantidadEnviar = articulo.Control;
                         }
                         lineas.Add(linea);

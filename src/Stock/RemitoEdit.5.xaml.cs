@@ -130,7 +130,7 @@ namespace MileLio.Commons.UI.Stock
             Estado.CanModify = IsEditable && !esRecepcion && !preparado;
             Estado.CanModifyAdicionales = IsEditable;
             Estado.CanModifyArticulos = IsEditable &&  (esRecepcion && estado == EstadoRemito.ENVIADO || (estado == EstadoRemito.BORRADOR && !RemitoDeOMS));
-            Estado.CanModifyCantAdd = IsEditable && (esRecepcion || estado == EstadoRemito.BORRADOR);
+            Estado.CanModifyCantAdd = IsEditable && (esRecepcion || estado == EstadoRemito.BORRADOR) || !_IsReadOnly && Accion == AccionRemito.Controlar;
             Estado.CanAddUnidadesPendietes = IsEditable && (estado == EstadoRemito.BORRADOR);
             Estado.CanEnviar = IsEditable && estado == EstadoRemito.PREPARADO && (remitoPerteneceAlLocalActual || App.ApplicationID == ApplicationID.MOVIL_STOCKS && tienePermisoRecepcionRemitosDesdeManager);
             Estado.Remitiendo = _remitiendo;

@@ -162,6 +162,35 @@ namespace MileLio.Commons.UI.Stock
                 ex.HandleException(this);
             }
         }
+
+        private void CmbSucursal_SelectedIndexChanged(object sender, RoutedEventArgs e)
+        {
+            if (Actual == null || IsSettingActual || _IsRaisingActual)
+                return;
+            try
+            {
+                using (WaitCursorHelper wait = WaitCursor())
+                    RaiseActualChanged(wait);
+            }
+            catch (Exception ex)
+            {
+                ex.HandleException(this);
+            }
+        }
+
+        private void TipoRemitoRadioButton_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+        {
+            if (Actual == null || IsSettingActual || _IsRaisingActual)
+                return;
+            try
+            {
+                UpdateTipoRemito(Actual);
+            }
+            catch (Exception ex)
+            {
+                ex.HandleException(this);
+            }
+        }
         
         private void SetColumnsVisibility()
         {

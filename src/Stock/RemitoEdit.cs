@@ -203,7 +203,8 @@ namespace MileLio.Commons.UI.Stock
             SucursalLookup = Facade.GetAllEmptyObject<Sucursal>(_QueryHelper, true,
                 x => x.Depositos[0].Direccion,
                 x => x.Direccion,
-                x => x.Depositos[0].UbicacionDefault
+                x => x.Depositos[0].UbicacionDefault,
+                x => x.Depositos[0].SucursalesDepositoVentas
             );
             // Keeps the full branch list so SucursalLookup can be narrowed later without querying
             // again.

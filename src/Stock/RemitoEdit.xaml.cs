@@ -457,6 +457,8 @@ namespace MileLio.Commons.UI.Stock
                 FechaDocumento = Facade.GetFechaActual(), // Definimos FechaDocumento = hoy
                 TipoDocumento = this.TipoDocumento,
                 Moneda = MonedaLocal,
+                EstadoRemito = EstadoRemito.BORRADOR,
+                Lineas = new TrackableCollection<RemitoLinea>(),
             };
 
             return item;

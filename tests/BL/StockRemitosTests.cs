@@ -69,6 +69,20 @@ namespace MileLio.Tests.BL
         }
 
         [Fact]
+        public void El_remito_a_editar_trae_los_depositos_de_sus_sucursales()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                var d = new StockDatos(db);
+                d.Sql("UPDATE Sucursal SET IDDepositoVentas = @d WHERE IDSucursal = @s", new { d = d.DepNorte.ID, s = d.Norte.ID });
+                var remito = d.Facade.GetRemitoForEdit(d.CrearRemito(Tuple.Create(d.Remera, 1.0)).GetEntityID());
+
+                Assert.Equal(d.DepCentro.ID, remito.DepositoOrigen.Sucursal.Depositos.Single().ID);
+                Assert.Equal(d.Norte.ID, remito.DepositoDestino.Sucursal.Depositos.Single().SucursalesDepositoVentas.Single().ID);
+            }
+        }
+
+        [Fact]
         public void Cada_paso_parte_del_estado_anterior()
         {
             using (var db = new BaseDeDatosTemporal())
