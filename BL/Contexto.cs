@@ -356,7 +356,7 @@ namespace MileLio.Common.BL
         private List<object> CargarNavegacion(List<object> objetos, string nombre, bool forzar)
         {
             var siguientes = new List<object>();
-            foreach (var grupo in objetos.Distinct().GroupBy(o => o.GetType()))
+            foreach (var grupo in objetos.Distinct(PorReferencia.Instancia).GroupBy(o => o.GetType()))
             {
                 var m = MapeoDe(grupo.Key);
                 var nav = m.Navegacion(nombre);
@@ -511,7 +511,7 @@ namespace MileLio.Common.BL
             EnTransaccion(() =>
             {
                 var borrados = new List<Tuple<Mapeo, long>>();
-                GuardarInterno(obj, new HashSet<object>(), null, borrados);
+                GuardarInterno(obj, new HashSet<object>(PorReferencia.Instancia), null, borrados);
                 ComprobarSinUso(borrados);
             });
         }
@@ -720,5 +720,18 @@ namespace MileLio.Common.BL
         }
 
         #endregion
+
+        /// <summary>
+        /// The objects that a load or a save walks, told apart by reference: an entity equals
+        /// another copy of its row, and a new one changes its ID when it is inserted.
+        /// </summary>
+        private sealed class PorReferencia : IEqualityComparer<object>
+        {
+            public static readonly PorReferencia Instancia = new PorReferencia();
+
+            bool IEqualityComparer<object>.Equals(object x, object y) => ReferenceEquals(x, y);
+
+            public int GetHashCode(object obj) => RuntimeHelpers.GetHashCode(obj);
+        }
     }
 }

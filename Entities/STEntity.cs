@@ -1,3 +1,4 @@
+using System.Runtime.CompilerServices;
 using MileLio.Commons.Interfaces;
 
 namespace MileLio.Entities
@@ -38,6 +39,19 @@ namespace MileLio.Entities
         /// </summary>
         public void MarkAsUnchanged()
         {
+        }
+
+        /// <summary>
+        /// Two objects of one type and one saved ID are one entity; a new one (ID 0) is only itself.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            return ReferenceEquals(this, obj) || obj != null && obj.GetType() == GetType() && ID != 0 && ((STEntity)obj).ID == ID;
+        }
+
+        public override int GetHashCode()
+        {
+            return ID != 0 ? ID.GetHashCode() : RuntimeHelpers.GetHashCode(this);
         }
     }
 }

@@ -8,6 +8,7 @@ using System.Linq.Expressions;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Docking;
@@ -199,7 +200,8 @@ namespace MileLio.Commons.UI.BaseWindows
 
         /// <summary>
         /// The element that shows the screen's own title; it is hidden when the screen is a popup,
-        /// because the window's title bar shows the title then.
+        /// because the window's title bar shows the title then, unless it holds the screen's
+        /// buttons.
         /// </summary>
         public virtual FrameworkElement ContentTitleElement
         {
@@ -210,7 +212,7 @@ namespace MileLio.Commons.UI.BaseWindows
         {
             FrameworkElement title = ContentTitleElement;
             if (title != null)
-                title.Visibility = IsPopup ? Visibility.Collapsed : Visibility.Visible;
+                title.Visibility = IsPopup && !UIHelper.IterateFrameworkElementsInVisual(title, c => c is ButtonBase) ? Visibility.Collapsed : Visibility.Visible;
         }
 
         /// <summary>
