@@ -4,5 +4,10 @@ namespace MileLio.Entities
     {
         public string Codigo { get; set; }
         public string Nombre { get; set; }
+
+        public override string ToString()
+        {
+            return Nombre;
+        }
     }
 }

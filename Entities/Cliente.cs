@@ -15,5 +15,10 @@ namespace MileLio.Entities
         {
             return null;
         }
+
+        public override string ToString()
+        {
+            return FullNombre;
+        }
     }
 }

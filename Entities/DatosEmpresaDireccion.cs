@@ -11,5 +11,10 @@ namespace MileLio.Entities
         {
             return MemberwiseClone();
         }
+
+        public override string ToString()
+        {
+            return Direccion?.ToString();
+        }
     }
 }

@@ -17,5 +17,10 @@ namespace MileLio.Entities
         public string NombreConSucursal => Sucursal == null ? Nombre : Nombre + " (" + Sucursal.Nombre + ")";
 
         public long IDSucursal { get; set; }
+
+        public override string ToString()
+        {
+            return Nombre;
+        }
     }
 }

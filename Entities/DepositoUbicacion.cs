@@ -1,3 +1,5 @@
+using System.Linq;
+
 namespace MileLio.Entities
 {
     public class DepositoUbicacion : STEntity
@@ -7,5 +9,10 @@ namespace MileLio.Entities
         public Pasillo Pasillo { get; set; }
         public Estanteria Estanteria { get; set; }
         public Estante Estante { get; set; }
+
+        public override string ToString()
+        {
+            return string.Join("-", new[] { Deposito?.Nombre, Pasillo?.ID.ToString(), Estanteria?.ID.ToString(), Estante?.ID.ToString() }.Where(x => x != null));
+        }
     }
 }

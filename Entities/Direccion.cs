@@ -26,5 +26,11 @@ namespace MileLio.Entities
         {
             return MemberwiseClone();
         }
+
+        public override string ToString()
+        {
+            string calle = string.Join(" ", new[] { Calle, Numero, Apartamento }.Where(x => !string.IsNullOrWhiteSpace(x)));
+            return string.Join(", ", new[] { calle, Localidad, Ciudad, Estado, Pais, CodigoPostal }.Where(x => !string.IsNullOrWhiteSpace(x)));
+        }
     }
 }

@@ -10,5 +10,10 @@ namespace MileLio.Entities
         public TipoListaPrecios TipoListaPrecios { get; set; }
         public DateTime FechaCreacion { get; set; }
         public bool Activa { get; set; }
+
+        public override string ToString()
+        {
+            return Nombre;
+        }
     }
 }

@@ -15,5 +15,10 @@ namespace MileLio.Entities
         public bool TagOn { get; set; }
         public TrackableCollection<SKUEmpresa> SKUsEmpresa { get; set; }
         public Impuesto Impuesto { get; set; }
+
+        public override string ToString()
+        {
+            return Producto?.Nombre;
+        }
     }
 }

@@ -8,5 +8,10 @@ namespace MileLio.Entities
         public string NroContabilidad { get; set; }
         public string RazonSocial { get; set; }
         public DatosEmpresa DatosEmpresa { get; set; }
+
+        public override string ToString()
+        {
+            return Nombre;
+        }
     }
 }

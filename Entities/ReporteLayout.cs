@@ -11,5 +11,10 @@ namespace MileLio.Entities
         public string Layout { get; set; }
 
         public TipoReporte TipoReporte { get; set; }
+
+        public override string ToString()
+        {
+            return Nombre;
+        }
     }
 }

@@ -27,5 +27,10 @@ namespace MileLio.Entities
             return SKU?.Valores?.FirstOrDefault(x => x.IDCategoria == categoria.ID)
                    ?? SKU?.Producto?.ValoresCategoria?.FirstOrDefault(x => x.IDCategoria == categoria.ID);
         }
+
+        public override string ToString()
+        {
+            return SKU?.Nombre;
+        }
     }
 }

@@ -36,5 +36,10 @@ namespace MileLio.Entities
 
         public decimal? UbicacionLatitud { get; set; }
         public decimal? UbicacionLongitud { get; set; }
+
+        public override string ToString()
+        {
+            return Nombre;
+        }
     }
 }

@@ -25,5 +25,10 @@ namespace MileLio.Entities
         public TipoDocumentoRemitoDestino TipoDocumentoRemitoDestino { get; set; }
         public TrackableCollection<Rol> RolesAutorizados { get; set; }
         public bool Manual { get; set; }
+
+        public override string ToString()
+        {
+            return Nombre;
+        }
     }
 }

@@ -4,5 +4,10 @@ namespace MileLio.Entities
     {
         public Empleado Empleado { get; set; }
         public string NombreUsuario { get; set; }
+
+        public override string ToString()
+        {
+            return NombreUsuario;
+        }
     }
 }
