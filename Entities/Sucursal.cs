@@ -5,6 +5,7 @@ namespace MileLio.Entities
         public long IDSucursal { get => ID; set => ID = value; }
 
         public Empresa Empresa { get; set; }
+        public string Codigo { get; set; }
         public string Nombre { get; set; }
         public string DescripcionAbreviada { get; set; }
         public long IDEmpresa { get; set; }

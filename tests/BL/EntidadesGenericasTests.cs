@@ -108,6 +108,18 @@ namespace MileLio.Tests.BL
         }
 
         [Fact]
+        public void Sucursal_se_busca_por_su_Codigo()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                var sucursal = db.Guardar(new Sucursal { Nombre = "Centro" });
+                db.Sql("UPDATE Sucursal SET Codigo = 'CEN'");
+
+                Assert.Equal(sucursal.ID, db.Facade.GetObjectByCode<Sucursal>("cen").ID);
+            }
+        }
+
+        [Fact]
         public void LoadProperties_carga_lo_que_falta_o_lo_relee()
         {
             using (var db = new BaseDeDatosTemporal())
