@@ -83,6 +83,7 @@ namespace MileLio.Start
             }
 
             var app = new App { ShutdownMode = ShutdownMode.OnExplicitShutdown };
+            app.MainWindow = new PrincipalBase();
             foreach (string estilo in new[] { "ClientesDataTemplate", "ContentTitle", "DatoXFieldEditorStyle", "EditorButtons", "GridResources", "TextEditStyle" })
                 app.Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("/Commons_UI;component/Styles/" + estilo + ".xaml", UriKind.Relative) });
             var aplicacion = new AplicacionComun(sesion, facade, null);
