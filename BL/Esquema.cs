@@ -16,6 +16,7 @@ namespace MileLio.Common.BL
         private static readonly ConcurrentDictionary<string, Esquema> _Esquemas = new ConcurrentDictionary<string, Esquema>();
 
         private readonly Dictionary<string, HashSet<string>> _Tablas = new Dictionary<string, HashSet<string>>(StringComparer.OrdinalIgnoreCase);
+        private readonly HashSet<string> _NoNulas = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         private readonly ConcurrentDictionary<Type, Mapeo> _Mapeos = new ConcurrentDictionary<Type, Mapeo>();
 
         public static string ScriptSchema
@@ -85,7 +86,11 @@ namespace MileLio.Common.BL
                     cmd.CommandText = $"PRAGMA table_info([{tabla}])";
                     using (var reader = cmd.ExecuteReader())
                         while (reader.Read())
+                        {
                             columnas.Add(reader.GetString(1));
+                            if (reader.GetInt64(3) != 0)
+                                esquema._NoNulas.Add(tabla + "." + reader.GetString(1));
+                        }
                 }
                 esquema._Tablas[tabla] = columnas;
             }
@@ -100,6 +105,11 @@ namespace MileLio.Common.BL
         public bool TieneColumna(string tabla, string columna)
         {
             return tabla != null && _Tablas.TryGetValue(tabla, out var columnas) && columnas.Contains(columna);
+        }
+
+        public bool EsNoNula(string tabla, string columna)
+        {
+            return _NoNulas.Contains(tabla + "." + columna);
         }
 
         public IEnumerable<string> TablasConColumna(string columna)

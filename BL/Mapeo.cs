@@ -215,6 +215,7 @@ namespace MileLio.Common.BL
             if (inversas.Count == 1)
             {
                 nav.ColumnaFKHijo = "ID" + inversas[0].Name;
+                nav.Propia = _Esquema.EsNoNula(tablaHijo, nav.ColumnaFKHijo);
                 return nav;
             }
             var intermedia = Tabla + "_" + propiedad.Name;

@@ -23,9 +23,10 @@ namespace MileLio.Common.BL
         public string ColumnaFKHijo { get; set; }
 
         /// <summary>
-        /// List of owned rows whose column is ID&lt;owner table&gt;: removing a row from the list, or
-        /// deleting the owner, deletes it. Other lists (found through a reference of the child
-        /// named otherwise) only set the child's column to NULL.
+        /// List of owned rows, whose column is ID&lt;owner table&gt; or cannot be NULL: removing a
+        /// row from the list, or deleting the owner, deletes it. Other lists (found through a
+        /// reference of the child named otherwise, whose column may be NULL) only set the
+        /// child's column to NULL.
         /// </summary>
         public bool Propia { get; set; }
 

@@ -108,7 +108,7 @@ namespace MileLio.Commons.UI.Clientes
             // Contacto and one address are created up front so the DatosEmpresa editor has objects
             // to bind to.
             var cli = new ClienteMayorista() { DatosEmpresa = new DatosEmpresa() { Contacto = new DatosEmpresaContacto() } };
-            cli.DatosEmpresa.Direcciones.Add(new DatosEmpresaDireccion() { TipoDireccion = TipoDireccion.Todos, Direccion = new Direccion() });
+            cli.DatosEmpresa.Direcciones.Add(new DatosEmpresaDireccion() { TipoDireccion = TipoDireccion.Todos, Direccion = new Direccion() { Calle = CALLE_DEFAULT } });
 
             if (App.SessionManager.Empresa != null)
                 cli.IDEmpresa = App.SessionManager.Empresa.ID;

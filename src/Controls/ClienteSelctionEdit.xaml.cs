@@ -337,6 +337,8 @@ namespace MileLio.Commons.UI.Controls
         {
             try
             {
+                if (BtnTipoCliente.SelectedItem != null)
+                    TipoCliente = (TipoCliente)BtnTipoCliente.SelectedItem;
                 UpdateTipoCliente();
             }
             catch (Exception ex)

@@ -50,7 +50,7 @@ namespace MileLio.Tests.BL
         }
 
         [Fact]
-        public void Un_cliente_o_empleado_con_tarjeta_se_abre_con_su_tipo_y_se_vuelve_a_guardar()
+        public void Un_cliente_o_empleado_con_tarjeta_se_abre_con_su_tipo_y_se_vuelve_a_guardar_y_la_tarjeta_quitada_se_borra()
         {
             using (var db = new BaseDeDatosTemporal())
             {
@@ -66,6 +66,17 @@ namespace MileLio.Tests.BL
                 Assert.Equal("Club", abierto.Fidelizaciones.Single().TarjetaFidelizacion.Nombre);
                 d.Facade.SaveClienteFinalRetail(abierto);
                 d.Facade.SaveEmpleado(d.Facade.GetEmpleadoByID(empleado.ID));
+
+                d.Facade.MovimientoFidelizacionManual(abierto.Fidelizaciones.Single().GetEntityID(), 5, true, "Alta");
+                abierto.Fidelizaciones.Remove(abierto.Fidelizaciones.Single());
+                Assert.Throws<BusinessException>(() => d.Facade.SaveClienteFinalRetail(abierto));
+                db.Sql("DELETE FROM MovimientoFidelizacion");
+                d.Facade.SaveClienteFinalRetail(abierto);
+                var abiertoEmpleado = d.Facade.GetEmpleadoByID(empleado.ID);
+                abiertoEmpleado.Fidelizaciones.Remove(abiertoEmpleado.Fidelizaciones.Single());
+                d.Facade.SaveEmpleado(abiertoEmpleado);
+                Assert.Empty(d.Facade.GetEmpleadoByID(empleado.ID).Fidelizaciones);
+                Assert.Empty(d.Facade.GetClienteRetailByID(cliente.ID).Fidelizaciones);
             }
         }
 
