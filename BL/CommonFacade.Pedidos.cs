@@ -235,16 +235,16 @@ namespace MileLio.Common.BL
             }
         }
 
-        /// <summary>The origin branch accepts a Pendiente or Enviado order: it becomes Recibido.</summary>
+        /// <summary>The origin branch accepts a Pendiente, Observado or Enviado order: it becomes Recibido.</summary>
         public void AceptarPedido(EntityID<Pedido> pedido, QueryHelper queryHelper = null)
         {
-            CambiarEstadoPedido(pedido.ID, EstadoPedido.Recibido, queryHelper, EstadoPedido.Pendiente, EstadoPedido.Enviado);
+            CambiarEstadoPedido(pedido.ID, EstadoPedido.Recibido, queryHelper, EstadoPedido.Pendiente, EstadoPedido.Observado, EstadoPedido.Enviado);
         }
 
-        /// <summary>The requester confirms a Pendiente order: it becomes Enviado.</summary>
+        /// <summary>The requester confirms a Pendiente or Observado order: it becomes Enviado.</summary>
         public void ConfirmarPedidoPorSolicitante(EntityID<Pedido> pedido, QueryHelper queryHelper = null)
         {
-            CambiarEstadoPedido(pedido.ID, EstadoPedido.Enviado, queryHelper, EstadoPedido.Pendiente);
+            CambiarEstadoPedido(pedido.ID, EstadoPedido.Enviado, queryHelper, EstadoPedido.Pendiente, EstadoPedido.Observado);
         }
 
         /// <summary>Opens a Cerrado order again: it becomes Recibido.</summary>

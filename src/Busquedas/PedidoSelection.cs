@@ -723,10 +723,10 @@ namespace MileLio.Commons.UI.Busquedas
             item2.Item.IsVisible = pedido.EstadoPedido == Commons.Utils.EstadoPedido.Recibido && !pedido.UsuarioPicking.IsNullOrEmpty();
 
             var item3 = lists.Where(x => x.Item.Content != null && x.Item.Content.Equals(Labels.PedidoSelection_ConfirmarPedido)).First();
-            // For users at a branch other than the origin, Confirmar shows only on Pendiente
-            // orders and VolverEstadoAnterior only on Enviado ones. With no session branch, or at
+            // For users at a branch other than the origin, Confirmar shows only on Pendiente or
+            // Observado orders and VolverEstadoAnterior only on Enviado ones. With no session branch, or at
             // the origin branch, both are always shown.
-            item3.Item.IsVisible = (App.SessionManager.Sucursal != null && pedido.IDSucursalOrigen != App.SessionManager.Sucursal.ID) ? pedido.EstadoPedido == Commons.Utils.EstadoPedido.Pendiente : true;
+            item3.Item.IsVisible = (App.SessionManager.Sucursal != null && pedido.IDSucursalOrigen != App.SessionManager.Sucursal.ID) ? (pedido.EstadoPedido == Commons.Utils.EstadoPedido.Pendiente || pedido.EstadoPedido == Commons.Utils.EstadoPedido.Observado) : true;
 
             var item4 = lists.Where(x => x.Item.Content != null && x.Item.Content.Equals(Labels.PedidoSelection_VolverEstadoAnterior)).First();
             item4.Item.IsVisible = (App.SessionManager.Sucursal != null && pedido.IDSucursalOrigen != App.SessionManager.Sucursal.ID) ? pedido.EstadoPedido == Commons.Utils.EstadoPedido.Enviado : true;

@@ -13,13 +13,15 @@ namespace MileLio.Commons.UI.Stock
     /// <summary>
     /// Shows the articles of a delivery note whose controlled units differ from the units to send
     /// and asks how the control ends: adjusting the note to what was controlled (lines controlled
-    /// at 0 leave it), keeping the units to send, or going on controlling (also on close).
+    /// at 0 leave it; past a pending note the lines stay, since its delivery sends the units
+    /// controlled), keeping the units to send, or going on controlling (also on close).
     /// LineasReales holds the note's lines to keep once the control ends.
     /// </summary>
     public partial class ControlDiferenciasRemitos : CasoUso
     {
         private readonly IList<ArticuloRemito> _articulos;
         private readonly TrackableCollection<RemitoLinea> _lineas;
+        private readonly bool _ajustaLineas;
 
         public List<ArticuloRemito> Diferencias { get; private set; }
 
@@ -27,12 +29,13 @@ namespace MileLio.Commons.UI.Stock
 
         public TrackableCollection<RemitoLinea> LineasReales { get; private set; }
 
-        public ControlDiferenciasRemitos(IIPointApp app, IList<ArticuloRemito> articulos, TrackableCollection<RemitoLinea> lineas)
+        public ControlDiferenciasRemitos(IIPointApp app, IList<ArticuloRemito> articulos, TrackableCollection<RemitoLinea> lineas, bool ajustaLineas)
             : base(app)
         {
             IsModificationControlEnabled = false;
             _articulos = articulos;
             _lineas = lineas;
+            _ajustaLineas = ajustaLineas;
             continuarControl = true;
             LineasReales = lineas;
             Diferencias = articulos.Where(x => x.CantidadEnviar != x.Control).ToList();
@@ -49,7 +52,7 @@ namespace MileLio.Commons.UI.Stock
                     foreach (RemitoLinea linea in _lineas)
                     {
                         ArticuloRemito articulo = _articulos.FirstOrDefault(x => x.Linea == linea);
-                        if (articulo != null)
+                        if (articulo != null && _ajustaLineas)
                         {
                             if (articulo.Control == 0)
                             {

@@ -117,7 +117,7 @@ namespace MileLio.Commons.UI.Stock
         {
             try
             {
-                using (new WaitCursorHelper(this))
+                using (WaitCursorHelper wait = new WaitCursorHelper(this))
                 {
                     RemitoCopia = new Remito();
                     RemitoOriginal.CopyTo(this.RemitoCopia);
@@ -157,6 +157,7 @@ namespace MileLio.Commons.UI.Stock
 
 
                     this.CasoResult = true;
+                    this.Close(wait);
                 }
 
             }

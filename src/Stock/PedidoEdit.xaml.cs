@@ -54,8 +54,8 @@ namespace MileLio.Commons.UI.Stock
 
         public bool IsEditable { get { return !IsReadOnly && Actual != null && Actual.EstadoPedido == EstadoPedido.Pendiente; } }
         public bool PuedeGuardar { get { return !IsReadOnly && Actual != null; } }
-        public bool PuedeConfirmar { get { return Guardado && Actual.EstadoPedido == EstadoPedido.Pendiente; } }
-        public bool PuedeAceptar { get { return Guardado && (Actual.EstadoPedido == EstadoPedido.Pendiente || Actual.EstadoPedido == EstadoPedido.Enviado); } }
+        public bool PuedeConfirmar { get { return Guardado && (Actual.EstadoPedido == EstadoPedido.Pendiente || Actual.EstadoPedido == EstadoPedido.Observado); } }
+        public bool PuedeAceptar { get { return Guardado && (Actual.EstadoPedido == EstadoPedido.Pendiente || Actual.EstadoPedido == EstadoPedido.Observado || Actual.EstadoPedido == EstadoPedido.Enviado); } }
         public bool PuedeCerrar { get { return Guardado && Actual.EstadoPedido != EstadoPedido.Cerrado; } }
         public bool PuedeReactivar { get { return Guardado && Actual.EstadoPedido == EstadoPedido.Cerrado; } }
         bool Guardado { get { return !IsReadOnly && Actual != null && !Actual.IsNewEntity(); } }

@@ -83,7 +83,7 @@ namespace MileLio.Commons.UI.Stock
                     // the differences dialog. When every quantity matches, control ends directly.
                     if (ListArticulos.Where(x => x.CantidadEnviar != x.Control).Any())
                     {
-                        CasoUso controlDif = new ControlDiferenciasRemitos(App, ListArticulos, Actual.Lineas);
+                        CasoUso controlDif = new ControlDiferenciasRemitos(App, ListArticulos, Actual.Lineas, Actual.EstadoRemito == EstadoRemito.BORRADOR);
 
                         controlDif.ShowPopup(ContainerWindow, waitCursor);
 

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using MileLio.Common.BL.Utils;
 using MileLio.Commons.Exceptions;
@@ -53,6 +55,22 @@ namespace MileLio.Tests.BL
                 db.Facade.SavePedido(pedido, qh);
                 db.Facade.ConfirmarPedidoPorSolicitante(pedido.GetEntityID(), qh);
                 Assert.Equal(EstadoPedido.Enviado, db.Facade.GetPedidoForEdit(pedido.GetEntityID(), qh).EstadoPedido);
+            }
+        }
+
+        [Fact]
+        public void Los_pedidos_Observados_de_PedidosPull_se_confirman_y_se_aceptan()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                var d = new StockDatos(db);
+                var lineas = new List<Tuple<long, long, double, long>> { Tuple.Create(d.Remera.ID, d.Norte.ID, 3.0, d.DepNorte.ID), Tuple.Create(d.Pantalon.ID, d.Norte.ID, 2.0, d.DepNorte.ID) };
+                var pedidos = db.Facade.CreatePedidosFromPedidosPull(d.Centro.ID, lineas, 1);
+                pedidos.ForEach(p => p.EstadoPedido = EstadoPedido.Observado);
+                db.Facade.SavePedidos(pedidos);
+                db.Facade.ConfirmarPedidoPorSolicitante(pedidos[0].GetSelectionEntityID());
+                db.Facade.AceptarPedido(pedidos[1].GetSelectionEntityID());
+                Assert.Equal(new[] { EstadoPedido.Enviado, EstadoPedido.Recibido }, pedidos.Select(p => db.Facade.GetPedidoForEdit(p.GetSelectionEntityID()).EstadoPedido));
             }
         }
     }
