@@ -66,6 +66,7 @@ namespace MileLio.Entities
             return new SKUEmpresaSelectionData
             {
                 ID = sku.ID,
+                IDSKU = sku.IDSKU,
                 CodigoInterno = sku.CodigoInterno?.CodigoBarras,
                 Nombre = sku.SKU?.Nombre,
                 IDProducto = productoEmpresa?.IDProducto ?? producto?.ID ?? 0,

@@ -1538,7 +1538,8 @@ namespace MileLio.Commons.UI.BaseWindows
         /// <summary>
         /// Always binds a new ArrayList, empty when ds is null, so later Add and Remove calls in
         /// Update and RefreshDataSourceItem never change the caller's list. Both grids share this
-        /// one list, so CardViewGridControl must be loaded before this runs.
+        /// one list, so CardViewGridControl must be loaded before this runs. Rows given before the
+        /// grid loads are set when it loads.
         /// </summary>
         public void SetFilteredItems(List<EntitySelectionData> ds)
         {
@@ -1582,6 +1583,8 @@ namespace MileLio.Commons.UI.BaseWindows
                 if (!ClearingSearchForClose)
                     BrowserController.ClearSelectedItems();
             }
+            else
+                GridControlLoaded += (a, b) => SetFilteredItems(ds);
         }
 
         public IList ItemsSource

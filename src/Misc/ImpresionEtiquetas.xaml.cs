@@ -445,6 +445,7 @@ namespace MileLio.Commons.UI.Misc
             List<UnidadGestion> allAvailablesUGs = PrincipalBase.SKUFilterUnidadesGestionHabilitadas;
             List<Calidad> allAvailablesCalidades = PrincipalBase.SKUFilterCalidadesHabilitadas;
             ListaPrecio selectedLP = this.cmbListaPrecios.SelectedItem as ListaPrecio;
+            _artSelection.AvoidNotFoundMessage = false;
             // A barcode match adds one label to an existing row or creates a priced row with one
             // label.
             SKUEmpresa sku = Facade.GetSKUEmpresaByCodigoBarras(code, allAvailablesCalidades, allAvailablesUGs, true, this._QueryHelper, false);
@@ -491,13 +492,15 @@ namespace MileLio.Commons.UI.Misc
                 }
                 short cantidadEtiquetasPorDefecto = 1;
                 if (choosen.Count > 0)this._artSelection.Clean();
+                if (choosen.Count > 0) _artSelection.AvoidNotFoundMessage = true;
                 List<long> idsExitentes = ListArticulos.Select(y => y.SKUEmpresaSelectionDataObj.ID).ToList();
                 // Skipping existing IDs stops a repeated scan from duplicating rows.
                 choosen = choosen.Where(x => !idsExitentes.Contains(x.ID)).ToList();
 
                 choosen.ForEach(skuEmpresa => ListArticulos.Add(new ArticuloCantidad() { SKUEmpresaSelectionDataObj = skuEmpresa, Cantidad = cantidadEtiquetasPorDefecto }));
             }
-            // Null here can still mean rows were added through the product path.
+            // Null here can still mean the product path found its variants; the not-found
+            // message is then silenced.
             return sku;
         }
 

@@ -297,5 +297,31 @@ namespace MileLio.Tests.BL
                 Assert.Equal("DatoX1", d.Facade.GetAllEmptyObject<ConfiguracionCampoDatoX>().Single().NombreCampo);
             }
         }
+
+        [Fact]
+        public void Cada_fila_de_articulo_lleva_el_SKU_de_su_variante()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                var d = new StockDatos(db);
+                var filas = d.Facade.GetSKUsEmpresaByFilter(new ProductoFilterParam()).OrderBy(x => x.ID);
+                Assert.Equal(new[] { d.Remera.SKU.ID, d.Pantalon.SKU.ID }, filas.Select(x => x.IDSKU));
+            }
+        }
+
+        [Fact]
+        public void Las_listas_de_la_sucursal_dicen_si_rigen_hoy_y_su_orden()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                var d = new StockDatos(db);
+                var lista = db.Guardar(new ListaPrecio { Nombre = "L", Moneda = d.Moneda, Activa = true });
+                d.Sql("INSERT INTO ListaPrecioSucursal (IDSucursal, IDListaPrecio, FechaDesde, FechaHasta, Orden) VALUES (@s, @l, @antes, NULL, 2), (@s, @l, NULL, @antes, 1)",
+                    new { s = d.Centro.ID, l = lista.ID, antes = DateTime.Now.AddDays(-1) });
+                var filas = d.Facade.GetAllEmptyObject<ListaPrecioSucursal>().OrderBy(x => x.ID).ToList();
+                Assert.Equal(new[] { true, false }, filas.Select(x => x.Vigente));
+                Assert.Equal(new[] { 2, 1 }, filas.Select(x => x.Ordenbusqueda));
+            }
+        }
     }
 }
