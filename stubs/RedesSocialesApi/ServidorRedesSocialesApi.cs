@@ -1,9 +1,7 @@
 // Stand-in for the social network's user API: keeps the users it is sent and answers Graph-style lookups of them.
 using System;
-using System.Buffers.Binary;
+using BigGustave;
 using System.Collections.Generic;
-using System.IO;
-using System.IO.Compression;
 using System.Net;
 using System.Text;
 using System.Text.Json;
@@ -77,47 +75,11 @@ namespace MileLio.Stubs.RedesSocialesApi
             uint color = 17;
             foreach (var b in Encoding.UTF8.GetBytes(texto))
                 color = color * 31 + b;
-            var filas = new byte[lado * (1 + 3 * lado)];
-            for (int i = 0; i < filas.Length; i++)
-            {
-                int columna = i % (1 + 3 * lado);
-                filas[i] = columna == 0 ? (byte)0 : (byte)(color >> (8 * ((columna - 1) % 3)));
-            }
-            var cabecera = new byte[13];
-            BinaryPrimitives.WriteInt32BigEndian(cabecera, lado);
-            BinaryPrimitives.WriteInt32BigEndian(cabecera.AsSpan(4), lado);
-            cabecera[8] = 8;
-            cabecera[9] = 2;
-            var comprimido = new MemoryStream();
-            using (var zlib = new ZLibStream(comprimido, CompressionLevel.Optimal, true))
-                zlib.Write(filas);
-            var png = new MemoryStream();
-            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
-            Bloque(png, "IHDR", cabecera);
-            Bloque(png, "IDAT", comprimido.ToArray());
-            Bloque(png, "IEND", new byte[0]);
-            return png.ToArray();
-        }
-
-        /// <summary>Writes a PNG chunk: length, type and data, and the CRC-32 of type and data.</summary>
-        private static void Bloque(Stream png, string tipo, byte[] datos)
-        {
-            var bloque = new byte[4 + datos.Length];
-            Encoding.ASCII.GetBytes(tipo, 0, 4, bloque, 0);
-            datos.CopyTo(bloque, 4);
-            var numero = new byte[4];
-            BinaryPrimitives.WriteInt32BigEndian(numero, datos.Length);
-            png.Write(numero);
-            png.Write(bloque);
-            uint crc = 0xFFFFFFFF;
-            foreach (var b in bloque)
-            {
-                crc ^= b;
-                for (int k = 0; k < 8; k++)
-                    crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
-            }
-            BinaryPrimitives.WriteUInt32BigEndian(numero, ~crc);
-            png.Write(numero);
+            var png = PngBuilder.Create(lado, lado, false);
+            for (int x = 0; x < lado; x++)
+                for (int y = 0; y < lado; y++)
+                    png.SetPixel((byte)color, (byte)(color >> 8), (byte)(color >> 16), x, y);
+            return png.Save();
         }
 
         private class Usuario
