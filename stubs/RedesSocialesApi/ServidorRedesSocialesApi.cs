@@ -1,5 +1,6 @@
 // Stand-in for the social network's user API: keeps the users it is sent and answers Graph-style lookups of them.
 using System;
+using BigGustave;
 using System.Collections.Generic;
 using System.Net;
 using System.Text;
@@ -12,7 +13,8 @@ namespace MileLio.Stubs.RedesSocialesApi
     /// <summary>
     /// POST /usuarios with {"id", "name", "liked_at"} registers a user; GET /{id}?fields=... answers
     /// {"id", "name", "picture": {"data": {"url"}}, "liked_at"} (the picture at /{id}/picture of this
-    /// server), or {"error": {"message"}} with 404 for a user it does not have.
+    /// server, a PNG of one colour taken from the name), or {"error": {"message"}} with 404 for a
+    /// user it does not have.
     /// </summary>
     public sealed class ServidorRedesSocialesApi : ServidorHttp
     {
@@ -53,8 +55,7 @@ namespace MileLio.Stubs.RedesSocialesApi
                 }
                 if (partes.Length == 2 && partes[1] == "picture")
                 {
-                    var imagen = Encoding.UTF8.GetBytes($"<svg xmlns=\"http://www.w3.org/2000/svg\"><text y=\"20\">{usuario.Name}</text></svg>");
-                    Escribir(ctx.Response, 200, "image/svg+xml", imagen);
+                    Escribir(ctx.Response, 200, "image/png", Png(usuario.Name));
                     return;
                 }
                 Json(ctx.Response, 200, new
@@ -65,6 +66,20 @@ namespace MileLio.Stubs.RedesSocialesApi
                     liked_at = usuario.LikedAt
                 });
             }
+        }
+
+        /// <summary>A 32-pixel square PNG of one colour, taken from the text.</summary>
+        private static byte[] Png(string texto)
+        {
+            const int lado = 32;
+            uint color = 17;
+            foreach (var b in Encoding.UTF8.GetBytes(texto))
+                color = color * 31 + b;
+            var png = PngBuilder.Create(lado, lado, false);
+            for (int x = 0; x < lado; x++)
+                for (int y = 0; y < lado; y++)
+                    png.SetPixel((byte)color, (byte)(color >> 8), (byte)(color >> 16), x, y);
+            return png.Save();
         }
 
         private class Usuario
