@@ -70,6 +70,9 @@ namespace MileLio.Common.BL
                     if (cliente.DatosEmpresa == null)
                         cliente.DatosEmpresa = new DatosEmpresa();
                     ctx.Guardar(cliente);
+                    foreach (var direccion in cliente.DatosEmpresa.Direcciones)
+                        ctx.Guardar(direccion.Direccion);
+                    ctx.Guardar(cliente.DatosEmpresa);
                     ctx.Ejecutar("UPDATE Cliente SET NombreApellido = Nombre WHERE IDCliente = @id", new { id = cliente.ID });
                 });
         }
@@ -127,6 +130,8 @@ namespace MileLio.Common.BL
                         cliente.Empresa = Empresa;
                     if (cliente is Empleado empleado && empleado.NumeroEmpleado == 0)
                         empleado.NumeroEmpleado = Convert.ToInt64(ctx.Escalar("SELECT coalesce(max(NumeroEmpleado), 0) + 1 FROM Cliente WHERE Discriminador = 'Empleado'"));
+                    foreach (var direccion in cliente.Direcciones ?? new TrackableCollection<Direccion>())
+                        ctx.Guardar(direccion);
                     ctx.Guardar(cliente);
                     ctx.Ejecutar("UPDATE Cliente SET NombreApellido = trim(coalesce(Nombre, '') || ' ' || coalesce(Apellido, '')) WHERE IDCliente = @id", new { id = cliente.ID });
                 });

@@ -26,7 +26,7 @@ namespace MileLio.Common.BL
         private static ConexionCompartida _Activa;
 
         private static readonly ConditionalWeakTable<object, Dictionary<string, long?>> _FKsSinPropiedad = new ConditionalWeakTable<object, Dictionary<string, long?>>();
-        private static readonly ConditionalWeakTable<object, HashSet<string>> _ListasCargadas = new ConditionalWeakTable<object, HashSet<string>>();
+        private static readonly ConditionalWeakTable<object, Dictionary<string, HashSet<long>>> _ListasCargadas = new ConditionalWeakTable<object, Dictionary<string, HashSet<long>>>();
         private static readonly ConcurrentDictionary<Tuple<Type, string>, Type> _TiposConcretos = new ConcurrentDictionary<Tuple<Type, string>, Type>();
 
         private readonly ConexionCompartida _Compartida;
@@ -431,7 +431,7 @@ namespace MileLio.Common.BL
             lista.Add(hijo);
         }
 
-        private static void AsignarLista(object obj, Navegacion nav, List<object> items)
+        private void AsignarLista(object obj, Navegacion nav, List<object> items)
         {
             var tipo = nav.Propiedad.PropertyType;
             IList lista;
@@ -450,7 +450,9 @@ namespace MileLio.Common.BL
                 foreach (var item in items)
                     lista.Add(item);
             }
-            MarcarLista(obj, nav.Propiedad.Name);
+            var claves = MarcarLista(obj, nav.Propiedad.Name);
+            claves.Clear();
+            claves.UnionWith(items.Select(h => MapeoDe(h.GetType()).GetClave(h)));
         }
 
         /// <summary>Sets on a child the reference to its owner, when it has one through that column.</summary>
@@ -469,12 +471,19 @@ namespace MileLio.Common.BL
 
         private static bool ListaCargada(object obj, string nombre)
         {
-            return _ListasCargadas.TryGetValue(obj, out var cargadas) && cargadas.Contains(nombre);
+            return _ListasCargadas.TryGetValue(obj, out var cargadas) && cargadas.ContainsKey(nombre);
         }
 
-        private static void MarcarLista(object obj, string nombre)
+        /// <summary>
+        /// Marks the list as read; gives the keys of the rows that it held when read or that were
+        /// saved through it since, the only rows that a save takes out when the list lacks them.
+        /// </summary>
+        private static HashSet<long> MarcarLista(object obj, string nombre)
         {
-            _ListasCargadas.GetValue(obj, o => new HashSet<string>()).Add(nombre);
+            var cargadas = _ListasCargadas.GetValue(obj, o => new Dictionary<string, HashSet<long>>());
+            if (!cargadas.TryGetValue(nombre, out var claves))
+                cargadas[nombre] = claves = new HashSet<long>();
+            return claves;
         }
 
         /// <summary>The key of the entity that a reference points to, as stored (null when none).</summary>
@@ -504,7 +513,8 @@ namespace MileLio.Common.BL
         /// <summary>
         /// Inserts (key 0) or updates the entity, in one transaction with: the references that are
         /// new (inserted first), and the lists that were read or that belong to a new entity (their
-        /// rows are made to be exactly those of the list).
+        /// rows are made to be those of the list, but a row that the list never held, added
+        /// since it was read, stays).
         /// </summary>
         public void Guardar(object obj)
         {
@@ -601,14 +611,16 @@ namespace MileLio.Common.BL
                         GuardarInterno(hijo, guardados, new Dictionary<string, object> { [nav.ColumnaFKHijo] = id }, borrados);
                     }
                     var claves = items.Select(h => MapeoDe(h.GetType()).GetClave(h)).ToList();
+                    var conocidas = MarcarLista(obj, nav.Propiedad.Name);
                     var quitados = new List<long>();
                     using (var cmd = Comando($"SELECT [{mh.ColumnaClave}] FROM [{mh.Tabla}] WHERE [{nav.ColumnaFKHijo}] = @id", new { id }))
                     using (var reader = cmd.ExecuteReader())
                         while (reader.Read())
-                            if (!claves.Contains(reader.GetInt64(0)))
+                            if (!claves.Contains(reader.GetInt64(0)) && conocidas.Contains(reader.GetInt64(0)))
                                 quitados.Add(reader.GetInt64(0));
                     foreach (var quitado in PorIDs(nav.TipoDestino, quitados).Values)
                         Desvincular(quitado, nav, borrados);
+                    conocidas.UnionWith(claves);
                 }
                 else
                 {

@@ -81,6 +81,52 @@ namespace MileLio.Tests.BL
         }
 
         [Fact]
+        public void Una_tarjeta_agregada_desde_la_fidelizacion_sigue_al_guardar_el_cliente_abierto_antes()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                var d = new StockDatos(db);
+                var tarjeta = db.Guardar(new TarjetaFidelizacion { Nombre = "Club" });
+                var cliente = NuevoRetail(tarjeta, 1);
+                d.Facade.SaveClienteFinalRetail(cliente);
+                var formulario = d.Facade.GetClienteRetailByID(cliente.ID);
+                var popup = d.Facade.GetClienteRetailByID(cliente.ID);
+                popup.Fidelizaciones.Add(new FidelizacionCliente { Numero = 2, TarjetaFidelizacion = tarjeta, ClienteRetail = popup });
+                d.Facade.SaveClienteFinalRetail(popup);
+                d.Facade.SaveClienteFinalRetail(formulario);
+                Assert.Equal(2, d.Facade.GetFidelizacionesCliente(cliente.GetEntityID()).Count);
+            }
+        }
+
+        [Fact]
+        public void Las_direcciones_cambiadas_agregadas_o_quitadas_de_un_cliente_guardado_se_guardan()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                var d = new StockDatos(db);
+                var mayorista = new ClienteMayorista { Nombre = "Ferretería", DatosEmpresa = new DatosEmpresa() };
+                mayorista.DatosEmpresa.Direcciones.Add(new DatosEmpresaDireccion { Direccion = new Direccion { Calle = "18 de Julio" } });
+                d.Facade.SaveClienteMayorista(mayorista);
+                var abierto = d.Facade.GetClienteMayoristaByID(mayorista.ID);
+                abierto.DatosEmpresa.Direcciones.Single().Direccion.Calle = "Mercedes";
+                abierto.DatosEmpresa.Direcciones.Add(new DatosEmpresaDireccion { Direccion = new Direccion { Calle = "Colonia" } });
+                d.Facade.SaveClienteMayorista(abierto);
+                abierto = d.Facade.GetClienteMayoristaByID(mayorista.ID);
+                Assert.Equal(new[] { "Mercedes", "Colonia" }, abierto.DatosEmpresa.Direcciones.Select(x => x.Direccion.Calle));
+                abierto.DatosEmpresa.Direcciones.RemoveAt(0);
+                d.Facade.SaveClienteMayorista(abierto);
+                Assert.Equal("Colonia", d.Facade.GetClienteMayoristaByID(mayorista.ID).DatosEmpresa.Direcciones.Single().Direccion.Calle);
+
+                var retail = NuevoRetail(db.Guardar(new TarjetaFidelizacion { Nombre = "Club" }), 1);
+                d.Facade.SaveClienteFinalRetail(retail);
+                var abiertoRetail = d.Facade.GetClienteRetailByID(retail.ID);
+                abiertoRetail.Direcciones.Single().Calle = "Mercedes";
+                d.Facade.SaveClienteFinalRetail(abiertoRetail);
+                Assert.Equal("Mercedes", d.Facade.GetClienteRetailByID(retail.ID).Direcciones.Single().Calle);
+            }
+        }
+
+        [Fact]
         public void Un_cliente_sin_nombre_con_correo_invalido_o_tarjeta_de_otro_no_se_guarda()
         {
             using (var db = new BaseDeDatosTemporal())
