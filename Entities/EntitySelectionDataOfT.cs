@@ -8,11 +8,6 @@ namespace MileLio.Entities
     /// </summary>
     public class EntitySelectionData<T> : EntitySelectionData where T : ISTEntity
     {
-        public EntityID<T> GetSelectionEntityID()
-        {
-            return GetSelectionEntityID<T>();
-        }
-
         /// <summary>
         /// The same ID as GetSelectionEntityID, for code that asks a row for its entity's ID as it
         /// would ask the entity.
@@ -20,6 +15,17 @@ namespace MileLio.Entities
         public EntityID<T> GetEntityID()
         {
             return GetSelectionEntityID<T>();
+        }
+    }
+
+    public static class EntitySelectionDataExtensions
+    {
+        /// <summary>
+        /// The row's ID, typed; null for no row (nothing chosen).
+        /// </summary>
+        public static EntityID<T> GetSelectionEntityID<T>(this EntitySelectionData<T> row) where T : ISTEntity
+        {
+            return row?.GetSelectionEntityID<T>();
         }
     }
 }

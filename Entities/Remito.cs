@@ -9,7 +9,19 @@ namespace MileLio.Entities
         public long NumeroInterno { get; set; }
         public string Descripcion { get; set; }
         public long IDTipoDocumento { get; set; }
-        public TipoDocumento TipoDocumento { get; set; }
+        private TipoDocumento tipoDocumento;
+
+        /// <summary>The note's document type; setting one gives the note its IDTipoDocumento.</summary>
+        public TipoDocumento TipoDocumento
+        {
+            get => tipoDocumento;
+            set
+            {
+                tipoDocumento = value;
+                if (value != null)
+                    IDTipoDocumento = value.ID;
+            }
+        }
         public EstadoRemito EstadoRemito { get; set; }
         public Empresa Empresa { get; set; }
         public Sucursal Sucursal { get; set; }

@@ -1416,6 +1416,8 @@ namespace MileLio.Commons.UI.BaseWindows
 
         public void PrintPreviewGrid_ItemClick(object sender, ItemClickEventArgs e)
         {
+            if (e.Item.CommandTarget == null)
+                e.Item.CommandTarget = GridData?.View;
             BrowserController.PrintPreviewGrid_ItemClick(sender, e);
         }
 
@@ -1423,6 +1425,8 @@ namespace MileLio.Commons.UI.BaseWindows
         {
             try
             {
+                if (e.Item.CommandTarget == null)
+                    e.Item.CommandTarget = GridData?.View;
                 GridControlHelper.ExportGridToExcel(e.Item);
             }
             catch (Exception ex)
@@ -1473,6 +1477,8 @@ namespace MileLio.Commons.UI.BaseWindows
         {
             try
             {
+                if (e.Item.CommandTarget == null)
+                    e.Item.CommandTarget = GridData;
                 GridControlHelper.AddUnboundColumn(e.Item);
             }
             catch (Exception ex)

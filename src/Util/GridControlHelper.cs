@@ -479,6 +479,34 @@ namespace MileLio.Commons.UI.Util
         #region Printconfig
 
         /// <summary>
+        /// The grid that the item's bar serves, for an item with no CommandTarget: the nearest
+        /// GridControl around the container the bar docks in (or around the tool bar that holds
+        /// the item); null when there is none.
+        /// </summary>
+        public static GridControl GetGridOfBar(this BarItem item)
+        {
+            DependencyObject lugar = LogicalTreeHelper.GetParent(item);
+            BarManager manager = lugar as BarManager;
+            Bar bar = manager?.Bars.FirstOrDefault(b => b.ItemLinks.OfType<BarItemLink>().Any(l => l.BarItemName == item.Name));
+            if (bar?.DockInfo != null && manager.FindName(bar.DockInfo.ContainerName) is DependencyObject contenedor)
+                lugar = contenedor;
+            for (; lugar != null; lugar = LogicalTreeHelper.GetParent(lugar))
+            {
+                GridControl grid = GridWithin(lugar);
+                if (grid != null)
+                    return grid;
+            }
+            return null;
+        }
+
+        private static GridControl GridWithin(DependencyObject element)
+        {
+            if (element is GridControl grid)
+                return grid;
+            return LogicalTreeHelper.GetChildren(element).OfType<DependencyObject>().Select(GridWithin).FirstOrDefault(g => g != null);
+        }
+
+        /// <summary>
         /// Asks for landscape or portrait, then opens an A4 print preview with the report header
         /// and footer templates for a TableView or PivotGridControl set as the BarItem's
         /// CommandTarget. A ReporteTitle attached to the grid overrides the reportTitle argument.

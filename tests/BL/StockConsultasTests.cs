@@ -87,6 +87,18 @@ namespace MileLio.Tests.BL
         }
 
         [Fact]
+        public void Consultar_stock_sin_lista_de_precios_busca_los_articulos_sin_precios()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                var d = new StockDatos(db);
+                ListaPrecioSelectionData sinLista = null;
+                var filas = d.Facade.GetSKUsEmpresaByFilter(new ProductoFilterParam { Nombre = "remera" }, null, null, false, false, sinLista.GetSelectionEntityID(), false, null, null, false);
+                Assert.Equal(new[] { d.Remera.ID }, filas.Select(x => x.ID));
+            }
+        }
+
+        [Fact]
         public void Abrir_y_armar_packs_mueve_el_pack_y_sus_componentes()
         {
             using (var db = new BaseDeDatosTemporal())

@@ -234,6 +234,20 @@ namespace MileLio.Tests.BL
         }
 
         [Fact]
+        public void Un_remito_nuevo_muestra_el_proximo_numero_preimpreso_de_su_tipo()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                var d = new StockDatos(db);
+                var tipo = db.Guardar(new TipoDocumento { Nombre = "Remito", Tipo = TipoDoc.REMITO });
+                var pos = db.Guardar(new POS { Sucursal = d.Centro, Numero = 1 });
+                d.Sql("INSERT INTO NumeradorDocumento (IDTipoDocumento, IDPOS, Serie, ProximoNumero) VALUES (@tipo, @pos, 'A', 120)", new { tipo = tipo.ID, pos = pos.ID });
+                var nuevo = new Remito { TipoDocumento = tipo };
+                Assert.Equal("A-120", d.Facade.GetSiguienteNumeroPreimpreso(new EntityID<TipoDocumento>(nuevo.IDTipoDocumento), pos.GetEntityID())?.ToString());
+            }
+        }
+
+        [Fact]
         public void Importar_remitos_de_un_archivo_crea_los_remitos_o_ninguno()
         {
             using (var db = new BaseDeDatosTemporal())
