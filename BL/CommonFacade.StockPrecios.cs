@@ -205,13 +205,7 @@ namespace MileLio.Common.BL
                 @"IDSucursal = @idSucursal AND (FechaDesde IS NULL OR FechaDesde <= @ahora) AND (FechaHasta IS NULL OR FechaHasta >= @ahora)
                   AND IDListaPrecio IN (SELECT IDListaPrecio FROM ListaPrecio WHERE Activa = 1)",
                 new { idSucursal, ahora }, queryHelper, false, false, x => x.ListaPrecio.Moneda)
-                .OrderBy(x => OrdenListaSucursal(x.ID, queryHelper)).ThenBy(x => x.ID).ToList();
-        }
-
-        private long OrdenListaSucursal(long idListaPrecioSucursal, QueryHelper queryHelper)
-        {
-            using (var ctx = AbrirContexto(queryHelper))
-                return Convert.ToInt64(ctx.Escalar("SELECT Orden FROM ListaPrecioSucursal WHERE IDListaPrecioSucursal = @id", new { id = idListaPrecioSucursal }) ?? 0L);
+                .OrderBy(x => x.Orden).ThenBy(x => x.ID).ToList();
         }
 
         /// <summary>(price without VAT, price with VAT) of each (SKU, list) that has a current price.</summary>
