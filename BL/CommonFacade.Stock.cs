@@ -220,7 +220,7 @@ namespace MileLio.Common.BL
                 if (idDeposito.HasValue)
                     f.Y("d.IDDeposito = " + f.Param(idDeposito.Value));
                 var pendientes = new List<Tuple<long, string, double>>();
-                var sql = $@"SELECT rl.IDSKUEmpresa, s.Nombre, sum(CASE WHEN rl.CantidadEnviada <> 0 THEN rl.CantidadEnviada ELSE rl.CantidadEnviar END)
+                var sql = $@"SELECT rl.IDSKUEmpresa, s.Nombre, sum(CASE WHEN r.EstadoRemito IN ({f.Lista(EstadosConfirmados)}) THEN rl.CantidadEnviar ELSE rl.CantidadEnviada END)
                     FROM RemitoLinea rl JOIN Remito r ON r.IDRemito = rl.IDRemito JOIN Deposito d ON d.IDDeposito = r.IDDepositoDestino
                     LEFT JOIN Sucursal s ON s.IDSucursal = d.IDSucursal
                     WHERE {f.Where} GROUP BY rl.IDSKUEmpresa, d.IDSucursal, s.Nombre ORDER BY s.Nombre, rl.IDSKUEmpresa";
@@ -498,8 +498,10 @@ namespace MileLio.Common.BL
             const string lineas = "RemitoLinea rl JOIN Remito r ON r.IDRemito = rl.IDRemito";
             Sumar("sum(rl.CantidadEnviar)", "r.IDDepositoOrigen", "rl.IDSKUEmpresa", lineas,
                 f => f.Y($"r.EstadoRemito IN ({f.Lista(EstadosPendientes)})"), (s, v) => s.Reservado = v);
-            Sumar("sum(CASE WHEN rl.CantidadEnviada <> 0 THEN rl.CantidadEnviada ELSE rl.CantidadEnviar END)", "r.IDDepositoDestino", "rl.IDSKUEmpresa", lineas,
-                f => f.Y($"r.EstadoRemito IN ({f.Lista(EstadosEnCamino)})"), (s, v) => s.Transito = v);
+            Sumar("sum(rl.CantidadEnviar)", "r.IDDepositoDestino", "rl.IDSKUEmpresa", lineas,
+                f => f.Y($"r.EstadoRemito IN ({f.Lista(EstadosConfirmados)})"), (s, v) => s.Transito += v);
+            Sumar("sum(rl.CantidadEnviada)", "r.IDDepositoDestino", "rl.IDSKUEmpresa", lineas,
+                f => f.Y($"r.EstadoRemito IN ({f.Lista(EstadosEnCamino.Except(EstadosConfirmados))})"), (s, v) => s.Transito += v);
             Sumar("sum(rl.CantidadEnviada - rl.CantidadRecibida)", "r.IDDepositoDestino", "rl.IDSKUEmpresa", lineas,
                 f => f.Y("r.EstadoRemito = " + f.Param(EstadoRemito.DIFERENCIAS)), (s, v) => s.Auditoria = v);
             Sumar("sum(ps.Cantidad - ps.CantidadServida)", "p.IDDepositoDestino", "ps.IDSKUEmpresa", "PedidoSKU ps JOIN Pedido p ON p.IDPedido = ps.IDPedido",

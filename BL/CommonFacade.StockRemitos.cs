@@ -576,11 +576,12 @@ namespace MileLio.Common.BL
             if (!string.IsNullOrWhiteSpace(remito.Descripcion))
                 epl.Texto(2, remito.Descripcion);
             epl.Linea();
+            Func<RemitoLinea, double> unidades = x => EstadosConfirmados.Contains(remito.EstadoRemito) ? x.CantidadEnviar : x.CantidadEnviada;
             foreach (var l in remito.Lineas ?? new TrackableCollection<RemitoLinea>())
                 epl.Texto(2, $"{l.SKUEmpresa?.CodigoInterno?.CodigoBarras} {l.SKUEmpresa?.SKU?.Producto?.Nombre} {l.SKUEmpresa?.SKU?.Nombre}".Trim()
-                    + " x " + l.CantidadEnviar.ToString(CultureInfo.InvariantCulture));
+                    + " x " + unidades(l).ToString(CultureInfo.InvariantCulture));
             epl.Linea();
-            epl.Texto(2, "Unidades: " + (remito.Lineas ?? new TrackableCollection<RemitoLinea>()).Sum(x => x.CantidadEnviar).ToString(CultureInfo.InvariantCulture));
+            epl.Texto(2, "Unidades: " + (remito.Lineas ?? new TrackableCollection<RemitoLinea>()).Sum(unidades).ToString(CultureInfo.InvariantCulture));
             if (remito.Bultos.HasValue)
                 epl.Texto(2, "Bultos: " + remito.Bultos);
             return epl.ToString();

@@ -476,7 +476,8 @@ namespace MileLio.Common.BL
 
         /// <summary>
         /// Marks the list as read; gives the keys of the rows that it held when read or that were
-        /// saved through it since, the only rows that a save takes out when the list lacks them.
+        /// saved through it since, the only rows that a save takes out when the list lacks them
+        /// (and does not put back when another save took them out).
         /// </summary>
         private static HashSet<long> MarcarLista(object obj, string nombre)
         {
@@ -597,6 +598,13 @@ namespace MileLio.Common.BL
                 var mh = MapeoDe(nav.TipoDestino);
                 if (nav.ColumnaFKHijo != null)
                 {
+                    var conocidas = MarcarLista(obj, nav.Propiedad.Name);
+                    var guardadas = new List<long>();
+                    using (var cmd = Comando($"SELECT [{mh.ColumnaClave}] FROM [{mh.Tabla}] WHERE [{nav.ColumnaFKHijo}] = @id", new { id }))
+                    using (var reader = cmd.ExecuteReader())
+                        while (reader.Read())
+                            guardadas.Add(reader.GetInt64(0));
+                    items = items.Where(h => !conocidas.Contains(MapeoDe(h.GetType()).GetClave(h)) || guardadas.Contains(MapeoDe(h.GetType()).GetClave(h))).ToList();
                     foreach (var hijo in items)
                     {
                         var mhijo = MapeoDe(hijo.GetType());
@@ -611,13 +619,7 @@ namespace MileLio.Common.BL
                         GuardarInterno(hijo, guardados, new Dictionary<string, object> { [nav.ColumnaFKHijo] = id }, borrados);
                     }
                     var claves = items.Select(h => MapeoDe(h.GetType()).GetClave(h)).ToList();
-                    var conocidas = MarcarLista(obj, nav.Propiedad.Name);
-                    var quitados = new List<long>();
-                    using (var cmd = Comando($"SELECT [{mh.ColumnaClave}] FROM [{mh.Tabla}] WHERE [{nav.ColumnaFKHijo}] = @id", new { id }))
-                    using (var reader = cmd.ExecuteReader())
-                        while (reader.Read())
-                            if (!claves.Contains(reader.GetInt64(0)) && conocidas.Contains(reader.GetInt64(0)))
-                                quitados.Add(reader.GetInt64(0));
+                    var quitados = guardadas.Where(x => !claves.Contains(x) && conocidas.Contains(x)).ToList();
                     foreach (var quitado in PorIDs(nav.TipoDestino, quitados).Values)
                         Desvincular(quitado, nav, borrados);
                     conocidas.UnionWith(claves);

@@ -701,8 +701,6 @@ namespace MileLio.Commons.UI.BaseWindows
                 using (WaitCursorHelper wait = WaitCursor())
                 {
                     ISessionManager session = ISessionManager;
-                    if (e.Item.CommandTarget == null)
-                        e.Item.CommandTarget = e.Item.GetGridOfBar()?.View;
                     e.Item.PrintGridPreview(ContainerWindow, session != null ? session.Sucursal : null, session != null ? session.Usuario : null, Titulo, wait);
                 }
             }
@@ -716,8 +714,6 @@ namespace MileLio.Commons.UI.BaseWindows
         {
             try
             {
-                if (e.Item.CommandTarget == null)
-                    e.Item.CommandTarget = e.Item.GetGridOfBar()?.View;
                 GridControlHelper.ExportGridToExcel(e.Item);
             }
             catch (Exception ex)
@@ -730,8 +726,6 @@ namespace MileLio.Commons.UI.BaseWindows
         {
             try
             {
-                if (e.Item.CommandTarget == null)
-                    e.Item.CommandTarget = e.Item.GetGridOfBar();
                 GridControlHelper.AddUnboundColumn(e.Item);
             }
             catch (Exception ex)

@@ -103,7 +103,8 @@ namespace MileLio.Commons.UI.Busquedas
                         : Facade.GetClientesMayoristasByFilters(nombre: texto, qHelper: _QueryHelper)
                             .Concat(Facade.GetClientesMayoristasByFilters(codigo: texto, qHelper: _QueryHelper))
                             .Concat(Facade.GetClientesMayoristasByFilters(empresa: texto, qHelper: _QueryHelper))
-                            .Concat(Facade.GetClientesMayoristasByFilters(rucNumero: texto, qHelper: _QueryHelper));
+                            .Concat(Facade.GetClientesMayoristasByFilters(rucNumero: texto, qHelper: _QueryHelper))
+                            .Concat(Facade.GetClientesMayoristasByFilters(ciudad: texto, qHelper: _QueryHelper));
                     break;
 
                 case TipoClienteFiltro.EMPLEADO:

@@ -662,7 +662,7 @@ namespace MileLio.Commons.UI.Controls
                     nro = clienteses.First().ID;
             }
 
-            if (nro == 0)
+            if (nro == 0 && clienteses.Count == 0)
             {
                 clienteses = this.Facade.GetClientesMayoristasByFilters(ciudad: code, isActive: true, isBlackListed: false, qHelper: _QueryHelper);
                 if (clienteses.Count == 1)

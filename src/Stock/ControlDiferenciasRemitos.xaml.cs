@@ -5,6 +5,7 @@ using System.Windows;
 using MileLio.Common.BL.Model;
 using MileLio.Commons.UI.BaseWindows;
 using MileLio.Commons.UI.Interfaces;
+using MileLio.Commons.UI.Properties;
 using MileLio.Commons.Utils;
 using MileLio.Entities;
 
@@ -14,7 +15,7 @@ namespace MileLio.Commons.UI.Stock
     /// Shows the articles of a delivery note whose controlled units differ from the units to send
     /// and asks how the control ends: adjusting the note to what was controlled (lines controlled
     /// at 0 leave it; past a pending note the lines stay, since its delivery sends the units
-    /// controlled), keeping the units to send, or going on controlling (also on close).
+    /// controlled, and nothing controlled at all is refused), or going on controlling (also on close).
     /// LineasReales holds the note's lines to keep once the control ends.
     /// </summary>
     public partial class ControlDiferenciasRemitos : CasoUso
@@ -48,6 +49,11 @@ namespace MileLio.Commons.UI.Stock
             {
                 using (WaitCursorHelper wait = WaitCursor())
                 {
+                    if (!_ajustaLineas && _articulos.All(x => x.Control == 0))
+                    {
+                        MessageHandler.ShowErrorMessage(ContainerWindow, Labels.DebeIngresarAlgunArticulo, wait);
+                        return;
+                    }
                     var lineas = new TrackableCollection<RemitoLinea>();
                     foreach (RemitoLinea linea in _lineas)
                     {
@@ -64,21 +70,6 @@ namespace MileLio.Commons.UI.Stock
                         lineas.Add(linea);
                     }
                     Terminar(lineas, wait);
-                }
-            }
-            catch (Exception ex)
-            {
-                ExceptionHandler.HandleException(ex, this);
-            }
-        }
-
-        private void BtnMantener_Click(object sender, RoutedEventArgs e)
-        {
-            try
-            {
-                using (WaitCursorHelper wait = WaitCursor())
-                {
-                    Terminar(_lineas, wait);
                 }
             }
             catch (Exception ex)

@@ -519,6 +519,8 @@ namespace MileLio.Commons.UI.Util
                 owner = Application.Current.MainWindow;
 
             string prefilter;
+            if (item.CommandTarget == null)
+                item.CommandTarget = item.GetGridOfBar()?.View;
             TableView gridView = item.CommandTarget as TableView;
             PivotGridControl pivotGridControl = item.CommandTarget as PivotGridControl;
             if (gridView == null && pivotGridControl == null)
@@ -552,7 +554,7 @@ namespace MileLio.Commons.UI.Util
                 link.ReportHeaderTemplate = headerTemplate;
 
                 if (headerTemplateDataContext == null)
-                    headerTemplateDataContext = new PrintReporteHeaderContent() { Title = reportTitle, Sucursal = sucursal != null ? sucursal.Nombre : "", User = user.Empleado.NombreApellido, AdditionalInfo = aditionalInfo };
+                    headerTemplateDataContext = new PrintReporteHeaderContent() { Title = reportTitle, Sucursal = sucursal != null ? sucursal.Nombre : "", User = user?.Empleado != null ? user.Empleado.NombreApellido : "", AdditionalInfo = aditionalInfo };
 
                 var headerTemplateDataContext2 = headerTemplateDataContext as PrintReporteHeaderContent;
                 // Prefilter text is added only when the caller already set a Tag. A header object
@@ -610,7 +612,7 @@ namespace MileLio.Commons.UI.Util
                 link.ReportHeaderTemplate = headerTemplate;
 
                 if (headerTemplateDataContext == null)
-                    headerTemplateDataContext = new PrintReporteHeaderContent() { Title = reportTitle, Sucursal = sucursal != null ? sucursal.Nombre : "", User = user.Empleado.NombreApellido, AdditionalInfo = aditionalInfo };
+                    headerTemplateDataContext = new PrintReporteHeaderContent() { Title = reportTitle, Sucursal = sucursal != null ? sucursal.Nombre : "", User = user?.Empleado != null ? user.Empleado.NombreApellido : "", AdditionalInfo = aditionalInfo };
 
                 var headerTemplateDataContext2 = headerTemplateDataContext as PrintReporteHeaderContent;
                 if (headerTemplateDataContext2.Tag != null)
@@ -660,6 +662,8 @@ namespace MileLio.Commons.UI.Util
 
             try
             {
+                if (item.CommandTarget == null)
+                    item.CommandTarget = item.GetGridOfBar()?.View;
                 TableView gridView = item.CommandTarget as TableView;
                 PivotGridControl pivotGridControl = item.CommandTarget as PivotGridControl;
                 if (gridView == null && pivotGridControl == null)
@@ -973,6 +977,8 @@ namespace MileLio.Commons.UI.Util
         /// </summary>
         public static void AddUnboundColumn(this BarItem item)
         {
+            if (item.CommandTarget == null)
+                item.CommandTarget = item.GetGridOfBar();
             GridControl gridControl = item.CommandTarget as GridControl;
             PivotGridControl pivotGridControl = item.CommandTarget as PivotGridControl;
             if (gridControl == null && pivotGridControl == null)

@@ -81,7 +81,7 @@ namespace MileLio.Tests.BL
         }
 
         [Fact]
-        public void Una_tarjeta_agregada_desde_la_fidelizacion_sigue_al_guardar_el_cliente_abierto_antes()
+        public void Una_tarjeta_agregada_o_quitada_desde_la_fidelizacion_sigue_asi_al_guardar_el_cliente_abierto_antes()
         {
             using (var db = new BaseDeDatosTemporal())
             {
@@ -95,6 +95,13 @@ namespace MileLio.Tests.BL
                 d.Facade.SaveClienteFinalRetail(popup);
                 d.Facade.SaveClienteFinalRetail(formulario);
                 Assert.Equal(2, d.Facade.GetFidelizacionesCliente(cliente.GetEntityID()).Count);
+
+                formulario = d.Facade.GetClienteRetailByID(cliente.ID);
+                popup = d.Facade.GetClienteRetailByID(cliente.ID);
+                popup.Fidelizaciones.RemoveAt(0);
+                d.Facade.SaveClienteFinalRetail(popup);
+                d.Facade.SaveClienteFinalRetail(formulario);
+                Assert.Equal(2, d.Facade.GetFidelizacionesCliente(cliente.GetEntityID()).Single().Numero);
             }
         }
 

@@ -69,6 +69,29 @@ namespace MileLio.Tests.BL
         }
 
         [Fact]
+        public void Entregado_lo_controlado_el_transito_y_el_remito_impreso_cuentan_las_unidades_entregadas()
+        {
+            using (var db = new BaseDeDatosTemporal())
+            {
+                var d = new StockDatos(db);
+                d.PonerStock(d.DepCentro, d.Remera, 10);
+                d.PonerStock(d.DepCentro, d.Pantalon, 10);
+                var remito = d.CrearRemito(Tuple.Create(d.Remera, 5.0), Tuple.Create(d.Pantalon, 3.0));
+                d.Facade.ConfirmarRemito(remito, false);
+                var articulos = Articulos(remito, d.DepCentro);
+                articulos[1].Control = 3;
+                d.Facade.EntregarRemito(remito.GetEntityID(), articulos, null);
+
+                Assert.Equal(0, d.Facade.GetConsultaStockSKUEmpresaEnDeposito(d.Remera, d.DepNorte.ID, true).CantEnTransitoRecibir);
+                Assert.Equal(d.Pantalon.ID, d.Facade.GetSKUsPendientesRecibir(null, d.Norte.ID, null, false).Single().ID);
+                var impresora = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".epl");
+                Imprimir(d, remito, impresora);
+                Assert.Contains("Unidades: 3", File.ReadAllText(impresora));
+                File.Delete(impresora);
+            }
+        }
+
+        [Fact]
         public void El_remito_a_editar_trae_los_depositos_de_sus_sucursales()
         {
             using (var db = new BaseDeDatosTemporal())
