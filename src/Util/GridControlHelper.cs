@@ -509,7 +509,8 @@ namespace MileLio.Commons.UI.Util
         /// <summary>
         /// Asks for landscape or portrait, then opens an A4 print preview with the report header
         /// and footer templates for a TableView or PivotGridControl set as the BarItem's
-        /// CommandTarget. A ReporteTitle attached to the grid overrides the reportTitle argument.
+        /// CommandTarget (when it has none, the grid of its bar becomes it). A ReporteTitle
+        /// attached to the grid overrides the reportTitle argument.
         /// If the user cancels, nothing is shown.
         /// </summary>
         public static void PrintGridPreview(this BarItem item, Window owner, Sucursal sucursal, Usuario user, string reportTitle, WaitCursorHelper wait, string aditionalInfo = null
@@ -643,7 +644,8 @@ namespace MileLio.Commons.UI.Util
         }
 
         /// <summary>
-        /// Exports the CommandTarget TableView to XLSX or CSV, or a PivotGridControl to XLSX only.
+        /// Exports the CommandTarget TableView (the grid of the bar when none is set) to XLSX or
+        /// CSV, or a PivotGridControl to XLSX only.
         /// CSV number formatting is changed on the thread culture, and finally always puts back the
         /// clone saved at the start.
         /// </summary>
