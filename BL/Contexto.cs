@@ -604,7 +604,8 @@ namespace MileLio.Common.BL
                     using (var reader = cmd.ExecuteReader())
                         while (reader.Read())
                             guardadas.Add(reader.GetInt64(0));
-                    items = items.Where(h => !conocidas.Contains(MapeoDe(h.GetType()).GetClave(h)) || guardadas.Contains(MapeoDe(h.GetType()).GetClave(h))).ToList();
+                    var perdidas = new HashSet<long>(conocidas.Except(guardadas));
+                    items = items.Where(h => !perdidas.Contains(MapeoDe(h.GetType()).GetClave(h))).ToList();
                     foreach (var hijo in items)
                     {
                         var mhijo = MapeoDe(hijo.GetType());

@@ -69,21 +69,16 @@ namespace MileLio.Commons.UI.Stock
                         }
                         lineas.Add(linea);
                     }
-                    Terminar(lineas, wait);
+                    LineasReales = lineas;
+                    continuarControl = false;
+                    CasoResult = true;
+                    Close(wait);
                 }
             }
             catch (Exception ex)
             {
                 ExceptionHandler.HandleException(ex, this);
             }
-        }
-
-        private void Terminar(TrackableCollection<RemitoLinea> lineas, WaitCursorHelper wait)
-        {
-            LineasReales = lineas;
-            continuarControl = false;
-            CasoResult = true;
-            Close(wait);
         }
     }
 }

@@ -141,8 +141,6 @@ namespace MileLio.Commons.UI.OMS.ReservePopups
         {
             try
             {
-                if (e.Item.CommandTarget == null)
-                    e.Item.CommandTarget = MainReserveLineGrid.View;
                 GridControlHelper.ExportGridToExcel(e.Item);
             }
             catch (Exception exception)
