@@ -134,7 +134,13 @@ namespace MileLio.Commons.UI.BaseWindows
             if (id == null)
                 Actual = NewItem(wait);
             else
-                Actual = RetrieveSelectedEntity(id.Value);
+            {
+                // A record that is not found is not set, so the set hooks never run on null.
+                T entidad = RetrieveSelectedEntity(id.Value);
+                if (entidad == null)
+                    return false;
+                Actual = entidad;
+            }
 
             IsCreation = id == null || id == 0;
             this.RaisePropertyChanged(x => x.IsCreation);
