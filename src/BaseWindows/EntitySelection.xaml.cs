@@ -1948,7 +1948,8 @@ namespace MileLio.Commons.UI.BaseWindows
 
         private void Image_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            CardImage_MouseLeftButtonDown(sender, e);
+            if (CardImage_MouseLeftButtonDown != null)
+                CardImage_MouseLeftButtonDown(sender, e);
         }
         /// <summary>
         /// Replaces one row: oldItem is removed and newItem appended at the end, not at oldItem's
