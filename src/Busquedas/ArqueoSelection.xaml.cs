@@ -388,10 +388,18 @@ namespace MileLio.Commons.UI.Busquedas
 
         private GridControl GridArqueoSelectionDetail;
         /// <summary>
-        /// A detail grid is created per expanded master row. Each Loaded overwrites this field, so
-        /// it refers to the most recently loaded detail grid, which bModificarValores_Click reads.
+        /// A detail grid is created per expanded master row. Each Loaded or focus of a detail grid
+        /// overwrites this field, so it refers to the detail grid last used, which
+        /// bModificarValores_Click reads.
         /// </summary>
         private void GridArqueoSelectionDetail_Loaded(object sender, EventArgs e)
+        {
+            GridArqueoSelectionDetail = sender as GridControl;
+            GridArqueoSelectionDetail.GotFocus -= GridArqueoSelectionDetail_GotFocus;
+            GridArqueoSelectionDetail.GotFocus += GridArqueoSelectionDetail_GotFocus;
+        }
+
+        private void GridArqueoSelectionDetail_GotFocus(object sender, RoutedEventArgs e)
         {
             GridArqueoSelectionDetail = sender as GridControl;
         }
@@ -598,10 +606,10 @@ namespace MileLio.Commons.UI.Busquedas
                         aper = Facade.GetArqueosCaja(new EntityID<ArqueoCaja>(arqueo.IDAperturaCaja.Value), null, null, DateTime.MinValue, DateTime.Now.AddYears(1), null)
                                    .FirstOrDefault();
 
-                    // For an opening row, cierre is whatever that lookup returned. It is null when
-                    // the row has no IDAperturaCaja, and the balance range is then open-ended.
+                    // For an opening row, cierre is the closing of that opening. It is null while
+                    // the register is still open, and the balance range is then open-ended.
                     var apertura = arqueo.TipoArqueo == TipoArqueo.Apertura ? arqueo : aper;
-                    var cierre = arqueo.TipoArqueo == TipoArqueo.Apertura ? aper : arqueo;
+                    var cierre = arqueo.TipoArqueo == TipoArqueo.Apertura ? Facade.GetArqueoCierreOfApertura(new EntityID<ArqueoCaja>(arqueo.ID)) : arqueo;
 
 
                     var formAuxArqueo = new SaldoCaja(App, null, null, new EntityID<Caja>(apertura.IDCaja), apertura.Fecha, cierre?.Fecha);
@@ -860,7 +868,9 @@ namespace MileLio.Commons.UI.Busquedas
             {
                 using (var wait = WaitCursor())
                 {
-                    var row = GridArqueoSelectionDetail.SelectedItem as ArqueoCajaValorSelectionData;
+                    var row = GridArqueoSelectionDetail?.SelectedItem as ArqueoCajaValorSelectionData;
+                    if (row == null)
+                        return;
 
                     ModificarValoresDeArqueo(wait, row);
 
