@@ -432,11 +432,12 @@ namespace MileLio.Commons.UI.Busquedas {
                             Facade.SetFechaImpresionCheques(ids, DateTime.Now);
                         }
 
-                        // Printed rows are unselected and given a print date in the grid, so they
-                        // are left out of the next print run.
+                        // Printed rows are unselected and, unless previewed, given a print date in
+                        // the grid, so they are left out of the next print run.
                         foreach (ChequeEmitidoSelectionData row in itemsToPrint) {
                             row.Selected = false;
-                            row.FechaImpresion = DateTime.Now;
+                            if (!reportData.Preview)
+                                row.FechaImpresion = DateTime.Now;
                         }
 
                         EntitySelectionControl.GridData.RefreshData();
