@@ -263,7 +263,7 @@ namespace MileLio.Commons.UI.Clientes
             // Runs after UpdateSource so addresses edited in the control are also checked. ToList
             // takes a snapshot first, because removing items while enumerating the live collection
             // would throw.
-            var listaDir = Actual.DatosEmpresa.Direcciones.Where(x => x.Direccion.Calle.Equals(CALLE_DEFAULT)).ToList();
+            var listaDir = Actual.DatosEmpresa.Direcciones.Where(x => CALLE_DEFAULT.Equals(x.Direccion.Calle)).ToList();
             foreach (var item in listaDir)
             {
                 Actual.DatosEmpresa.Direcciones.Remove(item);
