@@ -99,7 +99,7 @@ namespace MileLio.Commons.UI.Clientes
             {
                 using (WaitCursorHelper c = WaitCursor())
                 {
-                    if (this.ClienteRetail == null)
+                    if (this.ClienteRetail == null || Tarjeta == null)
                         return;
 
                     // A card counts as a duplicate when the same card type already has the same
