@@ -506,10 +506,10 @@ namespace MileLio.Commons.UI.Controls
                 }
             }
 
-            // The candidate list is either empty or has two or more entries, because a step with
-            // exactly one match sets nroCliente instead. The same client can appear twice when
-            // several steps match it, e.g. by nombre and by the reversed name.
-            if (clientesResultadoBusqueda.Count > 1)
+            // A step with exactly one match sets nroCliente, and the candidates of earlier steps
+            // are then not offered. The same client can appear twice when several steps match it,
+            // e.g. by nombre and by the reversed name.
+            if (nroCliente == 0 && clientesResultadoBusqueda.Count > 1)
             {
                 nroCliente = GetClientes(clientesResultadoBusqueda, ClienteSelection.TipoClienteFiltro.RETAIL, wait);
             }
