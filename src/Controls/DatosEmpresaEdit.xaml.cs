@@ -217,6 +217,7 @@ namespace MileLio.Commons.UI.Controls
 						// UpdateSource will then see the original as removed and the clone as new.
 						this.Direcciones.Remove(selected);
 						this.Direcciones.Add(popup.Direccion);
+						this.ParentWindow.SetModified(this.LstDirecciones);
 					}
 
 				}
