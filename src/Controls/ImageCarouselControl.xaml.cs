@@ -23,6 +23,11 @@ namespace MileLio.Commons.UI.Controls
         /// </summary>
         private static int COUNT;
 
+        /// <summary>
+        /// Carousel that already has the change listener and mouse handler attached.
+        /// </summary>
+        private object notifiedCarousel;
+
         public ImageCarouselControl()
         {
             InitializeComponent();
@@ -36,8 +41,9 @@ namespace MileLio.Commons.UI.Controls
             try
             {
                 // Carousel can be null when Loaded fires; then no change events are raised.
-                if (carouselItemsControl.Carousel != null)
+                if (carouselItemsControl.Carousel != null && !ReferenceEquals(carouselItemsControl.Carousel, notifiedCarousel))
                 {
+                    notifiedCarousel = this.carouselItemsControl.Carousel;
                     RegisterForNotification("ActiveItem", this.carouselItemsControl.Carousel, OnActiveItemChanged);
                     this.carouselItemsControl.Carousel.PreviewMouseDown += new MouseButtonEventHandler(Carousel_PreviewMouseDown);                    
                 }
