@@ -357,7 +357,9 @@ namespace MileLio.Commons.UI.Controls
             if (e.Key == Key.Return)
             {
                 e.Handled = true;
-                MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
+                var focused = (Keyboard.FocusedElement as UIElement) ?? (sender as UIElement);
+                if (focused != null)
+                    focused.MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
             }
         }
 
