@@ -215,11 +215,11 @@ namespace MileLio.Commons.UI.Controls
 				_selectedReport.CreateDocument();
 				if (OnlyPrintPreview)
 				{
-					// The preview must open on the UI thread. BeginInvoke does not wait, so the
-					// loop goes straight on to the next item.
-					Dispatcher.BeginInvoke(new Action(() =>
+					// The preview must open on the UI thread. Invoke waits until the preview is
+					// closed before the loop goes on to the next item.
+					Dispatcher.Invoke(new Action(() =>
 					{
-						_selectedReport.ShowRibbonPreview();
+						_selectedReport.ShowRibbonPreviewDialog();
 					}));
 				}
 				else

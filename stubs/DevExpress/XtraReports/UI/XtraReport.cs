@@ -95,6 +95,11 @@ namespace DevExpress.XtraReports.UI
             CreatePreviewWindow().ShowDialog();
         }
 
+        public void ShowRibbonPreviewDialog()
+        {
+            CreatePreviewWindow().ShowDialog();
+        }
+
         public void ShowRibbonPreview()
         {
             CreatePreviewWindow().Show();
