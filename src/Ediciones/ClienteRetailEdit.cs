@@ -140,7 +140,7 @@ namespace MileLio.Commons.UI.Ediciones
             if (RequerirFechaNacimiento)
                 ChxValidarFechaNacimiento.IsEnabled = true;
 
-            ChxValidarFechaNacimiento.IsChecked = cliente.FechaNacimiento == null;
+            ChxValidarFechaNacimiento.IsChecked = cliente?.FechaNacimiento == null;
             return cliente;
         }
         protected override void CopyValuesToActualInternal<T>(T ValuesToCopy)
@@ -322,7 +322,7 @@ namespace MileLio.Commons.UI.Ediciones
 
             // The Uruguayan ID check is triggered by the document type's name, compared
             // case-insensitively.
-            if (!StringUtils.IsNullOrWhiteSpace(Actual.DocumentoIdentidad) && StringUtils.EqualsIgnoreCase(Actual.TipoDocIdentidad.Nombre, "CI-UY"))
+            if (!StringUtils.IsNullOrWhiteSpace(Actual.DocumentoIdentidad) && Actual.TipoDocIdentidad != null && StringUtils.EqualsIgnoreCase(Actual.TipoDocIdentidad.Nombre, "CI-UY"))
             {
                 //valido cedula de identidad de Uruguay
                 var numRegResult = NumRegImpositivoUtils.ValidarCI(Actual.DocumentoIdentidad);
