@@ -30,8 +30,9 @@ namespace MileLio.Commons.UI.Misc
         private bool estaSeleccionando;
 
         private int _ElementosCargados;
+        private int _RegistrosPagina;
         
-        private static ArchivosCommonMgr _ArchivosManager;
+        private ArchivosCommonMgr _ArchivosManager;
 
         private List<ArchivoSelectionData> LstArchivos { get; set; }
 
@@ -146,9 +147,9 @@ namespace MileLio.Commons.UI.Misc
             {
                 try
                 {
-                    // ArchivosManager is static, so every new control replaces the manager used by
-                    // all open instances. If construction fails it stays null, and each handler
-                    // returns early on null or on Initialized false.
+                    // Each control has its own manager, so the pending files of one are kept apart
+                    // from another's. If construction fails it stays null, and each handler returns
+                    // early on null or on Initialized false.
                     ArchivosManager = new ArchivosCommonMgr("ipointblobcontainer");
                 }
                 catch (Exception)
@@ -164,7 +165,7 @@ namespace MileLio.Commons.UI.Misc
                 archivosGrid.ItemsSource = LstArchivos;
             }
         }
-        public static ArchivosCommonMgr ArchivosManager
+        public ArchivosCommonMgr ArchivosManager
         {
             get { return _ArchivosManager; }
             set { _ArchivosManager = value; }
@@ -217,6 +218,7 @@ namespace MileLio.Commons.UI.Misc
             // query.
             ArchivosManager.Facade = App.Facade;
             ElementosCargados = 0;
+            _RegistrosPagina = 0;
             txtCantidad.Content = ElementosCargados;
             var list = new List<ArchivoSelectionData>();
 
@@ -228,6 +230,7 @@ namespace MileLio.Commons.UI.Misc
                 var listaArchivos = ArchivosManager.ObtenerArchivosDeDocumento(IDTipoEntidad, IDDocumento, PaginaActual);
                 foreach (var archivo in listaArchivos)
                 {
+                    _RegistrosPagina++;
                     // Files marked Borrado are skipped and are not counted in ElementosCargados.
                     if (archivo.Borrado == false)
                     {
@@ -259,8 +262,8 @@ namespace MileLio.Commons.UI.Misc
         {
             if (ArchivosManager == null) return;
             if (ArchivosManager.Initialized == false) return;
-            // Moves to the next page only when the page shown counted exactly 100 visible files.
-            if (ElementosCargados == 100)
+            // Moves to the next page only when the page shown held exactly 100 records.
+            if (_RegistrosPagina == 100)
             {
                 PaginaActual++;
                 txtPagina.Content = PaginaActual;
@@ -451,7 +454,7 @@ namespace MileLio.Commons.UI.Misc
             var valor = (long)e.NewValue;
             // TipoEntidad is static, so the last control whose IDTipoEntidad changed sets it for
             // all instances. It becomes null when no manager exists.
-            TipoEntidad = ArchivosManager?.ObtenerNombreEntidad(valor);
+            TipoEntidad = ((ArchivosControl)o).ArchivosManager?.ObtenerNombreEntidad(valor);
         }
 
         private static void IDDocumentoPropertyChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
