@@ -75,6 +75,17 @@ namespace MileLio.Commons.UI.Misc
 				this.ImgImagen.Source = bitmapImage;
 				this.ImageWidth = bitmapImage.PixelWidth;
 				this.ImageHeight = bitmapImage.PixelHeight;
+				if (bitmapImage.IsDownloading)
+				{
+					bitmapImage.DownloadCompleted += (s, ev) =>
+					{
+						if (this.ImgImagen.Source == bitmapImage)
+						{
+							this.ImageWidth = bitmapImage.PixelWidth;
+							this.ImageHeight = bitmapImage.PixelHeight;
+						}
+					};
+				}
 			}
 		}
 
