@@ -569,15 +569,15 @@ namespace MileLio.Commons.UI.Misc
         #region Precios
         /// <summary>
         /// The combo lives in a DataTemplate, so it is captured here rather than by name.
-        /// ListaPrecios must not be empty, because First throws otherwise. In branch mode the first
+        /// ListaPrecios may be empty, and then no list is selected. In branch mode the first
         /// list is still selected and then cleared, and the combo is locked.
         /// </summary>
         void cmbListaPrecios_Loaded(object sender, RoutedEventArgs e)
         {
             this.cmbListaPrecios = sender as ComboBoxEdit;
             this.cmbListaPrecios.ItemsSource = ListaPrecios;
-            cmbListaPrecios.SelectedItem = this.ListaPrecios.First();
-            SelectedListaPrecioID = this.ListaPrecios.First().GetEntityID();
+            cmbListaPrecios.SelectedItem = this.ListaPrecios.FirstOrDefault();
+            SelectedListaPrecioID = this.ListaPrecios.Any() ? this.ListaPrecios.First().GetEntityID() : null;
             if (this.GetPreciosSucursal)
             {
                 this.cmbListaPrecios.IsEnabled = false;
