@@ -170,7 +170,8 @@ namespace MileLio.Commons.UI.Misc
                 {
                     // The branch is fixed to the session's, so only its registers are offered.
                     CmbCajas.ItemsSource = Sucursal.Cajas;
-                    CmbCajas.SelectedIndex = 0;
+                    if (Caja == null) CmbCajas.SelectedIndex = 0;
+                    else CmbCajas.SelectedItem = Caja;
                     CmbSucursal.IsEnabled = false;
                 }
             }
