@@ -234,6 +234,7 @@ namespace MileLio.Commons.UI.Notificaciones
                 case TipoDestinatarioMensaje.Sucursal:
 
                     Area = null;
+                    UsuarioAsignado = null;
 
                     break;
                 // A company-wide message carries no recipient IDs; only the company and origin
