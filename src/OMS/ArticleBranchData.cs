@@ -234,21 +234,21 @@ namespace MileLio.Commons.UI.OMS
             SelectedAmountIndex = index - 2;
 
             // Uses the last (largest) offered quantity. With no stock or nothing pending the list
-            // is empty and indexing it throws.
+            // is empty and the quantity counts as zero.
             if (linkedArticleData == null)
             {
             PendingAmount = (int)this.Amount 
-                            - TotalAmountInBranch[TotalAmountInBranch.Count - 1];
+                            - TotalAmountInBranch.LastOrDefault();
             }
             else
             {
                 linkedArticleData.PendingAmount = linkedArticleData.PendingAmount
-                                                    - TotalAmountInBranch[TotalAmountInBranch.Count - 1];
+                                                    - TotalAmountInBranch.LastOrDefault();
             }
 
             if (SelectedAmountIndex != null)
             {
-                SelectedAmount = TotalAmountInBranch[TotalAmountInBranch.Count - 1];
+                SelectedAmount = TotalAmountInBranch.LastOrDefault();
             }
 
             // Stock left in the chosen branch. With 15 available and 4 selected, 11 remains, which
