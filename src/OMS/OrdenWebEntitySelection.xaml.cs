@@ -186,7 +186,7 @@ namespace MileLio.Commons.UI.OMS
                 var row = GridControlHelper.GetFocusedItem<OrdenWebSelectionData>(EntitySelectionControl.GridData);
                 using (var wait = WaitCursor())
                 {
-                    if (row.Estado == OrdenWebEstado.EnProgreso || row.Estado == OrdenWebEstado.DevueltaPorOps)
+                    if (row.Estado == OrdenWebEstado.Cancelada)
                     {
                         MessageHandler.ShowErrorMessage(ContainerWindow, "Solo se puede ver el estado de una orden en progreso", wait);
                         return;
