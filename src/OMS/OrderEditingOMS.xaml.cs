@@ -470,9 +470,9 @@ namespace MileLio.Commons.UI.OMS
             {
                 foreach (ArticleBranchData art in ArticleList.ToList())
                 {
-                    if (art.Branch != null)
+                    if (art.Branch != null && tempDistance.TryGetValue(art.Branch, out string distance))
                     {
-                        art.SelectedBranchData.Distance = tempDistance[art.Branch];
+                        art.SelectedBranchData.Distance = distance;
                     }
 
                 }
