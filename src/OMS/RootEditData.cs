@@ -41,13 +41,25 @@ namespace MileLio.Commons.UI.OMS
             List<ArticleData> articulos = new List<ArticleData>();
             RootBaseData rootData = rootDataProvider.LoadRootData(lineas.Select(x => x.SKUEmpresa.ID).ToList(), esFacturaSuspendida, factCantidades, IDSucursalFacturado);
 
-            // Keyed by SKU, so two lines with the same SKU make Add throw.
+            // Keyed by SKU, so the lines of one SKU add up in one entry.
             Dictionary<long, StockSelectionData> stockDictionary = new Dictionary<long, StockSelectionData>();
 
             foreach (OrdenWebLineaSelectionData ord in lineas)
             {
-                // Each SKU gets a single unchecked branch, its origin branch, holding the full
-                // line quantity. Cantidad.Value throws if a line has no quantity.
+                // Each origin branch of a SKU is unchecked and holds the quantity of its lines.
+                // Cantidad.Value throws if a line has no quantity.
+                if (stockDictionary.TryGetValue(ord.SKUEmpresa.ID, out StockSelectionData stock))
+                {
+                    stock.CantidadPedida += ord.Cantidad.Value;
+                    stock.CantidadPendiente += ord.Cantidad.Value;
+                    var suc = stock.Sucursales.FirstOrDefault(x => x.Sucursal.IDSucursal == ord.SucursalOrigen.ID);
+                    if (suc != null)
+                        suc.CantidadTotal += ord.Cantidad.Value;
+                    else
+                        stock.Sucursales.Add(new SucursalCheckedData { CantidadTotal = ord.Cantidad.Value,
+                             Sucursal = new Sucursal() { IDSucursal = ord.SucursalOrigen.ID, Nombre = ord.SucursalOrigen.Nombre } });
+                    continue;
+                }
                 stockDictionary.Add(ord.SKUEmpresa.ID,
                     new StockSelectionData
                     {
