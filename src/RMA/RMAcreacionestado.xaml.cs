@@ -208,6 +208,10 @@ namespace MileLio.Commons.UI.RMA
         private void RmaEstadosGridControl_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             var data = (RmaEstado)RmaEstadosGridControl.SelectedItem;
+            if (data == null)
+            {
+                return;
+            }
 
             textBoxInput.Text = data.Nombre;
             porcentaje.Text = data.PtajeProceso.ToString();
