@@ -100,9 +100,9 @@ namespace MileLio.Commons.UI
                         else if (e.Column.FieldName == "SKUHelper_EsSaldo")
                             val = skuEmpresa.EsSaldo;
                         else if (e.Column.FieldName == ColumnPrefix + EntitiesFields.Property_Importado)
-                            val = skuEmpresa.ProductoEmpresa.Importado;
+                            val = skuEmpresa.ProductoEmpresa?.Importado;
                         else if (e.Column.FieldName == ColumnPrefix + EntitiesFields.Property_TagOn)
-                            val = skuEmpresa.ProductoEmpresa.TagOn;
+                            val = skuEmpresa.ProductoEmpresa?.TagOn;
                         else if (e.Column.FieldName == ColumnPrefix + EntitiesFields.SKU_Bloqueado)
                             val = skuEmpresa.EstadoSKU == EstadoSKU.Inactivo;
                         else if (e.Column.FieldName == ColumnPrefix + EntitiesFields.Entity_UnidadGestion)
