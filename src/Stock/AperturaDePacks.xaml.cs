@@ -274,12 +274,12 @@ namespace MileLio.Commons.UI.Stock
                     return;
                 if(Actual!=null)
                 {
-                    ConsultaStock stock = Facade.GetConsultaStockSKUEmpresa(Actual, Sucursal.ID, false, null, true);
+                    ConsultaStock stock = Facade.GetConsultaStockSKUEmpresa(Actual, Sucursal.ID, false, Deposito.ID, true);
                     txtStockActual.EditValue = stock.CantDeposito;
 
                     foreach (var clase in SKUs)
                     {
-                        clase.Stock = Facade.GetConsultaStockSKUEmpresa(clase.SKU, Sucursal.ID, false, null).CantDeposito;
+                        clase.Stock = Facade.GetConsultaStockSKUEmpresa(clase.SKU, Sucursal.ID, false, Deposito.ID).CantDeposito;
                     }
                 }
                 // The row objects do not raise change notifications, so the grid is refreshed
