@@ -664,7 +664,7 @@ namespace MileLio.Commons.UI.Stock
                     row[COLUMN_NAME_PREFIX_SUCURSAL + x.IDSucursal.ToString()] = stock;
                     row[COLUMN_NAME_PREFIX_TRANSIT + x.IDSucursal.ToString()] = transito;
                     row[COLUMN_NAME_PREFIX_RES + x.IDSucursal.ToString()] = res;
-                    row[COLUMN_NAME_PREFIX_AUDIT + x.IDSucursal.ToString()] = 900;
+                    row[COLUMN_NAME_PREFIX_AUDIT + x.IDSucursal.ToString()] = prod.Sum(item => item.Value.GetStockAuditoriaSucursal(x.IDSucursal));
                     row[COLUMN_NAME_PREFIX_SUM + x.IDSucursal.ToString()] = transito + stock;
                     row[COLUMN_NAME_PREFIX_DIS + x.IDSucursal.ToString()] = stock - res;
 
@@ -678,7 +678,7 @@ namespace MileLio.Commons.UI.Stock
 
                 row["TOTAL_GENERAL_STOCK"] = stockTotal;
                 row["TOTAL_GENERAL_STOCK_TRANSITO"] = transitoTotal;
-                row["TOTAL_GENERAL_STOCK_AUDIT"] = 900;
+                row["TOTAL_GENERAL_STOCK_AUDIT"] = prod.Sum(item => item.Value.StockTotalAuditoria);
                 row["TOTAL_GENERAL_VENTA"] = ventaTotal;
                 // By lista
                 if (calcularPrecio)
@@ -756,7 +756,7 @@ namespace MileLio.Commons.UI.Stock
                     rowActual["CODIGO_INTERNO"] = skue.CodigoInterno;
                     rowActual["ALIQUIDAR"] = skue.ProductoEmpresaALiquedar;
                     rowActual["SALDO_VENTA"] = venta.EsSaldoVenta;
-                    rowActual["COSTO_VENTA"] = venta.CostoVenta;
+                    rowActual["COSTO_VENTA"] = venta.CostoVenta ?? 0;
                     rowActual["PRECIO_VENTA"] = venta.PrecioVenta;
                     rowActual["TODOS_STOCK_CERO"] = false;
                     rowActual["ULTIMA_FECHA_VENTA"] = venta.UltimaVenta;
@@ -767,7 +767,7 @@ namespace MileLio.Commons.UI.Stock
                 else
                 {
                     rowActual["SALDO_VENTA"] = venta.EsSaldoVenta;
-                    rowActual["COSTO_VENTA"] = venta.CostoVenta;
+                    rowActual["COSTO_VENTA"] = venta.CostoVenta ?? 0;
                     rowActual["PRECIO_VENTA"] = venta.PrecioVenta;
                     rowActual["TODOS_STOCK_CERO"] = false;
                     rowActual["ULTIMA_FECHA_VENTA"] = venta.UltimaVenta;
