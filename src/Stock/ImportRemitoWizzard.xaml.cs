@@ -98,7 +98,7 @@ namespace MileLio.Commons.UI.Stock
 
         private void BtnCancel_Click(object sender, RoutedEventArgs e)
         {
-			CasoResult = true;
+			CasoResult = false;
 		}
 
 		private void SucursalOrigen_SelectedIndexChanged(object sender, RoutedEventArgs e)
@@ -152,7 +152,7 @@ namespace MileLio.Commons.UI.Stock
 					}
 					if (DepositosDestinoLookup == null)
 					{
-						CmbDepositoOrigen.SelectedIndex = -1;
+						CmbDepositoDestino.SelectedIndex = -1;
 					}
 					RaisePropertyChanged<ImportRemitoWizzard>(this, x => x.DepositosDestinoLookup);
 				}
