@@ -160,7 +160,7 @@ namespace MileLio.Commons.UI.Stock
 
 		public void SetEntregaCantidad(string fecha, int cantidad)
 		{
-			Recibido = cantidad;
+			Recibido = 0;
 			EntregasParciales[fecha] = cantidad;
 			EntregasParcialesSKUs[fecha].CantEstimada = cantidad;
 			SetCantNoReg();
