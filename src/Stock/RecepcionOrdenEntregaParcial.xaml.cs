@@ -213,9 +213,9 @@ namespace MileLio.Commons.UI.Stock
                         // Rows are grouped for label printing by CodigoInterno.
                         if (lstSKUs.Any(x => data.CodigoInterno == x.Key.CodigoInterno))
                         {
-                            short cant = lstSKUs.Where(x => data.CodigoInterno == x.Key.CodigoInterno).FirstOrDefault().Value;
+                            var existente = lstSKUs.Where(x => data.CodigoInterno == x.Key.CodigoInterno).FirstOrDefault();
                             
-                            lstSKUs[data] = cant += 1;
+                            lstSKUs[existente.Key] = Convert.ToInt16(existente.Value + skue.CantEntregada);
                         }
                         else
                         {
