@@ -364,11 +364,10 @@ namespace MileLio.Commons.UI.Stock
 						// new selection data is a separate key.
 						if (dict.Any(x => skue.CodigoInterno == x.Key.CodigoInterno))
 						{
-							var val = dict.Where(x => skue.CodigoInterno == x.Key.CodigoInterno).FirstOrDefault().Value;
-							// A repeated code adds one label to the new key rather than its
-							// quantity, and the first key keeps its own count, so the dictionary
-							// can hold the same code twice.
-							dict[skue] = ++val;
+							var existing = dict.Where(x => skue.CodigoInterno == x.Key.CodigoInterno).FirstOrDefault();
+							// A repeated code adds its quantity to the label count of the key
+							// already held for that code.
+							dict[existing.Key] = (short)(existing.Value + item.CantidadEnviar);
 						}
 						else
 						{
