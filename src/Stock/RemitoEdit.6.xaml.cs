@@ -254,7 +254,7 @@ namespace MileLio.Commons.UI.Stock
                     {
                         return;
                     }
-                    AddNewArticulo(sku, cant, wait, updateStock);
+                    AddNewArticulo(sku, cant, wait, updateStock, IDPedidoSKU_UnidadesPendientes);
                 }
                 else
                 {
