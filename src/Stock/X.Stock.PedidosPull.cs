@@ -404,6 +404,7 @@ namespace MileLio.Commons.UI.Stock
             try
             {
                 this.StockData = null;
+                RaisePropertyChanged(this, x => x.StockData);
                 // Only company users get a rebuilt destination list, because a branch user's
                 // destination is fixed.
                 if (this.SucursalOrigen != null && App.SessionManager.Sucursal == null)
