@@ -251,7 +251,10 @@ namespace MileLio.Commons.UI
                 e.SetError(res.ErrorContent, DevExpress.XtraEditors.DXErrorProvider.ErrorType.Critical);
 
             if (!allowSpaces && value is string && ((string)value).Contains(" "))
-                e.SetError(res.ErrorContent, DevExpress.XtraEditors.DXErrorProvider.ErrorType.Critical);
+            {
+                e.SetError(res.IsValid ? (object)(fieldName + ": no puede contener espacios.") : res.ErrorContent, DevExpress.XtraEditors.DXErrorProvider.ErrorType.Critical);
+                return false;
+            }
 
             return res.IsValid;
         }
