@@ -153,7 +153,9 @@ namespace MileLio.Commons.UI.Util
                 {
                     foreach (var lp in (entity as FacturaSelectionData).Lineas)
                     {
-                        // Invoice lines carry a nullable SKU id; Value throws when it is empty.
+                        // Invoice lines carry a nullable SKU id; a line without one is skipped.
+                        if (!lp.IDSKUEmpresa.HasValue)
+                            continue;
                         Linea li = new Linea(lp.IDSKUEmpresa.Value, lp.Cantidad);
                         lineas.Add(li);
                     }
