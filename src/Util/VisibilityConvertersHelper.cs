@@ -86,12 +86,12 @@ namespace MileLio.Commons.UI.Util {
             }
 
             if (HasParameterVisibility(parameter)) {
-                // If only markers are present the useful parameter is null, and ToString below
-                // throws NullReferenceException.
+                // If only markers are present the useful parameter is null, and nothing is
+                // removed below.
                 var soloParametroUtil = GetParameter(parameter);
                 List<string> parameters = GetParameters(parameter);
                 // remueve el parámetro útil
-                parameters.Remove(soloParametroUtil.ToString());
+                parameters.Remove(soloParametroUtil?.ToString());
                 return parameters.FirstOrDefault();
             }
             else {
