@@ -82,6 +82,8 @@ namespace MileLio.Commons.UI.eCommerce
             timer.Interval = TimeSpan.FromSeconds(30);
             timer.Tick += Timer_Tick;
             timer.Start();
+            Unloaded += (s, e) => timer.Stop();
+            Loaded += (s, e) => timer.Start();
         }
 
         private void LoadCantidadesData()
@@ -657,9 +659,9 @@ namespace MileLio.Commons.UI.eCommerce
                     imprimirEnvio_ItemClick(sender, null);
                 }
             }
-            catch (AggregateException ex)
+            catch (Exception ex)
             {
-                ExceptionHandler.HandleException(ex.InnerException, ContainerWindow);
+                ExceptionHandler.HandleException(ex, ContainerWindow);
             }
         }
 
