@@ -803,7 +803,8 @@ namespace MileLio.Commons.UI.eFactura
         private void ArticuloChanged(object sender, EntityChangeEventArgs e)
         {
             SelectedSKU = e.NewValue as SKUEmpresa;
-            ArticuloSelect.SetInputText(SelectedSKU.CodigoInterno.CodigoBarras);
+            if (SelectedSKU != null)
+                ArticuloSelect.SetInputText(SelectedSKU.CodigoInterno.CodigoBarras);
         }
         /// <summary>
         /// Implementation of the search delegate for finding articles matching the typed text
