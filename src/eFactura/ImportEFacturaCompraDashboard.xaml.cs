@@ -66,6 +66,7 @@ namespace MileLio.Commons.UI.eFactura
             SetActiveButton(btnAImportar);
             LoadEFacturaData(AImportar);
             UpdateColumnVisibility();
+            ToggleColumnVisibility();
         }
 
         private void LoadEFacturaData()
