@@ -483,13 +483,12 @@ namespace MileLio.Commons.UI.Stock
                         {
                             var skue = stock.SKUEmpresaData;
                             // Label counts are keyed by CodigoInterno. The first row with a code
-                            // adds its stock as the count; a later row with the same code raises
-                            // the count found by one, not by its stock. For example, 4 followed by
-                            // a repeat gives 5.
+                            // adds its stock as the count; a later row with the same code adds its
+                            // stock to the count of the key already held for that code.
                             if (skusList.Any(x=>skue.CodigoInterno == x.Key.CodigoInterno))
                             {
-                                var v = skusList.Where(x => skue.CodigoInterno == x.Key.CodigoInterno).FirstOrDefault().Value;
-                                skusList[skue] = ++v;
+                                var existente = skusList.Where(x => skue.CodigoInterno == x.Key.CodigoInterno).FirstOrDefault();
+                                skusList[existente.Key] = (short)(existente.Value + stock.CantDeposito);
                             }
                             else
                             {
