@@ -12,7 +12,7 @@ using MileLio.Entities.Pantallas;
 namespace MileLio.Common.BL
 {
     /// <summary>
-    /// The calls of the screens and windows that the shared screens open (issue 11): the
+    /// The calls of the screens and windows that the shared screens open: the
     /// authorization window, the purchase orders, the inventory count, the images, the receipts,
     /// the purchase invoices, the means of payment of a register session and the account statement.
     /// </summary>

@@ -9,7 +9,7 @@ using MileLio.Entities.PresentationModelDefinitions.RMA;
 
 namespace MileLio.Common.BL
 {
-    /// <summary>The calls of the screens that the first commit opens and does not hold (issue 11, second part).</summary>
+    /// <summary>The calls of the web order's edit form and of the return screens.</summary>
     public partial class CommonFacade
     {
         #region Web order editing (OrdenWebEdit)

@@ -174,7 +174,7 @@ INSERT INTO Parametros_RMA (Nombre_Parametro, Valor_Parametro) VALUES
     ('ID_REPORTE_RMA_DEFAULT', NULL),
     ('ID_REPORTE_ETIQUETAS', NULL);
 
--- Stock (issue 7)
+-- Stock
 -- Products: a Producto (shared by the companies) has SKUs (sizes, colours); a company sells it as a
 -- ProductoEmpresa whose SKUEmpresa rows carry the barcodes (CodigoBarra) and the quality.
 
@@ -652,7 +652,7 @@ CREATE TABLE MovimientoStock (
 CREATE INDEX IX_MovimientoStock_Deposito ON MovimientoStock (IDDeposito, IDSKUEmpresa, Fecha);
 CREATE INDEX IX_MovimientoStock_IDRemito ON MovimientoStock (IDRemito);
 
--- Busquedas (issue 7)
+-- Busquedas
 -- Cash registers of a branch (a point of sale accumulates in one, POS.IDCajaAcumula) and their
 -- counts: an opening (tTipoArqueo 0) and its closing (1, IDAperturaCaja the opening), with the
 -- values counted per currency and means of payment. MontoDiferencia is real less theoretical in
@@ -893,7 +893,7 @@ CREATE TABLE OrdenWeb (
     Estado INTEGER NOT NULL DEFAULT 0
 );
 
--- OMS (issue 8)
+-- OMS
 -- Web orders: NroOrdenWeb is the shop's number of the order, Type an OrderType (its values are
 -- those of OrdenWebTipoPickup), BillID its invoice (NULL once a suspended invoice is deleted),
 -- IDPickupBranch the branch the customer picks it up at (Parametros_OMS SUCURSAL_RETIRO_DEFAULT
@@ -990,7 +990,7 @@ CREATE TABLE CasoUsoGridView (
     Layout TEXT
 );
 
--- Clientes, RMA, eFactura, Misc (issue 9)
+-- Clientes, RMA, eFactura, Misc
 -- Retail customers (ClienteFinalRetail) and employees (Empleado): identity document type, tax
 -- condition, birth date, sex (Sexo), audit; wholesale customers (ClienteMayorista): accounting
 -- number, credit currency, seller (IDVendedor, an employee), web password, price list.
@@ -1291,7 +1291,7 @@ INSERT INTO Parametro (Codigo, Descripcion, ValorPorDefecto) VALUES
     ('URL_API_REDES_SOCIALES', 'Dirección de la API de usuarios de la red social', NULL),
     ('URL_API_RMA', 'Dirección del servicio de RMA (devoluciones)', NULL);
 
--- Pantallas (issue 11)
+-- Pantallas
 -- The units counted of each SKU in an inventory; its expected units are its warehouse's stock
 -- when the count started (FechaInicio), read from MovimientoStock.
 CREATE TABLE InventarioSKU (

@@ -157,8 +157,8 @@ namespace MileLio.Commons.UI.Stock
                 this.RemitoDeOMS
             );
 
-            remitoEdit.Notify += (o, isCreation, isRemoval, waitC) => { this.OnNotify(o, isCreation, isRemoval, waitC); };   //#24844   
-            remitoEdit.OnNotify(wait);   //#24844
+            remitoEdit.Notify += (o, isCreation, isRemoval, waitC) => { this.OnNotify(o, isCreation, isRemoval, waitC); };
+            remitoEdit.OnNotify(wait);
 
             if (!_UsaCircuitoRemitos)
             {
@@ -659,7 +659,6 @@ namespace MileLio.Commons.UI.Stock
 
         }
 
-        //[#24790]
         private void bReiniciarControl_ItemClick(object sender, RoutedEventArgs e)
         {
             try

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace MileLio.Tests.BL
 {
-    /// <summary>The calls of the screens that issue 11 (second part) adds.</summary>
+    /// <summary>The calls of the web order's edit form and of the return screens.</summary>
     public class Pantallas2Tests
     {
         [Fact]

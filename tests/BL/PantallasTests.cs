@@ -10,7 +10,7 @@ using Xunit;
 
 namespace MileLio.Tests.BL
 {
-    /// <summary>The calls of the screens that the shared screens open (issue 11).</summary>
+    /// <summary>The calls of the screens that the shared screens open.</summary>
     public class PantallasTests
     {
         [Fact]
