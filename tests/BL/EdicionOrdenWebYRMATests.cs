@@ -11,7 +11,7 @@ using Xunit;
 namespace MileLio.Tests.BL
 {
     /// <summary>The calls of the web order's edit form and of the return screens.</summary>
-    public class Pantallas2Tests
+    public class EdicionOrdenWebYRMATests
     {
         [Fact]
         public void Editar_orden_web_guarda_despachante_observacion_y_sucursal_de_retiro()
