@@ -303,8 +303,7 @@ namespace MileLio.Commons.UI
         public virtual CasoUso NewViewForm<T>(long id)
             where T : Commons.Interfaces.ISTEntity, new()
         {
-            CasoUso caso = null;
-            return caso;
+            return null;
         }
 
         /// <summary>

@@ -155,9 +155,9 @@ namespace MileLio.Commons.UI.OMS
         /// </summary>
         public void CalculateDistance(Sucursal br)
         {
-            System.Device.Location.GeoCoordinate aux1 = new System.Device.Location.GeoCoordinate((double)((decimal)Branch.UbicacionLatitud), (double)((decimal)Branch.UbicacionLongitud));
-            System.Device.Location.GeoCoordinate aux2 = new System.Device.Location.GeoCoordinate((double)((decimal)br.UbicacionLatitud), (double)((decimal)br.UbicacionLongitud));
-            SelectedBranchData.Distance = (aux1.GetDistanceTo(aux2) / 1000).ToString("0.##") + " Km";
+            System.Device.Location.GeoCoordinate coordenadaSucursal = new System.Device.Location.GeoCoordinate((double)Branch.UbicacionLatitud, (double)Branch.UbicacionLongitud);
+            System.Device.Location.GeoCoordinate coordenadaOtra = new System.Device.Location.GeoCoordinate((double)br.UbicacionLatitud, (double)br.UbicacionLongitud);
+            SelectedBranchData.Distance = (coordenadaSucursal.GetDistanceTo(coordenadaOtra) / 1000).ToString("0.##") + " Km";
         }
 
         private int calculateAmountAfterOrder()

@@ -63,15 +63,15 @@ namespace MileLio.Commons.UI.OMS
         }
 
         /// <summary>
-        /// The order matters here. debugLoad must be true before LoadArticleGrid so that it reads
-        /// the invoice lines, and PickupBranches and MapData must exist before it adds to them.
+        /// The order matters here. CargarDesdeFactura must be true before LoadArticleGrid so that it
+        /// reads the invoice lines, and PickupBranches and MapData must exist before it adds to them.
         /// LoadInvoice must set CurrentInvoice before the grid is loaded, and InitializeComponent
         /// must run before it because cmbPickup and ArticleGrid are used there.
         /// </summary>
         public OrderEditingOMS(IIPointApp app, FacturaSelectionData invdata) : base(app)
         {
             tempDistance = new Dictionary<Sucursal, string>();
-            debugLoad = true;
+            CargarDesdeFactura = true;
             PickupBranches = new List<Sucursal>();
             MapData = new List<MapDot>();
             LoadInvoice(invdata);
@@ -110,8 +110,7 @@ namespace MileLio.Commons.UI.OMS
             ArticleBranchData art = comboBox.DataContext as ArticleBranchData;
             if (selectedAmount != null)
             {
-                ArticleBranchData art2 = comboBox.DataContext as ArticleBranchData;
-                art2.SelectedAmount = (int)selectedAmount;
+                art.SelectedAmount = (int)selectedAmount;
 
                 // This handles a root row. Pending is the line amount minus the chosen quantity,
                 // and the stock left is the branch's available amount minus that quantity. For
@@ -178,7 +177,7 @@ namespace MileLio.Commons.UI.OMS
 
         private void LoadArticleGrid()
         {
-            if (!debugLoad)
+            if (!CargarDesdeFactura)
             {
                 ObservableCollection<ArticleBranchData> articleList = InitializeArticles();
                 InitializeBranches(articleList);
@@ -191,11 +190,11 @@ namespace MileLio.Commons.UI.OMS
 
                 List<FacturaSelectionData.FacturaLineaSelectionData> lines = CurrentInvoice.Lineas;
                 List<ConsultaStock> responses = GetStockResponse(lines);
-                foreach (FacturaSelectionData.FacturaLineaSelectionData line2 in lines)
+                foreach (FacturaSelectionData.FacturaLineaSelectionData linea in lines)
                 {
                     // This maps each branch to its theoretical available quantity for this line's
                     // SKU. ToDictionary throws if the same branch appears twice for one SKU.
-                    Dictionary<Sucursal, int> quickRef = responses.Where(x => x.IDSkuEmpresa == line2.IDSKUEmpresa).Select(y => new { br = y.Sucursal, cant = y.CantDisponibleTeorica }).ToDictionary(a => a.br, a => (int)a.cant);
+                    Dictionary<Sucursal, int> quickRef = responses.Where(x => x.IDSkuEmpresa == linea.IDSKUEmpresa).Select(y => new { br = y.Sucursal, cant = y.CantDisponibleTeorica }).ToDictionary(a => a.br, a => (int)a.cant);
                     // The pickup list grows as lines are read, so it ends up holding every branch
                     // that stocks at least one invoice line, each kept once under Sucursal's
                     // equality.
@@ -203,8 +202,8 @@ namespace MileLio.Commons.UI.OMS
                     cmbPickup.ItemsSource = PickupBranches.OrderBy(a => a.Nombre).ToList();
                     cmbPickup.Items.Refresh();
 
-                    ArticleBranchData loadArt = new ArticleBranchData(line2, quickRef);
-                    SKUEmpresa sku = Facade.GetSKUEmpresaByID(new EntityID<SKUEmpresa>(line2.IDSKUEmpresa.Value), true, false, null, false);
+                    ArticleBranchData loadArt = new ArticleBranchData(linea, quickRef);
+                    SKUEmpresa sku = Facade.GetSKUEmpresaByID(new EntityID<SKUEmpresa>(linea.IDSKUEmpresa.Value), true, false, null, false);
                     long? imageId = sku.ProductoEmpresa.Producto.IDImagenPrincipal;
                     if (imageId.HasValue)
                     {
@@ -237,8 +236,7 @@ namespace MileLio.Commons.UI.OMS
 
             // Only rows with a positive theoretical availability are kept. A branch with zero or
             // negative stock never becomes an option for that article.
-            List<ConsultaStock> response = Facade.GetConsultaStockSKUsEmpresa(sKUEmpresaSelectionDatas, sucs).Where(y => y.CantDisponibleTeorica > 0).ToList();
-            return response;
+            return Facade.GetConsultaStockSKUsEmpresa(sKUEmpresaSelectionDatas, sucs).Where(y => y.CantDisponibleTeorica > 0).ToList();
         }
         public ImageSource byteArrToImg(byte[] bytearr)
         {
@@ -247,8 +245,7 @@ namespace MileLio.Commons.UI.OMS
             image.BeginInit();
             image.StreamSource = byteStream;
             image.EndInit();
-            ImageSource imgsource = image;
-            return imgsource;
+            return image;
         }
         private void ArticleGridClicked(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
@@ -416,11 +413,11 @@ namespace MileLio.Commons.UI.OMS
         /// </summary>
         public void AddPendingItem(ArticleBranchData art)
         {
-            ArticleBranchData art2 = new ArticleBranchData(art.ArticleName, art.SKUCode, art.Branch, art.Amount);
+            ArticleBranchData pendiente = new ArticleBranchData(art.ArticleName, art.SKUCode, art.Branch, art.Amount);
 
-            art2.linkedArticleData = art;
+            pendiente.linkedArticleData = art;
             List<ArticleBranchData> children = ArticleList.Where(x => x.linkedArticleData == art).ToList();
-            art2.ImgSource = art.ImgSource;
+            pendiente.ImgSource = art.ImgSource;
 
             List<Sucursal> articleBranches = new List<Sucursal>(art.ArticleBranches);
             children.ForEach(x => articleBranches.Remove(x.Branch));
@@ -439,12 +436,12 @@ namespace MileLio.Commons.UI.OMS
                 return;
 
 
-            art2.ArticleBranches = articleBranches;
-            art2.BranchDataList = new ObservableCollection<BranchData>((art.BranchDataList.Where(x => articleBranches.Contains(x.Branch)).ToList()));
+            pendiente.ArticleBranches = articleBranches;
+            pendiente.BranchDataList = new ObservableCollection<BranchData>((art.BranchDataList.Where(x => articleBranches.Contains(x.Branch)).ToList()));
 
-            art2.PendingAmount = null;
-            art2.SelectedAmountIndex = null;
-            ArticleList.Add(art2);
+            pendiente.PendingAmount = null;
+            pendiente.SelectedAmountIndex = null;
+            ArticleList.Add(pendiente);
             // OrderBy is stable. Rows with the same ArticleName keep their order, so the new child
             // lands after its parent and earlier siblings. ArticleList is replaced by a new
             // collection, so ItemsSource must be pointed at it again.
@@ -661,6 +658,6 @@ namespace MileLio.Commons.UI.OMS
             }
         }
         public List<Sucursal> PickupBranches { get; set; }
-        public bool debugLoad { get; set; }
+        public bool CargarDesdeFactura { get; set; }
     }
 }

@@ -89,9 +89,9 @@ namespace MileLio.Commons.UI.OMS
             List<Common.BL.Model.ConsultaStock> consultastock = Facade.GetVWStockActualAsignableOMSData(skus.Select(x => x.ID).ToList());
             // Rows with negative availability are dropped before invoiced quantities are added
             // back, so adding back never restores them.
-            var result1 = consultastock.Where(y => (y.CantDeposito - y.CantReservada) >= 0).ToList();
+            var stockNoNegativo = consultastock.Where(y => (y.CantDeposito - y.CantReservada) >= 0).ToList();
             var skussdict = skus.ToDictionary(x => x.ID);
-            foreach (var item in result1)
+            foreach (var item in stockNoNegativo)
             {
                 double entregado = 0;
                 // A SKU with no invoiced quantity leaves entregado at 0.
@@ -104,8 +104,7 @@ namespace MileLio.Commons.UI.OMS
                 }
             }
             // The second filter keeps only rows with availability above zero.
-            var result = new Tuple<Dictionary<long, SKUEmpresaSelectionData>, List<Common.BL.Model.ConsultaStock>>(skussdict, result1.Where(y => (y.CantDeposito - y.CantReservada) > 0).ToList());
-            return result;
+            return new Tuple<Dictionary<long, SKUEmpresaSelectionData>, List<Common.BL.Model.ConsultaStock>>(skussdict, stockNoNegativo.Where(y => (y.CantDeposito - y.CantReservada) > 0).ToList());
         }
 
 

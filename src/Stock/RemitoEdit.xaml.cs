@@ -197,8 +197,8 @@ namespace MileLio.Commons.UI.Stock
                 {
                     IsSettingTempUbicaciones = true;
 
-                    var temp = Actual.DepositoOrigen;
-                    var temp2 = Actual.DepositoDestino;
+                    var depositoOrigenPrevio = Actual.DepositoOrigen;
+                    var depositoDestinoPrevio = Actual.DepositoDestino;
 
                     if (CmbSucursalOrigen.SelectedItem != null)
                         CmbDepositoOrigen.ItemsSource = (CmbSucursalOrigen.SelectedItem as Sucursal).Depositos.Where(x => !x.Borrado);
@@ -225,14 +225,14 @@ namespace MileLio.Commons.UI.Stock
                         // With exactly one warehouse left it is preselected as the destination,
                         // overriding whatever the note held.
                         if ((CmbDepositoDestino.ItemsSource as List<Deposito>).Count == 1)
-                            temp2 = (CmbDepositoDestino.ItemsSource as List<Deposito>).First();
+                            depositoDestinoPrevio = (CmbDepositoDestino.ItemsSource as List<Deposito>).First();
                     }
                     else
                         CmbDepositoDestino.ItemsSource = new List<Deposito>();
 
                     // Lo mantengo seteado en el actual
-                    Actual.DepositoOrigen = temp;
-                    Actual.DepositoDestino = temp2;
+                    Actual.DepositoOrigen = depositoOrigenPrevio;
+                    Actual.DepositoDestino = depositoDestinoPrevio;
 
                     // Storage locations are only loaded when dispatching or receiving and a
                     // destination warehouse is known, limited to the SKUs on the lines; otherwise

@@ -557,11 +557,11 @@ namespace MileLio.Commons.UI.Util
                 if (headerTemplateDataContext == null)
                     headerTemplateDataContext = new PrintReporteHeaderContent() { Title = reportTitle, Sucursal = sucursal != null ? sucursal.Nombre : "", User = user?.Empleado != null ? user.Empleado.NombreApellido : "", AdditionalInfo = aditionalInfo };
 
-                var headerTemplateDataContext2 = headerTemplateDataContext as PrintReporteHeaderContent;
+                var headerContent = headerTemplateDataContext as PrintReporteHeaderContent;
                 // Prefilter text is added only when the caller already set a Tag. A header object
                 // built here has a null Tag, so the filter text is left out.
-                if (headerTemplateDataContext2.Tag != null)
-                    headerTemplateDataContext2.Tag = headerTemplateDataContext2.Tag + prefilter;
+                if (headerContent.Tag != null)
+                    headerContent.Tag = headerContent.Tag + prefilter;
                 link.ReportHeaderData = headerTemplateDataContext;
 
                 if (footerTemplate == null)
@@ -615,9 +615,9 @@ namespace MileLio.Commons.UI.Util
                 if (headerTemplateDataContext == null)
                     headerTemplateDataContext = new PrintReporteHeaderContent() { Title = reportTitle, Sucursal = sucursal != null ? sucursal.Nombre : "", User = user?.Empleado != null ? user.Empleado.NombreApellido : "", AdditionalInfo = aditionalInfo };
 
-                var headerTemplateDataContext2 = headerTemplateDataContext as PrintReporteHeaderContent;
-                if (headerTemplateDataContext2.Tag != null)
-                    headerTemplateDataContext2.Tag = headerTemplateDataContext2.Tag + prefilter;
+                var headerContent = headerTemplateDataContext as PrintReporteHeaderContent;
+                if (headerContent.Tag != null)
+                    headerContent.Tag = headerContent.Tag + prefilter;
                 link.ReportHeaderData = headerTemplateDataContext;
 
                 if (footerTemplate == null)
@@ -991,7 +991,7 @@ namespace MileLio.Commons.UI.Util
             var maxUnboundColumn = gridControl != null ? gridControl.GetMaxUnboundColumnFieldName() : pivotGridControl.GetMaxUnboundColumnFieldName();
 
             var columnHeader = StringUtils.FormatString(GridControl_AddUnbountColumn_ColumnHeader, maxUnboundColumn + 1);
-            var columnHeader2 = columnHeader;
+            var columnHeaderPorDefecto = columnHeader;
 
             var columnHeaderLabel = GridControl_AddUnbountColumn_ColumnHeaderLabel;
             var columnDataTypeLabel = GridControl_AddUnbountColumn_ColumnDataTypeLabel;
@@ -1006,7 +1006,7 @@ namespace MileLio.Commons.UI.Util
                 columnHeader = StringUtils.ToStringOrEmpty(popup.GetFieldValue(columnHeaderLabel));
                 // An empty header falls back to the suggested default "n+1" header.
                 if (columnHeader.IsNullOrWhiteSpace())
-                    columnHeader = columnHeader2;
+                    columnHeader = columnHeaderPorDefecto;
 
                 if (gridControl != null)
                 {

@@ -56,59 +56,59 @@ namespace MileLio.Commons.UI.Util
             switch (WndSelected)
             {
                 case "REMITO":
-                    var wnd = App.GetEntitySelectionWindow<Remito>(wait);
-                    if (wnd.ShowPopup(ContainerWindow, wait))
+                    var wndRemito = App.GetEntitySelectionWindow<Remito>(wait);
+                    if (wndRemito.ShowPopup(ContainerWindow, wait))
                     {
-                            var entity = (RemitoSelectionData)wnd.SelectedItem;
-                            if (entity == null)
+                            var remito = (RemitoSelectionData)wndRemito.SelectedItem;
+                            if (remito == null)
                                 return null;
-                            return RetornarLineas(entity);
+                            return RetornarLineas(remito);
                     }
                     break;
                 case "ORDEN":
-                    var wnd2 = App.GetEntitySelectionWindow<Orden>(wait);
-                    if (wnd2.ShowPopup(ContainerWindow, wait))
+                    var wndOrden = App.GetEntitySelectionWindow<Orden>(wait);
+                    if (wndOrden.ShowPopup(ContainerWindow, wait))
                     {
-                        var entity2 = (OrdenSelectionData)wnd2.SelectedItem;
-                        if (entity2 == null)
+                        var orden = (OrdenSelectionData)wndOrden.SelectedItem;
+                        if (orden == null)
                             return null;
-                        return RetornarLineas(entity2);
+                        return RetornarLineas(orden);
                     }
                     break;
                 case "PEDIDO":
-                    var wnd3 = App.GetEntitySelectionWindow<Pedido>(wait);
-                    if (wnd3.ShowPopup(ContainerWindow, wait))
+                    var wndPedido = App.GetEntitySelectionWindow<Pedido>(wait);
+                    if (wndPedido.ShowPopup(ContainerWindow, wait))
                     {
-                        var entity3 = (PedidoSelectionData)wnd3.SelectedItem;
-                        if (entity3 == null)
+                        var pedido = (PedidoSelectionData)wndPedido.SelectedItem;
+                        if (pedido == null)
                             return null;
-                        return RetornarLineas(entity3);
+                        return RetornarLineas(pedido);
                     }
                     break;
                 case "FACTURA":
-                    var wnd4 = App.GetEntitySelectionWindow<Factura>(wait);
+                    var wndFactura = App.GetEntitySelectionWindow<Factura>(wait);
                     // DoViewOnSelect is turned off only for invoices, so that picking one does not
                     // open it.
-                    wnd4.DoViewOnSelect = false;
-                    if (wnd4.ShowPopup(ContainerWindow, wait))
+                    wndFactura.DoViewOnSelect = false;
+                    if (wndFactura.ShowPopup(ContainerWindow, wait))
                     {
-                        var entity4 = (FacturaSelectionData)wnd4.SelectedItem;
-                        if (entity4 == null)
+                        var factura = (FacturaSelectionData)wndFactura.SelectedItem;
+                        if (factura == null)
                             return null;
-                        return RetornarLineas(entity4);
+                        return RetornarLineas(factura);
                     }
                     break;
                 // Purchases are Factura entities picked through a separate selection type;
                 // RetornarLineas has no branch for it, so lines come back only if the item is a
                 // FacturaSelectionData.
                 case "COMPRA":
-                    var wnd5 = SingletonEntitySelectionWindow<Factura, FacturaCompraSelection>.GetSingle(App, wait, true);
-                    if (wnd5.ShowPopup(ContainerWindow, wait))
+                    var wndCompra = SingletonEntitySelectionWindow<Factura, FacturaCompraSelection>.GetSingle(App, wait, true);
+                    if (wndCompra.ShowPopup(ContainerWindow, wait))
                     {
-                        var entity5 = wnd5.SelectedItem;
-                        if (entity5 == null)
+                        var compra = wndCompra.SelectedItem;
+                        if (compra == null)
                             return null;
-                        return RetornarLineas(entity5);
+                        return RetornarLineas(compra);
                     }
                     break;
             }

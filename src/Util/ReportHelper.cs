@@ -382,7 +382,7 @@ namespace MileLio.Commons.UI.Util
             if (mainDataSource.Count == 1)
                 oneReportPerItem = true;
 
-            string result2 = "";
+            string ruta = "";
 
             if (oneReportPerItem)
             {
@@ -416,7 +416,7 @@ namespace MileLio.Commons.UI.Util
                     reporteParaPdf.ExportToPdf(finalFileName);
                     // In per-item mode the caller gets the folder, not a file path, since several
                     // files may be written.
-                    result2 = basePath;
+                    ruta = basePath;
                 }
             }
             else
@@ -427,14 +427,14 @@ namespace MileLio.Commons.UI.Util
                 reporteParaPdf.CreateDocument();
                 reporteParaPdf.ExportToPdf(finalFileName);
                 // In list mode the caller gets the full path of the single file.
-                result2 = finalFileName;
+                ruta = finalFileName;
             }
 
             // Opens the output folder in the shell once all files are written.
             if (openFolderAfterSave)
                 System.Diagnostics.Process.Start(basePath);
 
-            return result2;
+            return ruta;
         }
 
 
