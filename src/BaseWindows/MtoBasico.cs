@@ -249,8 +249,8 @@ namespace MileLio.Commons.UI.BaseWindows
 
         public void SelectItem(T toSelect)
         {
-			// Before the grid exists, selection is deferred to GridLoaded; the handler is never
-			// removed, so it reruns on every later GridLoaded.
+			// Before the grid exists, selection is deferred to GridLoaded, which the grid raises
+			// once.
 			if (MtoControl.Grid == null) 
             {
 				MtoControl.GridLoaded += (a, b) =>

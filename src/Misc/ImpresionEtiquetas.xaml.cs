@@ -17,7 +17,6 @@ using System.Threading.Tasks;
 using EntitiesFields = MileLio.Commons.Properties.EntitiesFields;
 using RemitoLineaSelectionData = MileLio.Entities.RemitoSelectionData.RemitoLineaSelectionData;
 using MileLio.Commons.UI.BaseWindows;
-using UsingPopups = global::MileLio.Commons.UI.Controls;
 
 using MileLio.Commons.UI.Controls;
 using DevExpress.Xpf.Editors;

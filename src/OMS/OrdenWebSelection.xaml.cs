@@ -53,7 +53,7 @@ namespace MileLio.Commons.UI.OMS
                 // unfiltered.
                 if (estado != -1)
                     ordenWebEstado = (OrdenWebEstado?) estado;
-                var idOrdenWeb = this.IDTE.Text;
+                var idOrdenWeb = this.TxtIDOrdenWeb.Text;
                 EntityID<OrdenWeb> idOrdenWebEntityID = null;
                 long idOrdenWebDecoded = 0;
                 // Empty or non-numeric text silently drops the order-number filter instead of

@@ -29,7 +29,7 @@ namespace MileLio.Commons.UI.Stock
     /// </summary>
     public partial class RemitoEdit : EntityEditForm<Remito>
     {
-        #region ViewModelMethods
+        #region Event Handlers
 
         private void ArticulosView_CellValueChanged(object sender, CellValueChangedEventArgs e)
         {
@@ -37,7 +37,7 @@ namespace MileLio.Commons.UI.Stock
             {
                 // Only changes to the quantity to send can alter stock sufficiency, so stock
                 // errors are rechecked just for that column before the grid is refreshed.
-                if (((CellValueEventArgs)e).Column.FieldName=="Linea.CantidadEnviar")
+                if (e.Column.FieldName=="Linea.CantidadEnviar")
                 {
                     ChequearYMostrarErroresStock();
                     GrdArticulos.RefreshData();
