@@ -219,7 +219,7 @@ namespace MileLio.Commons.UI.Controls
 					// closed before the loop goes on to the next item.
 					Dispatcher.Invoke(new Action(() =>
 					{
-						_selectedReport.ShowRibbonPreviewDialog();
+						_selectedReport.ShowPreviewDialog();
 					}));
 				}
 				else

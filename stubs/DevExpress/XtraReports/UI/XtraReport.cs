@@ -95,16 +95,6 @@ namespace DevExpress.XtraReports.UI
             CreatePreviewWindow().ShowDialog();
         }
 
-        public void ShowRibbonPreviewDialog()
-        {
-            CreatePreviewWindow().ShowDialog();
-        }
-
-        public void ShowRibbonPreview()
-        {
-            CreatePreviewWindow().Show();
-        }
-
         internal string GetText()
         {
             return string.Join(Environment.NewLine, GetLines());
