@@ -400,14 +400,17 @@ namespace MileLio.Common.BL
 
         /// <summary>
         /// The cheques received as payment of the sales (not annulled) of the days (both whole),
-        /// made at the register, in the currency, from the customer when given; oldest first.
+        /// made in the branch, at the register, in the currency, from the customer when given; oldest
+        /// first.
         /// </summary>
-        public List<ChequeRecibidoSelectionData> GetChequesRecibidos(DateTime fechaDesde, DateTime fechaHasta, EntityID<Caja> caja, EntityID<Moneda> moneda, EntityID<Cliente> cliente,
+        public List<ChequeRecibidoSelectionData> GetChequesRecibidos(DateTime fechaDesde, DateTime fechaHasta, EntityID<Sucursal> sucursal, EntityID<Caja> caja, EntityID<Moneda> moneda, EntityID<Cliente> cliente,
             QueryHelper queryHelper = null)
         {
             var f = new FiltroSql();
             f.Y("mp.NumeroCheque IS NOT NULL").Y("fa.Anulada = 0");
             f.Y("fa.Fecha >= " + f.Param(fechaDesde.Date)).Y("fa.Fecha < " + f.Param(fechaHasta.Date.AddDays(1)));
+            if (sucursal != null)
+                f.Y("fa.IDSucursal = " + f.Param(sucursal.ID));
             if (caja != null)
                 f.Y("a.IDCaja = " + f.Param(caja.ID));
             if (moneda != null)

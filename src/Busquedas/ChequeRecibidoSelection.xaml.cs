@@ -103,7 +103,7 @@ namespace MileLio.Commons.UI.Busquedas
             // clienteId stays null until the customer selector has loaded and a customer is
             // chosen.
             EntityID<Cliente> clienteId = ClienteSel?.Cliente?.GetEntityID<Cliente>();
-            var results = this.Facade.GetChequesRecibidos(FechaDesde, FechaHasta, cajaId, Moneda.GetEntityID<Moneda>(), clienteId);
+            var results = this.Facade.GetChequesRecibidos(FechaDesde, FechaHasta, sucursalId, cajaId, Moneda.GetEntityID<Moneda>(), clienteId);
             return results.Cast<EntitySelectionData>().ToList();
         }
 

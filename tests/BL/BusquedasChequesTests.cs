@@ -117,7 +117,7 @@ namespace MileLio.Tests.BL
         }
 
         [Fact]
-        public void Buscar_cheques_recibidos_filtra_por_dias_caja_moneda_y_cliente()
+        public void Buscar_cheques_recibidos_filtra_por_dias_sucursal_caja_moneda_y_cliente()
         {
             using (var db = new BaseDeDatosTemporal())
             {
@@ -141,15 +141,18 @@ namespace MileLio.Tests.BL
                 var viejo = pago(factura(arqueo1.ID, cliente, hoy.AddMonths(-2), false), d.Pesos, "444");
                 pago(factura(arqueo1.ID, cliente, hoy, true), d.Pesos, "555");
                 pago(factura(arqueo1.ID, cliente, hoy, false), d.Pesos, null);
+                d.Sql("UPDATE Factura SET IDSucursal = @id", new { id = d.Centro.ID });
+                var enNorte = pago(d.Sql("INSERT INTO Factura (Fecha, IDSucursal) VALUES (@hoy, @id)", new { hoy, id = d.Norte.ID }), d.Pesos, "666");
                 var f = db.Facade;
                 var desde = DateTime.Today.AddMonths(-1);
 
-                Assert.Equal(new[] { enPesos, enDolares, deOtraCaja }, f.GetChequesRecibidos(desde, DateTime.Today, null, null, null).Select(x => x.ID));
-                Assert.Equal(new[] { enPesos, enDolares }, f.GetChequesRecibidos(desde, DateTime.Today, caja1.GetEntityID(), null, null).Select(x => x.ID));
-                Assert.Equal(new[] { enPesos, deOtraCaja }, f.GetChequesRecibidos(desde, DateTime.Today, null, d.Pesos.GetEntityID(), null).Select(x => x.ID));
-                Assert.Equal(new[] { deOtraCaja }, f.GetChequesRecibidos(desde, DateTime.Today, null, null, new EntityID<Cliente>(otro)).Select(x => x.ID));
-                Assert.Contains(viejo, f.GetChequesRecibidos(DateTime.Today.AddYears(-1), DateTime.Today, null, null, null).Select(x => x.ID));
-                var fila = f.GetChequesRecibidos(desde, DateTime.Today, null, null, new EntityID<Cliente>(otro)).Single();
+                Assert.Equal(new[] { enPesos, enDolares, deOtraCaja }, f.GetChequesRecibidos(desde, DateTime.Today, d.Centro.GetEntityID(), null, null, null).Select(x => x.ID));
+                Assert.Equal(new[] { enNorte }, f.GetChequesRecibidos(desde, DateTime.Today, d.Norte.GetEntityID(), null, null, null).Select(x => x.ID));
+                Assert.Equal(new[] { enPesos, enDolares }, f.GetChequesRecibidos(desde, DateTime.Today, null, caja1.GetEntityID(), null, null).Select(x => x.ID));
+                Assert.Equal(new[] { enPesos, deOtraCaja, enNorte }, f.GetChequesRecibidos(desde, DateTime.Today, null, null, d.Pesos.GetEntityID(), null).Select(x => x.ID));
+                Assert.Equal(new[] { deOtraCaja }, f.GetChequesRecibidos(desde, DateTime.Today, null, null, null, new EntityID<Cliente>(otro)).Select(x => x.ID));
+                Assert.Contains(viejo, f.GetChequesRecibidos(DateTime.Today.AddYears(-1), DateTime.Today, null, null, null, null).Select(x => x.ID));
+                var fila = f.GetChequesRecibidos(desde, DateTime.Today, null, null, null, new EntityID<Cliente>(otro)).Single();
                 Assert.Equal(("333", "BROU", "Otro", "$", 100m), (fila.NumeroCheque, fila.Banco, fila.Cliente, fila.MonedaSimbolo, fila.Importe));
             }
         }
