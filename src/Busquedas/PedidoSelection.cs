@@ -759,7 +759,6 @@ namespace MileLio.Commons.UI.Busquedas
                 {
                     report = reporteLayout.GetXtraReport();
                     report.DataSource = new List<Pedido>() { pedido };
-                    report.CreateDocument();
                     
                     if (report is IDocumentoReport)
                     {
@@ -767,6 +766,7 @@ namespace MileLio.Commons.UI.Busquedas
                         ((IDocumentoReport)report).ParamTextoVia = "Original";
                         ((IDocumentoReport)report).ParamMaxLineasPorPagina = 100;
                     }
+                    report.CreateDocument();
                     // Stops the report from prompting for parameter values before it prints.
                     report.RequestParameters = false;
                     report.Print(mapeo.NombreImpresoraSistema);
