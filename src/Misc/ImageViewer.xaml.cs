@@ -50,9 +50,9 @@ namespace MileLio.Commons.UI.Misc
 
 		public void SetImage(byte[] image)
 		{
-			// Bytes are used when no link was given or when at least 10 bytes arrived; shorter or
-			// missing bytes fall back to the link.
-			if (this.ImgURL == null || (image != null && image.Length >= 10))
+			// Bytes are used when at least 10 bytes arrived; shorter or missing bytes fall back to
+			// the link, and with no link either the viewer shows no image.
+			if (image != null && image.Length >= 10)
 			{
 				BitmapImage bitmapImage = new BitmapImage();
 
@@ -66,7 +66,7 @@ namespace MileLio.Commons.UI.Misc
 				this.ImageWidth = bitmapImage.PixelWidth;
 				this.ImageHeight = bitmapImage.PixelHeight;
 			}
-			else
+			else if (this.ImgURL != null)
 			{
 				BitmapImage bitmapImage = new BitmapImage();
 				bitmapImage.BeginInit();
