@@ -13,13 +13,14 @@ namespace MileLio.Commons.UI.RMA
         private CommonFacade facade;
 
         /// <summary>
-        /// Only estadoId is kept; the count, name and image URL are received but not used.
+        /// The button shows the name and count; the image URL is received but not used.
         /// </summary>
         public RmaBotonEstado(int estadoCantidad, string estadoNombre, long estadoId, string urlImagen)
         {
             this.estadoId = estadoId;
             this.facade = new CommonFacade();
             InitializeComponent();
+            BtnEstado.Content = estadoNombre + " (" + estadoCantidad + ")";
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)

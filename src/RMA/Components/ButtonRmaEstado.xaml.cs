@@ -18,6 +18,7 @@ namespace MileLio.Commons.UI.RMA.Components
         {
             InitializeComponent();
             IdEstado = idEstado;
+            SetValue(ButtonTextProperty, estado + " (" + cantidad + ")");
 
             // Only this constructor hooks the mouse handler, so ButtonClick is raised only for
             // tiles created with a status id.
