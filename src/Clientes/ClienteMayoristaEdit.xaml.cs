@@ -153,6 +153,7 @@ namespace MileLio.Commons.UI.Clientes
         /// </summary>
         protected override bool DoSave(bool closing, WaitCursorHelper wait)
         {
+            Func<DatosEmpresaDireccion, bool> esDireccion = x => !CALLE_DEFAULT.Equals(x.Direccion.Calle);
             if (TxtPassword.Password != TxtPasswordVerify.Password)
             {
                 MessageHandler.ShowErrorMessage(ContainerWindow, Labels.EmpleadoEdit_PasswordVerifyError, wait);
@@ -179,15 +180,16 @@ namespace MileLio.Commons.UI.Clientes
                 }
 
                 // Addresses count if they are on the entity or still in the address control,
-                // because the control's edits are only copied to the entity in SaveEntity.
-                if (!Actual.DatosEmpresa.Direcciones.Any() && !UsrDatosEmpresa.Direcciones.Any())
+                // because the control's edits are only copied to the entity in SaveEntity. The
+                // placeholder address, which SaveEntity drops, does not count.
+                if (!Actual.DatosEmpresa.Direcciones.Any(esDireccion) && !UsrDatosEmpresa.Direcciones.Any(esDireccion))
                 {
                     MessageHandler.ShowErrorMessage(ContainerWindow, StringUtils.FormatString(Labels.ClienteRetailEdit_Inscripto_DireccionesVacio, CondicionIVA, TipoDocumento), wait);
                     return false;
                 }
             }
 
-            if (RequerirDireccion && !Actual.DatosEmpresa.Direcciones.Any() && !UsrDatosEmpresa.Direcciones.Any())
+            if (RequerirDireccion && !Actual.DatosEmpresa.Direcciones.Any(esDireccion) && !UsrDatosEmpresa.Direcciones.Any(esDireccion))
             {
                 MessageHandler.ShowErrorMessage(ContainerWindow, Labels.ClienteRetailEdit_DireccionRequeridaError, wait);
                 return false;
@@ -245,7 +247,7 @@ namespace MileLio.Commons.UI.Clientes
                         return false;
                 }
             }
-            if (Actual.DatosEmpresa.Direcciones == null || Actual.DatosEmpresa.Direcciones.Count == 0)
+            if (Actual.DatosEmpresa.Direcciones == null || !Actual.DatosEmpresa.Direcciones.Any(esDireccion) && !UsrDatosEmpresa.Direcciones.Any(esDireccion))
                 if (!MessageHandler.ShowConfirmationMessage(ContainerWindow, Labels.ClienteMayoristaEdit_ClienteSinDireccion, wait))
                     return false;
             return base.DoSave(closing, wait);
