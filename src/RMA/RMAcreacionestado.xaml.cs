@@ -217,6 +217,8 @@ namespace MileLio.Commons.UI.RMA
             porcentaje.Text = data.PtajeProceso.ToString();
             colorComboBox.Text = data.Color;
             estadoMadreSelec.SelectedValue = data.EstadoMadre;
+            RadioButtonSi.IsChecked = data.EsFinal;
+            RadioButtonNo.IsChecked = !data.EsFinal;
             idEstado = data.IdEstado;
 
             // Switches to edit mode until clearFields restores create mode.
