@@ -427,20 +427,20 @@ namespace MileLio.Commons.UI.Ediciones
             }
         }
         /// <summary>
-        /// The external account is kept in step with the picture box, not with the ID text. With no
-        /// picture loaded, every linked account is deleted. UpdateFacebookUser clears the picture
-        /// when the lookup throws, so a failed lookup also removes the account on save.
+        /// With no ID text, every linked account is deleted. The account is updated only when the
+        /// lookup loaded a picture; UpdateFacebookUser clears the picture when the lookup throws,
+        /// so a failed lookup leaves the linked accounts as they are.
         /// </summary>
         protected override void SaveEntity(WaitCursorHelper wait)
         {
             CuentaCliente cuenta = null;
 
-            if (fbUserImage.Source == null)
+            if (StringUtils.IsNullOrWhiteSpace(txtFBID.Text))
             {
                 foreach (CuentaCliente c in Actual.CuentasSistExterno.ToList())
                     Actual.CuentasSistExterno.RemoveWithDelete(c);
             }
-            else
+            else if (fbUserImage.Source != null)
             {
                 if (Actual.CuentasSistExterno.Any())
                     cuenta = Actual.CuentasSistExterno.First();
