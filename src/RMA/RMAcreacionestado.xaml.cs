@@ -126,7 +126,7 @@ namespace MileLio.Commons.UI.RMA
         {
             textBoxInput.Text = "Nombre Estado";
             colorComboBox.Text = "Blue";
-            estadoMadreSelec.SelectedValue = 0;
+            estadoMadreSelec.SelectedIndex = 0;
             porcentaje.Text = "0";
             RadioButtonNo.IsChecked = true;
             btnEditar.Visibility = Visibility.Collapsed;
@@ -216,7 +216,7 @@ namespace MileLio.Commons.UI.RMA
             textBoxInput.Text = data.Nombre;
             porcentaje.Text = data.PtajeProceso.ToString();
             colorComboBox.Text = data.Color;
-            estadoMadreSelec.SelectedValue = data.EstadoMadre;
+            estadoMadreSelec.SelectedIndex = data.EstadoMadre;
             RadioButtonSi.IsChecked = data.EsFinal;
             RadioButtonNo.IsChecked = !data.EsFinal;
             idEstado = data.IdEstado;
